@@ -1,0 +1,94 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using HeroClass;
+
+/// <summary>
+/// Ability that picks a single free soldier and replaces it with the soldier the server sends.
+/// </summary>
+public class E_GuanZhong : Skill_Base
+{
+    #region 設置選取狀態['SkillMode_Reset','SkillMode_Drag']
+
+    public override void fn_SkillMode_Reset()
+    {
+        playerScript.fn_ClearAllShow();
+        fn_ShowSoldiers_Single();
+        BackupPickTrans = null;
+    }
+    private void fn_ShowSoldiers_Single()
+    {
+        for (byte x = 0; x < LISTNUM_X; x++)
+        {
+            for (byte y = 0; y < LISTNUM_Y; y++)
+            {
+                SoldierScript tmpSoldierScript = Blocks[x, y].soldierScript;
+                if (tmpSoldierScript && tmpSoldierScript.Team_Index == 0 && tmpSoldierScript.fn_NotAll_FCTN())
+                {
+                    Blocks[x, y].fn_ChangeDisplayState(BlockScript.DisplayState.HIGHLIGHT);
+                }
+            }
+        }
+    }
+    public override void fn_SkillMode_Drag()
+    {
+        if (Pick_2 != BackupPickTrans)
+        {
+            if (fn_isPicking2HighOrSelect())
+            {
+                PickBlock2_Script.fn_ChangeDisplayState(BlockScript.DisplayState.SELFSELECT);
+            }
+            else
+            {
+                fn_SkillMode_Reset();
+            }
+        }
+        BackupPickTrans = Pick_2;
+    }
+    #endregion
+
+    public override void fn_isSkillUseable()
+    {
+        if (fn_isPicking2HighOrSelect())
+        {
+            SEND_SERVER();
+        }
+        else
+        {
+            fn_SkillMode_Reset();
+        }
+    }
+    #region 傳送法術參數
+
+    public override void SetParament_Server()
+    {
+        // The target is read from the first pick while the checks above use the second, so both
+        // must point to the same block.
+        Para1 = PickBlock1_Script.soldierScript.sID;
+    }
+    #endregion
+
+    #region 法術結果
+
+    public override IEnumerator fn_SkillOut(int oID, int skillID, List<object> soldiersList, List<object> hpList, List<object> idList, Dictionary<int, Dictionary<int, List<Dictionary<string, int>>>> FightList)
+    {
+        playerScript.MainScript.fn_PlayGlobalSound(playerScript.MainScript.Sound_SkillChange);
+        int sID = (int)idList[0];
+        // If the soldier is already gone nothing changes and no team data is awaited.
+        if (playerScript.SoldiersSets.ContainsKey(sID))
+        {
+            Transform Parent = playerScript.SoldiersSets[sID].transform.parent;
+            playerScript.DestroyRemoveSoldierSets(sID);
+            SoldierScript newSoldier = playerScript.fn_CreateNewSoldier(soldiersList[0], Parent)
+                                                    .GetComponent<SoldierScript>();
+            StartCoroutine(newSoldier.IE_Shockwave(SoldierScript.ShockColor.Change));
+            newSoldier.fn_SetSoldierText(true);
+            // The block must point to the new soldier, or later lookups through the block would
+            // still find the destroyed one.
+            Parent.GetComponent<BlockScript>().soldierScript = newSoldier;
+
+            yield return StartCoroutine(playerScript.Wait_CheckNewTeamData(oID));
+        }
+    }
+    #endregion
+}

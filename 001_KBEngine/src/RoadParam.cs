@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RoadParam:MonoBehaviour
+{
+	public bool isOpen;
+	void Start () {
+	}
+}
