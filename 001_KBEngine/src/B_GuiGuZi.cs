@@ -69,7 +69,7 @@ public class B_GuiGuZi : Skill_Base
                 {
                     // The table is keyed one above the original soldier type, so type 0 reads row
                     // 1.
-                    int maxHp = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSoldierList, (script.OrgSoldierType + 1), "maxHP").ToString());
+                    int maxHp = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSoldierList, ((int)script.OrgSoldierType + 1), "maxHP").ToString());
 
                     if (script.HitPoint <= maxHp)
                         oppBlocks[i, j].fn_ChangeDisplayState(BlockScript.DisplayState.HIGHLIGHT, false);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using GameObject = UnityEngine.GameObject;
 public class Book2_Equips : CopyItem.Root_SetParament
 {
     public static Book2_Equips self;

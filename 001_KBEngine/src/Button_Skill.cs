@@ -172,7 +172,7 @@ public class Button_Skill : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     private bool fn_TestTutorial_mode()
     {
         // Tutorial rules apply only in tutorial mode and on tutorial levels above 100.
-        return (Player.spaceType == PlayerScript.SpaceType.Tutorial_Mode && TutorialLevel.self.fn_GetCurLevel() > 100);
+        return (Player.spaceType == 4 && TutorialLevel.self.fn_GetCurLevel() > 100);
     }
 
     private bool fn_TestTutorial_ctrl(string skill = "skill")

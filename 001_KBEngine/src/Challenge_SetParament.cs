@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using KBEngine;
 using LitJson;
 using Avatar = KBEngine.Avatar;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Feeds the challenge list; each row's "id" keys into the player's ChallengeList_Info.

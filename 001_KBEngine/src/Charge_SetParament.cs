@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using KBEngine;
 using LitJson;
+using GameObject = UnityEngine.GameObject;
 
 public class Charge_SetParament : CopyItem.Root_SetParament {
 	public static Charge_SetParament self;

@@ -116,7 +116,7 @@ public class E_ChuZhuangWang : Skill_Base
             SoldierScript MySoldierScript = playerScript.fn_CreateNewSoldier(soldierDict, parentTrans)
                                                .GetComponent<SoldierScript>();
             parentTrans.GetComponent<BlockScript>().soldierScript = MySoldierScript;
-            MySoldierScript.fn_SetSoldierText(true);
+            MySoldierScript.fn_SetSoldierText(true, "HP");
             // New soldiers take the team index directly, so the team lookup below finds them.
             MySoldierScript.Team_Index = TeamID;
             StartCoroutine(MySoldierScript.IE_Shockwave(SoldierScript.ShockColor.Intensify));

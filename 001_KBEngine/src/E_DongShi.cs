@@ -108,7 +108,7 @@ public class E_DongShi : Skill_Base
         SoldierScript newSoldier_A = playerScript.fn_CreateNewSoldier(soldiersList[0], Parent_A)
                                                .GetComponent<SoldierScript>();
 
-        newSoldier_A.fn_SetSoldierText(true);
+        newSoldier_A.fn_SetSoldierText(true, "HP");
         Parent_A.GetComponent<BlockScript>().soldierScript = newSoldier_A;
         StartCoroutine(newSoldier_A.IE_Shockwave(SoldierScript.ShockColor.Change));
         StartCoroutine(oldSoldier_B.IE_Shockwave(SoldierScript.ShockColor.Change));

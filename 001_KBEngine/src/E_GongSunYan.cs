@@ -178,7 +178,7 @@ public class E_GongSunYan : Skill_Base
 
             SoldierScript newSoldier = playerScript.fn_CreateNewSoldier(soldiersList[i], ParentTrans)
                                                    .GetComponent<SoldierScript>();
-            newSoldier.fn_SetSoldierText(true);
+            newSoldier.fn_SetSoldierText(true, "HP");
             ParentTrans.GetComponent<BlockScript>().soldierScript = newSoldier;
             StartCoroutine(newSoldier.IE_Shockwave(SoldierScript.ShockColor.Change));
         }

@@ -82,7 +82,7 @@ public class E_GuanZhong : Skill_Base
             SoldierScript newSoldier = playerScript.fn_CreateNewSoldier(soldiersList[0], Parent)
                                                     .GetComponent<SoldierScript>();
             StartCoroutine(newSoldier.IE_Shockwave(SoldierScript.ShockColor.Change));
-            newSoldier.fn_SetSoldierText(true);
+            newSoldier.fn_SetSoldierText(true, "HP");
             // The block must point to the new soldier, or later lookups through the block would
             // still find the destroyed one.
             Parent.GetComponent<BlockScript>().soldierScript = newSoldier;

@@ -104,7 +104,7 @@ public class E_HanFei : Skill_Base
             SoldierScript newSoldier = playerScript.fn_CreateNewSoldier(soldiersList[0], Parent)
                                                     .GetComponent<SoldierScript>();
             StartCoroutine(newSoldier.IE_Shockwave(SoldierScript.ShockColor.Change));
-            newSoldier.fn_SetSoldierText(true);
+            newSoldier.fn_SetSoldierText(true, "HP");
             Parent.GetComponent<BlockScript>().soldierScript = newSoldier;
 
             yield return StartCoroutine(playerScript.Wait_CheckNewTeamData(oID));

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using KBEngine;
+using GameObject = UnityEngine.GameObject;
 
 public class Eq_SetParament : CopyItem.Root_SetParament {
 	public static Eq_SetParament self;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Xngine;
 
 public class EquipInfo : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using CopyItem;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Fills one row of the owned-equipment list per entry of the player's List_Equip; rows are reused,

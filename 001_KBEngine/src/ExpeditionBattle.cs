@@ -316,14 +316,14 @@ public class ExpeditionBattle : MonoBehaviour
         {
 
             float d = Text_ST.transform.GetComponent<RectTransform>().sizeDelta.y * -0.5f;
-            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_ST.transform.position, new Vector2(0, d), Text2DMove.NumberColor.White, DecST);
+            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_ST.transform.position, new Vector2(0, d), Text2DMove.NumberColor.White, DecST, -1);
             ST += DecST;
             Text_ST.text = ST.ToString();
         }
         if (DecHP != 0)
         {
             float d = Text_HP.transform.GetComponent<RectTransform>().sizeDelta.y * -0.5f;
-            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_HP.transform.position, new Vector2(0, d), Text2DMove.NumberColor.Red_Normal, DecHP);
+            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_HP.transform.position, new Vector2(0, d), Text2DMove.NumberColor.Red_Normal, DecHP, -1);
             HP += DecHP;
             Text_HP.text = HP.ToString();
         }
@@ -339,7 +339,7 @@ public class ExpeditionBattle : MonoBehaviour
         {
             float d = Text_IllHp.transform.GetComponent<RectTransform>().sizeDelta.y * -0.5f;
             // The amount is negated so the pop-up shows a loss, e.g. 50 down to 30 shows -20.
-            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_IllHp.transform.position, new Vector2(0, d), Text2DMove.NumberColor.Red_Normal, -dec);
+            MainManager.self.Player1.TextNumScript.fn_NumTextShow(Text_IllHp.transform.position, new Vector2(0, d), Text2DMove.NumberColor.Red_Normal, -dec, -1);
             Text_IllHp.text = newHp.ToString();
             slider_Hp.value = newHp;
         }

@@ -137,7 +137,7 @@ public class F_ZhouYouWang : HeroClass.Skill_Base
                 IndexAt1 = posID;
             }
             Script.fn_SetWT(0, true);
-            Script.fn_AddBuffer(0);
+            Script.fn_AddBuffer(0, 0);
             StartCoroutine(Script.IE_Shockwave(SoldierScript.ShockColor.Intensify));
         }                             
         // Links the first created soldier to the own soldier at index + 12, two rows further on in
@@ -165,7 +165,7 @@ public class F_ZhouYouWang : HeroClass.Skill_Base
         foreach (int sID in idList)
         {
             if(playerScript.SoldiersSets.ContainsKey(sID))
-                playerScript.SoldiersSets[sID].fn_AddBuffer(0);
+                playerScript.SoldiersSets[sID].fn_AddBuffer(0, 0);
          }
     }
 }

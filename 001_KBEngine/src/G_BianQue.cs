@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Tools;
 
 /// <summary>
 /// Revival buff skill: marks a team with a stack id, then restores stored HP when that id comes

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Tools;
 
 /// <summary>
 /// Moves HP between two different teams: the picked source team and a target row or column.

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Tools;
 
 /// <summary>
 /// Damage skill usable only below full HP; highlights groups of two or more adjacent same-type

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using HeroClass;
-using playerScript;
 
 // 力集
 public class G_LiJi : Skill_Base
@@ -28,7 +27,7 @@ public class G_LiJi : Skill_Base
         Dictionary<int, Dictionary<int, List<Dictionary<string, int>>>> FightList
     )
     {
-        MainScript.fn_PlayGlobalSound(MainScript.Sound_SkillWeaken);
+        playerScript.MainScript.fn_PlayGlobalSound(playerScript.MainScript.Sound_SkillWeaken);
 
         isActive = false;
 

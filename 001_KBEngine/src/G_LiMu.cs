@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Tools;
 
 /// <summary>
 /// Buff or debuff on one team of either side, skipping hidden enemy soldiers.

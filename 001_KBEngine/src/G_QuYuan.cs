@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Tools;
 
 /// <summary>
 /// Heals one picked team; the button only works when the player has more than 1 HP.

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using KBEngine;
 using System;
 using Avatar = KBEngine.Avatar;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Hero portrait controller: a short tap opens the quick-chat ring, and Update drives the robot

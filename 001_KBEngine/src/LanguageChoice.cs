@@ -1,5 +1,4 @@
 using UnityEngine;
-using Xngine;
 
 public class LanguageChoice : MonoBehaviour {
 	// Use this for initialization

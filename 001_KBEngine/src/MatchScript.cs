@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using GameObject = UnityEngine.GameObject;
 
 public class MatchScript : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Xngine;
 
 /// <summary>
 /// Settings panel. Each toggle is stored in PlayerPrefs as 1 for on and 2 for off, so 0 still means
@@ -176,7 +175,7 @@ public class O_Setting : MonoBehaviour
                     UI.inst.player().reqSendSuggest(InputField_Message.text, InputField_Email.text);
                     InputField_Message.text = "";
                     InputField_Email.text = "";
-                    RandomMap.RandomMap.self.fn_OpenFrame_Tips(Localization.Get("IDS_SETTINGS_SendSuccess"), null);
+                    RandomMap.self.fn_OpenFrame_Tips(Localization.Get("IDS_SETTINGS_SendSuccess"), null);
                     fn_SetNumShow();
                 } else {
                     DnyamicInfoManager.self.fn_AddShowDnyInfo(Localization.Get("IDS_SETTINGS_SameText"), 3);

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using KBEngine;
 using LitJson;
 using Avatar = KBEngine.Avatar;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Drives the 1V1 screen: tab switching, own stats, creating or cancelling a challenge, the reply

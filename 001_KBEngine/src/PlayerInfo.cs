@@ -1,6 +1,3 @@
-using FSM;
-using Packet;
-using RandomMap;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

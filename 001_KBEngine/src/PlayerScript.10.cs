@@ -7,7 +7,6 @@ using UnityEngine.UI;
 public partial class PlayerScript : MonoBehaviour
 {
     #region 腳色圖檔拆小張改成動態讀取區
-    public enum AnimState { Idel, Attack, Lose, InvertAttack }
     public enum PlayerHero
     {
         NONE = 0, 赵奢 = 35, 平原君 = 15, 芈月 = 70, 项燕 = 39, 孙膑 = 33, 庞涓 = 34, 伍子胥 = 23, 鬼谷子 = 62,

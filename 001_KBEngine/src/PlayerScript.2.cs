@@ -164,7 +164,7 @@ public partial class PlayerScript : MonoBehaviour
             MainScript.Text_EndRoundPrint.text = msg;
 
             fn_RoundObjectShow(true);
-            fn_BattleView();
+            fn_BattleView(false);
 
             // On the finished screen (spaceType 4) the local player gets control back even when it
             // is not their round.
@@ -285,7 +285,7 @@ public partial class PlayerScript : MonoBehaviour
         yield return StartCoroutine(Wait_SyncHeroAp());
         fn_RoundObjectShow(true);
 
-        yield return StartCoroutine(Wait_ChangeTeamWaitTimeData());
+        yield return StartCoroutine(Wait_ChangeTeamWaitTimeData(-1));
         fn_CheckAddHpJu();
 
         //WD_BattleSupplySoldiers 这里不要 清空了 在stop里清空吧...
@@ -295,7 +295,7 @@ public partial class PlayerScript : MonoBehaviour
             yield return StartCoroutine(IE_WaitSupplySoldiers());
         }  //移除了补兵 这才是新单位出现的手段
 
-        yield return StartCoroutine(Wait_CheckNewTeamData());
+        yield return StartCoroutine(Wait_CheckNewTeamData(-1));
         yield return StartCoroutine(Wait_RemoveSyncHeroAp());
 
         MainScript.isRoundGap = false;
@@ -372,7 +372,7 @@ public partial class PlayerScript : MonoBehaviour
         fn_HeroMovableShow(false);
         fn_RoundObjectShow(false);
         MouseDown = false;
-        fn_SetPickFrameShow();
+        fn_SetPickFrameShow(0, null);
         fn_DragArrowShow(false);
         fn_AllSoldiersRoundEvent_End();
 
@@ -519,7 +519,7 @@ public partial class PlayerScript : MonoBehaviour
                     BlockScript targetBlock = Blocks[tXY.x, tXY.y];
                     SoldierScript s = fn_CreateNewSoldier(SoldiersList[i], targetBlock.transform).GetComponent<SoldierScript>();
                     targetBlock.soldierScript = s;
-                    s.fn_SetSoldierText(true);
+                    s.fn_SetSoldierText(true, "HP");
                 }
             }
         } catch (System.Exception ex)
@@ -553,7 +553,7 @@ public partial class PlayerScript : MonoBehaviour
             check.Add(offset);
 
             SoldierScript new_soldier = fn_CreateNewSoldier(SoldiersList[i], Blocks[x, offset / 6].transform).GetComponent<SoldierScript>();
-            new_soldier.fn_SetSoldierText(true);
+            new_soldier.fn_SetSoldierText(true, "HP");
             soldiers.Add(new_soldier);
             // The target row is posID / 6. For example, posID 14 lands at column 2, row 2.
             BlockScript targetBlock = Blocks[x, posID / 6];

@@ -694,7 +694,7 @@ public partial class PlayerScript : MonoBehaviour {
     void fn_HeroMovableShow(bool OnOff) {
 
         Text_HeroMoveGem.color = OnOff ? new Color(0.3f, 1f, 0.33f) : new Color(0.7f, 0.7f, 0.7f);
-        fn_SetHeroBlockColor((OnOff ? BlockScript.DisplayState.HIGHLIGHT : BlockScript.DisplayState.ORIRINAL));
+        fn_SetHeroBlockColor((OnOff ? BlockScript.DisplayState.HIGHLIGHT : BlockScript.DisplayState.NORMAL));
     }
     public bool fn_TestHeroMoveble() {
         if (ActivePlayer && MoveNum > 0 && fn_HeroNotBind()) {

@@ -118,7 +118,7 @@ public partial class PlayerScript : MonoBehaviour {
 		}
 		Debug.Log ("执行序列fn_RunBehavior - isReloginSetting  " + UI.inst.isReloginSetting + "  BehaviorCount:" + WD_BehaviorSequence.Count);
 		while (WD_BehaviorSequence.Count > 0) {
-			TalkScript.fn_StartCheckTalkWait ();
+			TalkScript.fn_StartCheckTalkWait (false);
 			ComboNum = -1;
 			List<object> behavData = (List<object>)WD_BehaviorSequence [0];
 			List<object> Data = (List<object>)behavData [1];

@@ -36,8 +36,8 @@ public partial class PlayerScript : MonoBehaviour
 			OppSoldier.HoleOffsetMoveY = soldier.HoleOffsetMoveY;
 			Debug.Log("-发现内应：  blockY:"+selfY+"  soldier_sID:"+soldier.sID+"  oppSoldier_sID:"+OppSoldier.sID+"  InitAttackPosY:"+OppSoldier.InitAttackPosY+"  moveNum:"+moveNum );
 			StartCoroutine(OppSoldier.fn_CheckAttack(moveNum-1, FightList));
-			if(OppSoldier.soldierType==SoldierScript.SoldierType.REN &&
-				soldier.soldierType==SoldierScript.SoldierType.REN)
+			if(OppSoldier.soldierType==SoldierScript.SoldierType.DAO &&
+				soldier.soldierType==SoldierScript.SoldierType.DAO)
 				OppSoldier.fn_Dao_SetLCR(Dao_LCR);
 		}
 	}

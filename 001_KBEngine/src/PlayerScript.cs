@@ -31,13 +31,7 @@ public partial class PlayerScript : MonoBehaviour {
     Transform PickFrame_Column; //玩家升级时选择将要上阵的英雄小兵的框
 
     public Boolean MouseDown = false;
-    public enum OperaMode
-    {
-        None = 0,
-        Drag = 1, //拖拽模式
-        KeyMove = 2 //按键模式
-    }
-    public OperaMode operaMode = OperaMode.None;  //操作的两种模式
+    public OperaMode operaMode = OperaMode.NONE;  //操作的两种模式
 
     [Header("Blocks")]
     public BlockScript[,] Blocks;   //己方十二个格子
@@ -49,7 +43,7 @@ public partial class PlayerScript : MonoBehaviour {
     public Transform[] SoldierLibrary;  //兵种库对象，集中存放，作为瞬间加载小兵对象的资源
 
     [Header("Hero")]
-    public MainManager.CountryName Country = MainManager.CountryName.WU;
+    public GeneralResources.CountryName Country = GeneralResources.CountryName.无;
     public Text Text_HeroName;
     public Image Img_HeroPic;
     public Image Img_EquipPic; //the icon of hero's Equip
@@ -126,23 +120,6 @@ public partial class PlayerScript : MonoBehaviour {
     //-----------------装备需求和效果
     public PlayerEquip playerEquip;
     public PlayerEquip playerEquip2;  //声东击西在己方时用
-    public enum PlayerEquip
-    {
-        NoneEquip = 0,  //空状态
-        XuanDuChi = 1,  //玄都尺
-        HongShuZhu = 2,  //红术竹
-        ShengGuiJin = 3,  //升归鲸
-        ShenZhenBiao = 4,  //砷珍彪
-        FeiXingXieZi = 5,  //飞行斜辎
-        ZaoChe = 6,  //灶车
-        XueBei=7,   //雪备
-        ZhongZhanTao = 8,   //重战套
-        TaoFang = 9,        //套烦
-        YuXieXiang = 10,    //余邪响
-        HuoFuZi = 11,       //伏颗子
-        JinNanGua = 12,      //襟妣瓜
-        BaiYinXieZi = 13,   //白银斜辎
-    }
 
     LitJson.JsonData HeroEquipData;
     bool isAttackBaoZhu = false;
@@ -265,15 +242,6 @@ public partial class PlayerScript : MonoBehaviour {
     public Transform CheckObject;
     public IEnumerator IE_TeamAttacking;
     bool isFrontKillHero = false; //玩家当前回合是否击杀前锋
-
-    public enum PlayerHero
-    {
-        Xiaoqiao = 1,
-        Zhaoyun,
-        Guanyu,
-        Zhangfei,
-        Zhaoyun_Z,
-    }
 
     //--------------------------其他函数
 

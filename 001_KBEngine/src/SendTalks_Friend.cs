@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using KBEngine;
+using GameObject = UnityEngine.GameObject;
 
 public class SendTalks_Friend : SendTalks_Root
 {

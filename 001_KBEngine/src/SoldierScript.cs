@@ -1030,7 +1030,7 @@ public class SoldierScript : MonoBehaviour {
             bool player1 = playerScript.fn_isPlayer1();
             float addBottomX = (player1 ? -0.2f : 0.2f);
             Vector2 TextCoord = Camera.main.WorldToScreenPoint(transform.position + Vector3.up + Vector3.right * addBottomX + (player1 ? Vector3.forward * -0.5f : Vector3.zero));
-            Text2DMove.NumberColor numberColor = (UpdValue > 0 ? Text2DMove.NumberColor.green : Text2DMove.NumberColor.red);
+            Text2DMove.NumberColor numberColor = (UpdValue > 0 ? Text2DMove.NumberColor.Green_AddHp : Text2DMove.NumberColor.Red_Normal);
             TextNumScript.fn_NumTextShow(TextCoord, new Vector2(), numberColor, UpdValue, (player1 ? 2 : 3), 1.0f, damageState);
         }
     }

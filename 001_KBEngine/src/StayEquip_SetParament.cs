@@ -3,6 +3,7 @@ using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using CopyItem;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Fills rows for stored equipment from List_Equip_Still. It never shows the use button, the

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using KBEngine;
-using Sample;
 
 public class TutorialLevel : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using KBEngine;
+using GameObject = UnityEngine.GameObject;
 
 /// <summary>
 /// Menu for the single-player modes. fn_Init must run before the other members are used, since it

@@ -1815,7 +1815,7 @@ public class UI_ShowMode : MonoBehaviour
 
         float Delay = 0;
 
-        StartCoroutine(SoundScript.IE_FadeBGM_Off());
+        StartCoroutine(SoundScript.IE_FadeBGM_Off(0.5f));
         while (Delay < 1)
         {
             // Clamp01 makes Delay land exactly on 1 and later on 0, so both loops end.

@@ -285,7 +285,7 @@ namespace KBEngine
 
                         break;
                     case 3:
-                        Dictionary<string, object> vInfo = JSonLoader.self.GetTableRow_ByValue(JSonLoader.self.Book3_BaseList, "numId", OtherID.ToString());
+                        LitJson.JsonData vInfo = JSonLoader.self.GetTableRow_ByValue(JSonLoader.self.Book3_BaseList, "numId", OtherID.ToString());
                         string str2 = vInfo["introduce"].ToString();
                         str = Localization.Get("IDS_INTERNAL_FindedManual") + "\n" + Localization.Get(str2 );
                         fn_AddStrategy(OtherID);//添加策略
@@ -393,7 +393,7 @@ namespace KBEngine
                         else if (OtherID_Count == 3) { str += Localization.Get("IDS_INTERNAL_MasterBx3"); }
                         break;
                     case 3:
-                        Dictionary<string, object> vInfo = JSonLoader.self.GetTableRow_ByValue(JSonLoader.self.Book3_BaseList, "numId", OtherID_Count.ToString());
+                        LitJson.JsonData vInfo = JSonLoader.self.GetTableRow_ByValue(JSonLoader.self.Book3_BaseList, "numId", OtherID_Count.ToString());
                         string str2 = vInfo["introduce"].ToString();
                         str = Localization.Get("IDS_INTERNAL_FindedManual") + "\n\n" + Localization.Get(str2);
                         fn_AddStrategy(OtherID_Count);//添加策略

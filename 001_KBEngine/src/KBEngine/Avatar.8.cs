@@ -1021,7 +1021,7 @@ namespace KBEngine
 			public int chatID;
 			public bool hasNewChat;
 
-			public List<Dictionary<string, string>> talks;
+			public List<Dictionary<string, string>> talks = new List<Dictionary<string, string>>();
 
 		}
 
@@ -1102,6 +1102,16 @@ namespace KBEngine
 	// 游戏对象(一般无cellapp上的实体化身，只存在于客户端)
 	public class GameObject : Entity
 	{
+		public virtual bool isAvatar()
+		{
+			return false;
+		}
 
+		// Player A is the side shown as Player1: the local player in its own battles, the first
+		// fighter when watching.
+		public bool isPlayerA()
+		{
+			return UI.inst != null && UI.inst.playerA() == this;
+		}
 	}
 }

@@ -479,12 +479,6 @@ namespace KBEngine
         {
             baseCall("reqFreeChallenge", dbid, name);
         }
-        public class ChallengerClass
-        {
-            public UInt64 DBID;
-            public string Name;
-        }
-
         public void onReqFreeChallenge(UInt64 dbid, string name)
         {
             // Incoming challenges are queued in arrival order and shown one at a time.
@@ -594,22 +588,6 @@ namespace KBEngine
                 baseCall("reqReplyFreeChallenge", challenger.DBID, challenger.Name, 0);
             }
             ChallengeFriendsList.Clear();
-        }
-
-        public class FriendInfo
-        {
-            public string name;
-            public ulong pID;
-            public ulong chatID;//唯一的聊天ID，GETUID
-            public int eID;//entityID, deltaUID
-            public bool hasNewChat;
-            public List<Dictionary<string, string>> talks = new List<Dictionary<string, string>>();
-        }
-        public class ReqAddInfo
-        {
-            public string name;
-            public ulong pID;
-            public int country;
         }
 
         public void onSendFriendsList(Dictionary<string, object> FRIEND_INFO_LIST)
