@@ -78,7 +78,7 @@ public static class Commands
     public static GameObject Find(string path)
     {
         string[] names = path.Trim('/').Split('/');
-        foreach (GameObject root in SceneManager.AllRoots())
+        foreach (GameObject root in Engine.Roots())
         {
             if (root.name != names[0])
                 continue;
@@ -113,7 +113,7 @@ public static class Commands
         if (words.Length < 3)
             throw new ArgumentException("usage: call <Component> <method> [args]");
         Component target = null;
-        foreach (GameObject root in SceneManager.AllRoots())
+        foreach (GameObject root in Engine.Roots())
             foreach (Component c in root.GetComponentsInChildren<Component>())
                 if (c.GetType().Name == words[1] && (target == null || (!target.gameObject.activeInHierarchy && c.gameObject.activeInHierarchy)))
                     target = c;
@@ -154,7 +154,7 @@ public static class Commands
         if (path.Length > 0)
             Print(Need(path).transform, 0, sb);
         else
-            foreach (GameObject root in SceneManager.AllRoots())
+            foreach (GameObject root in Engine.Roots())
                 Print(root.transform, 0, sb);
         return sb.ToString();
     }

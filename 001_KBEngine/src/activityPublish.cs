@@ -26,8 +26,8 @@ public class activityPublish : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the current activity and shows its icon. On the first login of a session the
-    /// activity is also queued as a tip, so the tips sequence opens its panel.
+    /// Picks the current activity and shows its icon. On the first login (until the main UI has
+    /// started) the activity is also queued as a tip, so the tips sequence opens its panel.
     /// </summary>
     public void fn_CheckActivity()
     {

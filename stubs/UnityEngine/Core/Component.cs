@@ -84,9 +84,19 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
+			if (hasArg && value is IConvertible)
+			{
+				Type pt = m.GetParameters()[0].ParameterType;
+				if ((pt.IsPrimitive || pt.IsEnum) && !pt.IsInstanceOfType(value))
+				{
+					try { value = pt.IsEnum ? Enum.ToObject(pt, value) : Convert.ChangeType(value, pt); }
+					catch (Exception) { }
+				}
+			}
 			object r;
 			try { r = m.Invoke(this, hasArg ? new object[] { value } : null); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+			catch (ArgumentException e) { Debug.LogException(e); return null; }
 			IEnumerator it = r as IEnumerator;
 			return it == null ? null : StartRoutine(it, methodName);
 		}

@@ -133,7 +133,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_pendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static readonly List<Action> s_frameStart = new List<Action>();
-		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<ValueTuple<Type, string, int>, MethodInfo> s_methods = new Dictionary<ValueTuple<Type, string, int>, MethodInfo>();
 		static int s_frameCount;
 
 		sealed class InvokeEntry
@@ -192,11 +192,16 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_started && Runs(mb)) Call(mb, "LateUpdate");
 
-			foreach (var p in s_pendingDestroy.ToArray())
+			var due = new List<Object>();
+			s_pendingDestroy.RemoveAll(p =>
 			{
-				if (p.Value > Time.time + 1e-4f) continue;
-				s_pendingDestroy.Remove(p);
-				DestroyNow(p.Key);
+				if (p.Value > Time.time + 1e-4f) return false;
+				due.Add(p.Key);
+				return true;
+			});
+			foreach (Object o in due)
+			{
+				try { DestroyNow(o); } catch (Exception e) { Debug.LogException(e); }
 			}
 			Input.EndFrame();
 		}
@@ -222,6 +227,7 @@ namespace UnityEngine
 			s_frameStart.Clear();
 			s_frameCount = 0;
 			Time.Reset();
+			s_deferred = null;
 			SceneManagement.SceneManager.Reset();
 			PlayerPrefs.DeleteAll();
 			Input.Reset();
@@ -260,7 +266,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name, int argc)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name + "|" + argc;
+			var key = ValueTuple.Create(type, name, argc);
 			MethodInfo m;
 			if (s_methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -293,14 +299,27 @@ namespace UnityEngine
 		}
 
 		// Awake once the object is active; OnEnable/OnDisable as the behaviour goes live or not; coroutines end on deactivation.
+		// while a scene builder runs, the messages wait until the whole scene is there, as when Unity loads a scene
+		static List<MonoBehaviour> s_deferred;
+
+		internal static void DeferMessages() { if (s_deferred == null) s_deferred = new List<MonoBehaviour>(); }
+
+		internal static void SendDeferred()
+		{
+			List<MonoBehaviour> list = s_deferred;
+			s_deferred = null;
+			if (list != null) foreach (MonoBehaviour mb in list) Refresh(mb);
+		}
+
 		internal static void Refresh(MonoBehaviour mb)
 		{
 			if (mb.m_destroyed || mb.m_gameObject == null) return;
+			if (s_deferred != null) { if (!s_deferred.Contains(mb)) s_deferred.Add(mb); return; }
 			bool active = mb.m_gameObject.activeInHierarchy;
 			if (active && !mb.m_awoken)
 			{
 				mb.m_awoken = true;
-				if (!s_behaviours.Contains(mb)) s_behaviours.Add(mb);
+				s_behaviours.Add(mb);
 				Call(mb, "Awake");
 				if (mb.m_destroyed) return;
 				active = mb.m_gameObject.activeInHierarchy;
@@ -435,6 +454,14 @@ namespace UnityEngine
 			return t.Namespace != null && t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
+		// an element type Unity's serializer keeps in an array or list
+		static bool Serialized(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.Assembly == typeof(object).Assembly || t.IsGenericType || t.IsArray) return false;
+			return t.Assembly == s_engine ? !t.IsAbstract : t.IsDefined(typeof(SerializableAttribute), false);
+		}
+
 		internal static void Fill(Component c)
 		{
 			if (c is Transform || s_depth > 4) return;
@@ -443,25 +470,28 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 				{
-					if (f.IsInitOnly) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					Type ft = f.FieldType;
+					// as Unity's serializer leaves them: a string is never null, an array or list at least empty
+					if (ft == typeof(string))
+					{
+						if (f.GetValue(c) == null) f.SetValue(c, "");
+						continue;
+					}
 					if (ft.IsArray)
 					{
 						Type et = ft.GetElementType();
-						if (!IsEngineType(et)) continue;
+						if (ft.GetArrayRank() != 1 || !Serialized(et)) continue;
 						Array arr = (Array)f.GetValue(c);
 						if (arr == null) { f.SetValue(c, Array.CreateInstance(et, 0)); continue; }
+						if (!IsEngineType(et)) continue;
 						for (int i = 0; i < arr.Length; i++)
-						{
-							object v = arr.GetValue(i);
-							if (v == null || (v is Object && !Object.Alive((Object)v)))
-								arr.SetValue(Make(et, c, f.Name + "[" + i + "]"), i);
-						}
+							if (arr.GetValue(i) == null) arr.SetValue(Make(et, c, f.Name + "[" + i + "]"), i);
 						continue;
 					}
 					if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 					{
-						if (IsEngineType(ft.GetGenericArguments()[0]) && f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(ft));
+						if (Serialized(ft.GetGenericArguments()[0]) && f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(ft));
 						continue;
 					}
 					if (!IsEngineType(ft)) continue;

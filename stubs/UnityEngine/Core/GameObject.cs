@@ -89,7 +89,7 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		internal Component AddComponent(Type t)
+		public Component AddComponent(Type t)
 		{
 			if (m_destroyed) return null;
 			if (typeof(Transform).IsAssignableFrom(t)) return m_transform;

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
 		Space = 32,
 		Alpha1 = 49,
 		Alpha2 = 50,

@@ -119,13 +119,13 @@ namespace UnityEngine
 			Component srcComp = original as Component;
 			if (srcGo == null && srcComp == null)
 			{
-				Object copy = (Object)CopyPlain(original, new Dictionary<object, object>(), 0);
+				Object copy = (Object)CopyPlain(original, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), 0);
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
 			if (srcGo == null) srcGo = srcComp.gameObject;
 
-			var map = new Dictionary<object, object>();
+			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject clone = MakeShell(srcGo, map);
 			foreach (var pair in new List<KeyValuePair<object, object>>(map))
 			{
@@ -204,7 +204,7 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-			if (typeof(Delegate).IsAssignableFrom(t)) return false;
+			if (typeof(Delegate).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly) return false;
 			return t.Assembly == s_engine || t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
@@ -232,7 +232,7 @@ namespace UnityEngine
 				foreach (object e in src) nl.Add(CopyValue(e, map, depth + 1));
 				return nl;
 			}
-			if (t.Assembly == s_engine || t.IsDefined(typeof(SerializableAttribute), false)) return CopyPlain(v, map, depth + 1);
+			if (t.Assembly == s_engine || (t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false))) return CopyPlain(v, map, depth + 1);
 			return v;
 		}
 

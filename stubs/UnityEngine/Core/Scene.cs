@@ -82,9 +82,12 @@ namespace UnityEngine.SceneManagement
 			}
 			SceneData outer = s_building;
 			s_building = scene;
+			bool outermost = outer == null;
+			if (outermost) Engine.DeferMessages();
 			try { builder(); }
 			catch (Exception e) { Debug.LogException(e); }
 			finally { s_building = outer; }
+			if (outermost) Engine.SendDeferred();
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName)
@@ -185,8 +188,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		// roots of the loaded scenes, then those kept by DontDestroyOnLoad (GameObject.Find looks in both)
-		/// <summary>Not Unity API: the root objects of every loaded scene and of DontDestroyOnLoad, for the host.</summary>
-		public static List<GameObject> AllRoots()
+		internal static List<GameObject> AllRoots()
 		{
 			var list = new List<GameObject>();
 			foreach (SceneData d in s_loaded) list.AddRange(d.roots);
