@@ -42,7 +42,7 @@ public static class Scenes
         Persistent<JSonLoader>(world);
         Persistent<DFACheck>(world);
         Persistent<TutorialLevel>(world);
-        Persistent<UI_Manager>(world);
+        Persistent<UI_Manager>(world).CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         Persistent<DnyamicInfoManager>(world);
         Persistent<LevelUpQuestTips>(world);
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
@@ -52,11 +52,11 @@ public static class Scenes
         canvas.AddComponent<LanguageChoice>();
     }
 
-    static void Persistent<T>(GameObject world) where T : Component
+    static T Persistent<T>(GameObject world) where T : Component
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.transform.SetParent(world.transform);
-        go.AddComponent<T>();
+        return go.AddComponent<T>();
     }
 
     // MainUI: the main camera holds the screen switcher, the map and the sounds; the canvas and the
