@@ -29,6 +29,8 @@ public static class Commands
                 case "quit":
                     return false;
                 case "wait":
+                    if (words.Length < 2)
+                        throw new ArgumentException("usage: wait <seconds>");
                     Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "call":
@@ -48,13 +50,13 @@ public static class Commands
                     Engine.Frame();
                     break;
                 case "key":
+                    if (words.Length < 2)
+                        throw new ArgumentException("usage: key <KeyCode>");
                     Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                     Engine.Frame();
                     break;
                 case "server":
-                    string answer = GameServer.Command(rest);
-                    if (!string.IsNullOrEmpty(answer))
-                        Console.WriteLine(answer);
+                    GameServer.Command(rest);
                     Engine.Frame();
                     break;
                 case "show":
@@ -114,7 +116,7 @@ public static class Commands
             throw new ArgumentException("usage: call <Component> <method> [args]");
         Component target = null;
         foreach (GameObject root in Engine.Roots())
-            foreach (Component c in root.GetComponentsInChildren<Component>())
+            foreach (Component c in root.GetComponentsInChildren<Component>(true))
                 if (c.GetType().Name == words[1] && (target == null || (!target.gameObject.activeInHierarchy && c.gameObject.activeInHierarchy)))
                     target = c;
         if (target == null)

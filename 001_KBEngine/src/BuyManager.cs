@@ -13,8 +13,8 @@ using UnityEngine.UI;
 public class BuyManager : MonoBehaviour
 {
     /// <summary>
-    /// Sent unchanged to reqRecruitHero. Nothing shown here updates it from Toggle_UsePoetry, so
-    /// the toggle changes the displayed price but not this value.
+    /// Sent to reqRecruitHero; click_BuyOK sets it from Toggle_UsePoetry, the switch that also
+    /// decides the displayed price.
     /// </summary>
     public Int32 UsePoetry = 2; //使用诗歌书 1=使用，2=不使用
 
@@ -309,6 +309,7 @@ public class BuyManager : MonoBehaviour
         {
             case 1:
                 // Hero recruitment sends the poem-book flag instead of the currency choice.
+                UsePoetry = Toggle_UsePoetry.isOn ? 1 : 2;
                 avatar.reqRecruitHero(BuyItemID, UsePoetry);
                 break;
             case 2:

@@ -46,7 +46,7 @@ public class DismissHero : MonoBehaviour {
         Dictionary<string, int> value = UI.inst.player().fn_GetListInfo_Hero(heroId);
         int dismissRata = JSonLoader.self.GetLocalConfigure("RecruitRata");
 
-        string name = JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, heroId, "heroName").ToString();
+        string name = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, heroId, "heroName").ToString());
         int miss_price = value["recruitPrice"];
         // Price type 0 is copper coins; any other value is shown as gold plates.
         string miss_priceType = (value["recruitPriceType"] == 0 ? "铜币" : "金版");

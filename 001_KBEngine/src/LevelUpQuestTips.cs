@@ -45,11 +45,10 @@ public class LevelUpQuestTips : MonoBehaviour
     /// </summary>
     System.Collections.IEnumerator fn_StartLoopQuestTipsShow()
     {
-        isLoop = true;
         KBEngine.Avatar player = UI.inst.player();
-        // With no player the coroutine exits with isLoop still true, so later calls to
-        // Shell_StartLoopQuestTipsShow start nothing.
+        // With no player yet there is nothing to show; a later call starts the loop.
         if (player == null) yield break;
+        isLoop = true;
         // The loop also stops when UI_ShowMode.self is gone; entries left in the queue wait for
         // the next call.
         while (player.QuestTipsList.Count > 0 && UI_ShowMode.self)

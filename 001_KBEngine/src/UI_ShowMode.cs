@@ -1568,6 +1568,12 @@ public class UI_ShowMode : MonoBehaviour
                 CurFrame = E_Guide;
                 CurFrame.SetActive(true);
                 break;
+            case SwitchedScene.O_Setting:
+                fn_SetUIInfoShow(Info_Mode.OFF, "");
+                fn_SetBGShow(BG_Mode.OFF, -1);
+                CurFrame = O_Setting;
+                CurFrame.SetActive(true);
+                break;
             case SwitchedScene.G_Shop:
 
                 fn_SetUIInfoShow(Info_Mode.DECORATE_HERO_MONEY, "IDS_TAGNAME_Shop");

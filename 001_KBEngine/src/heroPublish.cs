@@ -49,7 +49,7 @@ public class heroPublish : MonoBehaviour
 		KBEngine.Avatar player = UI.inst.player();
 		// The current time is reduced to a {day number, seconds of day} pair, the same form the
 		// table times are reduced to, so fn_InRange can compare them.
-		int[] CurTime = fn_Change2IntArray(UI.inst.fn_GetCorrectNow().ToString().Replace('/', ':').Split(' '));
+		int[] CurTime = fn_Change2IntArray(UI.inst.fn_GetCorrectNow().ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture).Replace('/', ':').Split(' '));
 
 		// Rows are checked in table order and the method returns on the first match, so
 		// overlapping windows resolve to the earlier row.

@@ -521,7 +521,7 @@ namespace KBEngine
                 errorText = "IDS_FRIEND_InBattle";
             }else if (errorID == 5)
             {
-                errorText = "IDS_FRIEND_ByRefuse ";
+                errorText = "IDS_FRIEND_ByRefuse";
             }
             if (ChallengeFriend.self.isOpen())
             {
@@ -641,7 +641,7 @@ namespace KBEngine
             Debug.Log("请求数量：" + friendsInfo.Count);
             foreach (Dictionary<string, object> info in friendsInfo)
             {
-                if (!ReqAddList_Info.ContainsKey(ReqAddID))
+                if (GetReqAddInfo_byUID((UInt64)info["id"]).Value == null)
                 {
                     Debug.Log("请求方ID:" + info["id"]+ "    "+ info["id"].GetType());
                     ulong pid = (UInt64)info["id"];

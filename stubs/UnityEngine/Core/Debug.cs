@@ -20,9 +20,13 @@ namespace UnityEngine
 			Console.WriteLine("Error: " + (message == null ? "Null" : message.ToString()));
 		}
 
+		// not Unity API: how many exceptions have been printed since the start (tests read it)
+		public static int ExceptionCount;
+
 		// as Unity prints an exception thrown by a script: the frame loop goes on
 		internal static void LogException(Exception e)
 		{
+			ExceptionCount++;
 			Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
 		}
 	}

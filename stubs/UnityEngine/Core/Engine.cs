@@ -462,7 +462,7 @@ namespace UnityEngine
 			return t.Assembly == s_engine ? !t.IsAbstract : t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
-		internal static void Fill(Component c)
+		internal static void Fill(Component c, bool skipHidden = false)
 		{
 			if (c is Transform || s_depth > 4) return;
 			s_depth++;
@@ -471,6 +471,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (skipHidden && f.IsDefined(typeof(HideInInspector), true)) continue;
 					Type ft = f.FieldType;
 					// as Unity's serializer leaves them: a string is never null, an array or list at least empty
 					if (ft == typeof(string))
@@ -512,7 +513,7 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				Transform child = owner.transform.MakeChild(name);
-				return child.gameObject.AddComponent(t);
+				return child.gameObject.AddComponent(t, true);
 			}
 			ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (ctor == null) return null;

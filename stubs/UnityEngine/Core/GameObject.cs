@@ -81,7 +81,7 @@ namespace UnityEngine
 			Component c = Find(t);
 			if (c != null) return c;
 			if (t.IsAbstract || t.IsInterface || !typeof(Component).IsAssignableFrom(t) || t.ContainsGenericParameters) return null;
-			return AddComponent(t);
+			return AddComponent(t, true);
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -91,12 +91,19 @@ namespace UnityEngine
 
 		public Component AddComponent(Type t)
 		{
+			return AddComponent(t, SceneManagement.SceneManager.Building);
+		}
+
+		// asScene: the component stands for one a scene or prefab holds; one that scripts add while
+		// the game runs has no inspector values, so its [HideInInspector] fields get no placeholder
+		internal Component AddComponent(Type t, bool asScene)
+		{
 			if (m_destroyed) return null;
 			if (typeof(Transform).IsAssignableFrom(t)) return m_transform;
 			Component c = (Component)Activator.CreateInstance(t, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
-			Placeholders.Fill(c);
+			Placeholders.Fill(c, !asScene);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null) Engine.Refresh(mb);
 			return c;
@@ -104,17 +111,22 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>()
 		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
 			var list = new List<T>();
-			Collect(m_transform, list);
+			Collect(m_transform, list, includeInactive);
 			return list.ToArray();
 		}
 
-		internal static void Collect<T>(Transform t, List<T> list)
+		internal static void Collect<T>(Transform t, List<T> list, bool includeInactive = false)
 		{
-			if (!t.m_gameObject.activeInHierarchy) return;
+			if (!includeInactive && !t.m_gameObject.activeInHierarchy) return;
 			foreach (Component c in t.m_gameObject.m_components)
 				if (!c.m_destroyed && c is T) list.Add((T)(object)c);
-			foreach (Transform ch in t.m_children.ToArray()) Collect(ch, list);
+			foreach (Transform ch in t.m_children.ToArray()) Collect(ch, list, includeInactive);
 		}
 
 		public T GetComponentInChildren<T>()

@@ -49,6 +49,7 @@ namespace UnityEngine.SceneManagement
 		static SceneData s_dontDestroy = new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad" };
 		static SceneData s_active;
 		static SceneData s_building;
+		internal static bool Building { get { return s_building != null; } }
 		static int s_nextHandle = 1;
 
 		/// <summary>Not Unity API: registers the code that builds the scene of that name (its root objects) when it is loaded.</summary>

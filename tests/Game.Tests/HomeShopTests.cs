@@ -1,0 +1,311 @@
+using System.IO;
+using System.Linq;
+using KBEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using GameObject = UnityEngine.GameObject;
+
+namespace Game.Tests
+{
+    // The home (search, rest, music), the shop (treasures, waiting heroes, top-up, gold to copper),
+    // items used on the main hero and the limited-time hero publish.
+    public class HomeShopTests
+    {
+        const string Home = "Main Camera/D_Home";
+        const string Shop = "Main Camera/G_Shop";
+        const string NewHero = "[1, {\"HeroID\": HERO, \"EquipID\": 0, \"SoldierID1\": -1, \"SoldierID2\": -1, \"SoldierID3\": -1, \"SoldierID4\": -1, \"SoldierID5\": -1, \"Stamina\": 60, \"HeroHp\": 1, \"Level\": 1, \"Exp\": 0, \"lastDate\": 0, \"recruitPriceType\": 1, \"recruitPrice\": 0, \"recruitDate\": 0, \"Abilities\": [], \"AbilityPoint\": 0}, HERO, 0]";
+
+        static int exceptions;
+
+        static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Commands.Run(line);
+        }
+
+        static void LoginAtHome()
+        {
+            Scenes.Login("tester");
+            exceptions = UnityEngine.Debug.ExceptionCount;
+            Run("call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
+        }
+
+        // starts a search (1 hero/copper, 2 hero/gold, 3 treasure/copper, 4 treasure/gold) and skips its music
+        static void StartSearch(int mode)
+        {
+            Run("call Finding Click_Finding " + mode, "wait 2", "call Finding Click_WaitingEnd", "wait 1");
+        }
+
+        static GameServer.Request[] Sent(string method)
+        {
+            return GameServer.Received.Where(r => r.Method == method).ToArray();
+        }
+
+        static void NoFaults()
+        {
+            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
+            Assert.Empty(GameServer.Errors);
+        }
+
+        [Fact]
+        public void HomeSearch_KnockingTheDoorThriceVisitsAHeroWithCopperAndShowsTheFind()
+        {
+            LoginAtHome();
+            StartSearch(1);
+            Run("press " + Home + "/DoorScript", "press " + Home + "/DoorScript");
+            Assert.Empty(Sent("reqVisitHero"));
+
+            Run("press " + Home + "/DoorScript", "wait 0.5");
+            Assert.Equal(new object[] { 0, 0 }, Assert.Single(Sent("reqVisitHero")).Args);
+
+            Run("server call respVisitHero " + NewHero.Replace("HERO", "5"), "wait 3");
+            Assert.Contains("寻得主将 晋文公", Commands.Show(Home + "/Plane_Finding"));
+            Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
+            NoFaults();
+        }
+
+        [Fact]
+        public void HomeSearch_OpeningTheBoxVisitsATreasureWithGold()
+        {
+            LoginAtHome();
+            StartSearch(4);
+            Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Equal(new object[] { 1, 0 }, Assert.Single(Sent("reqVisitEquip")).Args);
+
+            Run("server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
+            Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
+            NoFaults();
+        }
+
+        [Theory]
+        [InlineData("copper", 19, 1)]
+        [InlineData("gold", 9, 2)]
+        [InlineData("gold", 9, 4)]
+        public void HomeSearch_WithoutTheSearchFeeDoesNotStart(string money, int balance, int mode)
+        {
+            LoginAtHome();
+            Run("server set " + money + " " + balance);
+            StartSearch(mode);
+
+            Assert.False(Commands.Find(Home + "/Plane_Finding").activeSelf);
+            Run("call Touch3DDoor Click_Button_KnockDoor", "call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Empty(Sent("reqVisitHero"));
+            Assert.Empty(Sent("reqVisitEquip"));
+        }
+
+        [Fact]
+        public void HomeSearch_OpensAtMostFiveTimesASearch()
+        {
+            LoginAtHome();
+            StartSearch(3);
+            for (int i = 0; i < 5; i++)
+                Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5", "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
+            Assert.Contains("(5/5)", Commands.Show(Home + "/Text_MoreFind"));
+
+            Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Equal(5, Sent("reqVisitEquip").Length);
+        }
+
+        [Fact]
+        public void Rest_SendsTheRequestAndEmptiesTheStoredRests()
+        {
+            LoginAtHome();
+            Assert.Contains("Text_CountDown: 3", Commands.Show(Home + "/Button_Sleep"));
+
+            Run("call Sleep Click_EnterSleep");
+            Assert.Single(Sent("reqTakeReset"));
+
+            Run("server set lastTakeResetTimestamp " + LocalTime.GetLongTime(), "server call respTakeReset [60, 0]", "wait 1");
+            Assert.Contains("Text_CountDown: 0", Commands.Show(Home + "/Button_Sleep"));
+            Assert.False(Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
+            NoFaults();
+        }
+
+        [Theory]
+        [InlineData(10, "0", false)]
+        [InlineData(45, "1", true)]
+        [InlineData(75, "2", true)]
+        public void Rest_StoresOneRestPerIntervalSinceTheLast(int minutesAgo, string rests, bool canRest)
+        {
+            Scenes.Login("tester");
+            Run("server set lastTakeResetTimestamp " + (LocalTime.GetLongTime() - minutesAgo * 60), "call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
+
+            Assert.Contains("Text_CountDown: " + rests + "\n", Commands.Show(Home + "/Button_Sleep"));
+            Assert.Equal(canRest, Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void HomeMusic_PanelSlidesInAndBack_AndThePlaqueKeepsItsText()
+        {
+            LoginAtHome();
+            Assert.Contains("inputField: 牌匾", Commands.Show(Home));
+
+            Run("call Finding Click_OpenBGM", "wait 1");
+            Assert.True(Commands.Find(Home + "/Panel_BGM").activeSelf);
+            Run("call Finding Click_Goback_BGMtoFind", "wait 1");
+            Assert.False(Commands.Find(Home + "/Panel_BGM").activeSelf);
+
+            Commands.Find(Home + "/inputField").GetComponent<InputField>().text = "张府";
+            Run("call Finding Click_InputPaiBian");
+            Assert.Equal("张府", PlayerPrefs.GetString("PaiBianText"));
+            NoFaults();
+        }
+
+        [Fact]
+        public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency()
+        {
+            LoginAtHome();
+            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
+            string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
+            Assert.Contains("Text_Name: 血石带钩", Commands.Show(row));
+
+            Run("click " + row + "/BuyButton_Both");
+            string dialog = Commands.Show("Canvas/BuyManager/Panel_Buy");
+            Assert.Contains("确定购买宝物 血石带钩 吗？", dialog);
+            Assert.Contains("Text_Num: 1200", dialog);
+            Assert.Contains("Text_Num: 30", dialog);
+
+            Run("call BuyManager click_BuyOK 0");
+            Assert.Equal(new object[] { 3, 0 }, Assert.Single(Sent("reqRecruitEquip")).Args);
+            Assert.False(Commands.Find("Canvas/BuyManager/Panel_Buy").activeSelf);
+            NoFaults();
+        }
+
+        [Theory]
+        [InlineData("copper", 1199, 0)]
+        [InlineData("gold", 29, 1)]
+        public void Shop_BuyingWithoutEnoughMoneySendsNothing(string money, int balance, int copperOrGold)
+        {
+            LoginAtHome();
+            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
+            Run("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Run("server set " + money + " " + balance, "call BuyManager click_BuyOK " + copperOrGold);
+
+            Assert.Empty(Sent("reqRecruitEquip"));
+        }
+
+        // hero 39 costs 60 gold; the player holds 2 of its poems (class 1, 10 gold each)
+        [Theory]
+        [InlineData(true, "40", 1)]
+        [InlineData(false, "60", 2)]
+        public void Shop_RecruitingAFoundHeroUsesThePoemsWhenTheSwitchIsOn(bool usePoems, string price, int sentFlag)
+        {
+            LoginAtHome();
+            StartSearch(1);
+            Run("call Touch3DDoor Click_Button_KnockDoor", "wait 0.5", "server call respVisitHero " + NewHero.Replace("HERO", "39"), "wait 3");
+            Run("call Finding Click_OpenHeroSetting", "wait 1");
+            GameObject row = Commands.Find("Main Camera/B_HeroSetting/List_Heros/List_Waiting").GetComponentsInChildren<Item_Parament>()
+                .Single(p => p.ItemID == 39 && p.gameObject.name != "Ref_ItemCell").gameObject;
+            Assert.Contains("Text_Num: 40", Commands.Show(Path(row) + "/BuyButton_Both"));
+
+            Run("click " + Path(row) + "/BuyButton_Both");
+            Toggle poems = Commands.Find("Canvas/BuyManager/Panel_Buy/Frame_Buy/Toggle_UsePoetry").GetComponent<Toggle>();
+            Assert.True(poems.isOn);
+            poems.isOn = usePoems;
+            Run("call BuyManager Click_ToggleChange_UsePoetry");
+            Assert.Contains("Text_Num: " + price, Commands.Show("Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Gold"));
+
+            Run("call BuyManager click_BuyOK 1");
+            Assert.Equal(new object[] { 39, sentFlag }, Assert.Single(Sent("reqRecruitHero")).Args);
+            NoFaults();
+        }
+
+        [Fact]
+        public void TopUp_ListsThePricesButOnlyLogsAClick()
+        {
+            LoginAtHome();
+            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call G_MainShop fn_ClickCurrentLabel 2");
+            Assert.False(Commands.Find(Shop + "/List_Shop").activeSelf);
+            string row = Shop + "/List_Charge/Child1/Ref_ItemCell_0";
+            string shown = Commands.Show(row);
+            Assert.Contains("Text_Name: 60金版", shown);
+            Assert.Contains("Text_Num: 6\n", shown);
+
+            int sent = GameServer.Received.Count;
+            Commands.Find(row).GetComponent<Item_Parament>().Click_Charge();
+            Run("wait 1");
+            Assert.Equal(sent, GameServer.Received.Count);
+            Assert.Contains("200", Commands.Show("Main Camera/IF_MoneyInfo"));
+            NoFaults();
+        }
+
+        // the window takes at most 100 gold, and never more than the player has
+        [Theory]
+        [InlineData(200, 100)]
+        [InlineData(30, 30)]
+        public void GoldToCopper_SendsTheChosenGoldUpToTheLimit(int gold, int sent)
+        {
+            LoginAtHome();
+            Run("server set gold " + gold, "call UI_ShowMode Click_SwitchUIScene 2", "wait 1");
+            Run("call TransCopper fn_OpenTransWindow", "call TransCopper Click_AddMoney 1000", "call TransCopper Click_SendTranslateCopper");
+
+            Assert.Equal(new object[] { sent }, Assert.Single(Sent("reqExchangeCoin")).Args);
+            Assert.False(Commands.Find(Shop + "/Panel_TransCopper").activeSelf);
+            NoFaults();
+        }
+
+        [Fact]
+        public void UseItem_AsksAboutTheMainHeroAndSendsTheItem()
+        {
+            LoginAtHome();
+            Run("server call respRecruitEquip [32, -1, 3, 0]");
+            Run("call UI_ShowMode Click_SwitchUIScene 7", "wait 1", "call HeroConfig fn_ClickCurrentLabel 3", "wait 1");
+            string row = "Main Camera/B_HeroSetting/List_Equips_Main/Child1/Ref_ItemCell_0";
+            Assert.Contains("Text_Name: 人参", Commands.Show(row));
+
+            Commands.Find(row).GetComponent<Item_Parament>().Click_UseItem();
+            Assert.Contains("对 秦始皇 使用人参？", Commands.Show("Canvas/BuyManager/Frame_UseItem"));
+            Run("call BuyManager Click_UseItem");
+            Assert.Equal(new object[] { 32 }, Assert.Single(Sent("reqUseItem")).Args);
+            Assert.False(Commands.Find("Canvas/BuyManager/Frame_UseItem").activeSelf);
+            NoFaults();
+        }
+
+        // logs in with the server's clock at that time; the publish check runs as the main UI opens
+        static void LoginAt(int serverTime)
+        {
+            string script = File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "KBEngine", "login.json"));
+            string copy = System.IO.Path.GetTempFileName();
+            File.WriteAllText(copy, script.Replace("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", " + serverTime + ", 8]"));
+            GameServer.LoginScriptPath = copy;
+            try { Scenes.Login("tester"); }
+            finally { GameServer.LoginScriptPath = null; File.Delete(copy); }
+        }
+
+        [Fact]
+        public void HeroPublish_InThePublishWindowOffersTheHeroForGold()
+        {
+            LoginAt(1592000000); // 2020-06-12
+            exceptions = UnityEngine.Debug.ExceptionCount;
+            string hero = "Canvas/Panel_HeroPublish/Panel_HeroPublish/Frame/BottomFrame/Sprite_BG1";
+            string shown = Commands.Show(hero);
+            Assert.Contains("Text_Name: 芈月", shown);
+            Assert.Contains("Text_Num: 140", shown);
+
+            Run("click " + hero + "/BuyButton", "call BuyManager click_BuyOK 1");
+            Assert.Equal(70, Assert.Single(Sent("reqRecruitHero")).Args[0]);
+            NoFaults();
+        }
+
+        [Theory]
+        [InlineData(1591200000, true)]   // 2020-06-03, in the notice window
+        [InlineData(1700000000, false)]  // 2023, no window
+        public void HeroPublish_OutsideThePublishWindowSellsNothing(int now, bool noticeShown)
+        {
+            LoginAt(now);
+            GameObject panel = Commands.Find("Canvas/Panel_HeroPublish/Panel_HeroPublish");
+            Assert.Equal(noticeShown, panel.activeSelf);
+            if (noticeShown)
+                Assert.False(Commands.Find("Canvas/Panel_HeroPublish/Panel_HeroPublish/Frame/BottomFrame/Sprite_BG1/BuyButton").activeSelf);
+        }
+
+        static string Path(GameObject go)
+        {
+            string path = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+                path = t.name + "/" + path;
+            return path;
+        }
+    }
+}

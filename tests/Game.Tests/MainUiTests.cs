@@ -1,0 +1,304 @@
+using System;
+using System.IO;
+using System.Linq;
+using KBEngine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using GameObject = UnityEngine.GameObject;
+
+namespace Game.Tests
+{
+    // The main UI around the login: log out and in again, kick-off, the main city's screens and
+    // back button, queued notices, help pages, choosing a country, the new-player guide, settings.
+    public class MainUiTests
+    {
+        // A command as typed; it must neither fail nor let game code throw inside the engine.
+        static void Run(string line)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            int exceptions = UnityEngine.Debug.ExceptionCount;
+            Console.SetOut(output);
+            try { Commands.Run(line); }
+            finally { Console.SetOut(console); }
+            Assert.DoesNotContain("error: ", output.ToString());
+            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
+            Assert.Empty(GameServer.Errors);
+        }
+
+        // Logs in with the login script, its tutorial step replaced (100: the guide is done).
+        static void LoginAtGuideStep(int tutorialID)
+        {
+            string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KBEngine", "login.json"))
+                .Replace("\"tutorialID\": 100", "\"tutorialID\": " + tutorialID);
+            Scenes.Start();
+            GameServer.LoginWith("tester", script);
+            Engine.Run(1f);
+            Assert.Empty(GameServer.Errors);
+        }
+
+        static bool Sent(string method, params object[] args)
+        {
+            return GameServer.Received.Any(r => r.Method == method && r.Args.SequenceEqual(args));
+        }
+
+        static bool Active(string path)
+        {
+            GameObject go = Commands.Find(path);
+            return go != null && go.activeInHierarchy;
+        }
+
+        // J01: log out from the settings, the server is told, and logging in again reopens the main UI.
+        [Fact]
+        public void Logout_ReturnsToTitleAndTellsTheServer_LoginAgainReopensTheMainCity()
+        {
+            Scenes.Login("tester");
+
+            Run("call O_Setting Click_GoBackLogin");
+            Run("wait 1");
+
+            Assert.True(Sent("reqExitGame"));
+            Assert.False(SceneManager.GetSceneByName("MainUI").IsValid());
+            Assert.Null(Commands.Find("Main Camera"));
+
+            GameServer.Received.Clear();
+            GameServer.Login("tester");
+            Run("wait 1");
+
+            Assert.True(Active("Main Camera/A_MainCity"));
+            Assert.Contains("5000", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.True(Sent("reqLadderLastWeekRankList"));
+        }
+
+        // J01: the server kicks the client off because the account logged in elsewhere.
+        [Fact]
+        public void KickOff_EarlyLogIn_ShowsTheNotice()
+        {
+            Scenes.Login("tester");
+
+            Run("server call onClientKickOff [0]");
+            Run("wait 0.5");
+
+            Assert.Contains("账号已在别处登录", Commands.Show("World"));
+        }
+
+        // J02: a main-city button opens its screen; back returns to the main city.
+        [Fact]
+        public void SwitchScreen_ThenBack_ReturnsToTheMainCity()
+        {
+            Scenes.Login("tester");
+
+            Run("call UI_ShowMode Click_SwitchUIScene 2");
+            Assert.True(Active("Main Camera/G_Shop"));
+            Assert.False(Active("Main Camera/A_MainCity"));
+            Assert.True(Active("Main Camera/BT_GoBack"));
+
+            Run("call UI_ShowMode fn_GoBack_Tut");
+            Run("wait 1");
+            Assert.True(Active("Main Camera/A_MainCity"));
+            Assert.False(Active("Main Camera/G_Shop"));
+            Assert.False(Active("Main Camera/BT_GoBack"));
+        }
+
+        // J02: with the black fade on, the road sign's scene opens only once the screen is black.
+        [Fact]
+        public void QuickEnter_WithBlackFade_SwitchesBehindTheFade()
+        {
+            Scenes.Login("tester");
+            PlayerPrefs.SetInt("UseBlackFade", 1);
+
+            Run("call UI_ShowMode Click_QuickEnterScene 0");
+            Assert.True(Active("Main Camera/A_MainCity"));
+
+            Run("wait 2");
+            Assert.True(Active("Main Camera/C_Court"));
+            Assert.False(Active("Main Camera/A_MainCity"));
+            Assert.False(UI_ShowMode.self.UI_BlackFade.gameObject.activeSelf);
+        }
+
+        // J02: notices queued at login open one at a time, and only from the main city.
+        [Fact]
+        public void QueuedNotices_OpenOneByOne_OnlyInTheMainCity()
+        {
+            Scenes.Login("tester");
+            Run("server call onLoginHeroInfosChange [[2], [], [1], []]");
+
+            Run("call UI_ShowMode Click_SwitchUIScene 2");
+            Run("call UI_ShowMode Click_NextTipsInfo");
+            Assert.False(Active("Main Camera/Panel_Frame_Tips"));
+
+            Run("call UI_ShowMode fn_GoBack_Tut");
+            Run("wait 1");
+            Run("call UI_ShowMode Click_NextTipsInfo");
+            string hero2 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, 2, "heroName").ToString());
+            Assert.Contains("主将即将离开：" + hero2, Commands.Show("Main Camera/Panel_Frame_Tips"));
+
+            Run("call UI_ShowMode Click_NextTipsInfo");
+            string equip1 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroEquipList, 1, "equipName").ToString());
+            string shown = Commands.Show("Main Camera/Panel_Frame_Tips");
+            Assert.Contains(equip1, shown);
+            Assert.DoesNotContain(hero2, shown);
+            Assert.Empty(UI.inst.player().AllTips);
+        }
+
+        // J02: a help page shows its title and text, with the daily refresh hour filled in.
+        [Fact]
+        public void HelpPage_Find_ShowsTheRefreshHour()
+        {
+            Scenes.Login("tester");
+
+            Run("call UI_ShowMode Click_OpenHelp_Find");
+
+            int hour = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "refreshDayTime").ToString().Split(':')[0]);
+            string shown = Commands.Show("Main Camera/Panel_Frame_Help");
+            Assert.Contains("寻访", shown);
+            Assert.Contains(UI.inst.fn_GetTimeZoneOffset_Hour(hour).ToString("00") + ":00", shown);
+            Assert.DoesNotContain("xxx", shown);
+        }
+
+        // J02/J33: the last road sign of the main city opens the settings; back returns.
+        [Fact]
+        public void SettingsRoadSign_OpensTheSettings_BackReturnsToTheMainCity()
+        {
+            Scenes.Login("tester");
+
+            Run("call Drag_City fn_ClickMainButton 6");
+            Assert.True(Active("Main Camera/O_Setting"));
+            Assert.False(Active("Main Camera/A_MainCity"));
+
+            Run("call UI_ShowMode fn_GoBack_Tut");
+            Run("wait 1");
+            Assert.True(Active("Main Camera/A_MainCity"));
+            Assert.False(Active("Main Camera/O_Setting"));
+        }
+
+        // J03: the server asks for a country; the panel preselects the lowest open salary, the
+        // player picks another, the server confirms and the panel closes on the new flag.
+        [Fact]
+        public void ChooseCountry_PreselectsLowestSalary_SendsTheChoice_ClosesOnReply()
+        {
+            Scenes.Login("tester");
+            Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]");
+
+            Run("call UI_ShowMode Click_AskSelectState");
+            Assert.Equal(3, Z_SelectCountry.self.SelectCountry);
+            Assert.Contains(JSonLoader.self.GetTableInfo(JSonLoader.self.CountryIntroduce, 3, "countryName").ToString(),
+                Commands.Show("Main Camera/Panel_SelectCountry"));
+
+            Run("call Z_SelectCountry Click_SelectCountry 4");
+            Run("call Z_SelectCountry Click_Enter");
+            Assert.True(Sent("reqChooseState", 4));
+            Assert.True(Active("Main Camera/Panel_SelectCountry"));
+
+            Run("server call respChooseState [4, 0]");
+            Assert.False(Active("Main Camera/Panel_SelectCountry"));
+            Assert.Equal(4, UI.inst.player().Country);
+            Assert.Same(GeneralResources.self.FlagSprites[4], UI_ShowMode.self.IF_PlayerInfo.transform.Find("Icon_Guo").GetComponent<Image>().sprite);
+        }
+
+        // J04: a new player: step 0 asks for a country, the reply moves to step 1 whose hint
+        // points home from the main city and at the search inside home.
+        [Fact]
+        public void NewPlayerGuide_ChoosesACountry_ThenPointsHomeAndAtTheSearch()
+        {
+            LoginAtGuideStep(0);
+            GameServer.Request choose = GameServer.Received.Single(r => r.Method == "reqChooseState");
+            int state = (int)choose.Args[0];
+            Assert.InRange(state, 1, 7);
+
+            Run("server call respChooseState [" + state + ", 0]");
+            Assert.True(Sent("reqSetTutorialID", 1));
+            Assert.Contains("回到府邸", Commands.Show("Main Camera/TextFrame_Tips"));
+            Assert.True(Active("Main Camera/GuideFrame"));
+
+            Run("call UI_ShowMode Click_SwitchUIScene 1");
+            Assert.Contains("寻访主将", Commands.Show("Main Camera/TextFrame_Tips"));
+        }
+
+        // J33: each display toggle is stored as 1 (on) or 2 (off); the grid starts off, the rest on.
+        [Theory]
+        [InlineData("Toggle_ShowGrid", "Click_ToggleChange_Grid", "ShowBattleGrid", 2)]
+        [InlineData("Toggle_ShowOutline", "Click_ToggleChange_Outline", "ShowBattleOutline", 1)]
+        [InlineData("Toggle_ShowShadow", "Click_ToggleChange_Shadow", "ShowBattleShadow", 1)]
+        [InlineData("Toggle_ShowView", "Click_ToggleChange_View", "ShowBattleView", 1)]
+        [InlineData("Toggle_Shake", "Click_ToggleUseAttackShake", "UseAttackShake", 1)]
+        [InlineData("Toggle_UseBlackFade", "Click_ToggleUseBlackFade", "UseBlackFade", 1)]
+        public void SettingsToggle_StoresTheChoice(string toggle, string handler, string pref, int initial)
+        {
+            Scenes.Login("tester");
+            Assert.Equal(initial, PlayerPrefs.GetInt(pref));
+            Run("call Drag_City fn_ClickMainButton 6");
+
+            Run("click Main Camera/O_Setting/Frame/Bottom/Group1/" + toggle);
+            Run("call O_Setting " + handler);
+
+            Assert.Equal(3 - initial, PlayerPrefs.GetInt(pref));
+        }
+
+        // J33: the volume slider sets the global volume and the main sounds follow it.
+        [Fact]
+        public void SettingsVolume_SetsTheGlobalVolume()
+        {
+            Scenes.Login("tester");
+            Run("call Drag_City fn_ClickMainButton 6");
+
+            Commands.Find("Main Camera/O_Setting/Frame/Bottom/Group1/Slider_Volume/Slider").GetComponent<Slider>().value = 0.25f;
+            Run("call O_Setting Drag_SliderVolume");
+
+            Assert.Equal(0.25f, UI.inst.fn_GetGlobalVolume());
+            Assert.Equal(0.25f, MainSound.self.GetComponent<AudioSource>().volume);
+        }
+
+        // J33: feedback is sent once per text, up to the daily limit; empty text is not sent.
+        [Fact]
+        public void SettingsFeedback_SendsOncePerText_UpToTheDailyLimit()
+        {
+            Scenes.Login("tester");
+            Run("call Drag_City fn_ClickMainButton 6");
+            O_Setting setting = Commands.Find("Main Camera/O_Setting").GetComponent<O_Setting>();
+            int limit = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "MessageNum").ToString());
+            Assert.Contains("0/" + limit, Commands.Show("Main Camera/O_Setting"));
+
+            setting.InputField_Message.text = "   ";
+            Run("call O_Setting Click_SendMessage");
+            Assert.DoesNotContain(GameServer.Received, r => r.Method == "reqSendSuggest");
+
+            setting.InputField_Message.text = "hello";
+            setting.InputField_Email.text = "a@b.c";
+            Run("call O_Setting Click_SendMessage");
+            Assert.True(Sent("reqSendSuggest", "hello", "a@b.c"));
+            Assert.Contains("发送成功", Commands.Show("Main Camera/Panel_Frame_Tips"));
+            Assert.Contains("1/" + limit, Commands.Show("Main Camera/O_Setting"));
+            Assert.Equal("", setting.InputField_Message.text);
+
+            setting.InputField_Message.text = "hello";
+            Run("call O_Setting Click_SendMessage");
+            Run("wait 0.5");
+            Assert.Single(GameServer.Received, r => r.Method == "reqSendSuggest");
+            Assert.Contains("请勿重复发送", Commands.Show("World"));
+
+            for (int i = 2; i <= limit + 1; i++)
+            {
+                setting.InputField_Message.text = "text " + i;
+                Run("call O_Setting Click_SendMessage");
+            }
+            Run("wait 0.5");
+            Assert.Equal(limit, GameServer.Received.Count(r => r.Method == "reqSendSuggest"));
+            Assert.Contains("数量超出限制", Commands.Show("World"));
+        }
+
+        // J33/J01: the quit button asks for confirmation.
+        [Fact]
+        public void SettingsQuit_ShowsTheExitConfirmation()
+        {
+            Scenes.Login("tester");
+            Run("call Drag_City fn_ClickMainButton 6");
+
+            Run("call O_Setting Click_OpenGameExit");
+
+            Assert.True(UI.inst.Panel_GameExit.activeInHierarchy);
+        }
+    }
+}
