@@ -16,11 +16,6 @@ namespace UnityEngine.Events
                 m_Calls.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         public void Invoke()
         {
             // A listener may add or remove listeners; this call runs the ones present now.

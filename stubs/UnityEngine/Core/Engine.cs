@@ -243,18 +243,6 @@ namespace UnityEngine
 			return SceneManagement.SceneManager.AllRoots().ToArray();
 		}
 
-		/// <summary>The live components of the type (or deriving from it) in every loaded scene, active or not, in hierarchy order.</summary>
-		public static Component[] FindComponents(Type type)
-		{
-			var list = new List<Component>();
-			var gos = new List<GameObject>();
-			foreach (GameObject root in SceneManagement.SceneManager.AllRoots()) Gather(root.transform, gos);
-			foreach (GameObject g in gos)
-				foreach (Component c in g.m_components)
-					if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
-		}
-
 		static bool Runs(MonoBehaviour mb)
 		{
 			return mb.m_live && !mb.m_destroyed;
