@@ -225,6 +225,15 @@ public static class Scenes
         // the challenge, unfriend, rename and mail popups open only when asked for; the exp bar holds 100
         show.F_Friends.GetComponent<ChallengeFriend>().EnterPanel.gameObject.SetActive(false);
         show.J_Match.GetComponent<OneVsOneMain>().EnterPanel.gameObject.SetActive(false);
+        // the 1v1 screen: the create button's label holds the entry cost; the new-challenge frame (four
+        // slogan toggles) opens when asked for; a challenge row's button challenges or watches its player
+        OneVsOneMain oneVsOne = show.J_Match.GetComponent<OneVsOneMain>();
+        oneVsOne.Button_Create.transform.Find("Text_Num").GetComponent<Text>().text = "100";
+        for (int i = 0; i < 4; i++)
+            Child(oneVsOne.Black_OpenCreate1V1.transform.Find("Frame/BottomFrame/Slogans").gameObject, "Slogan" + i).AddComponent<Toggle>().transform.Find("Label");
+        oneVsOne.Black_OpenCreate1V1.SetActive(false);
+        GameObject clgRow = oneVsOne.ClgListPanel.transform.Find("List_Scrooll").gameObject.AddComponent<Challenge_SetParament>().Ref_ItemCell;
+        clgRow.transform.Find("Image_Center/Button_Clg").gameObject.AddComponent<Button>().onClick.AddListener(clgRow.AddComponent<Button_ParaIDs>().Click_Req1V1Challenge);
         show.F_Friends.GetComponent<SendTalks_Friend>().BreakWindow.SetActive(false);
         show.N_PlayerData.GetComponent<PlayerInfo>().Black_ModifName.SetActive(false);
         show.N_PlayerData.transform.Find("Bottom/Slider_Exp").GetComponent<Slider>().maxValue = 100;
@@ -300,6 +309,14 @@ public static class Scenes
         manager.AddComponent<BattleStatistics>();
         manager.AddComponent<IllusoryBattle>();
         manager.AddComponent<ExpeditionBattle>();
+        // the illusory and expedition result panels, closed until a battle of theirs ends
+        manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black.gameObject.SetActive(false);
+        manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black.name = "GameEndExpedition_Black";
+        manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black.gameObject.SetActive(false);
+        // each result panel's six remarks (flawless, last stand, swift, slayer, skill master, near miss)
+        foreach (RectTransform panel in new[] { manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black, manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black })
+            for (int i = 0; i < 6; i++)
+                Child(panel.Find("StatPanel/Remarks").gameObject, "Remark" + i).AddComponent<CanvasGroup>();
         PlayerScript p1 = new GameObject("Player1").AddComponent<PlayerScript>();
         PlayerScript p2 = new GameObject("Player2").AddComponent<PlayerScript>();
         new GameObject("BG_BGM").AddComponent<BG_BGM>();
@@ -316,10 +333,18 @@ public static class Scenes
         p1.oppScript = p2;
         p2.oppScript = p1;
         main.BattleLine = p1.BattleLine = p2.BattleLine = line.transform;
+        main.GR = canvas.AddComponent<GraphicRaycaster>(); // the canvas's UI stops picks on the board
         main.TitleScript = Child(canvas, "BattleTitle").AddComponent<BattleTitle>();
         main.TitleScript.TalkCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 0.8f), new Keyframe(1, 1));
         main.TitleScript.Img_Offensive = new Sprite[] { new Sprite(), new Sprite() }; // who moves first, who second
         Child(canvas, "TutorialBattle").AddComponent<TutorialBattle>();
+        // each tutorial text sits in its frame: the tip, the talk and the result
+        TutorialBattle tutorial = canvas.GetComponentInChildren<TutorialBattle>();
+        tutorial.Text_Tip.transform.SetParent(tutorial.TipFrame);
+        tutorial.Text_Talk.transform.SetParent(tutorial.TalkFrame);
+        tutorial.Text_Result.transform.SetParent(tutorial.ResultFrame);
+        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button
+            p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
         Wire("BattleLand");
         main.WinPlayer = null; // the server names the winner
         foreach (PlayerScript p in new[] { p1, p2 })

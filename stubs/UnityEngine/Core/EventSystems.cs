@@ -184,11 +184,15 @@ namespace UnityEngine.UI
 {
 	public class GraphicRaycaster : UIBehaviour
 	{
-		// reports the object under the pointer (Input.PointerOver)
+		// reports the object under the pointer (Input.PointerOver) when it is a graphic of this raycaster's canvas that takes raycasts
 		public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 			GameObject go = Input.PointerOver;
-			if (go != null && go.activeInHierarchy) resultAppendList.Add(new RaycastResult { gameObject = go });
+			if (go == null || !go.activeInHierarchy) return;
+			Graphic g = go.Find(typeof(Graphic)) as Graphic;
+			if (g == null || !g.enabled || !g.raycastTarget) return;
+			for (Transform t = go.transform; t != null; t = t.m_parent)
+				if (t == transform) { resultAppendList.Add(new RaycastResult { gameObject = go }); return; }
 		}
 	}
 }

@@ -213,6 +213,9 @@ namespace UnityEngine
 			if (v == null) return null;
 			object mapped;
 			if (map.TryGetValue(v, out mapped)) return mapped;
+			// a listener on a component inside the copied hierarchy calls the copy's component, as a prefab's persistent listener does
+			Delegate d = v as Delegate;
+			if (d != null && d.Target != null && map.TryGetValue(d.Target, out mapped)) return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
 			if (v is Object || v is string || v is Delegate) return v;
 			Type t = v.GetType();
 			if (t.IsValueType) return v;
