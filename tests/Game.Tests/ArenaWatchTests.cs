@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using KBEngine;
 using Xunit;
@@ -14,20 +13,18 @@ namespace Game.Tests
         const string Rows = Arena + "/ClgListPanel/List_Scrooll/Child1/Ref_ItemCell_";
         const string Frame = Arena + "/EnterPanel/Frame";
 
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter log = new StringWriter();
+        readonly Client.Captured log = Client.Capture();
         readonly int exceptions;
 
         public ArenaWatchTests()
         {
-            Console.SetOut(log);
             Scenes.Login("tester");
             exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
         {
-            Console.SetOut(console);
+            log.Dispose();
         }
 
         void AssertNoFault()
@@ -36,16 +33,6 @@ namespace Game.Tests
             Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
             Assert.DoesNotContain("error: ", log.ToString());
             Assert.DoesNotContain("<color=#C50909FF>", log.ToString());
-        }
-
-        static bool Sent(string method, params object[] args)
-        {
-            return GameServer.Received.Any(r => r.Method == method && r.Args.SequenceEqual(args));
-        }
-
-        static int Count(string method)
-        {
-            return GameServer.Received.Count(r => r.Method == method);
         }
 
         // A challenge list entry as the server sends it: the defender's open challenge, a challenger
@@ -75,7 +62,7 @@ namespace Game.Tests
         {
             OpenArena(Challenge(20002, "Bob", 1), Challenge(20003, "Cid", 2, "Dan"));
 
-            Assert.True(Sent("reqOpenChallengeDataList"));
+            Assert.True(Client.SentWith("reqOpenChallengeDataList"));
             string open = Commands.Show(Rows + "0");
             Assert.Contains("Bob", open);
             Assert.Contains("Text_Jackpot: 300", open);
@@ -84,7 +71,7 @@ namespace Game.Tests
             Assert.Contains("Dan", Commands.Show(Rows + "1"));
 
             Commands.Run("click " + Rows + "0/Image_Center/Button_Clg");
-            Assert.True(Sent("reqChallenge", 20002UL, "Bob"));
+            Assert.True(Client.SentWith("reqChallenge", 20002UL, "Bob"));
             string frame = Commands.Show(Frame);
             Assert.Contains(Localization.Get("IDS_FRIEND_WaitChallenge").Replace("xxx", "Bob"), frame);
             Assert.Contains("Button_Cancel", frame);
@@ -109,13 +96,13 @@ namespace Game.Tests
             {
                 Commands.Find(Arena + "/Black_OpenCreate1V1/Frame/BottomFrame/InputField_Slogan").GetComponent<UnityEngine.UI.InputField>().text = "fight me";
                 Commands.Run("call OneVsOneMain Click_CreateChallenge");
-                Assert.True(Sent("reqNewChallenge", "fight me"));
+                Assert.True(Client.SentWith("reqNewChallenge", "fight me"));
                 Assert.False(Commands.Find(Arena + "/Black_OpenCreate1V1").activeSelf);
             }
             else
             {
                 Assert.Contains(Localization.Get("IDS_OPENFRAME_NoCopper"), Commands.Show("Main Camera/Panel_Frame_Tips"));
-                Assert.Equal(0, Count("reqNewChallenge"));
+                Assert.Equal(0, Client.Count("reqNewChallenge"));
             }
             AssertNoFault();
         }
@@ -136,7 +123,7 @@ namespace Game.Tests
             Assert.Equal("Text_Num: " + fee, Commands.Show(Arena + "/Button_Cancel/Text_Num").Trim());
 
             Commands.Run("call OneVsOneMain Click_RemovelChallenge");
-            Assert.True(Sent("reqRemoveChallenge"));
+            Assert.True(Client.SentWith("reqRemoveChallenge"));
             Commands.Run("server call respRemoveChallenge [0]");
             Assert.True(Commands.Find(Arena + "/Button_Create").activeSelf);
             Assert.False(Commands.Find(Arena + "/Button_Cancel").activeSelf);
@@ -156,11 +143,11 @@ namespace Game.Tests
             Assert.Contains("Button_Not", frame);
 
             Commands.Run("call OneVsOneMain Click_ReqNot");
-            Assert.True(Sent("reqReplyChallenge", 20004UL, "Eve", 0));
+            Assert.True(Client.SentWith("reqReplyChallenge", 20004UL, "Eve", 0));
             Assert.Contains("Fay", Commands.Show(Frame));
 
             Commands.Run("call OneVsOneMain Click_AcceptChallenge");
-            Assert.True(Sent("reqReplyChallenge", 20005UL, "Fay", 1));
+            Assert.True(Client.SentWith("reqReplyChallenge", 20005UL, "Fay", 1));
             AssertNoFault();
         }
         // One side of a running battle as respBattleInfo carries it: hero, soldiers on the board,
@@ -183,12 +170,12 @@ namespace Game.Tests
         {
             OpenArena(Challenge(20003, "Cid", 2, "Dan"));
             Commands.Run("click " + Rows + "0/Image_Center/Button_Clg");
-            Assert.True(Sent("reqBattleWatch", 20003UL));
+            Assert.True(Client.SentWith("reqBattleWatch", 20003UL));
 
             Commands.Run("server call respBattleWatch [\"20003:ulong\", 1]");
             Assert.True(UI_ShowMode.self.Black_WaitWatch.activeSelf);
             Commands.Run("wait 10.5");
-            Assert.Equal(2, Count("reqBattleWatch"));
+            Assert.Equal(2, Client.Count("reqBattleWatch"));
 
             Commands.Run("server call respBattleWatch [\"20003:ulong\", 0]");
             Commands.Run("server set spaceType 1");
@@ -199,7 +186,7 @@ namespace Game.Tests
             Commands.Run("server event addSpaceGeometryMapping [\"battle\"]");
             Commands.Run("wait 5");
             Assert.True(World.self.isWatchMode);
-            Assert.True(Sent("reqBattleInfo", 1));
+            Assert.True(Client.SentWith("reqBattleInfo", 1));
 
             Commands.Run("server call respBattleInfo [{\"space\": {\"spaceType\": 1, \"roundNum\": 2, \"actionAvatarID\": 2, \"redRound\": 0, \"dec\": 10, \"mapID\": 1, \"musicID\": 1},"
                 + " \"player1\": " + Side(3, 3, 31) + ", \"player2\": " + Side(2, 2, 21) + "}, 0]");
@@ -210,7 +197,7 @@ namespace Game.Tests
             Assert.Equal(31, World.self.opp.playerScript.Blocks[0, 0].soldierScript.sID);
 
             Commands.Run("call HeroTalk Click_Applaud 2");
-            Assert.True(Sent("reqApplaudForPlayer", 3));
+            Assert.True(Client.SentWith("reqApplaudForPlayer", 3));
             AssertNoFault();
         }
         // J29: a wait cancelled asks no more; a watch the server refuses says why and closes the wait.
@@ -224,7 +211,7 @@ namespace Game.Tests
             Commands.Run("server call respBattleWatch [\"20003:ulong\", 1]");
             Commands.Run("call UI_ShowMode Click_CancelWatchBattle");
             Commands.Run("wait 10.5");
-            Assert.Equal(1, Count("reqBattleWatch"));
+            Assert.Equal(1, Client.Count("reqBattleWatch"));
             Assert.False(UI_ShowMode.self.Black_WaitWatch.activeSelf);
 
             Commands.Run("click " + Rows + "0/Image_Center/Button_Clg");

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using KBEngine;
 using Xunit;
@@ -10,20 +9,18 @@ namespace Game.Tests
     // runs it (match, opponent enters, battle data, scene load), one round, the result and the exit.
     public class BattleTests : IDisposable
     {
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter log = new StringWriter();
+        readonly Client.Captured log = Client.Capture();
         readonly int exceptions;
 
         public BattleTests()
         {
-            Console.SetOut(log);
             Scenes.Login("tester");
             exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
         {
-            Console.SetOut(console);
+            log.Dispose();
         }
 
         // Matches and loads a ladder battle until the client says it is ready.
@@ -40,18 +37,6 @@ namespace Game.Tests
             Commands.Run("wait 15");
         }
 
-        void AssertNoFault()
-        {
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-            Assert.DoesNotContain("<color=#C50909FF>", log.ToString()); // an error the game caught and printed
-        }
-
-        static int Sent(string method)
-        {
-            return GameServer.Received.Count(r => r.Method == method);
-        }
-
         [Theory]
         [InlineData(1, "PanelHello_Win", "PanelHello_Lose")]
         [InlineData(0, "PanelHello_Lose", "PanelHello_Win")]
@@ -59,21 +44,21 @@ namespace Game.Tests
         {
             StartLadderBattle();
 
-            Assert.Equal(1, Sent("reqAddLadderMate"));
+            Assert.Equal(1, Client.Count("reqAddLadderMate"));
             Assert.Same(GameServer.Player, World.self.me);
             Assert.Equal("Player1", World.self.me.playerScript.name);
             Assert.Equal("Player2", World.self.opp.playerScript.name);
             Assert.Same(World.self.opp.playerScript, World.self.me.playerScript.oppScript);
             Assert.NotNull(World.self.me.playerScript.Blocks[0, 0].soldierScript);  // the first soldiers stand on the board
             Assert.NotNull(World.self.opp.playerScript.Blocks[1, 0].soldierScript);
-            Assert.Equal(1, Sent("reqBeReady"));
+            Assert.Equal(1, Client.Count("reqBeReady"));
 
             // the round clock runs out on the player's own round: the client ends the round, once
             Commands.Run("server call battleStart");
             Commands.Run("server call roundStart [1, 2, 0]");
             Assert.Equal("1", Commands.Show("MainManager/Text_DecRound").Trim().Split(": ")[1]);
             Commands.Run("wait 4");
-            Assert.Equal(1, Sent("reqRoundEnd"));
+            Assert.Equal(1, Client.Count("reqRoundEnd"));
 
             Commands.Run("server call onLadderBattleResult [" + win + ", 10, 1, 0, 50, 1]");
             Commands.Run("wait 8");
@@ -84,11 +69,11 @@ namespace Game.Tests
 
             Commands.Run("call MainManager fn_ExitBattle");
             Commands.Run("wait 3");
-            Assert.Equal(1, Sent("reqExitBattle"));
+            Assert.Equal(1, Client.Count("reqExitBattle"));
             Assert.False(((Avatar)GameServer.Player).inBattle);
             Assert.True(UI_ShowMode.self.A_MainCity.activeInHierarchy);
             Assert.Null(Commands.Find("MainManager"));
-            AssertNoFault();
+            Client.NoFaults(exceptions, log.ToString());
         }
     }
 }

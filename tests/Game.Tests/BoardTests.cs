@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using KBEngine;
 using Xunit;
@@ -12,20 +11,18 @@ namespace Game.Tests
     // stands on block 0, the opponent's soldier 11 on its block 1.
     public class BoardTests : IDisposable
     {
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter log = new StringWriter();
+        readonly Client.Captured log = Client.Capture();
         readonly int exceptions;
 
         public BoardTests()
         {
-            Console.SetOut(log);
             Scenes.Login("tester");
             exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
         {
-            Console.SetOut(console);
+            log.Dispose();
         }
 
         const string MyOrder = "{\"values\":[{\"id\":1,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}";
@@ -67,21 +64,9 @@ namespace Game.Tests
             Commands.Run("release " + to);
         }
 
-        static int Sent(string method)
-        {
-            return GameServer.Received.Count(r => r.Method == method);
-        }
-
         static string ActionPoints()
         {
             return Commands.Show("Canvas/Player1_Parts/Text_ActionPoint").Split(':')[1].Trim();
-        }
-
-        void AssertNoFault()
-        {
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-            Assert.DoesNotContain("<color=#C50909FF>", log.ToString()); // an error the game caught and printed
         }
 
         [Fact]
@@ -104,7 +89,7 @@ namespace Game.Tests
             Assert.Equal("2", ActionPoints());
             Assert.True(Me.ActivePlayer);
             Assert.Equal(BlockScript.DisplayState.HIGHLIGHT, Me.Blocks[1, 0].displayState); // the soldier can move again
-            AssertNoFault();
+            Client.NoFaults(exceptions, log.ToString());
         }
 
         [Theory]
@@ -118,9 +103,9 @@ namespace Game.Tests
             Drag("Player1/BlockRef00", to);
             Commands.Run("wait 1");
 
-            Assert.Equal(0, Sent("reqSoldierMove") + Sent("reqSoldiersWarp") + Sent("reqTeamMove"));
+            Assert.Equal(0, Client.Count("reqSoldierMove") + Client.Count("reqSoldiersWarp") + Client.Count("reqTeamMove"));
             Assert.Equal(1, Me.Blocks[0, 0].soldierScript.sID);
-            AssertNoFault();
+            Client.NoFaults(exceptions, log.ToString());
         }
 
         [Fact]
@@ -138,7 +123,7 @@ namespace Game.Tests
             Assert.Null(Me.oppScript.Blocks[1, 0].soldierScript);
             Assert.NotEmpty(Commands.Show("Player2/BlockRef02/SoldiersLibrary[1](Clone)"));
             Assert.Empty(Me.oppScript.WD_BehaviorSequence);
-            AssertNoFault();
+            Client.NoFaults(exceptions, log.ToString());
         }
 
         [Fact]
@@ -166,7 +151,7 @@ namespace Game.Tests
             Assert.Contains(": 1", Commands.Show("Player2/BlockRef01/SoldiersLibrary[1](Clone)/NumberBottom"));
             Assert.Equal("1", ActionPoints());
             Assert.True(Me.ActivePlayer);
-            AssertNoFault();
+            Client.NoFaults(exceptions, log.ToString());
         }
 
         [Theory]
@@ -180,8 +165,8 @@ namespace Game.Tests
             Commands.Run("click Canvas/Player1_Parts/SkillButtonScript");
 
             Assert.False(Me.SkillButtonScript.GetComponent<UnityEngine.UI.Button>().interactable);
-            Assert.Equal(0, Sent("reqSkill"));
-            AssertNoFault();
+            Assert.Equal(0, Client.Count("reqSkill"));
+            Client.NoFaults(exceptions, log.ToString());
         }
     }
 }

@@ -24,13 +24,6 @@ namespace Game.Tests
             exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
-        // nothing in game code threw while the job ran
-        void AssertNoFaults()
-        {
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-        }
-
         static GameServer.Request Last(string method)
         {
             return GameServer.Received.LastOrDefault(r => r.Method == method);
@@ -72,7 +65,7 @@ namespace Game.Tests
             Assert.DoesNotContain("x300", Commands.Show(Salaries));
             Assert.False(Commands.Find(Court + "/Icon_ButCorn_LS").activeSelf);
             Assert.Contains("300", Commands.Show(Notices));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J21: each reward row shows its own award and claims it with its own request; the main
@@ -89,7 +82,7 @@ namespace Game.Tests
 
             Row(Salaries, 0).GetComponent<Item_Parament>().Click_LingShang();
             Assert.NotNull(Last(request));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J21: a main quest whose award is poetry adds that poetry when the reward is granted, and
@@ -106,7 +99,7 @@ namespace Game.Tests
             Assert.Equal(0, Rows(Salaries));
             Assert.False(Commands.Find(Court + "/ZhengWu_Black").activeSelf);
             Assert.Contains("Text_Num: 4", Commands.Show(Poetry));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J22: daily quests list their progress; a finished one can be claimed, and the award
@@ -129,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(1, Rows(Quests));
             Assert.Contains("200", Commands.Show(Notices));
             Assert.False(Commands.Find(Court + "/Icon_ButCorn_ZW").activeSelf);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J22: an award the server refuses (quest not finished) keeps the quest; progress on a known
@@ -151,7 +144,7 @@ namespace Game.Tests
             string tip = Commands.Show("World/LevelUpQuestTips/Panel_QuestUpdate");
             Assert.Contains("Text_CurNum: 2", tip);
             Assert.Contains("Text_Max: 2", tip);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J22: at login, activity quests count only inside their time window (June 2020 in the
@@ -170,7 +163,7 @@ namespace Game.Tests
                 Assert.Contains("Text_Schedule: 1/3", Commands.Show("Canvas/Panel_Activity"));
             else
                 Assert.DoesNotContain("1/3", Commands.Show("Canvas/Panel_Activity"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J22: a quest award of poetry adds one poetry of the type the server chose.
@@ -183,7 +176,7 @@ namespace Game.Tests
 
             Assert.Equal(2, Rows(Poetry + "/List_Poetrys"));
             Assert.Contains(UI_ShowMode.self.fn_GetPoetryTypeKeyName(3, 1), Commands.Show(Poetry));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J23: combining five upper poems into one middle poem: the panel offers as many as the
@@ -208,7 +201,7 @@ namespace Game.Tests
             Commands.Run("server call respPoetryCombine [1, 2, 2, 0]");
             Assert.Equal(2, Rows(Poetry + "/List_Poetrys"));
             Assert.Contains(UI_ShowMode.self.fn_GetPoetryTypeKeyName(1, 2), Commands.Show(Poetry + "/List_Poetrys"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J23: translating poems into another hero type sends the chosen target type.
@@ -222,7 +215,7 @@ namespace Game.Tests
             Commands.Run("call PoetryTrans Click_SendOK");
 
             Assert.Equal(new object[] { 1, 3, 1, 1 }, Last("reqPoetryTranslate").Args);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         const string Match = "Main Camera/J_Match";
@@ -251,7 +244,7 @@ namespace Game.Tests
             Assert.Contains("X 50", Commands.Show("Canvas/AwardShow"));
             Commands.Run("call AwardShow Click_CloseAndCheckNextAward");
             Assert.DoesNotContain("X 50", Commands.Show("Canvas/AwardShow"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J26: the hall of fame: last week's ranking and the month champions (with the day their
@@ -274,7 +267,7 @@ namespace Game.Tests
             Assert.Contains("King", champions);
             Assert.Contains("1970-01-02", champions);
             Assert.Equal(3, PlayerPrefs.GetInt("RecordListPanel"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J26: the world rank shows in full up to 200 (week) or 500 (month), above that rounded down
@@ -290,7 +283,7 @@ namespace Game.Tests
 
             Assert.Equal(weekShown, Commands.Find(Match + "/Text_WorldRank_Week").GetComponent<Text>().text);
             Assert.Equal(monthShown, Commands.Find(Match + "/Text_WorldRank_Moon").GetComponent<Text>().text);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         static string Record(string name, long secondsAgo, int win)
@@ -322,7 +315,7 @@ namespace Game.Tests
             Assert.Contains("Text_Name: Rival", shown);
             Assert.Contains("Text_HeroName: " + Localization.Get("IDS_HEROTABLE_Name2"), shown);
             Assert.Contains("Text_Time: 10" , shown);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J27: the list keeps the 30 newest records, newest first.
@@ -337,7 +330,7 @@ namespace Game.Tests
             Assert.Equal(30, Rows(Records));
             Assert.Contains("Text_Name: Rival31", Commands.Show(Records + "/" + Row(Records, 0).transform.parent.name + "/" + Row(Records, 0).name));
             Assert.DoesNotContain(UI.inst.player().RecordList_Info.Values, r => r.opName == "Rival1");
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J27: how long ago a battle was: minutes, hours past 60 minutes, days past 24 hours.
@@ -352,7 +345,7 @@ namespace Game.Tests
             OpenRecords();
 
             Assert.Contains("Text_Time: " + Localization.Get(key).Replace("xxx", value.ToString()), Commands.Show(Records));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J34: the encyclopedia counts and describes the heroes the player has and hides the others;
@@ -375,7 +368,7 @@ namespace Game.Tests
             Commands.Run("wait 1");
             Assert.True(Commands.Find(Guide + "/ScroollArray[1]").activeSelf);
             Assert.Contains(Localization.Get("IDS_EQUIPTABLE_Name1"), Commands.Show(Guide + "/ScroollArray[1]"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J34: a hero the player has opens the hero's details when clicked.
@@ -391,7 +384,7 @@ namespace Game.Tests
 
             Assert.True(UI_ShowMode.self.K_HeroData.activeInHierarchy);
             Assert.Contains("Text_Name: " + Localization.Get("IDS_HEROTABLE_Name2"), Commands.Show("Main Camera/K_HeroData"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         const string Bets = "Main Camera/P_KeXiangJu/List_Bets";
@@ -430,7 +423,7 @@ namespace Game.Tests
             Commands.Run("call KXJ_SetParament Click_AddMoney 1");
             Assert.Equal("40", bets.InputText.text);
             Assert.Equal(sent, GameServer.Received.Count); // a prototype: nothing goes to the server
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // J35: the gain shown for today's bet: the bet plus 0.8 of it scaled by the losers over the
@@ -445,7 +438,7 @@ namespace Game.Tests
             ShowCityBattle(win2, los2, bet);
 
             Assert.Equal(gain, Row(Bets, 0).transform.GetChild(3).GetChild(5).GetComponent<Text>().text);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
     }
 }

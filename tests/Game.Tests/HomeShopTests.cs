@@ -18,34 +18,17 @@ namespace Game.Tests
 
         static int exceptions;
 
-        static void Run(params string[] lines)
-        {
-            foreach (string line in lines)
-                Commands.Run(line);
-        }
-
         static void LoginAtHome()
         {
             Scenes.Login("tester");
             exceptions = UnityEngine.Debug.ExceptionCount;
-            Run("call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
         }
 
         // starts a search (1 hero/copper, 2 hero/gold, 3 treasure/copper, 4 treasure/gold) and skips its music
         static void StartSearch(int mode)
         {
-            Run("call Finding Click_Finding " + mode, "wait 2", "call Finding Click_WaitingEnd", "wait 1");
-        }
-
-        static GameServer.Request[] Sent(string method)
-        {
-            return GameServer.Received.Where(r => r.Method == method).ToArray();
-        }
-
-        static void NoFaults()
-        {
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-            Assert.Empty(GameServer.Errors);
+            Client.Type("call Finding Click_Finding " + mode, "wait 2", "call Finding Click_WaitingEnd", "wait 1");
         }
 
         [Fact]
@@ -53,16 +36,16 @@ namespace Game.Tests
         {
             LoginAtHome();
             StartSearch(1);
-            Run("press " + Home + "/DoorScript", "press " + Home + "/DoorScript");
-            Assert.Empty(Sent("reqVisitHero"));
+            Client.Type("press " + Home + "/DoorScript", "press " + Home + "/DoorScript");
+            Assert.Empty(Client.Sent("reqVisitHero"));
 
-            Run("press " + Home + "/DoorScript", "wait 0.5");
-            Assert.Equal(new object[] { 0, 0 }, Assert.Single(Sent("reqVisitHero")).Args);
+            Client.Type("press " + Home + "/DoorScript", "wait 0.5");
+            Assert.Equal(new object[] { 0, 0 }, Assert.Single(Client.Sent("reqVisitHero")).Args);
 
-            Run("server call respVisitHero " + NewHero.Replace("HERO", "5"), "wait 3");
+            Client.Type("server call respVisitHero " + NewHero.Replace("HERO", "5"), "wait 3");
             Assert.Contains("寻得主将 晋文公", Commands.Show(Home + "/Plane_Finding"));
             Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Fact]
@@ -70,12 +53,12 @@ namespace Game.Tests
         {
             LoginAtHome();
             StartSearch(4);
-            Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Equal(new object[] { 1, 0 }, Assert.Single(Sent("reqVisitEquip")).Args);
+            Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Equal(new object[] { 1, 0 }, Assert.Single(Client.Sent("reqVisitEquip")).Args);
 
-            Run("server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
+            Client.Type("server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
             Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -85,13 +68,13 @@ namespace Game.Tests
         public void HomeSearch_WithoutTheSearchFeeDoesNotStart(string money, int balance, int mode)
         {
             LoginAtHome();
-            Run("server set " + money + " " + balance);
+            Client.Type("server set " + money + " " + balance);
             StartSearch(mode);
 
             Assert.False(Commands.Find(Home + "/Plane_Finding").activeSelf);
-            Run("call Touch3DDoor Click_Button_KnockDoor", "call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Empty(Sent("reqVisitHero"));
-            Assert.Empty(Sent("reqVisitEquip"));
+            Client.Type("call Touch3DDoor Click_Button_KnockDoor", "call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Empty(Client.Sent("reqVisitHero"));
+            Assert.Empty(Client.Sent("reqVisitEquip"));
         }
 
         [Fact]
@@ -100,11 +83,11 @@ namespace Game.Tests
             LoginAtHome();
             StartSearch(3);
             for (int i = 0; i < 5; i++)
-                Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5", "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
+                Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5", "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
             Assert.Contains("(5/5)", Commands.Show(Home + "/Text_MoreFind"));
 
-            Run("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Equal(5, Sent("reqVisitEquip").Length);
+            Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
+            Assert.Equal(5, Client.Sent("reqVisitEquip").Length);
         }
 
         [Fact]
@@ -113,13 +96,13 @@ namespace Game.Tests
             LoginAtHome();
             Assert.Contains("Text_CountDown: 3", Commands.Show(Home + "/Button_Sleep"));
 
-            Run("call Sleep Click_EnterSleep");
-            Assert.Single(Sent("reqTakeReset"));
+            Client.Type("call Sleep Click_EnterSleep");
+            Assert.Single(Client.Sent("reqTakeReset"));
 
-            Run("server set lastTakeResetTimestamp " + LocalTime.GetLongTime(), "server call respTakeReset [60, 0]", "wait 1");
+            Client.Type("server set lastTakeResetTimestamp " + LocalTime.GetLongTime(), "server call respTakeReset [60, 0]", "wait 1");
             Assert.Contains("Text_CountDown: 0", Commands.Show(Home + "/Button_Sleep"));
             Assert.False(Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -129,7 +112,7 @@ namespace Game.Tests
         public void Rest_StoresOneRestPerIntervalSinceTheLast(int minutesAgo, string rests, bool canRest)
         {
             Scenes.Login("tester");
-            Run("server set lastTakeResetTimestamp " + (LocalTime.GetLongTime() - minutesAgo * 60), "call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
+            Client.Type("server set lastTakeResetTimestamp " + (LocalTime.GetLongTime() - minutesAgo * 60), "call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
 
             Assert.Contains("Text_CountDown: " + rests + "\n", Commands.Show(Home + "/Button_Sleep"));
             Assert.Equal(canRest, Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
@@ -141,35 +124,35 @@ namespace Game.Tests
             LoginAtHome();
             Assert.Contains("inputField: 牌匾", Commands.Show(Home));
 
-            Run("call Finding Click_OpenBGM", "wait 1");
+            Client.Type("call Finding Click_OpenBGM", "wait 1");
             Assert.True(Commands.Find(Home + "/Panel_BGM").activeSelf);
-            Run("call Finding Click_Goback_BGMtoFind", "wait 1");
+            Client.Type("call Finding Click_Goback_BGMtoFind", "wait 1");
             Assert.False(Commands.Find(Home + "/Panel_BGM").activeSelf);
 
             Commands.Find(Home + "/inputField").GetComponent<InputField>().text = "张府";
-            Run("call Finding Click_InputPaiBian");
+            Client.Type("call Finding Click_InputPaiBian");
             Assert.Equal("张府", PlayerPrefs.GetString("PaiBianText"));
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Fact]
         public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency()
         {
             LoginAtHome();
-            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
             string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 血石带钩", Commands.Show(row));
 
-            Run("click " + row + "/BuyButton_Both");
+            Client.Type("click " + row + "/BuyButton_Both");
             string dialog = Commands.Show("Canvas/BuyManager/Panel_Buy");
             Assert.Contains("确定购买宝物 血石带钩 吗？", dialog);
             Assert.Contains("Text_Num: 1200", dialog);
             Assert.Contains("Text_Num: 30", dialog);
 
-            Run("call BuyManager click_BuyOK 0");
-            Assert.Equal(new object[] { 3, 0 }, Assert.Single(Sent("reqRecruitEquip")).Args);
+            Client.Type("call BuyManager click_BuyOK 0");
+            Assert.Equal(new object[] { 3, 0 }, Assert.Single(Client.Sent("reqRecruitEquip")).Args);
             Assert.False(Commands.Find("Canvas/BuyManager/Panel_Buy").activeSelf);
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -178,11 +161,11 @@ namespace Game.Tests
         public void Shop_BuyingWithoutEnoughMoneySendsNothing(string money, int balance, int copperOrGold)
         {
             LoginAtHome();
-            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
-            Run("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
-            Run("server set " + money + " " + balance, "call BuyManager click_BuyOK " + copperOrGold);
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
+            Client.Type("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Client.Type("server set " + money + " " + balance, "call BuyManager click_BuyOK " + copperOrGold);
 
-            Assert.Empty(Sent("reqRecruitEquip"));
+            Assert.Empty(Client.Sent("reqRecruitEquip"));
         }
 
         // hero 39 costs 60 gold; the player holds 2 of its poems (class 1, 10 gold each)
@@ -193,29 +176,29 @@ namespace Game.Tests
         {
             LoginAtHome();
             StartSearch(1);
-            Run("call Touch3DDoor Click_Button_KnockDoor", "wait 0.5", "server call respVisitHero " + NewHero.Replace("HERO", "39"), "wait 3");
-            Run("call Finding Click_OpenHeroSetting", "wait 1");
+            Client.Type("call Touch3DDoor Click_Button_KnockDoor", "wait 0.5", "server call respVisitHero " + NewHero.Replace("HERO", "39"), "wait 3");
+            Client.Type("call Finding Click_OpenHeroSetting", "wait 1");
             GameObject row = Commands.Find("Main Camera/B_HeroSetting/List_Heros/List_Waiting").GetComponentsInChildren<Item_Parament>()
                 .Single(p => p.ItemID == 39 && p.gameObject.name != "Ref_ItemCell").gameObject;
             Assert.Contains("Text_Num: 40", Commands.Show(Path(row) + "/BuyButton_Both"));
 
-            Run("click " + Path(row) + "/BuyButton_Both");
+            Client.Type("click " + Path(row) + "/BuyButton_Both");
             Toggle poems = Commands.Find("Canvas/BuyManager/Panel_Buy/Frame_Buy/Toggle_UsePoetry").GetComponent<Toggle>();
             Assert.True(poems.isOn);
             poems.isOn = usePoems;
-            Run("call BuyManager Click_ToggleChange_UsePoetry");
+            Client.Type("call BuyManager Click_ToggleChange_UsePoetry");
             Assert.Contains("Text_Num: " + price, Commands.Show("Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Gold"));
 
-            Run("call BuyManager click_BuyOK 1");
-            Assert.Equal(new object[] { 39, sentFlag }, Assert.Single(Sent("reqRecruitHero")).Args);
-            NoFaults();
+            Client.Type("call BuyManager click_BuyOK 1");
+            Assert.Equal(new object[] { 39, sentFlag }, Assert.Single(Client.Sent("reqRecruitHero")).Args);
+            Client.NoFaults(exceptions);
         }
 
         [Fact]
         public void TopUp_ListsThePricesButOnlyLogsAClick()
         {
             LoginAtHome();
-            Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call G_MainShop fn_ClickCurrentLabel 2");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call G_MainShop fn_ClickCurrentLabel 2");
             Assert.False(Commands.Find(Shop + "/List_Shop").activeSelf);
             string row = Shop + "/List_Charge/Child1/Ref_ItemCell_0";
             string shown = Commands.Show(row);
@@ -224,10 +207,10 @@ namespace Game.Tests
 
             int sent = GameServer.Received.Count;
             Commands.Find(row).GetComponent<Item_Parament>().Click_Charge();
-            Run("wait 1");
+            Client.Type("wait 1");
             Assert.Equal(sent, GameServer.Received.Count);
             Assert.Contains("200", Commands.Show("Main Camera/IF_MoneyInfo"));
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // the window takes at most 100 gold, and never more than the player has
@@ -237,29 +220,29 @@ namespace Game.Tests
         public void GoldToCopper_SendsTheChosenGoldUpToTheLimit(int gold, int sent)
         {
             LoginAtHome();
-            Run("server set gold " + gold, "call UI_ShowMode Click_SwitchUIScene 2", "wait 1");
-            Run("call TransCopper fn_OpenTransWindow", "call TransCopper Click_AddMoney 1000", "call TransCopper Click_SendTranslateCopper");
+            Client.Type("server set gold " + gold, "call UI_ShowMode Click_SwitchUIScene 2", "wait 1");
+            Client.Type("call TransCopper fn_OpenTransWindow", "call TransCopper Click_AddMoney 1000", "call TransCopper Click_SendTranslateCopper");
 
-            Assert.Equal(new object[] { sent }, Assert.Single(Sent("reqExchangeCoin")).Args);
+            Assert.Equal(new object[] { sent }, Assert.Single(Client.Sent("reqExchangeCoin")).Args);
             Assert.False(Commands.Find(Shop + "/Panel_TransCopper").activeSelf);
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Fact]
         public void UseItem_AsksAboutTheMainHeroAndSendsTheItem()
         {
             LoginAtHome();
-            Run("server call respRecruitEquip [32, -1, 3, 0]");
-            Run("call UI_ShowMode Click_SwitchUIScene 7", "wait 1", "call HeroConfig fn_ClickCurrentLabel 3", "wait 1");
+            Client.Type("server call respRecruitEquip [32, -1, 3, 0]");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 7", "wait 1", "call HeroConfig fn_ClickCurrentLabel 3", "wait 1");
             string row = "Main Camera/B_HeroSetting/List_Equips_Main/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 人参", Commands.Show(row));
 
             Commands.Find(row).GetComponent<Item_Parament>().Click_UseItem();
             Assert.Contains("对 秦始皇 使用人参？", Commands.Show("Canvas/BuyManager/Frame_UseItem"));
-            Run("call BuyManager Click_UseItem");
-            Assert.Equal(new object[] { 32 }, Assert.Single(Sent("reqUseItem")).Args);
+            Client.Type("call BuyManager Click_UseItem");
+            Assert.Equal(new object[] { 32 }, Assert.Single(Client.Sent("reqUseItem")).Args);
             Assert.False(Commands.Find("Canvas/BuyManager/Frame_UseItem").activeSelf);
-            NoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // logs in with the server's clock at that time; the publish check runs as the main UI opens
@@ -283,9 +266,9 @@ namespace Game.Tests
             Assert.Contains("Text_Name: 芈月", shown);
             Assert.Contains("Text_Num: 140", shown);
 
-            Run("click " + hero + "/BuyButton", "call BuyManager click_BuyOK 1");
-            Assert.Equal(70, Assert.Single(Sent("reqRecruitHero")).Args[0]);
-            NoFaults();
+            Client.Type("click " + hero + "/BuyButton", "call BuyManager click_BuyOK 1");
+            Assert.Equal(70, Assert.Single(Client.Sent("reqRecruitHero")).Args[0]);
+            Client.NoFaults(exceptions);
         }
 
         [Theory]

@@ -14,20 +14,6 @@ namespace Game.Tests
     // back button, queued notices, help pages, choosing a country, the new-player guide, settings.
     public class MainUiTests
     {
-        // A command as typed; it must neither fail nor let game code throw inside the engine.
-        static void Run(string line)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            int exceptions = UnityEngine.Debug.ExceptionCount;
-            Console.SetOut(output);
-            try { Commands.Run(line); }
-            finally { Console.SetOut(console); }
-            Assert.DoesNotContain("error: ", output.ToString());
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-            Assert.Empty(GameServer.Errors);
-        }
-
         // Logs in with the login script, its tutorial step replaced (100: the guide is done).
         static void LoginAtGuideStep(int tutorialID)
         {
@@ -37,11 +23,6 @@ namespace Game.Tests
             GameServer.LoginWith("tester", script);
             Engine.Run(1f);
             Assert.Empty(GameServer.Errors);
-        }
-
-        static bool Sent(string method, params object[] args)
-        {
-            return GameServer.Received.Any(r => r.Method == method && r.Args.SequenceEqual(args));
         }
 
         static bool Active(string path)
@@ -56,20 +37,20 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
 
-            Run("call O_Setting Click_GoBackLogin");
-            Run("wait 1");
+            Client.Run("call O_Setting Click_GoBackLogin");
+            Client.Run("wait 1");
 
-            Assert.True(Sent("reqExitGame"));
+            Assert.True(Client.SentWith("reqExitGame"));
             Assert.False(SceneManager.GetSceneByName("MainUI").IsValid());
             Assert.Null(Commands.Find("Main Camera"));
 
             GameServer.Received.Clear();
             GameServer.Login("tester");
-            Run("wait 1");
+            Client.Run("wait 1");
 
             Assert.True(Active("Main Camera/A_MainCity"));
             Assert.Contains("5000", Commands.Show("Main Camera/IF_MoneyInfo"));
-            Assert.True(Sent("reqLadderLastWeekRankList"));
+            Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
         }
 
         // J01: the server kicks the client off because the account logged in elsewhere.
@@ -78,8 +59,8 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
 
-            Run("server call onClientKickOff [0]");
-            Run("wait 0.5");
+            Client.Run("server call onClientKickOff [0]");
+            Client.Run("wait 0.5");
 
             Assert.Contains("账号已在别处登录", Commands.Show("World"));
         }
@@ -90,13 +71,13 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
 
-            Run("call UI_ShowMode Click_SwitchUIScene 2");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 2");
             Assert.True(Active("Main Camera/G_Shop"));
             Assert.False(Active("Main Camera/A_MainCity"));
             Assert.True(Active("Main Camera/BT_GoBack"));
 
-            Run("call UI_ShowMode fn_GoBack_Tut");
-            Run("wait 1");
+            Client.Run("call UI_ShowMode fn_GoBack_Tut");
+            Client.Run("wait 1");
             Assert.True(Active("Main Camera/A_MainCity"));
             Assert.False(Active("Main Camera/G_Shop"));
             Assert.False(Active("Main Camera/BT_GoBack"));
@@ -109,10 +90,10 @@ namespace Game.Tests
             Scenes.Login("tester");
             PlayerPrefs.SetInt("UseBlackFade", 1);
 
-            Run("call UI_ShowMode Click_QuickEnterScene 0");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 0");
             Assert.True(Active("Main Camera/A_MainCity"));
 
-            Run("wait 2");
+            Client.Run("wait 2");
             Assert.True(Active("Main Camera/C_Court"));
             Assert.False(Active("Main Camera/A_MainCity"));
             Assert.False(UI_ShowMode.self.UI_BlackFade.gameObject.activeSelf);
@@ -123,19 +104,19 @@ namespace Game.Tests
         public void QueuedNotices_OpenOneByOne_OnlyInTheMainCity()
         {
             Scenes.Login("tester");
-            Run("server call onLoginHeroInfosChange [[2], [], [1], []]");
+            Client.Run("server call onLoginHeroInfosChange [[2], [], [1], []]");
 
-            Run("call UI_ShowMode Click_SwitchUIScene 2");
-            Run("call UI_ShowMode Click_NextTipsInfo");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 2");
+            Client.Run("call UI_ShowMode Click_NextTipsInfo");
             Assert.False(Active("Main Camera/Panel_Frame_Tips"));
 
-            Run("call UI_ShowMode fn_GoBack_Tut");
-            Run("wait 1");
-            Run("call UI_ShowMode Click_NextTipsInfo");
+            Client.Run("call UI_ShowMode fn_GoBack_Tut");
+            Client.Run("wait 1");
+            Client.Run("call UI_ShowMode Click_NextTipsInfo");
             string hero2 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, 2, "heroName").ToString());
             Assert.Contains("主将即将离开：" + hero2, Commands.Show("Main Camera/Panel_Frame_Tips"));
 
-            Run("call UI_ShowMode Click_NextTipsInfo");
+            Client.Run("call UI_ShowMode Click_NextTipsInfo");
             string equip1 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroEquipList, 1, "equipName").ToString());
             string shown = Commands.Show("Main Camera/Panel_Frame_Tips");
             Assert.Contains(equip1, shown);
@@ -149,7 +130,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
 
-            Run("call UI_ShowMode Click_OpenHelp_Find");
+            Client.Run("call UI_ShowMode Click_OpenHelp_Find");
 
             int hour = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "refreshDayTime").ToString().Split(':')[0]);
             string shown = Commands.Show("Main Camera/Panel_Frame_Help");
@@ -164,12 +145,12 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
 
-            Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("call Drag_City fn_ClickMainButton 6");
             Assert.True(Active("Main Camera/O_Setting"));
             Assert.False(Active("Main Camera/A_MainCity"));
 
-            Run("call UI_ShowMode fn_GoBack_Tut");
-            Run("wait 1");
+            Client.Run("call UI_ShowMode fn_GoBack_Tut");
+            Client.Run("wait 1");
             Assert.True(Active("Main Camera/A_MainCity"));
             Assert.False(Active("Main Camera/O_Setting"));
         }
@@ -180,19 +161,19 @@ namespace Game.Tests
         public void ChooseCountry_PreselectsLowestSalary_SendsTheChoice_ClosesOnReply()
         {
             Scenes.Login("tester");
-            Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]");
+            Client.Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]");
 
-            Run("call UI_ShowMode Click_AskSelectState");
+            Client.Run("call UI_ShowMode Click_AskSelectState");
             Assert.Equal(3, Z_SelectCountry.self.SelectCountry);
             Assert.Contains(JSonLoader.self.GetTableInfo(JSonLoader.self.CountryIntroduce, 3, "countryName").ToString(),
                 Commands.Show("Main Camera/Panel_SelectCountry"));
 
-            Run("call Z_SelectCountry Click_SelectCountry 4");
-            Run("call Z_SelectCountry Click_Enter");
-            Assert.True(Sent("reqChooseState", 4));
+            Client.Run("call Z_SelectCountry Click_SelectCountry 4");
+            Client.Run("call Z_SelectCountry Click_Enter");
+            Assert.True(Client.SentWith("reqChooseState", 4));
             Assert.True(Active("Main Camera/Panel_SelectCountry"));
 
-            Run("server call respChooseState [4, 0]");
+            Client.Run("server call respChooseState [4, 0]");
             Assert.False(Active("Main Camera/Panel_SelectCountry"));
             Assert.Equal(4, UI.inst.player().Country);
             Assert.Same(GeneralResources.self.FlagSprites[4], UI_ShowMode.self.IF_PlayerInfo.transform.Find("Icon_Guo").GetComponent<Image>().sprite);
@@ -208,12 +189,12 @@ namespace Game.Tests
             int state = (int)choose.Args[0];
             Assert.InRange(state, 1, 7);
 
-            Run("server call respChooseState [" + state + ", 0]");
-            Assert.True(Sent("reqSetTutorialID", 1));
+            Client.Run("server call respChooseState [" + state + ", 0]");
+            Assert.True(Client.SentWith("reqSetTutorialID", 1));
             Assert.Contains("回到府邸", Commands.Show("Main Camera/TextFrame_Tips"));
             Assert.True(Active("Main Camera/GuideFrame"));
 
-            Run("call UI_ShowMode Click_SwitchUIScene 1");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 1");
             Assert.Contains("寻访主将", Commands.Show("Main Camera/TextFrame_Tips"));
         }
 
@@ -229,10 +210,10 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             Assert.Equal(initial, PlayerPrefs.GetInt(pref));
-            Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("call Drag_City fn_ClickMainButton 6");
 
-            Run("click Main Camera/O_Setting/Frame/Bottom/Group1/" + toggle);
-            Run("call O_Setting " + handler);
+            Client.Run("click Main Camera/O_Setting/Frame/Bottom/Group1/" + toggle);
+            Client.Run("call O_Setting " + handler);
 
             Assert.Equal(3 - initial, PlayerPrefs.GetInt(pref));
         }
@@ -242,10 +223,10 @@ namespace Game.Tests
         public void SettingsVolume_SetsTheGlobalVolume()
         {
             Scenes.Login("tester");
-            Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("call Drag_City fn_ClickMainButton 6");
 
             Commands.Find("Main Camera/O_Setting/Frame/Bottom/Group1/Slider_Volume/Slider").GetComponent<Slider>().value = 0.25f;
-            Run("call O_Setting Drag_SliderVolume");
+            Client.Run("call O_Setting Drag_SliderVolume");
 
             Assert.Equal(0.25f, UI.inst.fn_GetGlobalVolume());
             Assert.Equal(0.25f, MainSound.self.GetComponent<AudioSource>().volume);
@@ -256,35 +237,35 @@ namespace Game.Tests
         public void SettingsFeedback_SendsOncePerText_UpToTheDailyLimit()
         {
             Scenes.Login("tester");
-            Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("call Drag_City fn_ClickMainButton 6");
             O_Setting setting = Commands.Find("Main Camera/O_Setting").GetComponent<O_Setting>();
             int limit = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "MessageNum").ToString());
             Assert.Contains("0/" + limit, Commands.Show("Main Camera/O_Setting"));
 
             setting.InputField_Message.text = "   ";
-            Run("call O_Setting Click_SendMessage");
+            Client.Run("call O_Setting Click_SendMessage");
             Assert.DoesNotContain(GameServer.Received, r => r.Method == "reqSendSuggest");
 
             setting.InputField_Message.text = "hello";
             setting.InputField_Email.text = "a@b.c";
-            Run("call O_Setting Click_SendMessage");
-            Assert.True(Sent("reqSendSuggest", "hello", "a@b.c"));
+            Client.Run("call O_Setting Click_SendMessage");
+            Assert.True(Client.SentWith("reqSendSuggest", "hello", "a@b.c"));
             Assert.Contains("发送成功", Commands.Show("Main Camera/Panel_Frame_Tips"));
             Assert.Contains("1/" + limit, Commands.Show("Main Camera/O_Setting"));
             Assert.Equal("", setting.InputField_Message.text);
 
             setting.InputField_Message.text = "hello";
-            Run("call O_Setting Click_SendMessage");
-            Run("wait 0.5");
+            Client.Run("call O_Setting Click_SendMessage");
+            Client.Run("wait 0.5");
             Assert.Single(GameServer.Received, r => r.Method == "reqSendSuggest");
             Assert.Contains("请勿重复发送", Commands.Show("World"));
 
             for (int i = 2; i <= limit + 1; i++)
             {
                 setting.InputField_Message.text = "text " + i;
-                Run("call O_Setting Click_SendMessage");
+                Client.Run("call O_Setting Click_SendMessage");
             }
-            Run("wait 0.5");
+            Client.Run("wait 0.5");
             Assert.Equal(limit, GameServer.Received.Count(r => r.Method == "reqSendSuggest"));
             Assert.Contains("数量超出限制", Commands.Show("World"));
         }
@@ -294,9 +275,9 @@ namespace Game.Tests
         public void SettingsQuit_ShowsTheExitConfirmation()
         {
             Scenes.Login("tester");
-            Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("call Drag_City fn_ClickMainButton 6");
 
-            Run("call O_Setting Click_OpenGameExit");
+            Client.Run("call O_Setting Click_OpenGameExit");
 
             Assert.True(UI.inst.Panel_GameExit.activeInHierarchy);
         }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using KBEngine;
 using Xunit;
@@ -10,29 +9,18 @@ namespace Game.Tests
     // the server loading the battle to the result and what the client asks next.
     public class PveBattleTests : IDisposable
     {
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter log = new StringWriter();
+        readonly Client.Captured log = Client.Capture();
         readonly int exceptions;
 
         public PveBattleTests()
         {
-            Console.SetOut(log);
             Scenes.Login("tester");
             exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
         {
-            Console.SetOut(console);
-        }
-
-        static GameServer.Request[] Sent(string method) =>
-            GameServer.Received.Where(r => r.Method == method).ToArray();
-
-        void AssertNoFault()
-        {
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
+            log.Dispose();
         }
 
         // One side of the server's battle snapshot (respBattleInfo): the hero and one soldier.
@@ -72,7 +60,7 @@ namespace Game.Tests
             Commands.Run("call RandomMap Click_Entry5TutBattle");
             StartTutorialLevel(101);
 
-            Assert.Single(Sent("reqBeReady"));
+            Assert.Single(Client.Sent("reqBeReady"));
             Commands.Run("call TutorialBattle Click_NextTip"); // as the first round start does
             Commands.Run("wait 1");
             Assert.Contains("Text_Tip: 教学第1步", Commands.Show("Canvas/TutorialBattle/TipFrame"));
@@ -87,16 +75,16 @@ namespace Game.Tests
             Assert.Contains("Text_Result: 恭喜过关", Commands.Show("Canvas/TutorialBattle/ResultFrame"));
             Commands.Run("wait 2");
             Assert.True(((Avatar)GameServer.Player).fn_isDoneLevel(101));
-            Assert.Equal(new object[] { 102 }, Sent("reqEnterNovice").Last().Args);
+            Assert.Equal(new object[] { 102 }, Client.Sent("reqEnterNovice").Last().Args);
 
             // the server answers with the next level in the same battle scene
             Commands.Run("server call respEnterNovice [102, 2]");
             SendTutorialSnapshot();
             Commands.Run("wait 1");
             Assert.Contains("Text_Title: 教学第2关", Commands.Show("Canvas/TutorialBattle"));
-            Assert.Equal(2, Sent("reqBeReady").Length);
+            Assert.Equal(2, Client.Sent("reqBeReady").Length);
             Assert.Equal(102, TutorialLevel.self.fn_GetCurLevel());
-            AssertNoFault();
+            Client.NoFaults(exceptions);
         }
 
         // How a tutorial level ends: a loss asks for the same level again, passing the last level or
@@ -117,18 +105,18 @@ namespace Game.Tests
 
             if (request == "reqEnterNovice")
             {
-                Assert.Equal(new object[] { level }, Sent(request).Last().Args);
-                Assert.Equal(2, Sent(request).Length);  // the entry, then the retry
+                Assert.Equal(new object[] { level }, Client.Sent(request).Last().Args);
+                Assert.Equal(2, Client.Sent(request).Length);  // the entry, then the retry
                 Assert.NotNull(Commands.Find("MainManager"));
             }
             else
             {
-                Assert.Single(Sent(request));
+                Assert.Single(Client.Sent(request));
                 Assert.False(((Avatar)GameServer.Player).isLoadedBattle);
                 Assert.Null(Commands.Find("MainManager"));
                 Assert.True(UI_ShowMode.self.CurFrame.activeInHierarchy);
             }
-            AssertNoFault();
+            Client.NoFaults(exceptions);
         }
 
         // The server opens a boss battle (space 5) against the virtual boss; the round starts.
@@ -157,7 +145,7 @@ namespace Game.Tests
             RandomMap.self.IconParent.GetComponentsInChildren<IconParam>().Single(p => p.id == 1).Click_IconType();
             Commands.Run("call RandomMap Click_TestEntryBattle false");
             StartBossBattle();
-            Assert.Single(Sent("reqBeReady"));
+            Assert.Single(Client.Sent("reqBeReady"));
 
             Commands.Run("server set illusoryPower 7");
             Commands.Run("server set illusoryHP 8");
@@ -176,9 +164,9 @@ namespace Game.Tests
 
             Commands.Run("call MainManager fn_ExitBattle");
             Commands.Run("wait 3");
-            Assert.Single(Sent("reqExitBattle"));
+            Assert.Single(Client.Sent("reqExitBattle"));
             Assert.Null(Commands.Find("MainManager"));
-            AssertNoFault();
+            Client.NoFaults(exceptions);
         }
 
         [Fact]
@@ -189,7 +177,7 @@ namespace Game.Tests
             Commands.Run("call UI_ShowMode Click_SwitchUIScene 20");
             ((Avatar)GameServer.Player).reqEnterExpeditionBattle(3);
             StartBossBattle();
-            Assert.Single(Sent("reqBeReady"));
+            Assert.Single(Client.Sent("reqBeReady"));
 
             Commands.Run("server set expeditionExp 40");
             Commands.Run("server call onExpeditionBattleResult [3, 1, 50, 30, 1]");
@@ -201,7 +189,7 @@ namespace Game.Tests
             Assert.Contains("ButtonExit", shown);
             Assert.Equal(40, ExpeditionBattle.self.transform.Find("GameEndExpedition_Black/IllusoryPanel/Panel_IllPow/Slider_Power").GetComponent<UnityEngine.UI.Slider>().value);
             Assert.Empty(Commands.Show("MainManager/GameEndIllusory_Black"));
-            AssertNoFault();
+            Client.NoFaults(exceptions);
         }
     }
 }

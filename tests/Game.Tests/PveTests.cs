@@ -11,9 +11,6 @@ namespace Game.Tests
         static IconParam Icon(int id) =>
             RandomMap.self.IconParent.GetComponentsInChildren<IconParam>().Single(p => p.id == id);
 
-        static GameServer.Request[] Sent(string method) =>
-            GameServer.Received.Where(r => r.Method == method).ToArray();
-
         [Fact]
         public void Tutorial_ALevelOnTheMapShowsItsFrameAndIsEnteredOnce()
         {
@@ -27,7 +24,7 @@ namespace Game.Tests
 
             Assert.Equal(UI_ShowMode.SwitchedScene.T_Tutorial, UI_ShowMode.self.CurScene);
             Assert.Contains("教学第1关", Commands.Show("Main Camera/Black_TutBattleFrame"));
-            Assert.Equal(new object[] { 101 }, Assert.Single(Sent("reqEnterNovice")).Args);
+            Assert.Equal(new object[] { 101 }, Assert.Single(Client.Sent("reqEnterNovice")).Args);
             Assert.Empty(GameServer.Errors);
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
@@ -44,11 +41,11 @@ namespace Game.Tests
             Commands.Run("call RandomMap Click_TestEntryBattle false");
 
             var saved = (System.Collections.Generic.List<object>)((System.Collections.Generic.Dictionary<string, object>)
-                Assert.Single(Sent("reqSetIllusoryDataList")).Args[0])["values"];
+                Assert.Single(Client.Sent("reqSetIllusoryDataList")).Args[0])["values"];
             Assert.Equal(new[] { 6, 1, 1, 1, 7, 8 },
                 saved.Select(e => (int)((System.Collections.Generic.Dictionary<string, object>)e)["iconType"]));
             Assert.Contains("Text_Hero: 未知", Commands.Show("Main Camera/Panel_Battle"));
-            Assert.Equal(new object[] { 1, 100 }, Assert.Single(Sent("reqEnterIllusoryBattle")).Args);
+            Assert.Equal(new object[] { 1, 100 }, Assert.Single(Client.Sent("reqEnterIllusoryBattle")).Args);
             Assert.Empty(GameServer.Errors);
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
@@ -71,7 +68,7 @@ namespace Game.Tests
 
             Assert.Equal(opens, RandomMap.self.Panel_BattleAward.gameObject.activeSelf);
             Assert.Equal(property == "copper" && !opens, RandomMap.self.Panel_Frame_Tips.gameObject.activeSelf);
-            Assert.Empty(Sent("reqEnterIllusoryBattle"));
+            Assert.Empty(Client.Sent("reqEnterIllusoryBattle"));
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
@@ -88,7 +85,7 @@ namespace Game.Tests
 
             Assert.Contains("Text: 灵药", shown);
             Assert.Contains("Button_UseDrugs", shown);
-            Assert.Equal(new object[] { 2, 0 }, Assert.Single(Sent("reqIllusoryUseItem")).Args);
+            Assert.Equal(new object[] { 2, 0 }, Assert.Single(Client.Sent("reqIllusoryUseItem")).Args);
         }
 
         // The expedition map of the town table: the player (state 1) holds towns 1 and 2; town 3
@@ -126,7 +123,7 @@ namespace Game.Tests
 
             Assert.Equal(UI_ShowMode.SwitchedScene.M_Expedition, UI_ShowMode.self.CurScene);
             Assert.Contains("Text: 楚城1", Commands.Show("Main Camera/M_MapExpedition/Black_FightList"));
-            Assert.Equal(new object[] { 3 }, Assert.Single(Sent("reqEnterExpeditionBattle")).Args);
+            Assert.Equal(new object[] { 3 }, Assert.Single(Client.Sent("reqEnterExpeditionBattle")).Args);
             Assert.Empty(GameServer.Errors);
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
@@ -150,7 +147,7 @@ namespace Game.Tests
             ClickTown(3);
             Commands.Run("call M_ExpeditionScript Click_reqEnterExpeditionBattle");
 
-            Assert.Empty(Sent("reqEnterExpeditionBattle"));
+            Assert.Empty(Client.Sent("reqEnterExpeditionBattle"));
         }
     }
 }

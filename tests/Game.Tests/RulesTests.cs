@@ -27,19 +27,7 @@ namespace Game.Tests
             Localization.language = "cn";
         }
 
-        void AssertNoFaults()
-        {
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-        }
-
         static Avatar Player { get { return UI.inst.player(); } }
-
-        static void Run(params string[] commands)
-        {
-            foreach (string c in commands)
-                Commands.Run(c);
-        }
 
         // --- data tables ---
 
@@ -94,11 +82,11 @@ namespace Game.Tests
             string cn = Localization.Get("IDS_1VS1_Challenge");
             Assert.Equal(cn, text.text);
 
-            Run("call LanguageChoice Click_SwitchLanguages en"); // the table has no English texts
+            Client.Type("call LanguageChoice Click_SwitchLanguages en"); // the table has no English texts
             Assert.Equal("IDS_1VS1_Challenge", text.text);
-            Run("call LanguageChoice Click_SwitchLanguages cn");
+            Client.Type("call LanguageChoice Click_SwitchLanguages cn");
             Assert.Equal(cn, text.text);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // --- random names ---
@@ -125,10 +113,10 @@ namespace Game.Tests
         [InlineData(-86400)]
         public void Clock_FollowsTheServerTimeOfTheLogin(int aheadSeconds)
         {
-            Run("server call onTimeInfo [" + (LocalTime.GetLongTime() + aheadSeconds) + ", 8]");
+            Client.Type("server call onTimeInfo [" + (LocalTime.GetLongTime() + aheadSeconds) + ", 8]");
             double off = (UI.inst.fn_GetCorrectNow() - DateTime.Now).TotalSeconds;
             Assert.InRange(off, aheadSeconds - 3, aheadSeconds + 3);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -136,7 +124,7 @@ namespace Game.Tests
         [InlineData(-5, "2024/07/01 19:00:00", 22, 3)]
         public void Clock_ServerTimesAreShownInTheDevicesZone(int serverZone, string serverTime, int serverHour, int utcHour)
         {
-            Run("server call onTimeInfo [" + LocalTime.GetLongTime() + ", " + serverZone + "]");
+            Client.Type("server call onTimeInfo [" + LocalTime.GetLongTime() + ", " + serverZone + "]");
             DateTime utc = DateTime.ParseExact(serverTime, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture).AddHours(-serverZone);
             string local = DateTime.SpecifyKind(utc, DateTimeKind.Utc).ToLocalTime().ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
             Assert.Equal(local, UI.inst.fn_GetTimeZoneOffset(serverTime));
@@ -150,11 +138,11 @@ namespace Game.Tests
         public void Clock_OnlyTheFirstLoginOfADayIsANewDay()
         {
             Assert.True(UI.inst.isChangeDay_Login);
-            Run("server call onTimeInfo [1700000060, 8]"); // the login script's day, a minute later
+            Client.Type("server call onTimeInfo [1700000060, 8]"); // the login script's day, a minute later
             Assert.False(UI.inst.isChangeDay_Login);
-            Run("server call onTimeInfo [1700086400, 8]"); // the next day
+            Client.Type("server call onTimeInfo [1700086400, 8]"); // the next day
             Assert.True(UI.inst.isChangeDay_Login);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // --- scrolling lists ---
@@ -173,7 +161,7 @@ namespace Game.Tests
         [Fact]
         public void List_ScrollingRecyclesTheRowsAndEachShowsItsEntry()
         {
-            Run("call UI_ShowMode Click_SwitchUIScene 8");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 8");
             Book1_Heros list = Book1_Heros.self;
             Transform content = list.fn_GetItemRect(0).parent;
             Transform[] rows = content.Cast<Transform>().ToArray();
@@ -182,7 +170,7 @@ namespace Game.Tests
 
             foreach (int pos in new[] { 1, 2, 3, 2, 1, 0 })
             {
-                Run("call Book1_Heros fn_GotoListPos " + pos + " false");
+                Client.Type("call Book1_Heros fn_GotoListPos " + pos + " false");
                 Assert.Equal(Enumerable.Range(pos, rows.Length), Shown(list));
                 Assert.True(rows.ToHashSet().SetEquals(content.Cast<Transform>())); // the same rows, moved
                 foreach (int i in Shown(list))
@@ -192,11 +180,11 @@ namespace Game.Tests
                 }
             }
 
-            Run("call Book1_Heros fn_GotoListPos 3 false", "call Book1_Heros fn_SetInitParament");
+            Client.Type("call Book1_Heros fn_GotoListPos 3 false", "call Book1_Heros fn_SetInitParament");
             Assert.Equal(Enumerable.Range(0, rows.Length), Shown(list));
             Assert.Equal(list.DictList[0]["id"].ToString("000"), RowNum(list, 0));
             Assert.Equal(rows.Length, content.childCount);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         static string HeroJson(int id, int lastDate)
@@ -219,25 +207,25 @@ namespace Game.Tests
         [Fact]
         public void List_AddingAndRemovingEntriesKeepsTheRowsInStepWithTheData()
         {
-            Run("call UI_ShowMode Click_SwitchUIScene 7", "wait 1");
+            Client.Type("call UI_ShowMode Click_SwitchUIScene 7", "wait 1");
             Hero_SetParament list = Hero_SetParament.self;
             Transform content = list.fn_GetItemRect(0).parent;
-            Run("server call respDismissHero [3, 0]", "server call respDismissHero [2, 0]");
+            Client.Type("server call respDismissHero [3, 0]", "server call respDismissHero [2, 0]");
             Assert.Equal(new[] { 0 }, Shown(list)); // one hero, one row
 
-            Run("server call onUpdateHeroInfo [" + HeroJson(4, -1) + "]"); // a new hero gets a row
+            Client.Type("server call onUpdateHeroInfo [" + HeroJson(4, -1) + "]"); // a new hero gets a row
             Assert.Equal(new[] { 0, 1 }, Shown(list));
             Assert.Equal(HeroName(4), HeroRowName(1));
-            Run("server call onUpdateHeroInfo [" + HeroJson(5, -1) + "]"); // beyond the view: no row
+            Client.Type("server call onUpdateHeroInfo [" + HeroJson(5, -1) + "]"); // beyond the view: no row
             Assert.Equal(2, content.childCount);
 
-            Run("call Hero_SetParament fn_GotoListPos 1 false");
+            Client.Type("call Hero_SetParament fn_GotoListPos 1 false");
             Assert.Equal(HeroName(5), HeroRowName(2));
-            Run("server call respDismissHero [5, 0]"); // the last hero goes while the list shows it
+            Client.Type("server call respDismissHero [5, 0]"); // the last hero goes while the list shows it
             Assert.Equal(new[] { 0, 1 }, Shown(list));
             Assert.Equal(HeroName(1), HeroRowName(0));
             Assert.Equal(HeroName(4), HeroRowName(1));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         // --- the avatar's login lists ---
@@ -250,13 +238,13 @@ namespace Game.Tests
         public void LoginLists_HeroesAreSplitByTheirLastDay(int daysLeft, bool active, bool waiting, int shownDays)
         {
             int stamp = daysLeft > 0 || daysLeft < -1 ? LocalTime.GetDateNum() + daysLeft : daysLeft;
-            Run("server call onHeroInfoList [{\"values\": [" + HeroJson(9, stamp) + "]}]");
+            Client.Type("server call onHeroInfoList [{\"values\": [" + HeroJson(9, stamp) + "]}]");
             Assert.Equal(active, Player.List_Hero.Any(h => h["HeroID"] == 9));
             Dictionary<string, int> still = Player.List_Hero_Still.FirstOrDefault(h => h["HeroID"] == 9);
             Assert.Equal(waiting, still != null);
             if (waiting)
                 Assert.Equal(shownDays, still["lastDate"]);
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -268,7 +256,7 @@ namespace Game.Tests
         {
             int id = favorite == "1:byte" ? 7 : 20;
             int stamp = daysLeft > 0 ? LocalTime.GetDateNum() + daysLeft : daysLeft;
-            Run("server call onEquipInfoList [{\"values\": [{\"equipID\": " + id + ", \"canUse\": \"" + canUse + ":byte\", \"lastDate\": " + stamp
+            Client.Type("server call onEquipInfoList [{\"values\": [{\"equipID\": " + id + ", \"canUse\": \"" + canUse + ":byte\", \"lastDate\": " + stamp
                 + ", \"useRec1\": 0, \"useRec2\": 0, \"useCurr\": 0, \"num\": " + num + ", \"favorite\": \"" + favorite + "\"}]}]");
             List<Dictionary<string, int>> list = held ? Player.List_Equip : Player.List_Equip_Still;
             Dictionary<string, int> row = list.Single(e => e["equipID"] == id);
@@ -276,7 +264,7 @@ namespace Game.Tests
             Assert.Equal(canUse == 1 && daysLeft >= 0, Player.fn_HasEquip(id));
             Assert.Equal(0, row["favorite"]);
             Assert.Equal(unfavoured, GameServer.Received.Any(r => r.Method == "reqRemoveEquipmentFromFavorites"));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
 
         [Theory]
@@ -285,11 +273,11 @@ namespace Game.Tests
         public void LoginLists_SoldierTypesAreSplitByUse(int canUse, int daysLeft, bool usable)
         {
             int stamp = daysLeft > 0 ? LocalTime.GetDateNum() + daysLeft : daysLeft;
-            Run("server call onBarrackInfoList [{\"values\": [{\"typeID\": 9, \"canUse\": \"" + canUse + ":byte\", \"lastDate\": " + stamp + "}]}]");
+            Client.Type("server call onBarrackInfoList [{\"values\": [{\"typeID\": 9, \"canUse\": \"" + canUse + ":byte\", \"lastDate\": " + stamp + "}]}]");
             List<Dictionary<string, int>> list = usable ? Player.List_Soldier : Player.List_Soldier_Still;
             Assert.Equal(daysLeft, list.Single(s => s["typeID"] == 9)["lastDate"]);
             Assert.Equal(usable, Player.fn_HasSoldier(9));
-            AssertNoFaults();
+            Client.NoFaults(exceptions);
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using KBEngine;
 using UnityEngine;
@@ -20,25 +18,6 @@ namespace Game.Tests
         const string FirstMail = Court + "/ZhengWu_Black/Frame_Mail/List_Mail/Child1/Ref_ItemCell_0";
         const string Notices = "World/DnyamicInfoManager";
 
-        // A command as typed; it must neither fail nor let game code throw inside the engine.
-        static void Run(string line)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            int exceptions = UnityEngine.Debug.ExceptionCount;
-            Console.SetOut(output);
-            try { Commands.Run(line); }
-            finally { Console.SetOut(console); }
-            Assert.DoesNotContain("error: ", output.ToString());
-            Assert.Equal(exceptions, UnityEngine.Debug.ExceptionCount);
-            Assert.Empty(GameServer.Errors);
-        }
-
-        static bool Sent(string method, params object[] args)
-        {
-            return GameServer.Received.Any(r => r.Method == method && r.Args.SequenceEqual(args));
-        }
-
         static bool Active(string path)
         {
             GameObject go = Commands.Find(path);
@@ -49,16 +28,16 @@ namespace Game.Tests
         static void LoginWithFriendBob()
         {
             Scenes.Login("tester");
-            Run("call UI_ShowMode Click_SwitchUIScene 9");
-            Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
+            Client.Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
         }
 
         // A press on the friend's row selects it; the row's button opens the small menu on it.
         static void OpenMenuOnFirstFriend()
         {
-            Run("press " + FirstFriend + "/F_Friend");
-            Run("call SmallMenu Click_OpenMenu 0");
-            Run("wait 0.5");
+            Client.Run("press " + FirstFriend + "/F_Friend");
+            Client.Run("call SmallMenu Click_OpenMenu 0");
+            Client.Run("wait 0.5");
         }
 
         // J16: add a friend by name; the server's confirmation lists the friend and the count.
@@ -66,13 +45,13 @@ namespace Game.Tests
         public void AddFriendByName_SendsTheName_ConfirmationListsTheFriend()
         {
             Scenes.Login("tester");
-            Run("call UI_ShowMode Click_SwitchUIScene 9");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
             SendTalks_Friend.self.inputAddName.text = "Bob";
-            Run("call SendTalks_Friend click_reqAddFriend_byName");
+            Client.Run("call SendTalks_Friend click_reqAddFriend_byName");
 
-            Assert.True(Sent("reqAddFriend", 0UL, "Bob"));
+            Assert.True(Client.SentWith("reqAddFriend", 0UL, "Bob"));
             Assert.Equal("", SendTalks_Friend.self.inputAddName.text);
-            Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
+            Client.Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
             Assert.Contains("Text_Name: Bob", Commands.Show(FirstFriend));
             Assert.Contains("Text_FrientNum: 1/50", Commands.Show(Friends));
         }
@@ -82,15 +61,15 @@ namespace Game.Tests
         public void AddFriendByID_SendsTheNumber_BlankSendsNothing()
         {
             Scenes.Login("tester");
-            Run("call UI_ShowMode Click_SwitchUIScene 9");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
             SendTalks_Friend.self.inputAddDBID.text = "20002";
-            Run("call SendTalks_Friend click_reqAddFriend_byID");
-            Assert.True(Sent("reqAddFriend", 20002UL, ""));
+            Client.Run("call SendTalks_Friend click_reqAddFriend_byID");
+            Assert.True(Client.SentWith("reqAddFriend", 20002UL, ""));
 
             int sent = GameServer.Received.Count;
             SendTalks_Friend.self.inputAddDBID.text = "  ";
-            Run("call SendTalks_Friend click_reqAddFriend_byID");
-            Run("wait 0.2");
+            Client.Run("call SendTalks_Friend click_reqAddFriend_byID");
+            Client.Run("wait 0.2");
             Assert.Equal(sent, GameServer.Received.Count);
             Assert.Contains(Localization.Get("IDS_DNYINFO_MustInputName"), Commands.Show(Notices));
         }
@@ -103,8 +82,8 @@ namespace Game.Tests
         public void AddFriend_RefusedByTheServer_ShowsWhyAndListsNobody(int error, string notice)
         {
             Scenes.Login("tester");
-            Run("call UI_ShowMode Click_SwitchUIScene 9");
-            Run($"""server call respAddFriend ["20002:ulong", "Bob", {error}]""");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
+            Client.Run($"""server call respAddFriend ["20002:ulong", "Bob", {error}]""");
 
             Assert.Contains(Localization.Get(notice), Commands.Show(Notices));
             Assert.Null(Commands.Find(FirstFriend));
@@ -116,7 +95,7 @@ namespace Game.Tests
         public void FriendRequests_AllAreListed_AcceptingRepliesAndDropsTheRow()
         {
             LoginWithFriendBob();
-            Run("""server call onReqAddFriend [{"values": [{"id": "30003:ulong", "name": "Cat", "state": 2}, {"id": "30004:ulong", "name": "Dan", "state": 3}]}]""");
+            Client.Run("""server call onReqAddFriend [{"values": [{"id": "30003:ulong", "name": "Cat", "state": 2}, {"id": "30004:ulong", "name": "Dan", "state": 3}]}]""");
             string list = Commands.Show(Friends + "/AddFriendList_Script");
             Assert.Contains("Cat", list);
             Assert.Contains("Dan", list);
@@ -124,7 +103,7 @@ namespace Game.Tests
 
             Commands.Find(FirstRequest).GetComponent<Button_ParaIDs>().click_replyAddFriend_Yes(1);
             Engine.Frame();
-            Assert.True(Sent("replyAddFriend", 30003UL, 1));
+            Assert.True(Client.SentWith("replyAddFriend", 30003UL, 1));
             list = Commands.Show(Friends + "/AddFriendList_Script");
             Assert.DoesNotContain("Cat", list);
             Assert.Contains("Dan", list);
@@ -139,13 +118,13 @@ namespace Game.Tests
             OpenMenuOnFirstFriend();
             Assert.True(Active("Canvas/SmallMenu/MenuRect"));
 
-            Run("call SmallMenu Click_OpenBreakWindow");
+            Client.Run("call SmallMenu Click_OpenBreakWindow");
             Assert.Contains("BreakTip: " + Localization.Get("IDS_FRIEND_EnterBreak").Replace("xxx", "Bob"), Commands.Show(Friends));
-            Run("call SmallMenu Click_BreakFriend");
-            Assert.True(Sent("reqRemoveFriend", 20002UL));
+            Client.Run("call SmallMenu Click_BreakFriend");
+            Assert.True(Client.SentWith("reqRemoveFriend", 20002UL));
             Assert.False(Active("Canvas/SmallMenu/MenuRect"));
 
-            Run("""server call respRemoveFriend ["20002:ulong", 0]""");
+            Client.Run("""server call respRemoveFriend ["20002:ulong", 0]""");
             Assert.Null(Commands.Find(FirstFriend));
             Assert.Contains("Text_FrientNum: 0/50", Commands.Show(Friends));
         }
@@ -156,18 +135,18 @@ namespace Game.Tests
         {
             LoginWithFriendBob();
             OpenMenuOnFirstFriend();
-            Run("call SmallMenu Click_OpenFriendTalk");
-            Assert.True(Sent("reqGetPrivateChat", 20002UL, 0));
+            Client.Run("call SmallMenu Click_OpenFriendTalk");
+            Assert.True(Client.SentWith("reqGetPrivateChat", 20002UL, 0));
             Assert.Contains("TalkBarContent: Bob", Commands.Show(Friends));
 
-            Run("""server call respGetPrivateChat [{"values": [{"chatID": 2, "senderID": "10001:ulong", "reciverID": "20002:ulong", "senderName": "tester", "content": "hi Bob"}, {"chatID": 1, "senderID": "20002:ulong", "reciverID": "10001:ulong", "senderName": "Bob", "content": "hello"}]}]""");
-            Run("wait 0.2");
+            Client.Run("""server call respGetPrivateChat [{"values": [{"chatID": 2, "senderID": "10001:ulong", "reciverID": "20002:ulong", "senderName": "tester", "content": "hi Bob"}, {"chatID": 1, "senderID": "20002:ulong", "reciverID": "10001:ulong", "senderName": "Bob", "content": "hello"}]}]""");
+            Client.Run("wait 0.2");
             string talks = Commands.Show(Friends + "/TalksScrooll_Parent");
             Assert.True(talks.IndexOf("hello") >= 0 && talks.IndexOf("hello") < talks.IndexOf("hi Bob"));
 
             SendTalks_Friend.self.InputText.text = "see you";
-            Run("call SendTalks_Friend click_SendSelfTalk");
-            Assert.True(Sent("sendPrivateChat", 20002UL, "see you"));
+            Client.Run("call SendTalks_Friend click_SendSelfTalk");
+            Assert.True(Client.SentWith("sendPrivateChat", 20002UL, "see you"));
             Assert.Equal("", SendTalks_Friend.self.InputText.text);
         }
 
@@ -177,9 +156,9 @@ namespace Game.Tests
         {
             LoginWithFriendBob();
             OpenMenuOnFirstFriend();
-            Run("call SmallMenu Click_OpenFriendTalk");
+            Client.Run("call SmallMenu Click_OpenFriendTalk");
             SendTalks_Friend.self.InputText.text = "你是笨蛋";
-            Run("call SendTalks_Friend click_SendSelfTalk");
+            Client.Run("call SendTalks_Friend click_SendSelfTalk");
 
             Assert.DoesNotContain(GameServer.Received, r => r.Method == "sendPrivateChat");
             Assert.Equal("你是**", SendTalks_Friend.self.InputText.text);
@@ -192,13 +171,13 @@ namespace Game.Tests
         {
             LoginWithFriendBob();
             OpenMenuOnFirstFriend();
-            Run("call SmallMenu Click_ChallengeFriend");
-            Assert.True(Sent("reqFreeChallenge", 20002UL, "Bob"));
+            Client.Run("call SmallMenu Click_ChallengeFriend");
+            Assert.True(Client.SentWith("reqFreeChallenge", 20002UL, "Bob"));
             string panel = Commands.Show(Friends + "/EnterPanel");
             Assert.Contains(Localization.Get("IDS_FRIEND_WaitChallenge").Replace("xxx", "Bob"), panel);
             Assert.Contains("Button_Cancel", panel);
 
-            Run("""server call respFreeChallenge [5, "20002:ulong", "Bob"]""");
+            Client.Run("""server call respFreeChallenge [5, "20002:ulong", "Bob"]""");
             Assert.Contains("Text_Content: " + Localization.Get("IDS_FRIEND_ByRefuse"), Commands.Show(Friends + "/EnterPanel"));
         }
 
@@ -207,11 +186,11 @@ namespace Game.Tests
         public void FreeChallenge_Incoming_RefusingAnswersTheChallenger()
         {
             LoginWithFriendBob();
-            Run("""server call onReqFreeChallenge ["20002:ulong", "Bob"]""");
+            Client.Run("""server call onReqFreeChallenge ["20002:ulong", "Bob"]""");
             Assert.True(Active(Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok"));
 
-            Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Not");
-            Assert.True(Sent("reqReplyFreeChallenge", 20002UL, "Bob", 0));
+            Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Not");
+            Assert.True(Client.SentWith("reqReplyFreeChallenge", 20002UL, "Bob", 0));
             Assert.False(Active(Friends + "/EnterPanel"));
         }
 
@@ -222,21 +201,21 @@ namespace Game.Tests
         public void Profile_ViewSelfAndRename_TheNewNameShows()
         {
             Scenes.Login("tester");
-            Run("call PlayerInfo Click_ViewSelfPlayerInfo");
-            Assert.True(Sent("reqPlayerDetailsInfo", 10001UL));
-            Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
+            Client.Run("call PlayerInfo Click_ViewSelfPlayerInfo");
+            Assert.True(Client.SentWith("reqPlayerDetailsInfo", 10001UL));
+            Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
             string card = Commands.Show("Main Camera/N_PlayerData");
             Assert.Contains("Text_DBID: ID:10001", card);
             Assert.Contains("Text_Value: 3", card);   // level from 257 exp
             Assert.Contains("Text_Cur: 57", card);
             Assert.True(Active("Main Camera/N_PlayerData/ModifButton"));
 
-            Run("call PlayerInfo Click_OpenModifNamePanel");
+            Client.Run("call PlayerInfo Click_OpenModifNamePanel");
             Assert.True(Active("Main Camera/N_PlayerData/Black_ModifName"));
             PlayerInfo.self.inputField_Rename.text = "Hero";
-            Run("call PlayerInfo Click_ModifName");
-            Assert.True(Sent("reqChangeName", "Hero"));
-            Run("""server call respChangeName [0, "Hero"]""");
+            Client.Run("call PlayerInfo Click_ModifName");
+            Assert.True(Client.SentWith("reqChangeName", "Hero"));
+            Client.Run("""server call respChangeName [0, "Hero"]""");
             Assert.Contains("Text_Name: Hero", Commands.Show("Main Camera/N_PlayerData"));
             Assert.Contains("Text_PlayerName: Hero", Commands.Show("Main Camera/IF_PlayerInfo"));
         }
@@ -247,9 +226,9 @@ namespace Game.Tests
         {
             LoginWithFriendBob();
             OpenMenuOnFirstFriend();
-            Run("call SmallMenu Click_ViewPlayerInfo");
-            Assert.True(Sent("reqPlayerDetailsInfo", 20002UL));
-            Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "Bob").Replace("ID", "20002") + "]");
+            Client.Run("call SmallMenu Click_ViewPlayerInfo");
+            Assert.True(Client.SentWith("reqPlayerDetailsInfo", 20002UL));
+            Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "Bob").Replace("ID", "20002") + "]");
 
             Assert.Contains("Text_Name: Bob", Commands.Show("Main Camera/N_PlayerData"));
             Assert.False(Active("Main Camera/N_PlayerData/ModifButton"));
@@ -261,11 +240,11 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             PlayerInfo.self.inputField_Rename.text = "tester";
-            Run("call PlayerInfo Click_ModifName");
+            Client.Run("call PlayerInfo Click_ModifName");
             Assert.Contains(Localization.Get("IDS_PLAYERINFO_SameName"), Commands.Show(Notices));
 
-            Run("server set gold 49");
-            Run("call PlayerInfo Click_OpenModifNamePanel");
+            Client.Run("server set gold 49");
+            Client.Run("call PlayerInfo Click_OpenModifNamePanel");
             Assert.False(Active("Main Camera/N_PlayerData/Black_ModifName"));
             Assert.Contains(Localization.Get("IDS_PLAYERINFO_NotGold"), Commands.Show(Notices));
             Assert.DoesNotContain(GameServer.Received, r => r.Method == "reqChangeName");
@@ -276,27 +255,27 @@ namespace Game.Tests
         public void Mail_OpenClaimDelete()
         {
             Scenes.Login("tester");
-            Run("""server call onReqMailDict [{"mailId": "7:ulong", "mailTableId": "0:uint", "title": "Gift", "content": "For you", "send_Time": "1700000000:uint", "readTime": "0:uint", "received": "0:sbyte", "attachment": [{"attachmentType": "1:uint", "ID": "0:uint", "num": "30:uint", "extend": "0:uint"}]}]""");
-            Run("call UI_ShowMode Click_QuickEnterScene 0");
-            Run("call C_CourtMain Click_OpenFrame 3");
+            Client.Run("""server call onReqMailDict [{"mailId": "7:ulong", "mailTableId": "0:uint", "title": "Gift", "content": "For you", "send_Time": "1700000000:uint", "readTime": "0:uint", "received": "0:sbyte", "attachment": [{"attachmentType": "1:uint", "ID": "0:uint", "num": "30:uint", "extend": "0:uint"}]}]""");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 0");
+            Client.Run("call C_CourtMain Click_OpenFrame 3");
             Assert.Contains("Text_Title: Gift", Commands.Show(FirstMail));
             Assert.True(Active(FirstMail + "/Button_OpenMail/Sprite_CornerIcon"));
 
             Commands.Find(FirstMail).GetComponent<Item_Parament>().Click_OpenMail();
-            Assert.True(Sent("reqOpenMail", 7UL));
-            Run("""server call onReqCheckMail ["7:ulong", 1]""");
+            Assert.True(Client.SentWith("reqOpenMail", 7UL));
+            Client.Run("""server call onReqCheckMail ["7:ulong", 1]""");
             string popup = Commands.Show(Court + "/Black_MailAward");
             Assert.Contains("Text_Content: For you", popup);
             Assert.Contains("Text_Name: " + Localization.Get("IDS_RESNAME_Gold") + " x30", popup);
 
-            Run("call C_CourtMain Click_ReceiveMail");
-            Assert.True(Sent("reqReceiveMail", 7UL));
-            Run("""server call onReqCheckMail ["7:ulong", 2]""");
+            Client.Run("call C_CourtMain Click_ReceiveMail");
+            Assert.True(Client.SentWith("reqReceiveMail", 7UL));
+            Client.Run("""server call onReqCheckMail ["7:ulong", 2]""");
             Assert.False(Active(FirstMail + "/Button_OpenMail/Sprite_CornerIcon"));
 
-            Run("call C_CourtMain Click_DeleteOpendMail");
-            Assert.True(Sent("reqDelMail", 7UL));
-            Run("""server call onReqCheckMail ["7:ulong", 0]""");
+            Client.Run("call C_CourtMain Click_DeleteOpendMail");
+            Assert.True(Client.SentWith("reqDelMail", 7UL));
+            Client.Run("""server call onReqCheckMail ["7:ulong", 0]""");
             Assert.Null(Commands.Find(FirstMail));
         }
     }

@@ -28,11 +28,6 @@ namespace Game.Tests
             return printed.ToString();
         }
 
-        static int Count(string method)
-        {
-            return GameServer.Received.Count(r => r.Method == method);
-        }
-
         [Fact]
         public void Call_ConvertsTheWordsToTheParameterTypesAndLeavesOptionalOnesToTheirDefaults()
         {
@@ -67,7 +62,7 @@ namespace Game.Tests
 
             Run("key q", "wait 1");
 
-            Assert.Equal(1, Count("reqDebugRefreshQuest"));
+            Assert.Equal(1, Client.Count("reqDebugRefreshQuest"));
         }
 
         [Fact]
