@@ -38,7 +38,14 @@ public static class Commands
                     Engine.Frame();
                     break;
                 case "click":
-                    EventSystem.Click(Need(rest));
+                    GameObject tapped = Need(rest);
+                    EventSystem.Press(tapped);
+                    Engine.Frame(); // a tap lasts a frame
+                    EventSystem.Release(tapped);
+                    Engine.Frame();
+                    break;
+                case "input":
+                    Enter(rest);
                     Engine.Frame();
                     break;
                 case "press":
@@ -109,6 +116,44 @@ public static class Commands
         return go;
     }
 
+    // input <path> <value>: the user enters the value into the control at the path: text (spaces kept)
+    // into an InputField, which then ends its edit; a number into a Slider; on/off into a Toggle.
+    static void Enter(string rest)
+    {
+        GameObject go = null;
+        string value = "";
+        for (int cut = rest.IndexOf(' '); cut > 0 && go == null; cut = rest.IndexOf(' ', cut + 1))
+        {
+            go = Find(rest.Substring(0, cut));
+            value = rest.Substring(cut + 1);
+        }
+        if (go == null)
+            throw new ArgumentException("usage: input <path> <value>");
+        InputField field = Own<InputField>(go);
+        Slider slider = Own<Slider>(go);
+        Toggle toggle = Own<Toggle>(go);
+        if (field != null)
+        {
+            field.text = value;
+            field.onEndEdit.Invoke(field.text);
+        }
+        else if (slider != null)
+            slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+        else if (toggle != null)
+            toggle.isOn = value == "on";
+        else
+            throw new ArgumentException(rest + ": no InputField, Slider or Toggle");
+    }
+
+    // The component on the object itself, without adding one.
+    static T Own<T>(GameObject go) where T : Component
+    {
+        foreach (T c in go.GetComponentsInChildren<T>(true))
+            if (c.gameObject == go)
+                return c;
+        return null;
+    }
+
     // call <Component> <method> [args]: on the live component of that type, active ones first.
     static void Call(string[] words)
     {
@@ -177,15 +222,15 @@ public static class Commands
     // The text on the object itself (not on its children), without adding a component.
     static string Shown(GameObject go)
     {
-        foreach (Text c in go.GetComponentsInChildren<Text>())
-            if (c.gameObject == go && !string.IsNullOrEmpty(c.text))
-                return c.text;
-        foreach (TextMesh c in go.GetComponentsInChildren<TextMesh>())
-            if (c.gameObject == go && !string.IsNullOrEmpty(c.text))
-                return c.text;
-        foreach (InputField c in go.GetComponentsInChildren<InputField>())
-            if (c.gameObject == go && !string.IsNullOrEmpty(c.text))
-                return c.text;
+        Text text = Own<Text>(go);
+        if (text != null && !string.IsNullOrEmpty(text.text))
+            return text.text;
+        TextMesh mesh = Own<TextMesh>(go);
+        if (mesh != null && !string.IsNullOrEmpty(mesh.text))
+            return mesh.text;
+        InputField field = Own<InputField>(go);
+        if (field != null && !string.IsNullOrEmpty(field.text))
+            return field.text;
         return null;
     }
 }

@@ -182,10 +182,23 @@ namespace UnityEngine.UI
         bool m_IsOn;
         Graphic m_Graphic;
 
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        // As Unity's Toggle: a change calls onValueChanged.
         public bool isOn
         {
             get { return m_IsOn; }
-            set { m_IsOn = value; }
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
         }
 
         // The check mark. Unity's default toggle holds it at Background/Checkmark.
@@ -215,23 +228,38 @@ namespace UnityEngine.UI
         float m_MaxValue = 1;
         float m_Value;
 
-        // Kept between minValue and maxValue, as Unity's Slider does.
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        // Kept between minValue and maxValue, as Unity's Slider does; a change calls onValueChanged.
         public float value
         {
             get { return m_Value; }
-            set { m_Value = ClampValue(value); }
+            set { Set(value); }
         }
 
         public float minValue
         {
             get { return m_MinValue; }
-            set { m_MinValue = value; m_Value = ClampValue(m_Value); }
+            set { m_MinValue = value; Set(m_Value); }
         }
 
         public float maxValue
         {
             get { return m_MaxValue; }
-            set { m_MaxValue = value; m_Value = ClampValue(m_Value); }
+            set { m_MaxValue = value; Set(m_Value); }
+        }
+
+        void Set(float v)
+        {
+            v = ClampValue(v);
+            if (v == m_Value)
+                return;
+            m_Value = v;
+            onValueChanged.Invoke(v);
         }
 
         float ClampValue(float v)
@@ -249,7 +277,19 @@ namespace UnityEngine.UI
         Text m_TextComponent;
         int m_CharacterLimit;
 
-        // Cut to characterLimit when one is set; the text is also shown by textComponent.
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+
+        // Cut to characterLimit when one is set; the text is also shown by textComponent. A change
+        // calls onValueChanged.
         public string text
         {
             get { return m_Text; }
@@ -258,8 +298,11 @@ namespace UnityEngine.UI
                 string v = value ?? "";
                 if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit)
                     v = v.Substring(0, m_CharacterLimit);
+                bool changed = v != m_Text;
                 m_Text = v;
                 textComponent.text = v;
+                if (changed)
+                    onValueChanged.Invoke(v);
             }
         }
 

@@ -64,7 +64,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>()
 		{
-			return (T)(object)GetOrAdd(typeof(T));
+			// as Unity: the game's own types answer null when missing; engine types get a blank
+			Type t = typeof(T);
+			return (T)(object)(t.Assembly == typeof(GameObject).Assembly ? GetOrAdd(t) : Find(t));
 		}
 
 		internal Component Find(Type t)
