@@ -65,7 +65,13 @@ public static class Scenes
     static void BuildMainUI()
     {
         GameObject resources = new GameObject("UIManager");
-        resources.AddComponent<GeneralResources>();
+        GeneralResources general = resources.AddComponent<GeneralResources>();
+        // the soldier preview's prefabs, one a soldier type, in the order of the type ids
+        for (int i = 0; i < general.SoldierPrefabs.Length; i++)
+        {
+            general.SoldierPrefabs[i] = Resources.Load<Transform>("SoldierPrefab" + i);
+            general.SoldierPrefabs[i].gameObject.AddComponent<SoldierScript>().soldierType = (SoldierScript.SoldierType)i;
+        }
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasScaler>();
 
@@ -76,8 +82,8 @@ public static class Scenes
         UI_ShowMode show = cam.AddComponent<UI_ShowMode>();
         cam.AddComponent<RandomMap>();
         show.SoundScript = sound;
-        show.CityScript = show.A_MainCity.GetComponent<Drag_City>();
-        show.ZJ_Script = show.E_Guide.GetComponent<ZJ_ShareScript>();
+        show.CityScript = show.A_MainCity.AddComponent<Drag_City>();
+        show.ZJ_Script = show.E_Guide.AddComponent<ZJ_ShareScript>();
         // the gold-to-copper window (closed once the scene is wired, below)
         show.TransCopperScript = Child(show.G_Shop, "Panel_TransCopper").AddComponent<TransCopper>();
         show.RecordScript = Child(show.BT_BattleList, "List_Record").AddComponent<Record_SetParament>();
@@ -92,7 +98,7 @@ public static class Scenes
         recordTabs.List_Scrooll_Champion.gameObject.AddComponent<ChampionList_SetParament>();
         Eq_SetParament shop = Child(show.G_Shop, "List_Shop").AddComponent<Eq_SetParament>();
         Child(shop.Ref_ItemCell, "Text_Name"); // a shop row's first child names its treasure
-        BuyRow(shop);
+        BuyRow(shop, 3);
         // the shop's two tabs: the treasure list above and the top-up list
         G_MainShop tabs = show.G_Shop.AddComponent<G_MainShop>();
         Object.DestroyImmediate(tabs.List_Shop.gameObject);
@@ -103,11 +109,11 @@ public static class Scenes
         Poetrys_SetParament poetrys = show.Panel_PoetrysScroll.GetComponentInChildren<Poetrys_SetParament>();
         poetrys.poetryCombineScritp = Child(show.Panel_PoetrysScroll, "Frame_PoetryCombine").AddComponent<PoetryCombine>();
         poetrys.poetryTransScript = Child(show.Panel_PoetrysScroll, "Frame_PoetryTrans").AddComponent<PoetryTrans>();
-        show.TouchScript = show.SoldierHierarchy.GetComponent<UI_TouchSoldierAnim>();
+        show.TouchScript = show.SoldierHierarchy.AddComponent<UI_TouchSoldierAnim>();
 
         HeroConfig config = show.B_HeroSetting.AddComponent<HeroConfig>();
-        BuyRow(config.List_Soldiers_Main.GetComponent<Soldier_SetParament>());
-        BuyRow(config.List_Equips_Main.GetComponent<Equip_SetParament>());
+        BuyRow(config.List_Soldiers_Main.gameObject.AddComponent<Soldier_SetParament>(), 2);
+        BuyRow(config.List_Equips_Main.gameObject.AddComponent<Equip_SetParament>(), 3);
         // the hero list scrolls its first child; the row templates hold their row parameters and the
         // icons dragged between the lists and a hero's portrait, soldier slots and treasure
         config.Scrooll_Hero = (RectTransform)Child(config.List_Heros_Main.gameObject, "Scrooll_Parent").transform;
@@ -121,10 +127,8 @@ public static class Scenes
             DragIcon(heroRow.Find("Soldiers_Bottom").GetChild(i), Icon_Drag.DragMode.DRAG_SOLDIERREMOVE, Icon_Drag.DropMode.DROP_SOLDIER);
         DragIcon(heroRow.Find("Equip/Equip_Icon"), Icon_Drag.DragMode.DRAG_EQUIPREMOVE, Icon_Drag.DropMode.DROP_EQUIP);
         Transform soldierRow = config.List_Soldiers_Main.GetComponent<Soldier_SetParament>().Ref_ItemCell.transform;
-        soldierRow.gameObject.AddComponent<Item_Parament>();
         DragIcon(soldierRow.Find("Sprite_Icon"), Icon_Drag.DragMode.DRAG_SOLDIER, Icon_Drag.DropMode.NONE);
         Transform equipRow = config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform;
-        equipRow.gameObject.AddComponent<Item_Parament>();
         DragIcon(equipRow.Find("Equip/Sprite_Icon"), Icon_Drag.DragMode.DRAG_EQUIP, Icon_Drag.DropMode.NONE);
         config.transform.Find("PickIcon").gameObject.SetActive(false); // the dragged icon shows only while dragging
         // the encyclopedia's pages (heroes, treasures, strategies), each scrolling its first child
@@ -158,6 +162,8 @@ public static class Scenes
         Child(zhengWu.List_ZhengWu.gameObject, "List_Quests").AddComponent<ZhengWu2_SetParament>();
         Child(courtFrames.Find("Frame_Mail").gameObject, "List_Mail").AddComponent<Mail_SetParament>();
         show.J_Match.AddComponent<MatchScript>();
+        show.J_Match.AddComponent<MatchOpponent>();
+        show.J_Match.AddComponent<OneVsOneMain>();
         show.F_Friends.AddComponent<ChallengeFriend>();
         show.F_Friends.AddComponent<SendTalks_Friend>();
         // a friend row is a button (a click selects it and opens the small menu on it); the small
@@ -187,9 +193,9 @@ public static class Scenes
         Child(show.M_MapExpedition, "Roads").AddComponent<CreateRoad>().TownsParent = expedition.TownsParent;
         show.M_MapExpedition.AddComponent<MapZoom>().MapRect = expedition.TownsParent;
         expedition.Black_FightList.SetActive(false);
-        BuyRow(config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>());
-        BuyRow(config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>());
-        BuyRow(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>());
+        BuyRow(config.List_Heros.Find("List_Waiting").gameObject.AddComponent<StayHero_SetParament>(), 1);
+        BuyRow(config.List_Soldiers.Find("List_Waiting").gameObject.AddComponent<StaySoldier_SetParament>(), 2);
+        BuyRow(config.List_Equips.Find("List_Waiting").gameObject.AddComponent<StayEquip_SetParament>(), 3);
         Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
         Child(canvas, "Panel_HeroPublish").AddComponent<heroPublish>();
         // the buy and use-item dialogs, closed until a buy button or an item opens them
@@ -205,15 +211,52 @@ public static class Scenes
         Child(betList, "Content");
         KXJ_SetParament bets = betList.AddComponent<KXJ_SetParament>();
         for (int i = 5; i < 7; i++)
+        {
             bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<Button>().onClick.AddListener(bets.Click_OpenBetWindow);
-        // what a row's buy button buys (its Item_Parament.contentID): 1 a hero, 2 soldiers, 3 a treasure
-        shop.Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        config.List_Soldiers_Main.GetComponent<Soldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
-        config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 1;
-        config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
-        config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
+            bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<P_ButtonIndex>();
+        }
+        // the ranking lists of the ladder screen scroll their first child
+        MatchScript match = show.J_Match.GetComponent<MatchScript>();
+        match.List_HY.Find("List_Scrooll").gameObject.AddComponent<MatchListMonth_SetParament>();
+        match.List_DF.Find("List_Scrooll").gameObject.AddComponent<MatchListTop_SetParament>();
         Wire("MainUI");
+        // each list's row template holds the parameters its rows carry: an item's ids, or a player's
+        Row<Item_Parament, Charge_SetParament>();
+        Row<Item_Parament, Poetrys_SetParament>();
+        Row<Item_Parament, ZhengWu1_SetParament>();
+        Row<Item_Parament, ZhengWu2_SetParament>();
+        Row<Item_Parament, Mail_SetParament>();
+        Row<Item_Parament, Dismiss_SetParament>();
+        Row<Button_ParaIDs, LastWeekList_SetParament>();
+        Row<Button_ParaIDs, ChampionList_SetParament>();
+        Row<Button_ParaIDs, MatchListMonth_SetParament>();
+        Row<Button_ParaIDs, MatchListTop_SetParament>();
+        Row<Button_ParaIDs, Record_SetParament>();
+        Row<Button_ParaIDs, AddFriends_SetParament>();
+        // the texts of a row or panel that show a localized key hold its LocalizationText
+        Transform equipRowTemplate = config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform;
+        Holds<LocalizationText>(equipRowTemplate, "Img_Strength/Text_Str");
+        Holds<LocalizationText>(equipRowTemplate, "Text_DayStr");
+        Holds<LocalizationText>(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.transform, "Text_DayStr");
+        Holds<LocalizationText>(shop.Ref_ItemCell.transform, "Img_Strength/Text_Str");
+        Holds<LocalizationText>(match.Panel_AddScore.GetChild(0), "");
+        Holds<LocalizationText>(show.K_HeroData.GetComponent<HeroInfo>().InfoGroup, "Text_PW_CD");
+        UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
+        Holds<LocalizationText>(pve.Button_Expedition, "Text_New");
+        Holds<LocalizationText>(pve.Ref_SoldierItem, "Text");
+        Holds<LocalizationText>(pve.Ref_SoldierItem, "TopMask/Text");
+        Holds<LocalizationText>(pve.ButtonRect_EntryIllusory, "Text_DayUpdate");
+        // the translate frame's rows (the nine other poetry types) and the publish panel's hero
+        PoetryTrans trans = poetrys.poetryTransScript;
+        for (int i = 0; i < 10; i++)
+            Holds<Item_Parament>(trans.TransItem_Scroll.GetChild(i), "");
+        Transform publishHeroes = canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.Find("Frame/BottomFrame");
+        for (int i = 1; i <= 2; i++)
+        {
+            Holds<Item_Parament>(publishHeroes, "Sprite_BG" + i);
+            Holds<BuyButton_OpenWin>(publishHeroes, "Sprite_BG" + i + "/BuyButton");
+        }
+        Holds<Button_ParaIDs>(show.F_Friends.GetComponentInChildren<Friends_SetParament>().Ref_ItemCell.transform, "F_Friend");
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);
         // the settings, the country choice and the tips and help frames open only when asked for
@@ -279,6 +322,18 @@ public static class Scenes
         return null;
     }
 
+    // The row template of the scene's list of type L holds a T.
+    static void Row<T, L>() where T : Component where L : CopyItem.Root_SetParament
+    {
+        ((L)Find("MainUI", typeof(L))).Ref_ItemCell.AddComponent<T>();
+    }
+
+    // The object at the path under a parent holds a T, as the scene or prefab has it.
+    static T Holds<T>(Transform parent, string path) where T : Component
+    {
+        return (path.Length == 0 ? parent : parent.Find(path)).gameObject.AddComponent<T>();
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
@@ -295,9 +350,11 @@ public static class Scenes
         d.dropMode = drop;
     }
 
-    // A row template holding a buy button, as the scene's row prefabs do: the rows are copies of it.
-    static void BuyRow(CopyItem.Root_SetParament list)
+    // A row template holding its row parameters and a buy button, as the scene's row prefabs do: the
+    // rows are copies of it. What the button buys (Item_Parament.contentID): 1 a hero, 2 soldiers, 3 a treasure.
+    static void BuyRow(CopyItem.Root_SetParament list, int contentID)
     {
+        list.Ref_ItemCell.AddComponent<Item_Parament>().contentID = contentID;
         Child(list.Ref_ItemCell, "BuyButton_Both").AddComponent<BuyButton_OpenWin>();
     }
 
