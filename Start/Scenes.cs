@@ -44,7 +44,7 @@ public static class Scenes
         Persistent<TutorialLevel>(world);
         Persistent<UI_Manager>(world).CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         Persistent<DnyamicInfoManager>(world);
-        Persistent<LevelUpQuestTips>(world);
+        Persistent<LevelUpQuestTips>(world).Panel_PlayerExpUpdate.Find("Slider").GetComponent<Slider>().maxValue = 100; // as the exp bar
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
         ui.Panel_GameExit.SetActive(false); // the quit confirmation opens only when asked for
@@ -139,6 +139,7 @@ public static class Scenes
         show.ZJ_Script.ScroollArray[2].gameObject.AddComponent<Book3_Base>();
         // the ability panel's three treasure-strength buttons, by level, and the dismissal window
         HeroAbility ability = show.Black_Ability.AddComponent<HeroAbility>();
+        show.Black_Ability.SetActive(false); // closed before its buttons come, as the scene holds it
         for (int level = 1; level <= 3; level++)
             Child(ability.Panel_Equip.gameObject, "Ability" + level).AddComponent<Ability_Button>().AbilityID = level;
         Child(ability.Panel_SuperStamina.gameObject, "Ability").AddComponent<Ability_Button>().AbilityID = 19;
@@ -287,6 +288,31 @@ public static class Scenes
         awards.Black_MatchAward_Copper.gameObject.SetActive(false); // a ladder award opens when one arrives
         awards.Black_MatchAward_Item.gameObject.SetActive(false);
         bets.BetWindow.SetActive(false);
+        // every screen but the main city, and every popup and overlay, is closed at start; the shop
+        // and the poetry scroll stay open, as UI_ShowMode.Start finds their lists among active children
+        foreach (GameObject screen in new[] { show.B_HeroSetting, show.C_Court, show.D_Home, show.F_Friends,
+            show.H_Encounter, show.I_Contend, show.J_Match, show.K_HeroData, show.L_SoldierData, show.N_PlayerData,
+            show.Q_EquipData, show.P_KeXiangJu, show.M_Map, show.Panel_RandomMap, show.M_MapExpedition, show.Panel_Pve,
+            show.Black_EntryIllusory, show.Black_WaitWatch, show.Panel_GoBack_Tut, show.GuideFrame,
+            show.TextFrame_Ask, show.TextFrame_AskOk, show.HandRect.gameObject, show.BT_GoBack, ability.Black_AddAbility,
+            ability.Black_EnterResetAbility, show.J_Match.GetComponent<MatchOpponent>().Black_MatchOpp, match.Panel_AddScore.gameObject })
+            screen.SetActive(false);
+        show.UI_BlackFade.alpha = 0; // the fade is clear and closed until a switch fades
+        show.UI_BlackFade.gameObject.SetActive(false);
+        // the dismissal question's texts sit in its window, the no-one tip in the list
+        dismiss.Text_Content.transform.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Text_MoneyNum.transform.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Sprite_BG.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Text_NoBodyTips.transform.SetParent(dismiss.DismissList.transform);
+        dismiss.dis_SetPara.transform.SetParent(dismiss.DismissList.transform);
+        // references the scene gives: the guide's buy frame is the buy dialog's panel; one box each for
+        // the rename and the friend chat
+        show.Frame_Buy = buy.Frame_Buy.parent.gameObject;
+        PlayerInfo info = show.N_PlayerData.GetComponent<PlayerInfo>();
+        info.inputField_Rename = info.Black_ModifName.transform.Find("Frame/Input_FindbyName/InputField").GetComponent<InputField>();
+        SendTalks_Friend talks = show.F_Friends.GetComponent<SendTalks_Friend>();
+        talks.InputText = talks.inputTalk;
+        System.Array.Resize(ref general.EquipIcon, 42); // a treasure icon for each row of the treasure table
     }
 
     // The references between the game's own components that a scene holds: each empty field of a
