@@ -204,6 +204,14 @@ namespace Game.Tests
             Client.NoFaults(exceptions);
         }
 
+        // J23: a poem's row says which hero type's poem it is.
+        [Fact]
+        public void Poetry_ARowNamesItsHeroType()
+        {
+            Login();
+            Assert.Contains("Text_Introduce: 兵家上阕诗词", Commands.Show(Poetry + "/List_Poetrys"));
+        }
+
         // J23: translating poems into another hero type sends the chosen target type.
         [Fact]
         public void Poetry_TranslatesPoemsToTheChosenType()
@@ -369,6 +377,17 @@ namespace Game.Tests
             Assert.True(Commands.Find(Guide + "/ScroollArray[1]").activeSelf);
             Assert.Contains(Localization.Get("IDS_EQUIPTABLE_Name1"), Commands.Show(Guide + "/ScroollArray[1]"));
             Client.NoFaults(exceptions);
+        }
+
+        // J34: the hero page counts and lists every hero a player can own, the last (70) too.
+        [Fact]
+        public void Guide_ListsAllSeventyHeroes()
+        {
+            Login();
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 8", "call Book1_Heros fn_GotoListPos 69 false");
+            string heroes = Commands.Show(Guide + "/ScroollArray[0]");
+            Assert.Contains("Text_Num: 070", heroes);
+            Assert.Contains(" 3/70", heroes);
         }
 
         // J34: a hero the player has opens the hero's details when clicked.

@@ -234,6 +234,15 @@ namespace Game.Tests
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
+        // J08: the ability panel's title names the hero's type (胡亥 is 医家).
+        [Fact]
+        public void J08_ThePanelsTitleNamesTheHerosType()
+        {
+            OpenHeroScreen();
+            HeroRow(1).GetComponent<Item_Parament>().Click_OpenHeroAbility();
+            Assert.Contains("Text_Title: 医家能力", Commands.Show(PathOf(HeroAbility.self.transform)));
+        }
+
         [Fact]
         public void J08_WashingAsksFirstThenSendsTheRequest()
         {
@@ -241,7 +250,7 @@ namespace Game.Tests
             HeroRow(1).GetComponent<Item_Parament>().Click_OpenHeroAbility();
             Commands.Run("call HeroAbility Click_OpenResetAbility");
             Assert.True(HeroAbility.self.Black_EnterResetAbility.activeSelf);
-            Assert.Contains("确定重置", Commands.Show(PathOf(HeroAbility.self.Black_EnterResetAbility.transform)));
+            Assert.Contains("确定重置 胡亥 的全部能力吗？", Commands.Show(PathOf(HeroAbility.self.Black_EnterResetAbility.transform)));
             Commands.Run("call HeroAbility Click_EnterResetAbility");
 
             Assert.Equal(new[] { "reqWashHeroAbilities(2)" }, Sent("reqWashHeroAbilities"));

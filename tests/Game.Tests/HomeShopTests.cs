@@ -48,6 +48,17 @@ namespace Game.Tests
             Client.NoFaults(exceptions);
         }
 
+        // J09: the search screen shows how far a search reaches at level 1 (heroes 13, treasures 12).
+        [Theory]
+        [InlineData(1, "13")]
+        [InlineData(3, "12")]
+        public void HomeSearch_ShowsTheSearchLimit(int mode, string limit)
+        {
+            LoginAtHome();
+            StartSearch(mode);
+            Assert.Contains("Text_MaxFindRange: 寻访上限 " + limit, Commands.Show(Home + "/Text_MaxFindRange"));
+        }
+
         [Fact]
         public void HomeSearch_OpeningTheBoxVisitsATreasureWithGold()
         {
@@ -226,6 +237,20 @@ namespace Game.Tests
             Assert.Equal(new object[] { sent }, Assert.Single(Client.Sent("reqExchangeCoin")).Args);
             Assert.False(Commands.Find(Shop + "/Panel_TransCopper").activeSelf);
             Client.NoFaults(exceptions);
+        }
+
+        // J13: the shop's row priced 0 copper and 0 gold opens the gold-to-copper window.
+        [Fact(Skip = "the exchange row (id 35) needs GeneralResources.EquipIcon to cover the equip table's ids")]
+        public void GoldToCopper_TheShopsExchangeRowOpensTheWindow()
+        {
+            LoginAtHome();
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 34 false");
+            string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
+            Assert.Contains("Text_Name: 兑换铜币", Commands.Show(row));
+
+            Client.Run("click " + row + "/BuyButton_Both");
+            Assert.True(Commands.Find(Shop + "/Panel_TransCopper").activeSelf);
+            Assert.Empty(Client.Sent("reqRecruitEquip"));
         }
 
         [Fact]
