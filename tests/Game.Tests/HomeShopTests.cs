@@ -240,7 +240,7 @@ namespace Game.Tests
         }
 
         // J13: the shop's row priced 0 copper and 0 gold opens the gold-to-copper window.
-        [Fact(Skip = "the exchange row (id 35) needs GeneralResources.EquipIcon to cover the equip table's ids")]
+        [Fact]
         public void GoldToCopper_TheShopsExchangeRowOpensTheWindow()
         {
             LoginAtHome();
