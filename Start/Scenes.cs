@@ -48,9 +48,19 @@ public static class Scenes
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
         ui.Panel_GameExit.SetActive(false); // the quit confirmation opens only when asked for
+        Holds<Button>(ui.Panel_GameExit.transform, "Button_Cancel").onClick.AddListener(() => ui.fn_GameExitShow(false));
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasScaler>();
-        canvas.AddComponent<LanguageChoice>();
+        LanguageChoice language = canvas.AddComponent<LanguageChoice>();
+        // the title's widgets: a language button for each language the code knows; the credits
+        // button holds the credits scroller, and the credits panel beside it opens on a click
+        foreach (string name in new[] { "cn", "en" })
+            Child(ui.Panel_Title, "Button_Language_" + name).AddComponent<Button>().onClick.AddListener(() => language.Click_SwitchLanguages(name));
+        ScrollStaff staff = Child(ui.Panel_Title, "Button_Staff").AddComponent<ScrollStaff>();
+        staff.gameObject.AddComponent<Button>().onClick.AddListener(staff.Click_OpenStaff);
+        staff.Panel_Staff.SetParent(ui.Panel_Title.transform);
+        Holds<Button>(staff.Panel_Staff, "Button_Close").onClick.AddListener(staff.Click_CloseStaff);
+        staff.Panel_Staff.gameObject.SetActive(false);
     }
 
     static T Persistent<T>(GameObject world) where T : Component
@@ -313,6 +323,151 @@ public static class Scenes
         SendTalks_Friend talks = show.F_Friends.GetComponent<SendTalks_Friend>();
         talks.InputText = talks.inputTalk;
         System.Array.Resize(ref general.EquipIcon, 42); // a treasure icon for each row of the treasure table
+        // The main city: each road sign enters its scene (the last the settings), the bottom button
+        // shows or hides the signs, the back button goes back, the lock over the arena is not open
+        // yet; the side list slides in from the right, the message bar expands on a tap
+        Drag_City city = show.CityScript;
+        for (int i = 0; i < city.ButtonArray.Length; i++)
+        {
+            int sign = i;
+            city.ButtonArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => city.fn_ClickMainButton(sign));
+        }
+        Text signsText = show.BT_MainButtonShow.transform.Find("Text").GetComponent<Text>();
+        show.BT_MainButtonShow.AddComponent<Button>().onClick.AddListener(() => city.fn_ShowAllButtons(signsText));
+        show.BT_GoBack.AddComponent<Button>().onClick.AddListener(show.fn_GoBack_Tut);
+        city.ArenaLock.AddComponent<Button>().onClick.AddListener(show.Click_NoAction);
+        show.IF_HeroSetting.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(7));
+        show.BT_Friend.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(9));
+        Button_ExpandList expand = Child(show.A_MainCity, "Button_ExpandList").AddComponent<Button_ExpandList>();
+        expand.SoundScript = sound;
+        foreach (Transform t in new Transform[] { expand.ListFrame, expand.CourtButtons, expand.Shelter_Rect.transform })
+            t.SetParent(show.A_MainCity.transform);
+        expand.ListFrame.anchoredPosition = new Vector2(720, 0);
+        expand.ListFrame.gameObject.SetActive(false);
+        expand.Shelter_Rect.SetActive(false);
+        Child(show.A_MainCity, "MessageBar").AddComponent<MessageBar>().AllMessage.SetActive(false);
+        // the tutorial's leave question: leave goes back, cancel returns to the tutorial map
+        Holds<Button>(show.Panel_GoBack_Tut.transform, "Button_OK").onClick.AddListener(show.fn_GoBack);
+        Button_GoBack stay = Holds<Button_GoBack>(show.Panel_GoBack_Tut.transform, "Button_Cancel");
+        Object.DestroyImmediate(stay.CurPanel);
+        Object.DestroyImmediate(stay.NewPanel);
+        stay.CurPanel = show.Panel_GoBack_Tut;
+        stay.NewPanel = show.Panel_RandomMap;
+        // the tips and help frames close with their button; closing a tip opens the next queued notice
+        RandomMap map = cam.GetComponent<RandomMap>();
+        Button closeTips = Holds<Button>(map.Panel_Frame_Tips, "Frame/Button_Close");
+        closeTips.onClick.AddListener(map.Click_CloseAllPanel);
+        closeTips.onClick.AddListener(show.Click_NextTipsInfo);
+        Holds<Button>(map.Panel_Frame_Help, "Frame/Button_Close").onClick.AddListener(map.Click_CloseAllPanel);
+        // each screen's help button opens its help page
+        MatchScript matchScreen = show.J_Match.GetComponent<MatchScript>();
+        Holds<Button>(show.D_Home.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Find);
+        Holds<Button>(show.J_Match.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Match);
+        Holds<Button>(matchScreen.Panel_1V1, "Button_Help").onClick.AddListener(show.Click_OpenHelp_1V1);
+        Holds<Button>(show.M_MapExpedition.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Expedition);
+        Holds<Button>(show.Panel_Pve.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PVE);
+        Holds<Button>(show.N_PlayerData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PlayerLevel);
+        Holds<Button>(show.K_HeroData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_LevelUp);
+        // the country choice: the ask frame's button opens it, a state's button picks it, enter sends it
+        Holds<Button>(show.TextFrame_Ask.transform, "Button_OK").onClick.AddListener(show.Click_AskSelectState);
+        Z_SelectCountry countries = show.Panel_SelectCountry.GetComponent<Z_SelectCountry>();
+        for (int state = 1; state <= 7; state++)
+        {
+            int picked = state;
+            GameObject flag = Child(countries.SelectCountryParent.gameObject, "Country" + state);
+            flag.AddComponent<Image>();
+            flag.AddComponent<Button>().onClick.AddListener(() => countries.Click_SelectCountry(picked));
+        }
+        countries.EnterButton.onClick.AddListener(countries.Click_Enter);
+        // home: a search by hero or treasure, copper or gold; a tap on the waiting picture skips the
+        // music; the search screen holds the door's and the box's groups (each picture with its open
+        // button) and the result's view and close buttons; the rest button, the music panel, the plaque
+        for (int mode = 1; mode <= 4; mode++)
+        {
+            int visit = mode;
+            RectTransform panel = mode <= 2 ? finding.Panel_FindHero : finding.Panel_FindEquip;
+            Holds<Button>(panel, mode % 2 == 1 ? "Button_Copper" : "Button_Gold").onClick.AddListener(() => finding.Click_Finding(visit));
+        }
+        finding.Toggle_Quickly.onValueChanged.AddListener(v => finding.Click_ToggleQuicklyFind());
+        foreach (Component part in new Component[] { finding.Frame_Finding.transform, finding.IconsShowBottom, finding.Text_MoreFind.transform,
+            finding.Img_Finding.transform, finding.DoorUIGroup.transform, finding.BoxUIGroup.transform, finding.LastButtons.transform,
+            finding.LastResult.transform, finding.Text_Title, finding.Text_MaxFindRange })
+            part.transform.SetParent(finding.Plane_Finding.transform);
+        finding.DoorScript.transform.SetParent(finding.DoorUIGroup.transform);
+        finding.BoxScript.transform.SetParent(finding.BoxUIGroup.transform);
+        finding.DoorHierarchy.SetActive(false); // the door and box show, and are filmed, only in a search
+        finding.BoxHierarchy.SetActive(false);
+        finding.RenderCamera.SetActive(false);
+        finding.Img_Finding.AddComponent<Button>().onClick.AddListener(finding.Click_WaitingEnd);
+        Holds<Button>(finding.DoorUIGroup.transform, "Button_Open").onClick.AddListener(finding.DoorScript.Click_Button_KnockDoor);
+        Holds<Button>(finding.BoxUIGroup.transform, "Button_Open").onClick.AddListener(finding.BoxScript.Click_Button_OpenBox);
+        Child(finding.LastButtons, "Button_View").AddComponent<Button>().onClick.AddListener(finding.Click_OpenHeroSetting);
+        Child(finding.LastButtons, "Button_Close").AddComponent<Button>().onClick.AddListener(finding.Click_Close);
+        Sleep rest = show.D_Home.GetComponent<Sleep>();
+        rest.Button_Sleep.onClick.AddListener(rest.Click_EnterSleep);
+        rest.BlackFade.gameObject.SetActive(false);
+        rest.Text_Sleep.SetActive(false);
+        rest.ADV.SetActive(false);
+        finding.Button_BGM.AddComponent<Button>().onClick.AddListener(finding.Click_OpenBGM);
+        Holds<Button>(finding.Panel_BGM.transform, "Button_Back").onClick.AddListener(finding.Click_Goback_BGMtoFind);
+        finding.Panel_Scroll.SetParent(finding.Panel_BGM.transform);
+        // the home's music rows, the fourth the home's own (the music the home opens with)
+        AudioClip[] tracks = { sound.BG_City, sound.BG_Court, sound.BG_Shop, sound.BG_Home, sound.BG_Arena, sound.BG_Map, sound.BG_Tut, sound.BG_Encounter };
+        for (int i = 0; i < tracks.Length; i++)
+        {
+            AudioClip track = tracks[i];
+            int row = i + 1;
+            Button play = Child(finding.Panel_Scroll.gameObject, "Row" + row).AddComponent<Button>();
+            play.onClick.AddListener(() => finding.Click_Play_BGM(track));
+            play.onClick.AddListener(() => finding.Click_SetCurPlayBGMColor(row));
+        }
+        finding.Panel_BGM.SetActive(false);
+        finding.inputField.onEndEdit.AddListener(v => finding.Click_InputPaiBian());
+        // the shop's two tabs, a top-up row's buy button, the buy dialog's copper, gold and cancel
+        // buttons and its poetry switch, the use-item dialog's buttons, a treasure row's use button
+        tabs.Label_Shop.gameObject.AddComponent<Button>().onClick.AddListener(() => tabs.fn_ClickCurrentLabel(1));
+        tabs.Label_Charge.gameObject.AddComponent<Button>().onClick.AddListener(() => tabs.fn_ClickCurrentLabel(2));
+        Transform chargeRow = tabs.List_Charge.GetComponent<Charge_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(chargeRow, "BuyButton").onClick.AddListener(chargeRow.GetComponent<Item_Parament>().Click_Charge);
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Copper").onClick.AddListener(() => buy.click_BuyOK(0));
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Gold").onClick.AddListener(() => buy.click_BuyOK(1));
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Cancel").onClick.AddListener(() => buy.Frame_Buy.parent.gameObject.SetActive(false));
+        buy.Toggle_UsePoetry.onValueChanged.AddListener(v => buy.Click_ToggleChange_UsePoetry());
+        Holds<Button>(buy.Frame_UseItem, "Frame/Bottom/Button_Use").onClick.AddListener(buy.Click_UseItem);
+        Holds<Button>(buy.Frame_UseItem, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => buy.Frame_UseItem.gameObject.SetActive(false));
+        Holds<Button>(equipRow, "UseButton").onClick.AddListener(equipRow.GetComponent<Item_Parament>().Click_UseItem);
+        // the gold-to-copper window: the slider and the step buttons choose the gold, send exchanges it
+        TransCopper exchange = show.TransCopperScript;
+        exchange.slider.onValueChanged.AddListener(v => exchange.Drag_Slider());
+        foreach (int step in new[] { -10, -1, 1, 10 })
+            Child(exchange.gameObject, step < 0 ? "Button_Sub" + -step : "Button_Add" + step).AddComponent<Button>().onClick.AddListener(() => exchange.Click_AddMoney(step));
+        Child(exchange.gameObject, "Button_Send").AddComponent<Button>().onClick.AddListener(exchange.Click_SendTranslateCopper);
+        // hero setting's three tabs: heroes, soldiers, treasures
+        config.Label_Heros.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(1));
+        config.Label_Soldiers.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(2));
+        config.Label_Equips.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(3));
+        // the hero publish: its icon opens the panel, a hero's picture its info, the close button closes it
+        heroPublish publish = canvas.GetComponentInChildren<heroPublish>();
+        publish.HeroPublishIcon.AddComponent<Button>().onClick.AddListener(() => publish.fn_CheckHeroPublish(true));
+        for (int i = 1; i <= 2; i++)
+            Holds<Button>(publishHeroes, "Sprite_BG" + i).onClick.AddListener(publishHeroes.Find("Sprite_BG" + i).GetComponent<Item_Parament>().Click_OpenPublishHeroInfo);
+        Holds<Button>(publish.Panel_HeroPublish, "Frame/Button_Close").onClick.AddListener(() => publish.Panel_HeroPublish.gameObject.SetActive(false));
+        // the settings: the display toggles and the volume slider store the choice; the feedback box
+        // drops what outgrows it and the send button sends it; log out and quit
+        O_Setting setting = show.O_Setting.GetComponent<O_Setting>();
+        Transform group = show.O_Setting.transform.Find("Frame/Bottom/Group1");
+        group.Find("Toggle_ShowGrid").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Grid());
+        group.Find("Toggle_ShowOutline").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Outline());
+        group.Find("Toggle_ShowShadow").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Shadow());
+        group.Find("Toggle_ShowView").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_View());
+        group.Find("Toggle_Shake").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleUseAttackShake());
+        group.Find("Toggle_UseBlackFade").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleUseBlackFade());
+        group.Find("Slider_Volume/Slider").GetComponent<Slider>().onValueChanged.AddListener(v => setting.Drag_SliderVolume());
+        setting.InputField_Message.textComponent.rectTransform.sizeDelta = new Vector2(400, 120);
+        setting.InputField_Message.onValueChanged.AddListener(v => setting.Input_StringLimit(true));
+        Child(show.O_Setting, "Button_Send").AddComponent<Button>().onClick.AddListener(setting.Click_SendMessage);
+        Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Logout").onClick.AddListener(setting.Click_GoBackLogin);
+        Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Exit").onClick.AddListener(setting.Click_OpenGameExit);
     }
 
     // The references between the game's own components that a scene holds: each empty field of a

@@ -1,6 +1,4 @@
-using System.Linq;
 using KBEngine;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -12,30 +10,29 @@ namespace Game.Tests
         public void CourtKeys_SendTheCheatRequestsAndShowTheTestTip()
         {
             Scenes.Login("tester");
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("call UI_ShowMode fn_SwitchUIScene C_Court");
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[0]", "wait 1.5");
+            Client.Run("key M", "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4");
 
-            foreach (string key in new[] { "M", "Alpha1", "Alpha2", "Alpha3", "Alpha4" })
-                Commands.Run("key " + key);
-
-            GameServer.Request mail = GameServer.Received.Single(r => r.Method == "reqSendMail");
-            Assert.Equal("reqSendMail(1, \"金版送上！\", \"为您送上一大箱金版，尽情享用吧！\", [{\"attachmentType\": 1, \"ID\": 1, \"num\": 1, \"extend\": 1}])", mail.ToString());
-            Assert.Equal("reqMatchAwardDebug(0, 1)", GameServer.Received.Single(r => r.Method == "reqMatchAwardDebug").ToString());
-            Assert.Single(GameServer.Received, r => r.Method == "reqIllusoryAwardDebug");
-            Assert.Single(GameServer.Received, r => r.Method == "reqExpeditionAwardDebug");
+            Assert.Equal("reqSendMail(1, \"金版送上！\", \"为您送上一大箱金版，尽情享用吧！\", [{\"attachmentType\": 1, \"ID\": 1, \"num\": 1, \"extend\": 1}])",
+                Assert.Single(Client.Sent("reqSendMail")).ToString());
+            Assert.Equal("reqMatchAwardDebug(0, 1)", Assert.Single(Client.Sent("reqMatchAwardDebug")).ToString());
+            Assert.Single(Client.Sent("reqIllusoryAwardDebug"));
+            Assert.Single(Client.Sent("reqExpeditionAwardDebug"));
             Assert.Contains("Text_Content: 宝物 已达购买上限", Commands.Show("Main Camera/Panel_Frame_Tips"));
-            Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
+        // in the main city: Q refreshes the quests, F flies 500 copper to the money bar (an effect
+        // only), P opens the side list at once
         [Fact]
-        public void KeyF_FliesFiveHundredCopperToTheMoneyBar()
+        public void CityKeys_RefreshTheQuests_FlyCopper_OpenTheSideList()
         {
             Scenes.Login("tester");
+            Client.Run("key Q", "key F", "key P");
 
-            Commands.Run("key F");
-
+            Assert.Single(Client.Sent("reqDebugRefreshQuest"));
             Assert.Contains("500", Commands.Show("Main Camera/CopyParent"));
             Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo/I_Bottom_Copper"));
+            Assert.Contains("ListFrame", Commands.Show("Main Camera/A_MainCity"));
         }
     }
 }

@@ -1,274 +1,288 @@
-using System.IO;
-using System.Linq;
+using System;
 using KBEngine;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using GameObject = UnityEngine.GameObject;
 
 namespace Game.Tests
 {
-    // The home (search, rest, music), the shop (treasures, waiting heroes, top-up, gold to copper),
-    // items used on the main hero and the limited-time hero publish.
+    // The home (search, rest, music, plaque), the shop (treasures, found heroes, top-up, gold to
+    // copper), items used on the main hero and the limited-time hero publish.
     public class HomeShopTests
     {
+        const string Sign = "Main Camera/A_MainCity/ButtonArray";
         const string Home = "Main Camera/D_Home";
+        const string Search = "Main Camera/D_Home/Plane_Finding";
         const string Shop = "Main Camera/G_Shop";
+        const string Dialog = "Canvas/BuyManager/Panel_Buy/Frame_Buy";
+        const string Exchange = "Main Camera/G_Shop/Panel_TransCopper";
+        const string Publish = "Canvas/Panel_HeroPublish/Panel_HeroPublish";
         const string NewHero = "[1, {\"HeroID\": HERO, \"EquipID\": 0, \"SoldierID1\": -1, \"SoldierID2\": -1, \"SoldierID3\": -1, \"SoldierID4\": -1, \"SoldierID5\": -1, \"Stamina\": 60, \"HeroHp\": 1, \"Level\": 1, \"Exp\": 0, \"lastDate\": 0, \"recruitPriceType\": 1, \"recruitPrice\": 0, \"recruitDate\": 0, \"Abilities\": [], \"AbilityPoint\": 0}, HERO, 0]";
 
-        static int exceptions;
+        static bool Shown(string path)
+        {
+            GameObject go = Commands.Find(path);
+            return go != null && go.activeInHierarchy;
+        }
+
+        // the device's clock, in seconds since 1970
+        static long Now()
+        {
+            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+        }
 
         static void LoginAtHome()
         {
             Scenes.Login("tester");
-            exceptions = UnityEngine.Debug.ExceptionCount;
-            Client.Type("call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
+            Client.Run("click " + Sign + "[1]", "wait 1.5");
         }
 
-        // starts a search (1 hero/copper, 2 hero/gold, 3 treasure/copper, 4 treasure/gold) and skips its music
-        static void StartSearch(int mode)
+        // starts a search with that button of the home (Panel_FindHero or Panel_FindEquip, copper
+        // or gold) and taps the waiting picture to skip its music
+        static void StartSearch(string button)
         {
-            Client.Type("call Finding Click_Finding " + mode, "wait 2", "call Finding Click_WaitingEnd", "wait 1");
+            Client.Run("click " + Home + "/" + button, "wait 2", "click " + Search + "/Img_Finding", "wait 1");
         }
 
+        // J09: the door opens on the third knock and asks for a hero; the find shows, and its view
+        // button shows it among the waiting heroes.
         [Fact]
-        public void HomeSearch_KnockingTheDoorThriceVisitsAHeroWithCopperAndShowsTheFind()
+        public void HomeSearch_TheDoorOpensOnTheThirdKnock_TheFoundHeroWaitsInHeroSetting()
         {
             LoginAtHome();
-            StartSearch(1);
-            Client.Type("press " + Home + "/DoorScript", "press " + Home + "/DoorScript");
+            StartSearch("Panel_FindHero/Button_Copper");
+            Client.Run("press " + Search + "/DoorUIGroup/DoorScript", "press " + Search + "/DoorUIGroup/DoorScript");
             Assert.Empty(Client.Sent("reqVisitHero"));
+            Client.Run("press " + Search + "/DoorUIGroup/DoorScript", "wait 0.5");
+            Assert.True(Client.SentWith("reqVisitHero", 0, 0));
 
-            Client.Type("press " + Home + "/DoorScript", "wait 0.5");
-            Assert.Equal(new object[] { 0, 0 }, Assert.Single(Client.Sent("reqVisitHero")).Args);
-
-            Client.Type("server call respVisitHero " + NewHero.Replace("HERO", "5"), "wait 3");
-            Assert.Contains("寻得主将 晋文公", Commands.Show(Home + "/Plane_Finding"));
-            Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
-            Client.NoFaults(exceptions);
+            Client.Run("server call respVisitHero " + NewHero.Replace("HERO", "5"), "wait 3");
+            Assert.Contains("寻得主将 晋文公", Commands.Show(Search));
+            Assert.Contains("(1/5)", Commands.Show(Search + "/Text_MoreFind"));
+            Client.Run("click " + Search + "/LastButtons/Button_View", "wait 1");
+            Assert.False(Shown(Search));
+            Assert.Contains("Text_Name: 晋文公", Commands.Show("Main Camera/B_HeroSetting/List_Heros/List_Waiting"));
         }
 
+        // J09: the box's open button asks for a treasure (here with gold), then each tap on the
+        // box, five times a search
         [Fact]
-        public void HomeSearch_OpeningTheBoxVisitsATreasureWithGold()
+        public void HomeSearch_TheBoxOpensAtMostFiveTimesASearch()
         {
             LoginAtHome();
-            StartSearch(4);
-            Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Equal(new object[] { 1, 0 }, Assert.Single(Client.Sent("reqVisitEquip")).Args);
-
-            Client.Type("server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
-            Assert.Contains("(1/5)", Commands.Show(Home + "/Text_MoreFind"));
-            Client.NoFaults(exceptions);
+            StartSearch("Panel_FindEquip/Button_Gold");
+            string open = "click " + Search + "/BoxUIGroup/Button_Open";
+            for (int i = 0; i < 5; i++, open = "click " + Search + "/BoxUIGroup/BoxScript")
+                Client.Run(open, "wait 0.5", "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
+            Assert.Contains("(5/5)", Commands.Show(Search + "/Text_MoreFind"));
+            Client.Run(open, "wait 0.5");
+            Assert.Equal(5, Client.Count("reqVisitEquip"));
+            Assert.True(Client.SentWith("reqVisitEquip", 1, 0));
         }
 
         [Theory]
-        [InlineData("copper", 19, 1)]
-        [InlineData("gold", 9, 2)]
-        [InlineData("gold", 9, 4)]
-        public void HomeSearch_WithoutTheSearchFeeDoesNotStart(string money, int balance, int mode)
+        [InlineData("copper", 19, "Panel_FindHero/Button_Copper", "铜币不足")]
+        [InlineData("gold", 9, "Panel_FindHero/Button_Gold", "金版不足")]
+        [InlineData("gold", 9, "Panel_FindEquip/Button_Gold", "金版不足")]
+        public void HomeSearch_WithoutTheSearchFeeDoesNotStart(string money, int balance, string button, string tip)
         {
             LoginAtHome();
-            Client.Type("server set " + money + " " + balance);
-            StartSearch(mode);
-
-            Assert.False(Commands.Find(Home + "/Plane_Finding").activeSelf);
-            Client.Type("call Touch3DDoor Click_Button_KnockDoor", "call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Empty(Client.Sent("reqVisitHero"));
-            Assert.Empty(Client.Sent("reqVisitEquip"));
+            Client.Run("server set " + money + " " + balance, "click " + Home + "/" + button, "wait 2");
+            Assert.False(Shown(Search));
+            Assert.Contains(tip, Commands.Show("Main Camera/Panel_Frame_Tips"));
         }
 
+        // J10: resting sends the request and uses up the stored rests; the music panel slides in,
+        // plays a row and slides back
         [Fact]
-        public void HomeSearch_OpensAtMostFiveTimesASearch()
-        {
-            LoginAtHome();
-            StartSearch(3);
-            for (int i = 0; i < 5; i++)
-                Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5", "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]", "wait 3");
-            Assert.Contains("(5/5)", Commands.Show(Home + "/Text_MoreFind"));
-
-            Client.Type("call Touch3DBox Click_Button_OpenBox", "wait 0.5");
-            Assert.Equal(5, Client.Sent("reqVisitEquip").Length);
-        }
-
-        [Fact]
-        public void Rest_SendsTheRequestAndEmptiesTheStoredRests()
+        public void Rest_AndTheMusicPanel()
         {
             LoginAtHome();
             Assert.Contains("Text_CountDown: 3", Commands.Show(Home + "/Button_Sleep"));
-
-            Client.Type("call Sleep Click_EnterSleep");
+            Client.Run("click " + Home + "/Button_Sleep");
+            Assert.Single(Client.Sent("reqTakeReset"));
+            Client.Run("server set lastTakeResetTimestamp " + Now(), "server call respTakeReset [60, 0]", "wait 1");
+            Assert.Contains("秦始皇 休息，体力恢复至 60", Commands.Show("Main Camera/Panel_Frame_Tips"));
+            Assert.Contains("Text_CountDown: 0", Commands.Show(Home + "/Button_Sleep"));
+            Client.Run("click " + Home + "/Button_Sleep");
             Assert.Single(Client.Sent("reqTakeReset"));
 
-            Client.Type("server set lastTakeResetTimestamp " + LocalTime.GetLongTime(), "server call respTakeReset [60, 0]", "wait 1");
-            Assert.Contains("Text_CountDown: 0", Commands.Show(Home + "/Button_Sleep"));
-            Assert.False(Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
-            Client.NoFaults(exceptions);
+            Client.Run("click " + Home + "/Button_BGM", "wait 1");
+            Assert.True(Shown(Home + "/Panel_BGM"));
+            Client.Run("click " + Home + "/Panel_BGM/Panel_Scroll/Row2", "click " + Home + "/Panel_BGM/Button_Back", "wait 1.5");
+            Assert.False(Shown(Home + "/Panel_BGM"));
+            Assert.True(Shown(Home + "/Button_BGM"));
         }
 
+        // J10: a rest is stored each interval (30 minutes) since the last, up to three; the button
+        // takes a tap only with one stored
         [Theory]
-        [InlineData(10, "0", false)]
-        [InlineData(45, "1", true)]
-        [InlineData(75, "2", true)]
-        public void Rest_StoresOneRestPerIntervalSinceTheLast(int minutesAgo, string rests, bool canRest)
+        [InlineData(10, "0", 0)]
+        [InlineData(45, "1", 1)]
+        [InlineData(75, "2", 1)]
+        public void Rest_StoresOneRestPerIntervalSinceTheLast(int minutesAgo, string rests, int sent)
         {
             Scenes.Login("tester");
-            Client.Type("server set lastTakeResetTimestamp " + (LocalTime.GetLongTime() - minutesAgo * 60), "call UI_ShowMode Click_SwitchUIScene 1", "wait 1");
-
+            Client.Run("server set lastTakeResetTimestamp " + (Now() - minutesAgo * 60), "click " + Sign + "[1]", "wait 1.5");
             Assert.Contains("Text_CountDown: " + rests + "\n", Commands.Show(Home + "/Button_Sleep"));
-            Assert.Equal(canRest, Commands.Find(Home + "/Button_Sleep").GetComponent<Button>().interactable);
+            Client.Run("click " + Home + "/Button_Sleep");
+            Assert.Equal(sent, Client.Count("reqTakeReset"));
         }
 
+        // J10: the plaque's text is kept for the next login
         [Fact]
-        public void HomeMusic_PanelSlidesInAndBack_AndThePlaqueKeepsItsText()
+        public void Plaque_IsKeptForTheNextLogin()
         {
             LoginAtHome();
             Assert.Contains("inputField: 牌匾", Commands.Show(Home));
-
-            Client.Type("call Finding Click_OpenBGM", "wait 1");
-            Assert.True(Commands.Find(Home + "/Panel_BGM").activeSelf);
-            Client.Type("call Finding Click_Goback_BGMtoFind", "wait 1");
-            Assert.False(Commands.Find(Home + "/Panel_BGM").activeSelf);
-
-            Commands.Find(Home + "/inputField").GetComponent<InputField>().text = "张府";
-            Client.Type("call Finding Click_InputPaiBian");
-            Assert.Equal("张府", PlayerPrefs.GetString("PaiBianText"));
-            Client.NoFaults(exceptions);
+            Client.Run("input " + Home + "/inputField 张 府", "click Main Camera/BT_GoBack", "wait 1.5");
+            Client.Run("click " + Sign + "[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Logout", "wait 1", "server login tester", "wait 1");
+            Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click " + Sign + "[1]", "wait 1.5");
+            Assert.Contains("inputField: 张 府", Commands.Show(Home));
         }
 
+        // J11: a treasure's buy button asks with both prices; the copper button buys it
         [Fact]
         public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency()
         {
-            LoginAtHome();
-            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
+            Scenes.Login("tester");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 2 false");
             string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 血石带钩", Commands.Show(row));
 
-            Client.Type("click " + row + "/BuyButton_Both");
-            string dialog = Commands.Show("Canvas/BuyManager/Panel_Buy");
+            Client.Run("click " + row + "/BuyButton_Both");
+            string dialog = Commands.Show(Dialog);
             Assert.Contains("确定购买宝物 血石带钩 吗？", dialog);
             Assert.Contains("Text_Num: 1200", dialog);
             Assert.Contains("Text_Num: 30", dialog);
-
-            Client.Type("call BuyManager click_BuyOK 0");
-            Assert.Equal(new object[] { 3, 0 }, Assert.Single(Client.Sent("reqRecruitEquip")).Args);
-            Assert.False(Commands.Find("Canvas/BuyManager/Panel_Buy").activeSelf);
-            Client.NoFaults(exceptions);
+            Client.Run("click " + Dialog + "/Bottom_Red/Button_Copper");
+            Assert.True(Client.SentWith("reqRecruitEquip", 3, 0));
+            Assert.False(Shown(Dialog));
         }
 
         [Theory]
-        [InlineData("copper", 1199, 0)]
-        [InlineData("gold", 29, 1)]
-        public void Shop_BuyingWithoutEnoughMoneySendsNothing(string money, int balance, int copperOrGold)
+        [InlineData("copper", 1199, "Button_Copper", "铜币不足")]
+        [InlineData("gold", 29, "Button_Gold", "金版不足")]
+        [InlineData("gold", 200, "Button_Cancel", null)]
+        public void Shop_WithoutEnoughMoneyOrCancelledNothingIsBought(string money, int balance, string button, string tip)
         {
-            LoginAtHome();
-            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call Eq_SetParament fn_GotoListPos 2 false");
-            Client.Type("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
-            Client.Type("server set " + money + " " + balance, "call BuyManager click_BuyOK " + copperOrGold);
-
+            Scenes.Login("tester");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 2 false");
+            Client.Run("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both", "server set " + money + " " + balance);
+            Client.Run("click " + Dialog + "/Bottom_Red/" + button, "wait 0.3");
             Assert.Empty(Client.Sent("reqRecruitEquip"));
+            Assert.False(Shown(Dialog));
+            if (tip != null)
+                Assert.Contains(tip, Commands.Show("World/DnyamicInfoManager"));
         }
 
-        // hero 39 costs 60 gold; the player holds 2 of its poems (class 1, 10 gold each)
+        // J11: hero 39 costs 60 gold; the player holds 2 of its poems (class 1, 10 gold each)
         [Theory]
-        [InlineData(true, "40", 1)]
-        [InlineData(false, "60", 2)]
-        public void Shop_RecruitingAFoundHeroUsesThePoemsWhenTheSwitchIsOn(bool usePoems, string price, int sentFlag)
+        [InlineData("on", "40", 1)]
+        [InlineData("off", "60", 2)]
+        public void Shop_RecruitingAFoundHeroUsesThePoemsWhenTheSwitchIsOn(string poems, string price, int sentFlag)
         {
             LoginAtHome();
-            StartSearch(1);
-            Client.Type("call Touch3DDoor Click_Button_KnockDoor", "wait 0.5", "server call respVisitHero " + NewHero.Replace("HERO", "39"), "wait 3");
-            Client.Type("call Finding Click_OpenHeroSetting", "wait 1");
-            GameObject row = Commands.Find("Main Camera/B_HeroSetting/List_Heros/List_Waiting").GetComponentsInChildren<Item_Parament>()
-                .Single(p => p.ItemID == 39 && p.gameObject.name != "Ref_ItemCell").gameObject;
-            Assert.Contains("Text_Num: 40", Commands.Show(Path(row) + "/BuyButton_Both"));
+            StartSearch("Panel_FindHero/Button_Copper");
+            Client.Run("click " + Search + "/DoorUIGroup/Button_Open", "wait 0.5", "server call respVisitHero " + NewHero.Replace("HERO", "39"), "wait 3");
+            Client.Run("click " + Search + "/LastButtons/Button_View", "wait 1");
+            string row = "Main Camera/B_HeroSetting/List_Heros/List_Waiting/Child1/Ref_ItemCell_0";
+            Assert.Contains("Text_Name: 项燕", Commands.Show(row));
 
-            Client.Type("click " + Path(row) + "/BuyButton_Both");
-            Toggle poems = Commands.Find("Canvas/BuyManager/Panel_Buy/Frame_Buy/Toggle_UsePoetry").GetComponent<Toggle>();
-            Assert.True(poems.isOn);
-            poems.isOn = usePoems;
-            Client.Type("call BuyManager Click_ToggleChange_UsePoetry");
-            Assert.Contains("Text_Num: " + price, Commands.Show("Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Gold"));
-
-            Client.Type("call BuyManager click_BuyOK 1");
-            Assert.Equal(new object[] { 39, sentFlag }, Assert.Single(Client.Sent("reqRecruitHero")).Args);
-            Client.NoFaults(exceptions);
+            Client.Run("click " + row + "/BuyButton_Both", "input " + Dialog + "/Toggle_UsePoetry " + poems);
+            Assert.Contains("Text_Num: " + price, Commands.Show(Dialog + "/Bottom_Red/Button_Gold"));
+            Client.Run("click " + Dialog + "/Bottom_Red/Button_Gold");
+            Assert.True(Client.SentWith("reqRecruitHero", 39, sentFlag));
         }
 
+        // J12: the top-up tab lists the prices; a row's buy button only logs its row, nothing is
+        // sent or granted
         [Fact]
         public void TopUp_ListsThePricesButOnlyLogsAClick()
         {
-            LoginAtHome();
-            Client.Type("call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call G_MainShop fn_ClickCurrentLabel 2");
-            Assert.False(Commands.Find(Shop + "/List_Shop").activeSelf);
-            string row = Shop + "/List_Charge/Child1/Ref_ItemCell_0";
-            string shown = Commands.Show(row);
-            Assert.Contains("Text_Name: 60金版", shown);
-            Assert.Contains("Text_Num: 6\n", shown);
+            Scenes.Login("tester");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "click " + Shop + "/Label_Charge");
+            Assert.False(Shown(Shop + "/List_Shop"));
+            string row = Shop + "/List_Charge/Child1/Ref_ItemCell_1";
+            Assert.Contains("Text_Name: 300金版", Commands.Show(row));
 
             int sent = GameServer.Received.Count;
-            Commands.Find(row).GetComponent<Item_Parament>().Click_Charge();
-            Client.Type("wait 1");
+            using (Client.Captured printed = Client.Capture())
+            {
+                Client.Type("click " + row + "/BuyButton", "wait 1");
+                Assert.Contains("充值 2", printed.ToString());
+            }
             Assert.Equal(sent, GameServer.Received.Count);
-            Assert.Contains("200", Commands.Show("Main Camera/IF_MoneyInfo"));
-            Client.NoFaults(exceptions);
+            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Client.Run("click " + Shop + "/Label_Shop");
+            Assert.True(Shown(Shop + "/List_Shop"));
         }
 
-        // the window takes at most 100 gold, and never more than the player has
+        // J13: the slider and the step buttons choose the gold; the copper shown follows; send
+        // exchanges it. No shop row opens the window yet (the treasure table lacks the exchange
+        // row), so its handler is called.
+        [Fact]
+        public void GoldToCopper_TheSliderAndStepsChooseTheGold_SendExchangesIt()
+        {
+            Scenes.Login("tester");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "call TransCopper fn_OpenTransWindow");
+            Client.Run("input " + Exchange + "/slider 21");
+            Assert.Contains("OutputText: 210", Commands.Show(Exchange));
+            Client.Run("click " + Exchange + "/Button_Add10", "click " + Exchange + "/Button_Sub1");
+            Assert.Contains("OutputText: 300", Commands.Show(Exchange));
+            Client.Run("click " + Exchange + "/Button_Send");
+            Assert.True(Client.SentWith("reqExchangeCoin", 30));
+            Assert.False(Shown(Exchange));
+        }
+
+        // J13: the window takes at most 100 gold, and never more than the player has
         [Theory]
         [InlineData(200, 100)]
         [InlineData(30, 30)]
         public void GoldToCopper_SendsTheChosenGoldUpToTheLimit(int gold, int sent)
         {
-            LoginAtHome();
-            Client.Type("server set gold " + gold, "call UI_ShowMode Click_SwitchUIScene 2", "wait 1");
-            Client.Type("call TransCopper fn_OpenTransWindow", "call TransCopper Click_AddMoney 1000", "call TransCopper Click_SendTranslateCopper");
-
-            Assert.Equal(new object[] { sent }, Assert.Single(Client.Sent("reqExchangeCoin")).Args);
-            Assert.False(Commands.Find(Shop + "/Panel_TransCopper").activeSelf);
-            Client.NoFaults(exceptions);
+            Scenes.Login("tester");
+            Client.Run("server set gold " + gold, "click " + Sign + "[2]", "wait 1.5", "call TransCopper fn_OpenTransWindow");
+            Client.Run("input " + Exchange + "/slider 1000", "click " + Exchange + "/Button_Send");
+            Assert.True(Client.SentWith("reqExchangeCoin", sent));
         }
 
+        // J14: a held item's use button asks about the main hero; use sends it
         [Fact]
         public void UseItem_AsksAboutTheMainHeroAndSendsTheItem()
         {
-            LoginAtHome();
-            Client.Type("server call respRecruitEquip [32, -1, 3, 0]");
-            Client.Type("call UI_ShowMode Click_SwitchUIScene 7", "wait 1", "call HeroConfig fn_ClickCurrentLabel 3", "wait 1");
+            Scenes.Login("tester");
+            Client.Run("server call respRecruitEquip [32, -1, 3, 0]", "click Main Camera/IF_HeroSetting", "wait 1");
+            Client.Run("click Main Camera/B_HeroSetting/Label_Equips", "wait 1");
             string row = "Main Camera/B_HeroSetting/List_Equips_Main/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 人参", Commands.Show(row));
 
-            Commands.Find(row).GetComponent<Item_Parament>().Click_UseItem();
+            Client.Run("click " + row + "/UseButton");
             Assert.Contains("对 秦始皇 使用人参？", Commands.Show("Canvas/BuyManager/Frame_UseItem"));
-            Client.Type("call BuyManager Click_UseItem");
-            Assert.Equal(new object[] { 32 }, Assert.Single(Client.Sent("reqUseItem")).Args);
-            Assert.False(Commands.Find("Canvas/BuyManager/Frame_UseItem").activeSelf);
-            Client.NoFaults(exceptions);
+            Client.Run("click Canvas/BuyManager/Frame_UseItem/Frame/Bottom/Button_Use");
+            Assert.True(Client.SentWith("reqUseItem", 32));
+            Assert.False(Shown("Canvas/BuyManager/Frame_UseItem"));
         }
 
-        // logs in with the server's clock at that time; the publish check runs as the main UI opens
-        static void LoginAt(int serverTime)
-        {
-            string script = File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "KBEngine", "login.json"));
-            string copy = System.IO.Path.GetTempFileName();
-            File.WriteAllText(copy, script.Replace("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", " + serverTime + ", 8]"));
-            GameServer.LoginScriptPath = copy;
-            try { Scenes.Login("tester"); }
-            finally { GameServer.LoginScriptPath = null; File.Delete(copy); }
-        }
-
+        // J15: in the publish window the panel offers the hero for gold; its picture opens the
+        // hero's info, back reopens the panel; closed, the icon reopens it; buying sends the hero
         [Fact]
         public void HeroPublish_InThePublishWindowOffersTheHeroForGold()
         {
-            LoginAt(1592000000); // 2020-06-12
-            exceptions = UnityEngine.Debug.ExceptionCount;
-            string hero = "Canvas/Panel_HeroPublish/Panel_HeroPublish/Frame/BottomFrame/Sprite_BG1";
-            string shown = Commands.Show(hero);
-            Assert.Contains("Text_Name: 芈月", shown);
-            Assert.Contains("Text_Num: 140", shown);
+            LoginTests.LoginWith("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", 1592000000, 8]"); // 2020-06-12
+            string hero = Publish + "/Frame/BottomFrame/Sprite_BG1";
+            Assert.Contains("Text_Name: 芈月", Commands.Show(hero));
+            Assert.Contains("Text_Num: 140", Commands.Show(hero));
 
-            Client.Type("click " + hero + "/BuyButton", "call BuyManager click_BuyOK 1");
-            Assert.Equal(70, Assert.Single(Client.Sent("reqRecruitHero")).Args[0]);
-            Client.NoFaults(exceptions);
+            Client.Run("click " + hero, "wait 0.5");
+            Assert.False(Shown(Publish));
+            Assert.Contains("芈月", Commands.Show("Main Camera/K_HeroData"));
+            Client.Run("click Main Camera/BT_GoBack", "wait 0.5");
+            Assert.True(Shown(Publish));
+            Client.Run("click " + Publish + "/Frame/Button_Close", "click Canvas/Panel_HeroPublish/HeroPublishIcon");
+            Assert.True(Shown(Publish));
+
+            Client.Run("click " + hero + "/BuyButton", "click " + Dialog + "/Bottom_Red/Button_Gold");
+            Assert.True(Client.SentWith("reqRecruitHero", 70, 2));
         }
 
         [Theory]
@@ -276,19 +290,9 @@ namespace Game.Tests
         [InlineData(1700000000, false)]  // 2023, no window
         public void HeroPublish_OutsideThePublishWindowSellsNothing(int now, bool noticeShown)
         {
-            LoginAt(now);
-            GameObject panel = Commands.Find("Canvas/Panel_HeroPublish/Panel_HeroPublish");
-            Assert.Equal(noticeShown, panel.activeSelf);
-            if (noticeShown)
-                Assert.False(Commands.Find("Canvas/Panel_HeroPublish/Panel_HeroPublish/Frame/BottomFrame/Sprite_BG1/BuyButton").activeSelf);
-        }
-
-        static string Path(GameObject go)
-        {
-            string path = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent)
-                path = t.name + "/" + path;
-            return path;
+            LoginTests.LoginWith("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", " + now + ", 8]");
+            Assert.Equal(noticeShown, Shown(Publish));
+            Assert.False(Shown(Publish + "/Frame/BottomFrame/Sprite_BG1/BuyButton"));
         }
     }
 }

@@ -1,4 +1,5 @@
-using System.Linq;
+using System;
+using System.IO;
 using KBEngine;
 using Xunit;
 
@@ -6,22 +7,71 @@ using Xunit;
 
 namespace Game.Tests
 {
+    // J01: the title, logging in, the level and money the server sets, quit, log out, log in again.
     public class LoginTests
     {
+        // Starts at the title and logs in with the login script, a text of it replaced: the
+        // account's state on the server.
+        internal static void LoginWith(string text, string replacement)
+        {
+            Scenes.Start();
+            GameServer.LoginWith("tester", Script(text, replacement));
+            Client.Run("wait 1");
+        }
+
+        internal static string Script(string text, string replacement)
+        {
+            string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KBEngine", "login.json"));
+            Assert.Contains(text, script);
+            return script.Replace(text, replacement);
+        }
+
+        // the login script's last call, which opens the main UI: LoginWith(MainUiOpens, call + ", " + MainUiOpens)
+        // lets the server make one more call before it
+        internal const string MainUiOpens = "[\"onNoviceLevelsCompletely\"";
+
         [Fact]
-        public void Login_OpensTheMainUiOnTheMainCityWithTheLoginScriptsMoney()
+        public void Title_Credits_Login_Level_Quit_LogOut_LogInAgain()
+        {
+            Scenes.Start();
+            Client.Run("click UI/Panel_Title/Button_Staff");
+            Assert.Contains("Panel_Staff", Commands.Show("UI/Panel_Title"));
+            Client.Run("click UI/Panel_Title/Panel_Staff/Button_Close");
+            Assert.DoesNotContain("Panel_Staff", Commands.Show("UI/Panel_Title"));
+
+            Client.Run("server login tester", "wait 1");
+            Assert.Equal("UI\n", Commands.Show("UI"));
+            Assert.Contains("Text_PlayerName: tester", Commands.Show("Main Camera/IF_PlayerInfo"));
+            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Client.Run("server set playerExp 240", "wait 3");
+            Assert.Contains("Text_LV: 3", Commands.Show("Main Camera/IF_PlayerInfo"));
+
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Exit");
+            Assert.Contains("Panel_GameExit", Commands.Show("UI"));
+            Client.Run("click UI/Panel_GameExit/Button_Cancel");
+            Assert.Equal("UI\n", Commands.Show("UI"));
+
+            Client.Run("click Main Camera/O_Setting/Frame/Bottom/Button_Logout", "wait 1");
+            Assert.True(Client.SentWith("reqExitGame"));
+            Assert.Null(Commands.Find("Main Camera"));
+            Assert.Contains("Panel_Title", Commands.Show("UI"));
+
+            GameServer.Received.Clear();
+            Client.Run("server login tester", "wait 1");
+            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
+        }
+
+        // only a login elsewhere (reason 0) puts the client out with a notice
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(1, false)]
+        public void KickOff_OnlyALoginElsewhereShowsTheNotice(int reason, bool shown)
         {
             Scenes.Login("tester");
-
-            Assert.True(UI_ShowMode.self);
-            Assert.Same(UI_ShowMode.self.A_MainCity, UI_ShowMode.self.CurFrame);
-            Assert.True(UI_ShowMode.self.A_MainCity.activeInHierarchy);
-            string shown = Commands.Show("Main Camera/IF_MoneyInfo");
-            Assert.Contains("5000", shown);
-            Assert.Contains("200", shown);
-            Assert.Contains("tester", Commands.Show("Main Camera/IF_PlayerInfo"));
-            Assert.Contains(GameServer.Received, r => r.Method == "reqLadderLastWeekRankList");
-            Assert.Empty(GameServer.Errors);
+            Client.Run("server call onClientKickOff [" + reason + "]", "wait 0.5");
+            Assert.Equal(shown, Commands.Show("World").Contains("账号已在别处登录"));
         }
     }
 }

@@ -1,285 +1,193 @@
 using System;
-using System.IO;
-using System.Linq;
 using KBEngine;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using GameObject = UnityEngine.GameObject;
 
 namespace Game.Tests
 {
-    // The main UI around the login: log out and in again, kick-off, the main city's screens and
-    // back button, queued notices, help pages, choosing a country, the new-player guide, settings.
+    // The main city's road signs and back button, queued notices, help pages, the tutorial's leave
+    // question, choosing a country, the new-player guide and the settings.
     public class MainUiTests
     {
-        // Logs in with the login script, its tutorial step replaced (100: the guide is done).
-        static void LoginAtGuideStep(int tutorialID)
-        {
-            string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KBEngine", "login.json"))
-                .Replace("\"tutorialID\": 100", "\"tutorialID\": " + tutorialID);
-            Scenes.Start();
-            GameServer.LoginWith("tester", script);
-            Engine.Run(1f);
-            Assert.Empty(GameServer.Errors);
-        }
+        const string Sign = "Main Camera/A_MainCity/ButtonArray";
+        const string Tips = "Main Camera/Panel_Frame_Tips";
+        const string Setting = "Main Camera/O_Setting";
+        const string Countries = "Main Camera/Panel_SelectCountry";
 
-        static bool Active(string path)
+        static bool Shown(string path)
         {
             GameObject go = Commands.Find(path);
             return go != null && go.activeInHierarchy;
         }
 
-        // J01: log out from the settings, the server is told, and logging in again reopens the main UI.
+        // J02: a road sign opens its screen behind the fade and back returns; the friends button
+        // opens its overlay over the city without the info bar; the arena's lock is not open yet.
         [Fact]
-        public void Logout_ReturnsToTitleAndTellsTheServer_LoginAgainReopensTheMainCity()
+        public void RoadSign_Back_FriendsOverlay_Lock()
         {
             Scenes.Login("tester");
+            Client.Run("click " + Sign + "[2]");
+            Assert.True(Shown("Main Camera/A_MainCity"));
+            Client.Run("wait 1.5");
+            Assert.True(Shown("Main Camera/G_Shop"));
+            Assert.False(Shown("Main Camera/A_MainCity"));
+            Assert.True(Shown("Main Camera/BT_GoBack"));
 
-            Client.Run("call O_Setting Click_GoBackLogin");
-            Client.Run("wait 1");
+            Client.Run("click Main Camera/BT_GoBack", "wait 1.5");
+            Assert.True(Shown("Main Camera/A_MainCity"));
+            Assert.False(Shown("Main Camera/G_Shop"));
+            Assert.True(Shown("Main Camera/BT_MainButtonShow"));
 
-            Assert.True(Client.SentWith("reqExitGame"));
-            Assert.False(SceneManager.GetSceneByName("MainUI").IsValid());
-            Assert.Null(Commands.Find("Main Camera"));
+            Client.Run("click Main Camera/BT_Friend");
+            Assert.True(Shown("Main Camera/F_Friends"));
+            Assert.False(Shown("Main Camera/IF_Parent"));
+            Client.Run("click Main Camera/BT_GoBack");
+            Assert.True(Shown("Main Camera/A_MainCity"));
+            Assert.False(Shown("Main Camera/F_Friends"));
 
-            GameServer.Received.Clear();
-            GameServer.Login("tester");
-            Client.Run("wait 1");
-
-            Assert.True(Active("Main Camera/A_MainCity"));
-            Assert.Contains("5000", Commands.Show("Main Camera/IF_MoneyInfo"));
-            Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
+            Client.Run("click Main Camera/A_MainCity/ArenaLock", "wait 0.5");
+            Assert.Contains("暂未开放", Commands.Show("World/DnyamicInfoManager"));
         }
 
-        // J01: the server kicks the client off because the account logged in elsewhere.
-        [Fact]
-        public void KickOff_EarlyLogIn_ShowsTheNotice()
-        {
-            Scenes.Login("tester");
-
-            Client.Run("server call onClientKickOff [0]");
-            Client.Run("wait 0.5");
-
-            Assert.Contains("账号已在别处登录", Commands.Show("World"));
-        }
-
-        // J02: a main-city button opens its screen; back returns to the main city.
-        [Fact]
-        public void SwitchScreen_ThenBack_ReturnsToTheMainCity()
-        {
-            Scenes.Login("tester");
-
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 2");
-            Assert.True(Active("Main Camera/G_Shop"));
-            Assert.False(Active("Main Camera/A_MainCity"));
-            Assert.True(Active("Main Camera/BT_GoBack"));
-
-            Client.Run("call UI_ShowMode fn_GoBack_Tut");
-            Client.Run("wait 1");
-            Assert.True(Active("Main Camera/A_MainCity"));
-            Assert.False(Active("Main Camera/G_Shop"));
-            Assert.False(Active("Main Camera/BT_GoBack"));
-        }
-
-        // J02: with the black fade on, the road sign's scene opens only once the screen is black.
-        [Fact]
-        public void QuickEnter_WithBlackFade_SwitchesBehindTheFade()
-        {
-            Scenes.Login("tester");
-            PlayerPrefs.SetInt("UseBlackFade", 1);
-
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 0");
-            Assert.True(Active("Main Camera/A_MainCity"));
-
-            Client.Run("wait 2");
-            Assert.True(Active("Main Camera/C_Court"));
-            Assert.False(Active("Main Camera/A_MainCity"));
-            Assert.False(UI_ShowMode.self.UI_BlackFade.gameObject.activeSelf);
-        }
-
-        // J02: notices queued at login open one at a time, and only from the main city.
+        // J02: notices the server queues at login open one at a time in the main city, the next
+        // when one is closed; a notice closed elsewhere leaves the next waiting.
         [Fact]
         public void QueuedNotices_OpenOneByOne_OnlyInTheMainCity()
         {
-            Scenes.Login("tester");
-            Client.Run("server call onLoginHeroInfosChange [[2], [], [1], []]");
+            string notices = "[\"onLoginHeroInfosChange\", [2], [], [1], []], ";
+            LoginTests.LoginWith(LoginTests.MainUiOpens, notices + LoginTests.MainUiOpens);
+            Assert.Contains("主将即将离开：胡亥,", Commands.Show(Tips));
+            Client.Run("click " + Tips + "/Frame/Button_Close");
+            Assert.Contains("琥珀带钩,", Commands.Show(Tips));
+            Client.Run("click " + Tips + "/Frame/Button_Close");
+            Assert.False(Shown(Tips));
 
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 2");
-            Client.Run("call UI_ShowMode Click_NextTipsInfo");
-            Assert.False(Active("Main Camera/Panel_Frame_Tips"));
-
-            Client.Run("call UI_ShowMode fn_GoBack_Tut");
-            Client.Run("wait 1");
-            Client.Run("call UI_ShowMode Click_NextTipsInfo");
-            string hero2 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, 2, "heroName").ToString());
-            Assert.Contains("主将即将离开：" + hero2, Commands.Show("Main Camera/Panel_Frame_Tips"));
-
-            Client.Run("call UI_ShowMode Click_NextTipsInfo");
-            string equip1 = Localization.Get(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroEquipList, 1, "equipName").ToString());
-            string shown = Commands.Show("Main Camera/Panel_Frame_Tips");
-            Assert.Contains(equip1, shown);
-            Assert.DoesNotContain(hero2, shown);
-            Assert.Empty(UI.inst.player().AllTips);
+            LoginTests.LoginWith(LoginTests.MainUiOpens, notices + LoginTests.MainUiOpens);
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "click " + Tips + "/Frame/Button_Close");
+            Client.Run("click Main Camera/BT_GoBack", "wait 1.5");
+            Assert.False(Shown(Tips));
         }
 
-        // J02: a help page shows its title and text, with the daily refresh hour filled in.
-        [Fact]
-        public void HelpPage_Find_ShowsTheRefreshHour()
+        // J02: the search's help page gives the daily refresh (5:00 in the server's zone) in the
+        // device's zone.
+        [Theory]
+        [InlineData(8)]
+        [InlineData(-5)]
+        public void HelpPage_GivesTheRefreshHourInTheDevicesZone(int serverZone)
         {
-            Scenes.Login("tester");
+            LoginTests.LoginWith("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", 1700000000, " + serverZone + "]");
+            Client.Run("click " + Sign + "[1]", "wait 1.5", "click Main Camera/D_Home/Button_Help");
 
-            Client.Run("call UI_ShowMode Click_OpenHelp_Find");
-
-            int hour = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "refreshDayTime").ToString().Split(':')[0]);
+            int device = (int)Math.Round(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours);
             string shown = Commands.Show("Main Camera/Panel_Frame_Help");
             Assert.Contains("寻访", shown);
-            Assert.Contains(UI.inst.fn_GetTimeZoneOffset_Hour(hour).ToString("00") + ":00", shown);
-            Assert.DoesNotContain("xxx", shown);
+            Assert.Contains("每日" + ((5 - serverZone + device) % 24 + 24) % 24 + ":00刷新", shown);
+            Client.Run("click Main Camera/Panel_Frame_Help/Frame/Button_Close");
+            Assert.False(Shown("Main Camera/Panel_Frame_Help"));
         }
 
-        // J02/J33: the last road sign of the main city opens the settings; back returns.
+        // J02: back in the tutorial, while it is still required, asks first: cancel stays on the
+        // tutorial's map, leaving returns to the main city. (The map itself is not checked here:
+        // loading it faults until the maps are mended.)
         [Fact]
-        public void SettingsRoadSign_OpensTheSettings_BackReturnsToTheMainCity()
+        public void TutorialBack_AsksFirst_CancelStays_LeaveReturns()
         {
-            Scenes.Login("tester");
+            Scenes.Start();
+            GameServer.LoginWith("tester", LoginTests.Script("[101, 102, 200]", "[101, 102]"));
+            Client.Type("wait 1");
+            Assert.True(Shown("Main Camera/Panel_RandomMap"));
+            Client.Run("click Main Camera/BT_GoBack");
+            Assert.True(Shown("Main Camera/Panel_GoBack_Tut"));
+            Client.Run("click Main Camera/Panel_GoBack_Tut/Button_Cancel");
+            Assert.False(Shown("Main Camera/Panel_GoBack_Tut"));
+            Assert.True(Shown("Main Camera/Panel_RandomMap"));
 
-            Client.Run("call Drag_City fn_ClickMainButton 6");
-            Assert.True(Active("Main Camera/O_Setting"));
-            Assert.False(Active("Main Camera/A_MainCity"));
-
-            Client.Run("call UI_ShowMode fn_GoBack_Tut");
-            Client.Run("wait 1");
-            Assert.True(Active("Main Camera/A_MainCity"));
-            Assert.False(Active("Main Camera/O_Setting"));
+            Client.Run("click Main Camera/BT_GoBack", "click Main Camera/Panel_GoBack_Tut/Button_OK", "wait 1.5");
+            Assert.True(Shown("Main Camera/A_MainCity"));
+            Assert.False(Shown("Main Camera/Panel_RandomMap"));
         }
 
-        // J03: the server asks for a country; the panel preselects the lowest open salary, the
-        // player picks another, the server confirms and the panel closes on the new flag.
+        // J03: the country panel preselects the lowest open salary; a state that pays nothing is
+        // closed; enter sends the choice and the panel closes on the reply. The guide's ask frame,
+        // whose button opens the panel, is shown by no code yet, so its handler is called.
         [Fact]
-        public void ChooseCountry_PreselectsLowestSalary_SendsTheChoice_ClosesOnReply()
+        public void ChooseCountry_PreselectsTheLowestSalary_SendsTheChoice_ClosesOnReply()
         {
             Scenes.Login("tester");
-            Client.Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]");
+            Client.Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]", "call UI_ShowMode Click_AskSelectState");
+            Assert.Contains("Text_Name: 燕国", Commands.Show(Countries));
 
-            Client.Run("call UI_ShowMode Click_AskSelectState");
-            Assert.Equal(3, Z_SelectCountry.self.SelectCountry);
-            Assert.Contains(JSonLoader.self.GetTableInfo(JSonLoader.self.CountryIntroduce, 3, "countryName").ToString(),
-                Commands.Show("Main Camera/Panel_SelectCountry"));
+            Client.Run("click " + Countries + "/SelectCountryParent/Country1");
+            Assert.Contains("Text_Name: 燕国", Commands.Show(Countries));
+            Client.Run("click " + Countries + "/SelectCountryParent/Country4");
+            Assert.Contains("Text_Name: 韩国", Commands.Show(Countries));
 
-            Client.Run("call Z_SelectCountry Click_SelectCountry 4");
-            Client.Run("call Z_SelectCountry Click_Enter");
+            Client.Run("click " + Countries + "/EnterButton");
             Assert.True(Client.SentWith("reqChooseState", 4));
-            Assert.True(Active("Main Camera/Panel_SelectCountry"));
-
-            Client.Run("server call respChooseState [4, 0]");
-            Assert.False(Active("Main Camera/Panel_SelectCountry"));
-            Assert.Equal(4, UI.inst.player().Country);
-            Assert.Same(GeneralResources.self.FlagSprites[4], UI_ShowMode.self.IF_PlayerInfo.transform.Find("Icon_Guo").GetComponent<Image>().sprite);
-        }
-
-        // J04: a new player: step 0 asks for a country, the reply moves to step 1 whose hint
-        // points home from the main city and at the search inside home.
-        [Fact]
-        public void NewPlayerGuide_ChoosesACountry_ThenPointsHomeAndAtTheSearch()
-        {
-            LoginAtGuideStep(0);
-            GameServer.Request choose = GameServer.Received.Single(r => r.Method == "reqChooseState");
-            int state = (int)choose.Args[0];
-            Assert.InRange(state, 1, 7);
-
-            Client.Run("server call respChooseState [" + state + ", 0]");
             Assert.True(Client.SentWith("reqSetTutorialID", 1));
+            Assert.True(Shown(Countries));
+            Client.Run("server call respChooseState [4, 0]");
+            Assert.False(Shown(Countries));
+        }
+
+        // J04: the guide's hint points home, then at the search; at the buying step at the shop,
+        // then at a treasure's buy button, and with the buy dialog open at its confirm button.
+        [Fact]
+        public void NewPlayerGuide_PointsAtEachStepsButton()
+        {
+            LoginTests.LoginWith("\"tutorialID\": 100", "\"tutorialID\": 1");
             Assert.Contains("回到府邸", Commands.Show("Main Camera/TextFrame_Tips"));
-            Assert.True(Active("Main Camera/GuideFrame"));
-
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 1");
+            Client.Run("click " + Sign + "[1]", "wait 1.5");
             Assert.Contains("寻访主将", Commands.Show("Main Camera/TextFrame_Tips"));
+
+            LoginTests.LoginWith("\"tutorialID\": 100", "\"tutorialID\": 8");
+            Assert.Contains("点击商店", Commands.Show("Main Camera/TextFrame_Tips"));
+            Client.Run("click " + Sign + "[2]", "wait 1.5");
+            Assert.Contains("购买宝物", Commands.Show("Main Camera/TextFrame_Tips"));
+            Client.Run("call Eq_SetParament fn_GotoListPos 2 false", "click Main Camera/G_Shop/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Assert.False(Shown("Main Camera/TextFrame_Tips"));
+            Assert.True(Shown("Main Camera/GuideFrame"));
+            Client.Run("click Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Copper");
+            Assert.True(Client.SentWith("reqRecruitEquip", 3, 0));
         }
 
-        // J33: each display toggle is stored as 1 (on) or 2 (off); the grid starts off, the rest on.
-        [Theory]
-        [InlineData("Toggle_ShowGrid", "Click_ToggleChange_Grid", "ShowBattleGrid", 2)]
-        [InlineData("Toggle_ShowOutline", "Click_ToggleChange_Outline", "ShowBattleOutline", 1)]
-        [InlineData("Toggle_ShowShadow", "Click_ToggleChange_Shadow", "ShowBattleShadow", 1)]
-        [InlineData("Toggle_ShowView", "Click_ToggleChange_View", "ShowBattleView", 1)]
-        [InlineData("Toggle_Shake", "Click_ToggleUseAttackShake", "UseAttackShake", 1)]
-        [InlineData("Toggle_UseBlackFade", "Click_ToggleUseBlackFade", "UseBlackFade", 1)]
-        public void SettingsToggle_StoresTheChoice(string toggle, string handler, string pref, int initial)
-        {
-            Scenes.Login("tester");
-            Assert.Equal(initial, PlayerPrefs.GetInt(pref));
-            Client.Run("call Drag_City fn_ClickMainButton 6");
-
-            Client.Run("click Main Camera/O_Setting/Frame/Bottom/Group1/" + toggle);
-            Client.Run("call O_Setting " + handler);
-
-            Assert.Equal(3 - initial, PlayerPrefs.GetInt(pref));
-        }
-
-        // J33: the volume slider sets the global volume and the main sounds follow it.
+        // J33: the last road sign opens the settings; feedback typed in the box is sent with its
+        // spaces, once per text, never empty; with the black fade turned off back switches at once.
         [Fact]
-        public void SettingsVolume_SetsTheGlobalVolume()
+        public void Settings_Feedback_BlackFadeOff_Back()
         {
             Scenes.Login("tester");
-            Client.Run("call Drag_City fn_ClickMainButton 6");
+            Client.Run("click " + Sign + "[6]");
+            Assert.Contains("Text_NumShow: 0/20", Commands.Show(Setting));
 
-            Commands.Find("Main Camera/O_Setting/Frame/Bottom/Group1/Slider_Volume/Slider").GetComponent<Slider>().value = 0.25f;
-            Client.Run("call O_Setting Drag_SliderVolume");
+            Client.Run("click " + Setting + "/Button_Send");
+            Assert.Empty(Client.Sent("reqSendSuggest"));
+            Client.Run("input " + Setting + "/InputField_Message hello world", "input " + Setting + "/InputField_Email a@b.c");
+            Client.Run("click " + Setting + "/Button_Send");
+            Assert.True(Client.SentWith("reqSendSuggest", "hello world", "a@b.c"));
+            Assert.Contains("发送成功", Commands.Show(Tips));
+            Assert.Contains("Text_NumShow: 1/20", Commands.Show(Setting));
+            Client.Run("click " + Tips + "/Frame/Button_Close", "input " + Setting + "/InputField_Message hello world");
+            Client.Run("click " + Setting + "/Button_Send", "wait 0.5");
+            Assert.Single(Client.Sent("reqSendSuggest"));
+            Assert.Contains("请勿重复发送", Commands.Show("World/DnyamicInfoManager"));
 
-            Assert.Equal(0.25f, UI.inst.fn_GetGlobalVolume());
-            Assert.Equal(0.25f, MainSound.self.GetComponent<AudioSource>().volume);
+            Client.Run("click " + Setting + "/Frame/Bottom/Group1/Toggle_UseBlackFade", "click Main Camera/BT_GoBack");
+            Assert.True(Shown("Main Camera/A_MainCity"));
+            Assert.False(Shown(Setting));
         }
 
-        // J33: feedback is sent once per text, up to the daily limit; empty text is not sent.
+        // J33: at most the day's number of texts (20) are sent, each different
         [Fact]
-        public void SettingsFeedback_SendsOncePerText_UpToTheDailyLimit()
+        public void SettingsFeedback_UpToTheDailyLimit()
         {
             Scenes.Login("tester");
-            Client.Run("call Drag_City fn_ClickMainButton 6");
-            O_Setting setting = Commands.Find("Main Camera/O_Setting").GetComponent<O_Setting>();
-            int limit = int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.BaseSetting, 1, "MessageNum").ToString());
-            Assert.Contains("0/" + limit, Commands.Show("Main Camera/O_Setting"));
-
-            setting.InputField_Message.text = "   ";
-            Client.Run("call O_Setting Click_SendMessage");
-            Assert.DoesNotContain(GameServer.Received, r => r.Method == "reqSendSuggest");
-
-            setting.InputField_Message.text = "hello";
-            setting.InputField_Email.text = "a@b.c";
-            Client.Run("call O_Setting Click_SendMessage");
-            Assert.True(Client.SentWith("reqSendSuggest", "hello", "a@b.c"));
-            Assert.Contains("发送成功", Commands.Show("Main Camera/Panel_Frame_Tips"));
-            Assert.Contains("1/" + limit, Commands.Show("Main Camera/O_Setting"));
-            Assert.Equal("", setting.InputField_Message.text);
-
-            setting.InputField_Message.text = "hello";
-            Client.Run("call O_Setting Click_SendMessage");
+            Client.Run("click " + Sign + "[6]");
+            for (int i = 1; i <= 21; i++)
+                Client.Run("input " + Setting + "/InputField_Message text " + i, "click " + Setting + "/Button_Send");
             Client.Run("wait 0.5");
-            Assert.Single(GameServer.Received, r => r.Method == "reqSendSuggest");
-            Assert.Contains("请勿重复发送", Commands.Show("World"));
-
-            for (int i = 2; i <= limit + 1; i++)
-            {
-                setting.InputField_Message.text = "text " + i;
-                Client.Run("call O_Setting Click_SendMessage");
-            }
-            Client.Run("wait 0.5");
-            Assert.Equal(limit, GameServer.Received.Count(r => r.Method == "reqSendSuggest"));
-            Assert.Contains("数量超出限制", Commands.Show("World"));
-        }
-
-        // J33/J01: the quit button asks for confirmation.
-        [Fact]
-        public void SettingsQuit_ShowsTheExitConfirmation()
-        {
-            Scenes.Login("tester");
-            Client.Run("call Drag_City fn_ClickMainButton 6");
-
-            Client.Run("call O_Setting Click_OpenGameExit");
-
-            Assert.True(UI.inst.Panel_GameExit.activeInHierarchy);
+            Assert.Equal(20, Client.Count("reqSendSuggest"));
+            Assert.Contains("数量超出限制", Commands.Show("World/DnyamicInfoManager"));
         }
     }
 }
