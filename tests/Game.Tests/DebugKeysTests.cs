@@ -18,6 +18,7 @@ namespace Game.Tests
             Assert.Equal("reqMatchAwardDebug(0, 1)", Assert.Single(Client.Sent("reqMatchAwardDebug")).ToString());
             Assert.Single(Client.Sent("reqIllusoryAwardDebug"));
             Assert.Single(Client.Sent("reqExpeditionAwardDebug"));
+            Assert.Empty(Client.Sent("reqAddExpeditionGrowPoint")); // the expedition map's key 1 works only on its open map
             Assert.Contains("Text_Content: 宝物 已达购买上限", Commands.Show("Main Camera/Panel_Frame_Tips"));
         }
 
