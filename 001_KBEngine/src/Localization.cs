@@ -37,11 +37,13 @@ public static class Localization
 
     /// <summary>
     /// Switches the language and lets every listener (LocalizationText and the open panels)
-    /// show its texts again.
+    /// show its texts again. A language the table has no column for is ignored.
     /// </summary>
     public static void SwitchLanguage(string name)
     {
-        if (string.IsNullOrEmpty(name))
+        if (Texts == null)
+            fn_LoadTable();
+        if (string.IsNullOrEmpty(name) || !Texts.ContainsKey(name))
             return;
         language = name;
         Debug.Log("SwitchLanguage: " + name);

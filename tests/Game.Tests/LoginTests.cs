@@ -63,6 +63,17 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
         }
 
+        // J33: the title's language choice ignores a language the table has no column for
+        [Fact]
+        public void Language_WithoutAColumnInTheTableKeepsTheTexts()
+        {
+            Scenes.Login("tester");
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Logout", "wait 1");
+            Client.Run("click UI/Panel_Title/Button_Language_en", "server login tester", "wait 1");
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[1]", "wait 1.5", "click Main Camera/D_Home/Button_Help");
+            Assert.Contains("寻访", Commands.Show("Main Camera/Panel_Frame_Help"));
+        }
+
         // only a login elsewhere (reason 0) puts the client out with a notice
         [Theory]
         [InlineData(0, true)]
