@@ -258,6 +258,153 @@ public static class Scenes
             Holds<BuyButton_OpenWin>(publishHeroes, "Sprite_BG" + i + "/BuyButton");
         }
         Holds<Button_ParaIDs>(show.F_Friends.GetComponentInChildren<Friends_SetParament>().Ref_ItemCell.transform, "F_Friend");
+        // The hero screen: each tab's main list sits in the tab's list, where HeroConfig puts it back
+        // after the extension, which is closed with its close tabs until a row opens it
+        config.List_Heros_Main.SetParent(config.List_Heros, false);
+        config.List_Soldiers_Main.SetParent(config.List_Soldiers, false);
+        config.List_Equips_Main.SetParent(config.List_Equips, false);
+        config.List_Extend.gameObject.SetActive(false);
+        config.Label_Soldiers_Close.gameObject.SetActive(false);
+        config.Label_Equips_Close.gameObject.SetActive(false);
+        config.TouchObstacle.gameObject.SetActive(false);
+        // its buttons: the tabs and the extension's close tabs; on a hero row the icon
+        // opens its info, the ability marks its ability panel, the soldier slots and the treasure the
+        // lists beside it; a soldier row's icon opens its info; a treasure row's star adds it to the
+        // favourites
+        Holds<Button>(config.Label_Heros, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(1));
+        Holds<Button>(config.Label_Soldiers, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(2));
+        Holds<Button>(config.Label_Equips, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(3));
+        Holds<Button>(config.Label_Soldiers_Close, "").onClick.AddListener(config.IE_fn_CloseExtend);
+        Holds<Button>(config.Label_Equips_Close, "").onClick.AddListener(config.IE_fn_CloseExtend);
+        Item_Parament heroItem = heroRow.GetComponent<Item_Parament>();
+        heroRow.Find("Sprite_BG/Sprite_Icon").GetComponent<Button>().onClick.AddListener(heroItem.Click_OpenHeroInfo);
+        Holds<Button>(heroRow, "Abilitys").onClick.AddListener(heroItem.Click_OpenHeroAbility);
+        heroRow.Find("Soldiers_Bottom").GetComponent<Button>().onClick.AddListener(() => config.Click_OpenExtend(true));
+        heroRow.Find("Equip/Equip_Icon").GetComponent<Button>().onClick.AddListener(() => config.Click_OpenExtend(false));
+        soldierRow.Find("Sprite_Icon").GetComponent<Button>().onClick.AddListener(soldierRow.GetComponent<Item_Parament>().Click_OpenSoldierInfo);
+        Holds<Button>(equipRow, "btn_Favorite").onClick.AddListener(equipRow.GetComponent<Item_Parament>().Click_AddFavoriteEquip);
+        // dismissal: a button opens the list, a row asks, the question's confirm dismisses and closes
+        Holds<Button>(Child(dismiss.gameObject, "Button_OpenList").transform, "").onClick.AddListener(dismiss.Click_OpenDismissListWindow);
+        Holds<Button>(Child(dismiss.DismissList, "Button_Close").transform, "").onClick.AddListener(() => dismiss.DismissList.SetActive(false));
+        Transform dismissRow = dismiss.dis_SetPara.Ref_ItemCell.transform;
+        Holds<Button>(dismissRow, "").onClick.AddListener(dismissRow.GetComponent<Item_Parament>().Click_OpenAskHeroDismiss);
+        Button dismissOk = Holds<Button>(Child(dismiss.DismissAskWindow, "Button_Ok").transform, "");
+        dismissOk.onClick.AddListener(dismiss.Click_DismissHero);
+        dismissOk.onClick.AddListener(() => dismiss.DismissAskWindow.SetActive(false));
+        Holds<Button>(Child(dismiss.DismissAskWindow, "Button_Cancel").transform, "").onClick.AddListener(() => dismiss.DismissAskWindow.SetActive(false));
+        // the ability panel: its close and wash buttons, and the confirm and cancel of its two questions
+        Holds<Button>(Child(ability.gameObject, "Button_Close").transform, "").onClick.AddListener(ability.Click_CloseAbilityPanel);
+        Holds<Button>(Child(ability.gameObject, "Button_Reset").transform, "").onClick.AddListener(ability.Click_OpenResetAbility);
+        Holds<Button>(ability.Black_AddAbility.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(ability.Click_EnterAddAbility);
+        Holds<Button>(ability.Black_AddAbility.transform, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => ability.Black_AddAbility.SetActive(false));
+        Holds<Button>(ability.Black_EnterResetAbility.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(ability.Click_EnterResetAbility);
+        Holds<Button>(ability.Black_EnterResetAbility.transform, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => ability.Black_EnterResetAbility.SetActive(false));
+        // Friends: the add-by-name and add-by-number buttons beside their boxes, the chat's send
+        // button, a request row's accept and refuse, the unfriend question's confirm and cancel
+        SendTalks_Friend friends = show.F_Friends.GetComponent<SendTalks_Friend>();
+        Holds<Button>(Child(show.F_Friends, "Button_AddByName").transform, "").onClick.AddListener(friends.click_reqAddFriend_byName);
+        Holds<Button>(Child(show.F_Friends, "Button_AddByDBID").transform, "").onClick.AddListener(friends.click_reqAddFriend_byID);
+        friends.sendButton.onClick.AddListener(friends.click_SendSelfTalk);
+        Button_ParaIDs request = friends.AddFriendList_Script.Ref_ItemCell.GetComponent<Button_ParaIDs>();
+        Holds<Button>(Child(request.gameObject, "Button_Yes").transform, "").onClick.AddListener(() => request.click_replyAddFriend_Yes(1));
+        Holds<Button>(Child(request.gameObject, "Button_No").transform, "").onClick.AddListener(() => request.click_replyAddFriend_Yes(0));
+        friends.BreakTip.transform.SetParent(friends.BreakWindow.transform); // the question sits in its window
+        Button breakOk = Holds<Button>(Child(friends.BreakWindow, "Button_Ok").transform, "");
+        breakOk.onClick.AddListener(menu.Click_BreakFriend);
+        breakOk.onClick.AddListener(() => friends.BreakWindow.SetActive(false));
+        Holds<Button>(Child(friends.BreakWindow, "Button_Cancel").transform, "").onClick.AddListener(() => friends.BreakWindow.SetActive(false));
+        // the small menu's buttons, at the places its modes show (SmallMenu.fn_SetMenuMode): 0 the
+        // player's profile, 2 add as friend, 5 watch the battle (modes 1 and 7), and 1 chat, 3
+        // challenge, 8 unfriend. Mode 5 is the one that shows a friend's buttons (modes 0 and 4 show
+        // only 0 and 2, as mode 1 for a stranger), so a friend row opens it; a ranking row, with the
+        // player's battle state, opens mode 7; a hall-of-fame row mode 1.
+        menu.ButtonArray[0].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_ViewPlayerInfo);
+        menu.ButtonArray[1].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_OpenFriendTalk);
+        menu.ButtonArray[2].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_reqAddFriend_byID);
+        menu.ButtonArray[3].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_ChallengeFriend);
+        menu.ButtonArray[5].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_reqBattleWatch);
+        menu.ButtonArray[8].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_OpenBreakWindow);
+        friends.FriendList_Script.Ref_ItemCell.transform.Find("F_Friend").GetComponent<Button>().onClick.AddListener(() => menu.Click_OpenMenu(5));
+        foreach (CopyItem.Root_SetParament ranking in new CopyItem.Root_SetParament[] { match.List_DF.GetComponentInChildren<MatchListTop_SetParament>(),
+            match.List_HY.GetComponentInChildren<MatchListMonth_SetParament>() })
+            Holds<Button>(ranking.Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(7));
+        Holds<Button>(recordTabs.List_Scrooll_LastWeek.GetComponent<LastWeekList_SetParament>().Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(1));
+        Holds<Button>(recordTabs.List_Scrooll_Champion.GetComponent<ChampionList_SetParament>().Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(1));
+        // the profile: the player's own card from the info bar, the rename button and the rename
+        // panel's confirm and close
+        PlayerInfo profile = show.N_PlayerData.GetComponent<PlayerInfo>();
+        Holds<Button>(show.IF_PlayerInfo.transform, "").onClick.AddListener(profile.Click_ViewSelfPlayerInfo);
+        Holds<Button>(profile.ModifButton.transform, "").onClick.AddListener(profile.Click_OpenModifNamePanel);
+        Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Ok").transform, "").onClick.AddListener(profile.Click_ModifName);
+        Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Close").transform, "").onClick.AddListener(() => profile.Black_ModifName.SetActive(false));
+        // the court: its three frame buttons and the frames' close; a reward row's and a quest row's
+        // claim button; a mail row's open button; the mail popup's claim, delete and close
+        C_CourtMain court = show.C_Court.GetComponent<C_CourtMain>();
+        Holds<Button>(Child(show.C_Court, "Button_LingShang").transform, "").onClick.AddListener(() => court.Click_OpenFrame(1));
+        Holds<Button>(Child(show.C_Court, "Button_ZhengWu").transform, "").onClick.AddListener(() => court.Click_OpenFrame(2));
+        Holds<Button>(Child(show.C_Court, "Button_Mail").transform, "").onClick.AddListener(() => court.Click_OpenFrame(3));
+        Holds<Button>(Child(courtFrames.gameObject, "Button_Close").transform, "").onClick.AddListener(court.fn_CloseFrame);
+        Holds<Button>(Child(zhengWu.gameObject, "Label_Quests").transform, "").onClick.AddListener(() => zhengWu.Click_Label(0));
+        Transform rewardRow = courtFrames.GetComponentInChildren<ZhengWu1_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(rewardRow.gameObject, "Button_LingQu").transform, "").onClick.AddListener(rewardRow.GetComponent<Item_Parament>().Click_LingShang);
+        Transform questRow = courtFrames.GetComponentInChildren<ZhengWu2_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(questRow.gameObject, "Button_LingQu").transform, "").onClick.AddListener(questRow.GetComponent<Item_Parament>().Click_QuestAward);
+        Transform mailRow = courtFrames.GetComponentInChildren<Mail_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(mailRow.gameObject, "Button_OpenMail").transform, "").onClick.AddListener(mailRow.GetComponent<Item_Parament>().Click_OpenMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Receive").onClick.AddListener(court.Click_ReceiveMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Delete").onClick.AddListener(court.Click_DeleteOpendMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Close").onClick.AddListener(() => court.Black_MailAward.gameObject.SetActive(false));
+        // the main quest line on the canvas: its label opens and shuts, the talk leads to the quest's
+        // card, which a tap closes; the ladder award frames close on their buttons
+        MainQuest mainQuest = Child(canvas, "MainQuest").AddComponent<MainQuest>();
+        mainQuest.Black_MainQuest.gameObject.SetActive(false);
+        mainQuest.Black_MiYue.gameObject.SetActive(false);
+        Holds<Button>(mainQuest.Rect_Lab, "").onClick.AddListener(mainQuest.Click_OnOffLab);
+        Button talkDone = Holds<Button>(mainQuest.Black_MiYue, "");
+        talkDone.onClick.AddListener(() => mainQuest.Black_MiYue.gameObject.SetActive(false));
+        talkDone.onClick.AddListener(mainQuest.Click_ShowMainQuest);
+        Holds<Button>(mainQuest.Black_MainQuest, "").onClick.AddListener(() => mainQuest.Black_MainQuest.gameObject.SetActive(false));
+        Holds<Button>(awards.Black_MatchAward_Copper, "Frame/Button_Ok").onClick.AddListener(awards.Click_CloseAndCheckNextAward);
+        Holds<Button>(awards.Black_MatchAward_Item, "Frame/Button_Ok").onClick.AddListener(awards.Click_CloseAndCheckNextAward);
+        // poetry: a row's combine and translate buttons; each frame's amount slider, steps, confirm and
+        // close; the translate frame's list of target types
+        Transform poetryRow = poetrys.Ref_ItemCell.transform;
+        Holds<Button>(Child(poetryRow.gameObject, "ButtonCombine").transform, "").onClick.AddListener(poetryRow.GetComponent<Item_Parament>().Click_OpenPoetryCombineFrame);
+        Holds<Button>(Child(poetryRow.gameObject, "ButtonTrans").transform, "").onClick.AddListener(poetryRow.GetComponent<Item_Parament>().Click_OpenPoetryTransFrame);
+        PoetryCombine combine = poetrys.poetryCombineScritp;
+        combine.slider.onValueChanged.AddListener(v => combine.Drag_Slider());
+        Holds<Button>(Child(combine.gameObject, "Button_Add").transform, "").onClick.AddListener(() => combine.Click_AddMoney(1));
+        Holds<Button>(Child(combine.gameObject, "Button_Sub").transform, "").onClick.AddListener(() => combine.Click_AddMoney(-1));
+        Holds<Button>(Child(combine.gameObject, "Button_Ok").transform, "").onClick.AddListener(combine.Click_SendOK);
+        Holds<Button>(Child(combine.gameObject, "Button_Close").transform, "").onClick.AddListener(() => combine.gameObject.SetActive(false));
+        trans.slider.onValueChanged.AddListener(v => trans.Drag_Slider());
+        Holds<Button>(Child(trans.gameObject, "Button_Add").transform, "").onClick.AddListener(() => trans.Click_AddMoney(1));
+        Holds<Button>(Child(trans.gameObject, "Button_Sub").transform, "").onClick.AddListener(() => trans.Click_AddMoney(-1));
+        Holds<Button>(Child(trans.gameObject, "Button_DownList").transform, "").onClick.AddListener(trans.Click_OpenDownList);
+        Holds<Button>(Child(trans.gameObject, "Button_Ok").transform, "").onClick.AddListener(trans.Click_SendOK);
+        Holds<Button>(Child(trans.gameObject, "Button_Close").transform, "").onClick.AddListener(() => trans.gameObject.SetActive(false));
+        for (int i = 1; i < 10; i++)
+            Holds<Button>(trans.TransItem_Scroll.GetChild(i), "").onClick.AddListener(trans.TransItem_Scroll.GetChild(i).GetComponent<Item_Parament>().Click_SelectPoetryItem);
+        // the ladder screen's ranking tabs and five-win box; the 1v1 screen's ranking list
+        Holds<Button>(match.Lab_DF.transform, "").onClick.AddListener(() => match.Click_SwitchList(1));
+        Holds<Button>(match.Lab_HY.transform, "").onClick.AddListener(() => match.Click_SwitchList(2));
+        Holds<Button>(match.Parent_5WinBox, "5WinAwardBox/Button_5WinAwardBox").onClick.AddListener(match.Click_reqLadderStarRewards);
+        show.J_Match.GetComponent<OneVsOneMain>().RankListPanel.transform.Find("List_Scrooll").gameObject.AddComponent<ChallengeRank_SetParament>();
+        // the record panel's tabs and the encyclopedia's
+        Holds<Button>(recordTabs.Label_Record, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(1));
+        Holds<Button>(recordTabs.Label_LastWeek, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(2));
+        Holds<Button>(recordTabs.Label_Champion, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(3));
+        for (int i = 0; i < 3; i++)
+        {
+            int page = i + 1;
+            Holds<Button>(show.ZJ_Script.LableArray[i], "").onClick.AddListener(() => show.ZJ_Script.fn_MoveZhuJian(page));
+        }
+        // the betting window holds its texts, arrow and amount slider, with the amount's steps
+        foreach (Component part in new Component[] { bets.Text_Country1, bets.Text_Country2, bets.Text_BetMoney, bets.Text_MaxNum, bets.GreenArrow, bets.slider, bets.InputText })
+            part.transform.SetParent(bets.BetWindow.transform);
+        bets.slider.onValueChanged.AddListener(v => bets.Drag_Slider());
+        Holds<Button>(Child(bets.BetWindow, "Button_Add").transform, "").onClick.AddListener(() => bets.Click_AddMoney(1));
+        Holds<Button>(Child(bets.BetWindow, "Button_Sub").transform, "").onClick.AddListener(() => bets.Click_AddMoney(-1));
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);
         // the settings, the country choice and the tips and help frames open only when asked for

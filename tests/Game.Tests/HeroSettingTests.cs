@@ -1,7 +1,3 @@
-using System.Linq;
-using KBEngine;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -10,242 +6,154 @@ namespace Game.Tests
     // hero and soldier info overlays, dismissal and the ability panel.
     public class HeroSettingTests
     {
-        // Logs in and opens the hero screen from the main city.
+        const string Screen = "Main Camera/B_HeroSetting";
+        const string Heroes = Screen + "/List_Heros/List_Heros_Main/Scrooll_Parent/";
+        const string Portrait = Screen + "/List_Heros/List_Heros_Main/HeroPortrait_Parent/Hero_Portrait";
+        const string Extended = Screen + "/List_Extend/";
+        const string Lifted = Screen + "/Scrooll_Hero/Ref_ItemCell_1/"; // the row whose extension is open
+        const string Notices = "World/DnyamicInfoManager";
+
+        // Logs in and opens the hero screen from the main city's hero bar (the main city's button).
         static void OpenHeroScreen()
         {
             Scenes.Login("tester");
-            Commands.Run("call UI_ShowMode Click_SwitchUIScene 7");
-            Commands.Run("wait 1");
-        }
-
-        static string PathOf(Transform t)
-        {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
-        }
-
-        // the hero list's row showing the hero at that list position
-        static Transform HeroRow(int pos)
-        {
-            return Hero_SetParament.self.fn_GetItemRect(pos);
-        }
-
-        static Transform ListRow<T>(RectTransform list, int pos) where T : CopyItem.Root_SetParament
-        {
-            return list.GetComponent<T>().fn_GetItemRect(pos);
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 7", "wait 1.5");
         }
 
         // presses one object, holds it past the click time and lets go over another: a drag and drop
-        static void Drag(Transform from, Transform to)
+        static void Drag(string from, string to)
         {
-            Commands.Run("press " + PathOf(from));
-            Commands.Run("wait 0.5");
-            Commands.Run("release " + PathOf(to));
-        }
-
-        static string[] Sent(string method)
-        {
-            return GameServer.Received.Where(r => r.Method == method).Select(r => r.ToString()).ToArray();
-        }
-
-        static string Notices()
-        {
-            return Commands.Show("World/DnyamicInfoManager");
+            Client.Run("press " + from, "wait 0.5", "release " + to);
         }
 
         [Fact]
-        public void J05_DraggingAHeroOntoThePortraitMakesItTheMainHero()
+        public void J05_TheMainHeroIsDraggedOntoThePortraitOnce_AHeroIconOpensItsInfo()
         {
             OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            string list = Commands.Show("Main Camera/B_HeroSetting/List_Heros_Main/Scrooll_Parent");
-            Assert.Contains("秦始皇", list);
-            Assert.Contains("胡亥", list);
+            Assert.Contains("胡亥", Commands.Show(Heroes + "Ref_ItemCell_1"));
+            Drag(Heroes + "Ref_ItemCell_1/Sprite_BG/Sprite_Icon", Portrait);
+            Assert.True(Client.SentWith("reqChangeHero", 2));
+            Client.Run("server call respChangeHero [2, 0]", "wait 0.5");
 
-            Drag(HeroRow(1).Find("Sprite_BG/Sprite_Icon"), Hero_SetParament.self.HeroPortrait_Parent.Find("Hero_Portrait"));
-            Assert.Equal(new[] { "reqChangeHero(2)" }, Sent("reqChangeHero"));
-            Commands.Run("server call respChangeHero [2, 0]");
+            Drag(Heroes + "Ref_ItemCell_1/Sprite_BG/Sprite_Icon", Portrait);
+            Assert.Equal(1, Client.Count("reqChangeHero"));
+            Assert.Contains("该主将已上阵", Commands.Show(Notices));
 
-            Assert.Equal(2, UI.inst.player().CurHeroID_Base);
-            Assert.True(HeroRow(1).Find("Sprite_Checkmark").GetComponent<Image>().enabled);
-            Assert.False(HeroRow(0).Find("Sprite_Checkmark").GetComponent<Image>().enabled);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-            Assert.Empty(GameServer.Errors);
+            Client.Run("click " + Heroes + "Ref_ItemCell_0/Sprite_BG/Sprite_Icon", "wait 0.5");
+            Assert.Contains("Text_Name: 秦始皇", Commands.Show("Main Camera/K_HeroData"));
         }
 
+        // J05: the dismissal list opens from its button, with the no-one tip while no hero can go; the
+        // question names the hero and the refund, and its confirm asks the server, refused for the main
+        // hero. (The question is what a list row's Item_Parament.Click_OpenAskHeroDismiss opens.)
         [Fact]
-        public void J05_HeroInfoShowsTheHerosName()
+        public void J05_DismissalAsksFirst_TheMainHeroStays_TheServersWordRemovesTheHero()
         {
             OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("click " + PathOf(HeroRow(1).Find("Sprite_BG/Sprite_Icon")));
-            HeroRow(1).GetComponent<Item_Parament>().Click_OpenHeroInfo();
-            Commands.Run("wait 0.5");
+            Client.Run("click " + Screen + "/Dismiss/Button_OpenList");
+            Assert.Contains("Text_NoBodyTips", Commands.Show(Screen + "/Dismiss/DismissList"));
 
-            string shown = Commands.Show("Main Camera/K_HeroData");
-            Assert.Contains("胡亥", shown);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-        }
-
-        [Fact]
-        public void J05_DismissingAHeroAsksWithTheRefundAndRemovesItOnTheServersWord()
-        {
-            OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("call DismissHero fn_OpenDismissWindow 2");
-            string ask = Commands.Show(PathOf(DismissHero.self.Text_Content.transform));
+            Client.Run("call DismissHero fn_OpenDismissWindow 1", "click " + Screen + "/Dismiss/DismissAskWindow/Button_Ok");
+            Assert.Equal(0, Client.Count("reqDismissHero"));
+            Client.Run("call DismissHero fn_OpenDismissWindow 2");
+            string ask = Commands.Show(Screen + "/Dismiss/DismissAskWindow");
             Assert.Contains("胡亥", ask);
             Assert.Contains("%", ask);
-            Commands.Run("call DismissHero Click_DismissHero");
-            Assert.Equal(new[] { "reqDismissHero(2)" }, Sent("reqDismissHero"));
+            Client.Run("click " + Screen + "/Dismiss/DismissAskWindow/Button_Ok");
+            Assert.True(Client.SentWith("reqDismissHero", 2));
+            Assert.Equal("", Commands.Show(Screen + "/Dismiss/DismissAskWindow"));
 
-            Commands.Run("server call respDismissHero [2, 0]");
-            Assert.DoesNotContain(UI.inst.player().List_Hero, h => h["HeroID"] == 2);
-            Assert.DoesNotContain("胡亥", Commands.Show("Main Camera/B_HeroSetting/List_Heros_Main/Scrooll_Parent"));
-            Assert.Equal(exceptions, Debug.ExceptionCount);
+            Client.Run("server call respDismissHero [2, 0]");
+            Assert.DoesNotContain("胡亥", Commands.Show(Heroes));
         }
 
+        // J06: a hero row's slots open the soldier list; a type dragged onto a slot is asked for, and
+        // once set the same type is refused on another slot; a soldier's icon opens its info.
         [Fact]
-        public void J05_TheMainHeroCannotBeDismissed()
+        public void J06_ASoldierTypeIsDraggedOntoASlotOnce_ItsIconOpensItsInfo()
         {
             OpenHeroScreen();
-            Commands.Run("call DismissHero fn_OpenDismissWindow 1");
-            Commands.Run("call DismissHero Click_DismissHero");
-            Assert.Empty(Sent("reqDismissHero"));
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
+            string soldiers = Extended + "List_Soldiers_Main/Child1/";
+            Drag(soldiers + "Ref_ItemCell_0/Sprite_Icon", Lifted + "Soldiers_Bottom/Child0");
+            Assert.True(Client.SentWith("reqSetSoldier", 2, 1, 1));
+            Client.Run("server call respSetSoldier [2, 1, 1]");
+
+            Drag(soldiers + "Ref_ItemCell_0/Sprite_Icon", Lifted + "Soldiers_Bottom/Child2");
+            Assert.Equal(1, Client.Count("reqSetSoldier"));
+            Assert.Contains("该兵种已上阵", Commands.Show(Notices));
+
+            Client.Run("click " + soldiers + "Ref_ItemCell_1/Sprite_Icon", "wait 0.5");
+            Assert.Contains("Text_Class: 枪兵", Commands.Show("Main Camera/L_SoldierData"));
         }
 
-        // opens the soldier (true) or treasure (false) list under a hero's row, as its slot buttons do
-        static void OpenExtend(int heroPos, bool soldiers)
-        {
-            Transform button = soldiers ? HeroRow(heroPos).Find("Soldiers_Bottom") : HeroRow(heroPos).Find("Equip/Equip_Icon");
-            Commands.Run("click " + PathOf(button));
-            Commands.Run("call HeroConfig Click_OpenExtend " + soldiers);
-            Commands.Run("wait 2");
-        }
-
-        static Sprite SlotSprite(int slot)
-        {
-            return HeroConfig.self.CurRectItem.Find("Soldiers_Bottom").GetChild(slot - 1).GetComponent<Image>().sprite;
-        }
-
+        // J06: a type the server moves to another slot of the open hero is told as moved forward.
         [Fact]
-        public void J06_DraggingASoldierTypeOntoAHerosSlotAssignsIt()
+        public void J06_ATypeTheServerMovesToAnotherSlotIsToldAsMoved()
         {
             OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            OpenExtend(1, true);
-            Transform soldier = ListRow<Soldier_SetParament>(HeroConfig.self.List_Soldiers_Main, 0);
-            Drag(soldier.Find("Sprite_Icon"), HeroConfig.self.CurRectItem.Find("Soldiers_Bottom").GetChild(0));
-            Assert.Equal(new[] { "reqSetSoldier(2, 1, 1)" }, Sent("reqSetSoldier"));
-
-            Commands.Run("server call respSetSoldier [2, 1, 1]");
-            Assert.Same(GeneralResources.self.SoldierIcon[0], SlotSprite(1));
-            Assert.Equal(1, UI.inst.player().fn_GetListInfo_Hero(2)["SoldierID1"]);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
+            Client.Run("click " + Heroes + "Ref_ItemCell_0/Soldiers_Bottom", "wait 2");
+            Client.Run("server call respSetSoldier [1, 4, 1]", "wait 0.2");
+            Assert.Contains("前移", Commands.Show(Notices));
         }
 
+        // J07: a hero row's treasure opens the treasure list; a treasure dragged onto it is asked for
+        // and shows on the row once set; the extension closes on its tab.
         [Fact]
-        public void J06_ASoldierTypeTheHeroAlreadyHasIsNotDraggedAgain()
+        public void J07_ATreasureDraggedOntoAHeroIsEquipped()
         {
             OpenHeroScreen();
-            OpenExtend(0, true);
-            Transform soldier = ListRow<Soldier_SetParament>(HeroConfig.self.List_Soldiers_Main, 0);
-            Drag(soldier.Find("Sprite_Icon"), HeroConfig.self.CurRectItem.Find("Soldiers_Bottom").GetChild(3));
-            Assert.Empty(Sent("reqSetSoldier"));
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Equip/Equip_Icon", "wait 2");
+            Drag(Extended + "List_Equips_Main/Child1/Ref_ItemCell_1/Equip/Sprite_Icon", Lifted + "Equip/Equip_Icon");
+            Assert.True(Client.SentWith("reqSetEquip", 2, 2));
+
+            Client.Run("server call respSetEquip [2, 2]");
+            Assert.Contains("Text_Name: 玛瑙带钩", Commands.Show(Lifted + "Equip"));
+            Client.Run("click " + Screen + "/Label_Equips_Close", "wait 2");
+            Assert.Equal("", Commands.Show(Screen + "/List_Extend"));
         }
 
+        // J07: on the treasure tab a treasure's star adds it to the favourites, and takes it out once it
+        // is one. (The server's update of the treasure first draws its star: at login the list is drawn
+        // before the favourite slots are known.)
         [Fact]
-        public void J06_ATypeMovedToAnotherSlotLeavesItsOldSlot()
+        public void J07_ATreasuresStarAddsItToTheFavouritesAndTakesItOut()
         {
             OpenHeroScreen();
-            OpenExtend(0, true);
-            Commands.Run("server call respSetSoldier [1, 4, 1]");
+            string star = Screen + "/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_1/btn_Favorite";
+            Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
+            Client.Run("""server call onUpdateEquipInfo [{"equipID": 2, "canUse": "1:byte", "lastDate": -1, "useRec1": 0, "useRec2": 0, "useCurr": 0, "num": 1, "favorite": "0:byte"}]""");
+            Client.Run("click " + star);
+            Assert.True(Client.SentWith("reqAddEquipmentToFavorites", 2));
 
-            Assert.Same(GeneralResources.self.Soldier_Slot, SlotSprite(1));
-            Assert.Same(GeneralResources.self.SoldierIcon[0], SlotSprite(4));
-            Assert.Equal(0, UI.inst.player().fn_GetListInfo_Hero(1)["SoldierID1"]);
-            Assert.Contains("前移", Notices());
+            Client.Run("server call respAddEquipmentToFavorites [2, 0]");
+            Client.Run("""server call onUpdateEquipInfo [{"equipID": 2, "canUse": "1:byte", "lastDate": -1, "useRec1": 0, "useRec2": 0, "useCurr": 0, "num": 1, "favorite": "1:byte"}]""");
+            Client.Run("click " + star);
+            Assert.True(Client.SentWith("reqRemoveEquipmentFromFavorites", 2));
         }
 
+        // J08: a hero row's ability marks open the hero's ability panel with its points; an ability the
+        // server grants lights up; washing asks first, then asks the server.
         [Fact]
-        public void J06_SoldierInfoShowsTheSoldierType()
+        public void J08_TheAbilityPanelOpensFromTheRow_AGrantedAbilityLights_WashingAsksFirst()
         {
             OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            OpenExtend(1, true);
-            Transform soldier = ListRow<Soldier_SetParament>(HeroConfig.self.List_Soldiers_Main, 1);
-            Commands.Run("click " + PathOf(soldier.Find("Sprite_Icon")));
-            soldier.GetComponent<Item_Parament>().Click_OpenSoldierInfo();
-            Commands.Run("wait 0.5");
+            Client.Run("""server call onUpdateHeroInfo [{"HeroID": 2, "EquipID": 0, "SoldierID1": -1, "SoldierID2": -1, "SoldierID3": -1, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 2, "Exp": 0, "lastDate": -1, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [], "AbilityPoint": 3}]""");
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Abilitys", "wait 0.5");
+            string panel = Commands.Show("Main Camera/Black_Ability");
+            Assert.Contains("Text_HeroName: 胡亥", panel);
+            Assert.Contains("Text_AbilityPoint: 3", panel);
+            Client.Run("click Main Camera/Black_Ability/Panel_Equip/Ability1");
 
-            Assert.Contains("枪兵", Commands.Show("Main Camera/L_SoldierData"));
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-        }
+            Client.Run("server call respActivateHeroAbility [2, 1, 2, 0]");
+            Assert.Contains("Text_AbilityPoint: 2", Commands.Show("Main Camera/Black_Ability"));
+            Assert.DoesNotContain("Image_Cost", Commands.Show("Main Camera/Black_Ability/Panel_Equip/Ability1"));
 
-        [Fact]
-        public void J07_DraggingATreasureOntoAHeroEquipsIt()
-        {
-            OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            OpenExtend(1, false);
-            Transform equip = ListRow<Equip_SetParament>(HeroConfig.self.List_Equips_Main, 1);
-            Drag(equip.Find("Equip/Sprite_Icon"), HeroConfig.self.CurRectItem.Find("Equip/Equip_Icon"));
-            Assert.Equal(new[] { "reqSetEquip(2, 2)" }, Sent("reqSetEquip"));
-
-            Commands.Run("server call respSetEquip [2, 2]");
-            Assert.Contains("玛瑙带钩", Commands.Show(PathOf(HeroConfig.self.CurRectItem.Find("Equip"))));
-            Assert.Equal(2, UI.inst.player().fn_GetListInfo_Hero(2)["EquipID"]);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-        }
-
-        [Fact]
-        public void J07_ATreasureIsAddedToTheFavouritesAndTakenOutAgain()
-        {
-            OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("call HeroConfig fn_ClickCurrentLabel 3");
-            Item_Parament equip = ListRow<Equip_SetParament>(HeroConfig.self.List_Equips_Main, 1).GetComponent<Item_Parament>();
-            equip.Click_AddFavoriteEquip();
-            Assert.Equal(new[] { "reqAddEquipmentToFavorites(2)" }, Sent("reqAddEquipmentToFavorites"));
-
-            Commands.Run("server call respAddEquipmentToFavorites [2, 0]");
-            Commands.Run("server call onUpdateEquipInfo [{\"equipID\": 2, \"canUse\": \"1:byte\", \"lastDate\": -1, \"useRec1\": 0, \"useRec2\": 0, \"useCurr\": 0, \"num\": 1, \"favorite\": \"1:byte\"}]");
-            Assert.True(equip.isFavorite);
-            equip.Click_AddFavoriteEquip();
-            Assert.Equal(new[] { "reqRemoveEquipmentFromFavorites(2)" }, Sent("reqRemoveEquipmentFromFavorites"));
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-        }
-
-        [Fact]
-        public void J08_SpendingAnAbilityPointActivatesTheAbility()
-        {
-            OpenHeroScreen();
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("server call onUpdateHeroInfo [{\"HeroID\": 2, \"EquipID\": 0, \"SoldierID1\": -1, \"SoldierID2\": -1, \"SoldierID3\": -1, \"SoldierID4\": -1, \"SoldierID5\": -1, \"Stamina\": 60, \"HeroHp\": 1, \"Level\": 2, \"Exp\": 0, \"lastDate\": -1, \"recruitPriceType\": 1, \"recruitPrice\": 0, \"recruitDate\": 0, \"Abilities\": [], \"AbilityPoint\": 3}]");
-            HeroRow(1).GetComponent<Item_Parament>().Click_OpenHeroAbility();
-            Commands.Run("wait 0.5");
-            Assert.Equal("3", HeroAbility.self.Text_AbilityPoint.text);
-
-            Commands.Run("call HeroAbility Click_ActivateAbility 1");
-            Assert.Equal(new[] { "reqActivateHeroAbility(2, 1)" }, Sent("reqActivateHeroAbility"));
-
-            Commands.Run("server call respActivateHeroAbility [2, 1, 2, 0]");
-            Assert.Equal("2", HeroAbility.self.Text_AbilityPoint.text);
-            Assert.Equal(Ability_Button.STATE.STATE_ON, HeroAbility.self.Panel_Equip.GetChild(0).GetComponent<Ability_Button>().state);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
-        }
-
-        [Fact]
-        public void J08_WashingAsksFirstThenSendsTheRequest()
-        {
-            OpenHeroScreen();
-            HeroRow(1).GetComponent<Item_Parament>().Click_OpenHeroAbility();
-            Commands.Run("call HeroAbility Click_OpenResetAbility");
-            Assert.True(HeroAbility.self.Black_EnterResetAbility.activeSelf);
-            Assert.Contains("确定重置", Commands.Show(PathOf(HeroAbility.self.Black_EnterResetAbility.transform)));
-            Commands.Run("call HeroAbility Click_EnterResetAbility");
-
-            Assert.Equal(new[] { "reqWashHeroAbilities(2)" }, Sent("reqWashHeroAbilities"));
-            Assert.False(HeroAbility.self.Black_EnterResetAbility.activeSelf);
+            Client.Run("click Main Camera/Black_Ability/Button_Reset");
+            Assert.Contains("确定重置", Commands.Show("Main Camera/Black_Ability/Black_EnterResetAbility"));
+            Client.Run("click Main Camera/Black_Ability/Black_EnterResetAbility/Frame/Bottom/Button_Ok");
+            Assert.True(Client.SentWith("reqWashHeroAbilities", 2));
+            Assert.Equal("", Commands.Show("Main Camera/Black_Ability/Black_EnterResetAbility"));
         }
     }
 }

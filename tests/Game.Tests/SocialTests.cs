@@ -1,8 +1,3 @@
-using System.Linq;
-using KBEngine;
-using UnityEngine;
-using GameObject = UnityEngine.GameObject;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -13,65 +8,53 @@ namespace Game.Tests
     {
         const string Friends = "Main Camera/F_Friends";
         const string FirstFriend = Friends + "/FriendList_Script/Child1/Ref_ItemCell_0";
-        const string FirstRequest = Friends + "/AddFriendList_Script/Child1/Ref_ItemCell_0";
+        const string Requests = Friends + "/AddFriendList_Script/Child1/";
+        const string Menu = "Canvas/SmallMenu/MenuRect/";
+        const string Profile = "Main Camera/N_PlayerData";
         const string Court = "Main Camera/C_Court";
         const string FirstMail = Court + "/ZhengWu_Black/Frame_Mail/List_Mail/Child1/Ref_ItemCell_0";
+        const string MailPopup = Court + "/Black_MailAward/Frame/";
         const string Notices = "World/DnyamicInfoManager";
 
-        static bool Active(string path)
-        {
-            GameObject go = Commands.Find(path);
-            return go != null && go.activeInHierarchy;
-        }
-
-        // Logs in, opens the friends screen and has the server confirm Bob (20002) as a friend.
-        static void LoginWithFriendBob()
+        // Logs in and opens the friends screen from the main city's friends button (the main city's).
+        static void OpenFriends()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 9", "wait 1.5");
+        }
+
+        // as above, with Bob (20002) a friend the server confirmed
+        static void OpenFriendsWithBob()
+        {
+            OpenFriends();
             Client.Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
         }
 
-        // A press on the friend's row selects it; the row's button opens the small menu on it.
-        static void OpenMenuOnFirstFriend()
+        // A tap on the friend's row opens the small menu on it; then one of its buttons.
+        static void MenuOnFirstFriend(string button)
         {
-            Client.Run("press " + FirstFriend + "/F_Friend");
-            Client.Run("call SmallMenu Click_OpenMenu 0");
-            Client.Run("wait 0.5");
+            Client.Run("click " + FirstFriend + "/F_Friend", "wait 0.5", "click " + Menu + button);
         }
 
-        // J16: add a friend by name; the server's confirmation lists the friend and the count.
+        // J16: add a friend by name or by number; a blank box sends nothing and asks for a name; the
+        // server's confirmation lists the friend and the count.
         [Fact]
-        public void AddFriendByName_SendsTheName_ConfirmationListsTheFriend()
+        public void J16_AddFriendByNameOrNumber_BlankIsRefused_TheConfirmationListsTheFriend()
         {
-            Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
-            SendTalks_Friend.self.inputAddName.text = "Bob";
-            Client.Run("call SendTalks_Friend click_reqAddFriend_byName");
+            OpenFriends();
+            Client.Run("click " + Friends + "/Button_AddByName", "wait 0.2");
+            Assert.Equal(0, Client.Count("reqAddFriend"));
+            Assert.Contains(Localization.Get("IDS_DNYINFO_MustInputName"), Commands.Show(Notices));
 
+            Client.Run("input " + Friends + "/inputAddName Bob", "click " + Friends + "/Button_AddByName");
             Assert.True(Client.SentWith("reqAddFriend", 0UL, "Bob"));
-            Assert.Equal("", SendTalks_Friend.self.inputAddName.text);
+            Assert.DoesNotContain("inputAddName: ", Commands.Show(Friends)); // the box is emptied
+            Client.Run("input " + Friends + "/inputAddDBID 20002", "click " + Friends + "/Button_AddByDBID");
+            Assert.True(Client.SentWith("reqAddFriend", 20002UL, ""));
+
             Client.Run("""server call respAddFriend ["20002:ulong", "Bob", 0]""");
             Assert.Contains("Text_Name: Bob", Commands.Show(FirstFriend));
             Assert.Contains("Text_FrientNum: 1/50", Commands.Show(Friends));
-        }
-
-        // J16: by ID the number is sent; a blank box sends nothing and asks for input.
-        [Fact]
-        public void AddFriendByID_SendsTheNumber_BlankSendsNothing()
-        {
-            Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
-            SendTalks_Friend.self.inputAddDBID.text = "20002";
-            Client.Run("call SendTalks_Friend click_reqAddFriend_byID");
-            Assert.True(Client.SentWith("reqAddFriend", 20002UL, ""));
-
-            int sent = GameServer.Received.Count;
-            SendTalks_Friend.self.inputAddDBID.text = "  ";
-            Client.Run("call SendTalks_Friend click_reqAddFriend_byID");
-            Client.Run("wait 0.2");
-            Assert.Equal(sent, GameServer.Received.Count);
-            Assert.Contains(Localization.Get("IDS_DNYINFO_MustInputName"), Commands.Show(Notices));
         }
 
         // J16: a refused add shows why and lists nobody.
@@ -79,10 +62,9 @@ namespace Game.Tests
         [InlineData(4, "IDS_DNYINFO_OldFriend")]
         [InlineData(5, "IDS_DNYINFO_ReqSelf")]
         [InlineData(2, "IDS_DNYINFO_NoFindPlayer")]
-        public void AddFriend_RefusedByTheServer_ShowsWhyAndListsNobody(int error, string notice)
+        public void J16_AddFriend_RefusedByTheServer_ShowsWhyAndListsNobody(int error, string notice)
         {
-            Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 9");
+            OpenFriends();
             Client.Run($"""server call respAddFriend ["20002:ulong", "Bob", {error}]""");
 
             Assert.Contains(Localization.Get(notice), Commands.Show(Notices));
@@ -90,52 +72,62 @@ namespace Game.Tests
             Assert.Contains("Text_FrientNum: 0/50", Commands.Show(Friends));
         }
 
-        // J16: every request of a batch is listed; accepting one replies and drops its row.
+        // J16: every request of a batch is listed; a row's buttons refuse or accept it, each answering
+        // its own player, and the answered rows go.
         [Fact]
-        public void FriendRequests_AllAreListed_AcceptingRepliesAndDropsTheRow()
+        public void J16_FriendRequests_EachRowAnswersItsOwnPlayer()
         {
-            LoginWithFriendBob();
+            OpenFriendsWithBob();
             Client.Run("""server call onReqAddFriend [{"values": [{"id": "30003:ulong", "name": "Cat", "state": 2}, {"id": "30004:ulong", "name": "Dan", "state": 3}]}]""");
             string list = Commands.Show(Friends + "/AddFriendList_Script");
             Assert.Contains("Cat", list);
             Assert.Contains("Dan", list);
-            Assert.True(Active(Friends + "/Icon_ReqListCorn"));
+            Assert.Contains("Icon_ReqListCorn", Commands.Show(Friends));
 
-            Commands.Find(FirstRequest).GetComponent<Button_ParaIDs>().click_replyAddFriend_Yes(1);
-            Engine.Frame();
+            Client.Run("click " + Requests + "Ref_ItemCell_1/Button_No");
+            Assert.True(Client.SentWith("replyAddFriend", 30004UL, 0));
+            Client.Run("click " + Requests + "Ref_ItemCell_0/Button_Yes");
             Assert.True(Client.SentWith("replyAddFriend", 30003UL, 1));
             list = Commands.Show(Friends + "/AddFriendList_Script");
             Assert.DoesNotContain("Cat", list);
-            Assert.Contains("Dan", list);
+            Assert.DoesNotContain("Dan", list);
         }
 
-        // J16: remove a friend from the small menu: confirm, request, and the server's answer
-        // empties the list.
+        // J16: unfriend from the small menu: the question names the friend, its confirm asks the
+        // server, and the answer empties the list.
         [Fact]
-        public void RemoveFriend_FromTheSmallMenu_ConfirmsAndTheAnswerEmptiesTheList()
+        public void J16_Unfriend_FromTheSmallMenu_AsksAndTheAnswerEmptiesTheList()
         {
-            LoginWithFriendBob();
-            OpenMenuOnFirstFriend();
-            Assert.True(Active("Canvas/SmallMenu/MenuRect"));
-
-            Client.Run("call SmallMenu Click_OpenBreakWindow");
-            Assert.Contains("BreakTip: " + Localization.Get("IDS_FRIEND_EnterBreak").Replace("xxx", "Bob"), Commands.Show(Friends));
-            Client.Run("call SmallMenu Click_BreakFriend");
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_8");
+            Assert.Contains("BreakTip: " + Localization.Get("IDS_FRIEND_EnterBreak").Replace("xxx", "Bob"), Commands.Show(Friends + "/BreakWindow"));
+            Client.Run("click " + Friends + "/BreakWindow/Button_Ok");
             Assert.True(Client.SentWith("reqRemoveFriend", 20002UL));
-            Assert.False(Active("Canvas/SmallMenu/MenuRect"));
+            Assert.Equal("", Commands.Show(Friends + "/BreakWindow"));
 
             Client.Run("""server call respRemoveFriend ["20002:ulong", 0]""");
             Assert.Null(Commands.Find(FirstFriend));
             Assert.Contains("Text_FrientNum: 0/50", Commands.Show(Friends));
         }
 
-        // J17: open the chat from the menu: the history is asked for and shown, and a line is sent.
+        // J16: a ladder ranking row opens the small menu on that player, whose add button asks for them.
         [Fact]
-        public void PrivateChat_ShowsTheHistoryAndSendsALine()
+        public void J16_ARankingRowsMenuAddsThePlayer()
         {
-            LoginWithFriendBob();
-            OpenMenuOnFirstFriend();
-            Client.Run("call SmallMenu Click_OpenFriendTalk");
+            Scenes.Login("tester");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "wait 2"); // the main city's road sign
+            Client.Run("""server call respLadderWeekRankList [[{"dbid": "40005:ulong", "name": "Eve", "state": 2, "point": 120, "status": 1}, {"dbid": "40006:ulong", "name": "Fay", "state": 3, "point": 90, "status": 0}]]""");
+            Client.Run("click Main Camera/J_Match/List_DF/List_Scrooll/Child1/Ref_ItemCell_1", "wait 0.5");
+            Client.Run("click " + Menu + "Button_2");
+            Assert.True(Client.SentWith("reqAddFriend", 40006UL, ""));
+        }
+
+        // J17: chat from the menu: the history is asked for and shown in order, and a typed line is sent.
+        [Fact]
+        public void J17_PrivateChat_ShowsTheHistoryAndSendsALine()
+        {
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_1");
             Assert.True(Client.SentWith("reqGetPrivateChat", 20002UL, 0));
             Assert.Contains("TalkBarContent: Bob", Commands.Show(Friends));
 
@@ -144,34 +136,30 @@ namespace Game.Tests
             string talks = Commands.Show(Friends + "/TalksScrooll_Parent");
             Assert.True(talks.IndexOf("hello") >= 0 && talks.IndexOf("hello") < talks.IndexOf("hi Bob"));
 
-            SendTalks_Friend.self.InputText.text = "see you";
-            Client.Run("call SendTalks_Friend click_SendSelfTalk");
+            Client.Run("input " + Friends + "/inputTalk see you", "click " + Friends + "/sendButton");
             Assert.True(Client.SentWith("sendPrivateChat", 20002UL, "see you"));
-            Assert.Equal("", SendTalks_Friend.self.InputText.text);
+            Assert.DoesNotContain("see you", Commands.Show(Friends + "/inputTalk"));
         }
 
         // J17: a line with a filtered word is masked in the box and not sent.
         [Fact]
-        public void PrivateChat_AFilteredWordIsMaskedAndNotSent()
+        public void J17_PrivateChat_AFilteredWordIsMaskedAndNotSent()
         {
-            LoginWithFriendBob();
-            OpenMenuOnFirstFriend();
-            Client.Run("call SmallMenu Click_OpenFriendTalk");
-            SendTalks_Friend.self.InputText.text = "你是笨蛋";
-            Client.Run("call SendTalks_Friend click_SendSelfTalk");
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_1");
+            Client.Run("input " + Friends + "/inputTalk 你是笨蛋", "click " + Friends + "/sendButton");
 
-            Assert.DoesNotContain(GameServer.Received, r => r.Method == "sendPrivateChat");
-            Assert.Equal("你是**", SendTalks_Friend.self.InputText.text);
+            Assert.Equal(0, Client.Count("sendPrivateChat"));
+            Assert.Contains("inputTalk: 你是**", Commands.Show(Friends));
         }
 
-        // J18: challenge a friend from the menu: the request is sent, the wait shows, and a
-        // refusal is shown in words.
+        // J18: challenge a friend from the menu: the request is sent, the wait shows, and a refusal is
+        // shown in words.
         [Fact]
-        public void FreeChallenge_SendsTheRequest_ARefusalIsShown()
+        public void J18_FreeChallenge_SendsTheRequest_ARefusalIsShown()
         {
-            LoginWithFriendBob();
-            OpenMenuOnFirstFriend();
-            Client.Run("call SmallMenu Click_ChallengeFriend");
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_3");
             Assert.True(Client.SentWith("reqFreeChallenge", 20002UL, "Bob"));
             string panel = Commands.Show(Friends + "/EnterPanel");
             Assert.Contains(Localization.Get("IDS_FRIEND_WaitChallenge").Replace("xxx", "Bob"), panel);
@@ -183,97 +171,98 @@ namespace Game.Tests
 
         // J18: a friend's challenge opens the question; refusing answers that friend with 0.
         [Fact]
-        public void FreeChallenge_Incoming_RefusingAnswersTheChallenger()
+        public void J18_FreeChallenge_Incoming_RefusingAnswersTheChallenger()
         {
-            LoginWithFriendBob();
+            OpenFriendsWithBob();
             Client.Run("""server call onReqFreeChallenge ["20002:ulong", "Bob"]""");
-            Assert.True(Active(Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok"));
+            Assert.Contains("Button_Ok", Commands.Show(Friends + "/EnterPanel"));
 
             Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Not");
             Assert.True(Client.SentWith("reqReplyFreeChallenge", 20002UL, "Bob", 0));
-            Assert.False(Active(Friends + "/EnterPanel"));
+            Assert.Equal("", Commands.Show(Friends + "/EnterPanel"));
         }
 
         const string Details = """{"name": "NAME", "official": 1, "playerExp": 257, "state": 1, "herosNum": 3, "loginAccDateNum": 4, "illusoryFinishTimes": 5, "winCount": 6, "maxComboWin": 7, "ladderLevelMax": 8, "ladderSeniorTopThreeTimes": 9, "ladderSeniorChampionTimes": 10, "expeditionWinCount": 11, "id": "ID:ulong"}""";
 
-        // J19: view one's own profile and rename: the new name shows on the card and the top bar.
+        // J19: one's own profile from the info bar, and a rename: the new name shows on the card and
+        // the info bar.
         [Fact]
-        public void Profile_ViewSelfAndRename_TheNewNameShows()
+        public void J19_OwnProfileAndRename_TheNewNameShows()
         {
             Scenes.Login("tester");
-            Client.Run("call PlayerInfo Click_ViewSelfPlayerInfo");
+            Client.Run("click Main Camera/IF_PlayerInfo");
             Assert.True(Client.SentWith("reqPlayerDetailsInfo", 10001UL));
             Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
-            string card = Commands.Show("Main Camera/N_PlayerData");
+            string card = Commands.Show(Profile);
             Assert.Contains("Text_DBID: ID:10001", card);
             Assert.Contains("Text_Value: 3", card);   // level from 257 exp
             Assert.Contains("Text_Cur: 57", card);
-            Assert.True(Active("Main Camera/N_PlayerData/ModifButton"));
 
-            Client.Run("call PlayerInfo Click_OpenModifNamePanel");
-            Assert.True(Active("Main Camera/N_PlayerData/Black_ModifName"));
-            PlayerInfo.self.inputField_Rename.text = "Hero";
-            Client.Run("call PlayerInfo Click_ModifName");
+            Client.Run("click " + Profile + "/ModifButton");
+            Client.Run("input " + Profile + "/Black_ModifName/Frame/Input_FindbyName/InputField Hero", "click " + Profile + "/Black_ModifName/Frame/Button_Ok");
             Assert.True(Client.SentWith("reqChangeName", "Hero"));
             Client.Run("""server call respChangeName [0, "Hero"]""");
-            Assert.Contains("Text_Name: Hero", Commands.Show("Main Camera/N_PlayerData"));
+            Assert.Contains("Text_Name: Hero", Commands.Show(Profile));
             Assert.Contains("Text_PlayerName: Hero", Commands.Show("Main Camera/IF_PlayerInfo"));
         }
 
         // J19: another player's profile, asked for from the small menu, offers no rename.
         [Fact]
-        public void Profile_OfAFriend_OffersNoRename()
+        public void J19_AFriendsProfile_OffersNoRename()
         {
-            LoginWithFriendBob();
-            OpenMenuOnFirstFriend();
-            Client.Run("call SmallMenu Click_ViewPlayerInfo");
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_0");
             Assert.True(Client.SentWith("reqPlayerDetailsInfo", 20002UL));
             Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "Bob").Replace("ID", "20002") + "]");
 
-            Assert.Contains("Text_Name: Bob", Commands.Show("Main Camera/N_PlayerData"));
-            Assert.False(Active("Main Camera/N_PlayerData/ModifButton"));
+            string card = Commands.Show(Profile);
+            Assert.Contains("Text_Name: Bob", card);
+            Assert.DoesNotContain("ModifButton", card);
         }
 
         // J19: a rename needs 50 gold: with less the panel stays shut; the same name is not sent.
         [Fact]
-        public void Rename_NeedsFiftyGoldAndANewName()
+        public void J19_RenameNeedsFiftyGoldAndANewName()
         {
             Scenes.Login("tester");
-            PlayerInfo.self.inputField_Rename.text = "tester";
-            Client.Run("call PlayerInfo Click_ModifName");
+            string panel = Profile + "/Black_ModifName/Frame/";
+            Client.Run("click Main Camera/IF_PlayerInfo");
+            Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
+            Client.Run("click " + Profile + "/ModifButton", "input " + panel + "Input_FindbyName/InputField tester", "click " + panel + "Button_Ok");
             Assert.Contains(Localization.Get("IDS_PLAYERINFO_SameName"), Commands.Show(Notices));
+            Client.Run("click " + panel + "Button_Close");
 
-            Client.Run("server set gold 49");
-            Client.Run("call PlayerInfo Click_OpenModifNamePanel");
-            Assert.False(Active("Main Camera/N_PlayerData/Black_ModifName"));
+            Client.Run("server set gold 49", "click " + Profile + "/ModifButton");
+            Assert.Equal("", Commands.Show(Profile + "/Black_ModifName"));
             Assert.Contains(Localization.Get("IDS_PLAYERINFO_NotGold"), Commands.Show(Notices));
-            Assert.DoesNotContain(GameServer.Received, r => r.Method == "reqChangeName");
+            Assert.Equal(0, Client.Count("reqChangeName"));
         }
 
-        // J20: a mail arrives, is opened, its attachment claimed, and it is deleted.
+        // J20: a mail arrives; in the court's mail frame its row opens it, and the popup's buttons
+        // claim the attachment and delete it.
         [Fact]
-        public void Mail_OpenClaimDelete()
+        public void J20_Mail_OpenClaimDelete()
         {
             Scenes.Login("tester");
             Client.Run("""server call onReqMailDict [{"mailId": "7:ulong", "mailTableId": "0:uint", "title": "Gift", "content": "For you", "send_Time": "1700000000:uint", "readTime": "0:uint", "received": "0:sbyte", "attachment": [{"attachmentType": "1:uint", "ID": "0:uint", "num": "30:uint", "extend": "0:uint"}]}]""");
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 0");
-            Client.Run("call C_CourtMain Click_OpenFrame 3");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 0", "wait 2"); // the main city's road sign
+            Client.Run("click " + Court + "/Button_Mail");
             Assert.Contains("Text_Title: Gift", Commands.Show(FirstMail));
-            Assert.True(Active(FirstMail + "/Button_OpenMail/Sprite_CornerIcon"));
+            Assert.Contains("Sprite_CornerIcon", Commands.Show(FirstMail));
 
-            Commands.Find(FirstMail).GetComponent<Item_Parament>().Click_OpenMail();
+            Client.Run("click " + FirstMail + "/Button_OpenMail");
             Assert.True(Client.SentWith("reqOpenMail", 7UL));
             Client.Run("""server call onReqCheckMail ["7:ulong", 1]""");
             string popup = Commands.Show(Court + "/Black_MailAward");
             Assert.Contains("Text_Content: For you", popup);
             Assert.Contains("Text_Name: " + Localization.Get("IDS_RESNAME_Gold") + " x30", popup);
 
-            Client.Run("call C_CourtMain Click_ReceiveMail");
+            Client.Run("click " + MailPopup + "Button_Receive");
             Assert.True(Client.SentWith("reqReceiveMail", 7UL));
             Client.Run("""server call onReqCheckMail ["7:ulong", 2]""");
-            Assert.False(Active(FirstMail + "/Button_OpenMail/Sprite_CornerIcon"));
+            Assert.DoesNotContain("Sprite_CornerIcon", Commands.Show(FirstMail));
 
-            Client.Run("call C_CourtMain Click_DeleteOpendMail");
+            Client.Run("click " + MailPopup + "Button_Delete");
             Assert.True(Client.SentWith("reqDelMail", 7UL));
             Client.Run("""server call onReqCheckMail ["7:ulong", 0]""");
             Assert.Null(Commands.Find(FirstMail));

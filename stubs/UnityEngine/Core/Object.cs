@@ -216,6 +216,9 @@ namespace UnityEngine
 			// a listener on a component inside the copied hierarchy calls the copy's component, as a prefab's persistent listener does
 			Delegate d = v as Delegate;
 			if (d != null && d.Target != null && map.TryGetValue(d.Target, out mapped)) return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
+			// likewise a listener with an argument (a lambda holding such a component): its copy holds the copy's component
+			if (d != null && d.Target != null && d.Target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+				return Delegate.CreateDelegate(d.GetType(), CopyPlain(d.Target, map, depth + 1), d.Method);
 			if (v is Object || v is string || v is Delegate) return v;
 			Type t = v.GetType();
 			if (t.IsValueType) return v;
