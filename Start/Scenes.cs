@@ -333,6 +333,9 @@ public static class Scenes
         // the profile: the player's own card from the info bar, the rename button and the rename
         // panel's confirm and close
         PlayerInfo profile = show.N_PlayerData.GetComponent<PlayerInfo>();
+        // (the blank boxes made for the rename and chat fields go: each field names its panel's box, below)
+        Object.Destroy(profile.inputField_Rename.gameObject);
+        Object.Destroy(friends.InputText.gameObject);
         Holds<Button>(show.IF_PlayerInfo.transform, "").onClick.AddListener(profile.Click_ViewSelfPlayerInfo);
         Holds<Button>(profile.ModifButton.transform, "").onClick.AddListener(profile.Click_OpenModifNamePanel);
         Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Ok").transform, "").onClick.AddListener(profile.Click_ModifName);
