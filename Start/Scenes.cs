@@ -592,10 +592,6 @@ public static class Scenes
         foreach (int step in new[] { -10, -1, 1, 10 })
             Child(exchange.gameObject, step < 0 ? "Button_Sub" + -step : "Button_Add" + step).AddComponent<Button>().onClick.AddListener(() => exchange.Click_AddMoney(step));
         Child(exchange.gameObject, "Button_Send").AddComponent<Button>().onClick.AddListener(exchange.Click_SendTranslateCopper);
-        // hero setting's three tabs: heroes, soldiers, treasures
-        config.Label_Heros.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(1));
-        config.Label_Soldiers.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(2));
-        config.Label_Equips.gameObject.AddComponent<Button>().onClick.AddListener(() => config.fn_ClickCurrentLabel(3));
         // the hero publish: its icon opens the panel, a hero's picture its info, the close button closes it
         heroPublish publish = canvas.GetComponentInChildren<heroPublish>();
         publish.HeroPublishIcon.AddComponent<Button>().onClick.AddListener(() => publish.fn_CheckHeroPublish(true));

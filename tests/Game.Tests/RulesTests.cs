@@ -68,7 +68,7 @@ namespace Game.Tests
         public void List_AddingAndRemovingEntriesKeepsTheRowsInStep()
         {
             Scenes.Login("tester");
-            string list = Config + "/List_Heros_Main/Scrooll_Parent";
+            string list = Config + "/List_Heros/List_Heros_Main/Scrooll_Parent";
             Client.Run("click Main Camera/IF_HeroSetting", "wait 1");
             Client.Run("server call respDismissHero [3, 0]", "server call respDismissHero [2, 0]");
             Assert.DoesNotContain("Text_Name: 胡亥", Commands.Show(list));
@@ -94,7 +94,7 @@ namespace Game.Tests
             int stamp = daysLeft > 0 || daysLeft < -1 ? Today() + daysLeft : daysLeft;
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onHeroInfoList\", {\"values\": [" + Hero(5, stamp) + "]}], " + LoginTests.MainUiOpens);
             Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "call Hero_SetParament fn_GotoListPos 2 false");
-            Assert.Equal(inService, Commands.Show(Config + "/List_Heros_Main").Contains("晋文公"));
+            Assert.Equal(inService, Commands.Show(Config + "/List_Heros/List_Heros_Main").Contains("晋文公"));
             string waiting = Commands.Show(Config + "/List_Heros/List_Waiting");
             Assert.Equal(waitingDays != null, waiting.Contains("晋文公"));
             if (waitingDays != null)
@@ -115,7 +115,7 @@ namespace Game.Tests
                 + favorite + "\"}]}], " + LoginTests.MainUiOpens);
             Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Equips", "wait 1", "call Equip_SetParament fn_GotoListPos 1 false");
             string name = id == 7 ? "赤炎玉珩" : "赤玉指环";
-            Assert.Equal(held, Commands.Show(Config + "/List_Equips_Main").Contains(name));
+            Assert.Equal(held, Commands.Show(Config + "/List_Equips/List_Equips_Main").Contains(name));
             Assert.Equal(!held, Commands.Show(Config + "/List_Equips/List_Waiting").Contains(name));
             Assert.Equal(unfavoured, Client.Count("reqRemoveEquipmentFromFavorites") > 0);
         }
@@ -129,7 +129,7 @@ namespace Game.Tests
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onBarrackInfoList\", {\"values\": [{\"typeID\": 9, \"canUse\": \"" + canUse
                 + ":byte\", \"lastDate\": -1}]}], " + LoginTests.MainUiOpens);
             Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Soldiers", "wait 1", "call Soldier_SetParament fn_GotoListPos 2 false");
-            Assert.Equal(usable, Commands.Show(Config + "/List_Soldiers_Main").Contains("马兵"));
+            Assert.Equal(usable, Commands.Show(Config + "/List_Soldiers/List_Soldiers_Main").Contains("马兵"));
             Assert.Equal(!usable, Commands.Show(Config + "/List_Soldiers/List_Waiting").Contains("马兵"));
         }
     }

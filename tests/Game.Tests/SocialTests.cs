@@ -175,20 +175,12 @@ namespace Game.Tests
         {
             OpenFriendsWithBob();
             Client.Run("""server call onReqFreeChallenge ["20002:ulong", "Bob"]""");
+            Assert.Contains("Text_Content: Bob 向你发起挑战", Commands.Show(Friends + "/EnterPanel")); // names the challenger
             Assert.Contains("Button_Ok", Commands.Show(Friends + "/EnterPanel"));
 
             Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Not");
             Assert.True(Client.SentWith("reqReplyFreeChallenge", 20002UL, "Bob", 0));
             Assert.Equal("", Commands.Show(Friends + "/EnterPanel"));
-        }
-
-        // J18: the incoming question names the friend who challenges.
-        [Fact]
-        public void FreeChallenge_Incoming_TheQuestionNamesTheChallenger()
-        {
-            LoginWithFriendBob();
-            Client.Run("""server call onReqFreeChallenge ["20002:ulong", "Bob"]""");
-            Assert.Contains("Text_Content: Bob 向你发起挑战", Commands.Show(Friends + "/EnterPanel"));
         }
 
         const string Details = """{"name": "NAME", "official": 1, "playerExp": 257, "state": 1, "herosNum": 3, "loginAccDateNum": 4, "illusoryFinishTimes": 5, "winCount": 6, "maxComboWin": 7, "ladderLevelMax": 8, "ladderSeniorTopThreeTimes": 9, "ladderSeniorChampionTimes": 10, "expeditionWinCount": 11, "id": "ID:ulong"}""";
