@@ -1,5 +1,5 @@
 // The start: logs in with the account named on the command line, then reads typed commands from
-// standard input, one a line, until `quit` or the end of input (see README).
+// standard input, one a line, until `quit`, the end of input or the game quitting (see README).
 using System;
 
 public static class Program
@@ -11,8 +11,8 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (!Commands.Run(line))
-                break;
+            if (!Commands.Run(line) || UnityEngine.Application.isQuitting)
+                break; // quit typed, or the game quit
         }
         return 0;
     }

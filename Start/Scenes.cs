@@ -47,6 +47,7 @@ public static class Scenes
         Persistent<LevelUpQuestTips>(world);
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
+        Child(ui.Panel_GameExit, "Button_Ok").AddComponent<Button>().onClick.AddListener(ui.Click_GameExit); // confirms quitting
         ui.Panel_GameExit.SetActive(false); // the quit confirmation opens only when asked for
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasScaler>();
@@ -213,6 +214,39 @@ public static class Scenes
         config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 1;
         config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
         config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
+        // the guide's country question opens when a new player must choose a state; its button opens the choice
+        show.TextFrame_Ask.SetActive(false);
+        Child(show.TextFrame_Ask, "Button_Ask").AddComponent<Button>().onClick.AddListener(show.Click_AskSelectState);
+        // a dismissal row is a button that asks about dismissing its hero
+        dismiss.dis_SetPara = Child(dismiss.gameObject, "dis_SetPara").AddComponent<Dismiss_SetParament>();
+        GameObject dismissRow = dismiss.dis_SetPara.Ref_ItemCell;
+        dismissRow.AddComponent<Button>().onClick.AddListener(dismissRow.AddComponent<Item_Parament>().Click_OpenAskHeroDismiss);
+        // the match screen's reward table (closed until its button opens it) with its two frames' row parents
+        AwardTable awardTable = Child(show.J_Match, "AwardTable").AddComponent<AwardTable>();
+        awardTable.Black_AwardTable.Find("Frame_QunYing/ParentQY");
+        awardTable.Black_AwardTable.Find("Frame_DianFeng/ParentDF");
+        awardTable.Black_AwardTable.gameObject.SetActive(false);
+        Child(show.J_Match, "Button_AwardTable").AddComponent<Button>().onClick.AddListener(awardTable.Click_OpenAwardTable);
+        // the city-battle bets' table; a row's bet buttons tell which row and side they bet on
+        bets.List_Base = Resources.Load<TextAsset>("List_CityBattle");
+        for (int i = 5; i < 7; i++)
+            bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<P_ButtonIndex>();
+        // the court's donation picker: the amount and the count, each with its two step buttons
+        C3_ShanCai shanCai = Child(show.C_Court, "C3_ShanCai").AddComponent<C3_ShanCai>();
+        Child(shanCai.gameObject, "Button_AddMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(1));
+        Child(shanCai.gameObject, "Button_DecMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(-1));
+        Child(shanCai.gameObject, "Button_AddCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(10));
+        Child(shanCai.gameObject, "Button_DecCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(-10));
+        // the encounter screen's lists (own and enemy towns from their tables, the friends), the contend
+        // screen's court list and the achievements on the player's card, each scrolling its first child
+        System.Func<GameObject, string, GameObject> tableList = (screen, name) => { GameObject l = Child(screen, name); Child(l, "Content"); return l; };
+        tableList(show.H_Encounter, "List_EncSelf").AddComponent<EncSelf_SetParament>().List_Base = Resources.Load<TextAsset>("List_EncSelf");
+        tableList(show.H_Encounter, "List_EncOpp").AddComponent<EncOpp_SetParament>().List_Base = Resources.Load<TextAsset>("List_EncOpp");
+        tableList(show.H_Encounter, "List_EncFriends").AddComponent<EncFriends_SetParament>();
+        tableList(show.I_Contend, "List_Court").AddComponent<Court_SetParament>().List_Base = Resources.Load<TextAsset>("List_Court");
+        PlayerInfo card = show.N_PlayerData.GetComponent<PlayerInfo>();
+        card.CJScript = tableList(show.N_PlayerData, "List_CJ").AddComponent<CJ_SetParament>();
+        card.CJScript.List_Base = Resources.Load<TextAsset>("List_Achievement");
         Wire("MainUI");
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);

@@ -25,7 +25,8 @@ public class AwardTable : MonoBehaviour
         Frame_DianFeng = Black_AwardTable.Find("Frame_DianFeng");
         ParentQY = Frame_QunYing.Find("ParentQY");
         ParentDF = Frame_DianFeng.Find("ParentDF");
-
+        fn_CreateSet_TableQY(true);
+        fn_CreateSet_TableDF(true);
     }
     /// <summary>
     /// Rows with mode "0" and a nonzero copper reward go here. With CreateOrSet true each row is

@@ -9,8 +9,8 @@ public class Book3_Base : CopyItem.Root_SetParament
 
     void Awake()
     {
-        // Unlike the other books, Awake doesn't refresh the count.
         fn_SetInitParament();
+        fn_RefurbishShow();
     }
 
     override public List<Dictionary<string, int>> fn_Init_GetListData()

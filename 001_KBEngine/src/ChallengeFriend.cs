@@ -35,6 +35,7 @@ public class ChallengeFriend : MonoBehaviour
         btnOk.onClick.AddListener(ClickRespChallenge);
         btnNot.onClick.AddListener(ClickReqNot);
         btnCancel.onClick.AddListener(ClickReqCancel);
+        btnClose.onClick.AddListener(ClickClose);
 
     }
 
@@ -69,6 +70,13 @@ public class ChallengeFriend : MonoBehaviour
 
 
         }
+    }
+
+    //关闭提示，之后显示排队中的挑战
+    void ClickClose()
+    {
+        CloseFrame();
+        UI.inst.player().fn_CheckNextOpenFrame_Friend();
     }
 
     //取消自由挑战请求（只有高手拥有此按钮）

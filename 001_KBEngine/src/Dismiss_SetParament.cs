@@ -35,9 +35,7 @@ public class Dismiss_SetParament : Root_SetParament {
         if (i < CurStartPos) { return; }
         if (CurItem == null) { CurItem = fn_GetItemRect(i); }
         int HeroID = DictList[i]["HeroID"];
-        // The hero name is shown straight from the table without Localization.Get, unlike the
-        // introduction.
-        CurItem.GetChild(0).GetComponent<Text>().text = jsonScript.GetTableInfo(jsonScript.HeroSkillList, HeroID, "heroName").ToString();
+        CurItem.GetChild(0).GetComponent<Text>().text = Localization.Get(jsonScript.GetTableInfo(jsonScript.HeroSkillList, HeroID, "heroName").ToString());
         Text HeroIntroduceText = CurItem.GetChild(1).GetComponent<Text>();
         string HeroIntroduce = Localization.Get(jsonScript.GetTableInfo(jsonScript.HeroSkillList, HeroID, "heroIntroduce").ToString());
         //遣散界面只显示第一句武将介绍 所以用换行符做分割

@@ -117,7 +117,7 @@ public class HeroAbility : MonoBehaviour {
             int MaxLimit   = GetMaxLimit_ByHeroType (8, heroType);
             // FarMove has one button. It lights up only once Level reaches the per-hero-type
             // limit; below that it stays learnable.
-            Ability_Button.STATE FarState = (Level < MaxLimit) ? Ability_Button.STATE.STATE_OFF : Ability_Button.STATE.STATE_ON;
+            Ability_Button.STATE FarState = (Level < MaxLimit) ? Ability_Button.STATE.STATE_ACTIVABLE : Ability_Button.STATE.STATE_ON;
             fn_SetButtonShow (Panel.GetChild (0), FarState);
             return;
         }
@@ -130,7 +130,7 @@ public class HeroAbility : MonoBehaviour {
             // SuperStamina is NOTLEARNABLE until the hero's own Level is at least 30. After that
             // it is lit only when the ability is at the highest level listed for type 7.
             Ability_Button.STATE SuperStaminaState = (UI.inst.player().GetHeroInfoDict(HeroID)["Level"] >= 30)
-                                                   ? (isNewActivable ? Ability_Button.STATE.STATE_OFF : Ability_Button.STATE.STATE_ON)
+                                                   ? (isNewActivable ? Ability_Button.STATE.STATE_ACTIVABLE : Ability_Button.STATE.STATE_ON)
                                                    : Ability_Button.STATE.STATE_NOTLEARNABLE;
             fn_SetButtonShow (Panel.GetChild (0), SuperStaminaState);
             return;
@@ -148,13 +148,13 @@ public class HeroAbility : MonoBehaviour {
             //根据等级确定当前按钮亮还是灭
             Ability_Button.STATE ShowState;
             // index counts from 1 and is compared with Level. For example, with Level 2 the first
-            // two children are ON, the third can be OFF (learnable) if its prerequisites are lit,
+            // two children are ON, the third can be ACTIVABLE (learnable) if its prerequisites are lit,
             // and every later child is NOTLEARNABLE.
             if (index > Level)  //段位大于当前等级
             {
                 //当前等级未上满，且上一级已点亮则设置当前行为红，否则为灰色。
                 ShowState = (index == (Level + 1) && fn_PreposeIsActive (ButtonAbilityID)) 
-                            ? Ability_Button.STATE.STATE_OFF 
+                            ? Ability_Button.STATE.STATE_ACTIVABLE 
                             : Ability_Button.STATE.STATE_NOTLEARNABLE;
             }
             else               //段位小于等于当前等级 激活状态
@@ -292,8 +292,7 @@ public class HeroAbility : MonoBehaviour {
         {
             CostImagePlane.SetActive (true);
             TopOverlap.gameObject.SetActive (true);
-            // A locked-but-learnable button shows SkillLock. SkillChosen is shown only for
-            // STATE_ACTIVABLE, which this screen's own panel setup never assigns.
+            // A learnable (STATE_ACTIVABLE) button shows SkillChosen, any other locked one SkillLock.
             TopOverlap.sprite = (ShowState == Ability_Button.STATE.STATE_NOTLEARNABLE) ? SkillNotLern : (
                                 (ShowState == Ability_Button.STATE.STATE_ACTIVABLE    ) ? SkillChosen  : SkillLock);
         }

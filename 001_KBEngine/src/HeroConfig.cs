@@ -161,6 +161,10 @@ public class HeroConfig : MonoBehaviour
         List_Equips.gameObject.SetActive(false);
         fn_ClickCurrentLabel(1);
 
+        //收藏栏
+        FavoritesParent = List_Equips.Find("SplitLine/Favorites");
+        fn_SetFavoriteMax();
+
         // 完成每個单位的初始化
         gameObject.SetActive(false);
         // The object is deactivated before the child lists initialise, so fn_Open must be called
@@ -171,10 +175,6 @@ public class HeroConfig : MonoBehaviour
         List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().fn_SetInitParament();
         List_Equips_Main.GetComponent<Equip_SetParament>().fn_SetInitParament();
         List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().fn_SetInitParament();
-
-        //收藏栏
-        FavoritesParent = List_Equips.Find("SplitLine/Favorites");
-        fn_SetFavoriteMax();
 
         // 記錄基礎位置
         con_LabelLocalPosY = (int)Label_Soldiers.anchoredPosition.y;

@@ -86,6 +86,7 @@ public class Item_Parament : MonoBehaviour
 	//開啟武將放生提醒
 	public void Click_OpenAskHeroDismiss()
 	{
+		DismissHero.self.fn_OpenDismissWindow(ItemID);
 	}
 
 

@@ -109,6 +109,7 @@ public class PlayerInfo : MonoBehaviour
         // cast throws.
         bool isShowModif = ((ulong)PLAYER_DETAILS_INFO["id"] == player.selfID) ? true : false;
         ModifButton.SetActive(isShowModif);
+        CJScript.fn_SetInitParament(); //成就
 
         // Switching scene before closing the record list keeps the card as the visible panel.
         ShowScript.fn_SwitchUIScene(UI_ShowMode.SwitchedScene.N_PlayerInfo, false);

@@ -23,8 +23,7 @@ public partial class PlayerScript : MonoBehaviour
             DestroyImmediate(SkillScript);
         }
 
-        // An ID with no case leaves SkillScript null because the old one was just destroyed, and
-        // later calls on SkillScript will then throw.
+        // An ID with no case (hero 0 of the tutorial and the boss) gets the base skill.
         switch (hID)
         {
             case 35:
@@ -236,6 +235,9 @@ public partial class PlayerScript : MonoBehaviour
                 break;
             case 51:
                 SkillScript = gameObject.AddComponent<J_JingKe>();
+                break;
+            default:
+                SkillScript = gameObject.AddComponent<HeroClass.Skill_Base>();
                 break;
         }
 

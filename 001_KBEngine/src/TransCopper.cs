@@ -36,15 +36,13 @@ public class TransCopper : MonoBehaviour
         TransWindow = transform.gameObject;
         Text_MinNum.text = MinNum.ToString();
         slider.minValue = MinNum;
-        // This overwrites MaxNum, so later calls can cap at a lower value but never raise it back
-        // above it.
-        MaxNum = fn_GetMaxGlodLimit();
+        fn_GetMaxGlodLimit();
         InputGold = MinNum;
         slider.value = InputGold;
     }
     public void fn_OpenTransWindow() //界面开启
     {
-        MaxNum = fn_GetMaxGlodLimit();
+        fn_GetMaxGlodLimit();
         TransWindow.SetActive(true);
     }
 
@@ -63,7 +61,7 @@ public class TransCopper : MonoBehaviour
     {
         // Setting slider.value below lets the slider's callback, if it is wired to Drag_Slider,
         // refresh the text.
-        InputGold = Mathf.Clamp(InputGold + value, MinNum, MaxNum);
+        InputGold = Mathf.Clamp(InputGold + value, MinNum, (int)slider.maxValue);
         slider.value = InputGold;
     }
 

@@ -237,6 +237,9 @@ public class UI : MonoBehaviour
         if (SceneManager.GetSceneByName("MainUI").IsValid())
             SceneManager.UnloadSceneAsync("MainUI");
 
+        // the next login opens the main city, not the screen that was left
+        if (UI_Manager.self)
+            UI_Manager.self.CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         if (Panel_Title)
             Panel_Title.SetActive(true);
         if (TutorialLevel.self)
@@ -247,6 +250,17 @@ public class UI : MonoBehaviour
     {
         if (Panel_GameExit)
             Panel_GameExit.SetActive(isShow);
+    }
+
+    /// <summary>
+    /// The quit confirmation's confirm button: tells the server and closes the game.
+    /// </summary>
+    public void Click_GameExit()
+    {
+        KBEngine.Avatar avatar = player();
+        if (avatar != null)
+            avatar.reqExitGame();
+        Application.Quit();
     }
     #endregion
 

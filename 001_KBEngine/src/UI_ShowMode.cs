@@ -355,14 +355,10 @@ public class UI_ShowMode : MonoBehaviour
         switch (HeroPlayer.guide)
         {
             case 0: //0.选择国家
-                // The flag is set just before it is tested, so the branch always runs and a random
-                // state from 1 to 7 is requested.
-                HeroPlayer.isNeedChooseState = true;
-
+                // The ask frame's button opens the country choice.
                 if (HeroPlayer.isNeedChooseState)
                 {
-                    Debug.Log("----------需要选择国家：这里是临时修改变量----------");
-                    HeroPlayer.reqChooseState(UnityEngine.Random.Range(1, 8));
+                    TextFrame_Ask.SetActive(true);
                 }
                 break;
 
@@ -1487,6 +1483,15 @@ public class UI_ShowMode : MonoBehaviour
     }
     //--------------------------------
 
+    // 打开的画面上的表格列表，打开时建立
+    void fn_SetInitLists()
+    {
+        foreach (CopyItem.Root_SetParament list in CurFrame.GetComponentsInChildren<CopyItem.Root_SetParament>())
+        {
+            list.fn_SetInitParament();
+        }
+    }
+
     public void fn_SwitchUIScene_Sub(SwitchedScene UIScene, bool goCurHero = false)
     {
         // Every switch clears the previous guide highlight. Scenes that take part in the guide
@@ -1594,6 +1599,7 @@ public class UI_ShowMode : MonoBehaviour
 
                 CurFrame = P_KeXiangJu;
                 CurFrame.SetActive(true);
+                fn_SetInitLists(); //城战列表
                 break;
             case SwitchedScene.H_Encounter:
                 fn_SetUIInfoShow(Info_Mode.STANDARD_CENTER_NOTMONEY, "??IDS_TAGNAME_AttackTown");
@@ -1601,6 +1607,7 @@ public class UI_ShowMode : MonoBehaviour
 
                 CurFrame = H_Encounter;
                 CurFrame.SetActive(true);
+                fn_SetInitLists(); //遭遇列表
                 break;
             case SwitchedScene.I_Contend:
 
@@ -1609,6 +1616,7 @@ public class UI_ShowMode : MonoBehaviour
 
                 CurFrame = I_Contend;
                 CurFrame.SetActive(true);
+                fn_SetInitLists(); //朝堂列表
                 break;
             case SwitchedScene.I2_Contend_GJ:
                 fn_SetUIInfoShow(Info_Mode.STANDARD_CENTER_NOTMONEY, "IDS_TAGNAME_FightForKing");

@@ -389,17 +389,12 @@ namespace Game.Tests
 
         const string Bets = "Main Camera/P_KeXiangJu/List_Bets";
 
-        // the betting prototype's table (a city battle a column: attacker, defender, wins and losses,
-        // state, today's wins and losses, today's bets on each side), as its list reads it
-        static void ShowCityBattle(int win2, int los2, int betAtt)
+        // the betting screen, opened from its city button: the list builds its rows from the city-battle
+        // table (a battle a row: attacker, defender, wins and losses, city, today's wins and losses,
+        // today's bets on each side)
+        static void ShowCityBattles()
         {
-            Commands.Run("call UI_ShowMode fn_QuickEnterScene P_KeXiangJu");
-            KXJ_SetParament list = Commands.Find(Bets).GetComponent<KXJ_SetParament>();
-            string[] column = { "秦", "楚", "3", "3", "攻城", win2.ToString(), los2.ToString(), betAtt.ToString(), "0" };
-            list.Array2D_Base = new string[9, 1];
-            for (int k = 0; k < 9; k++)
-                list.Array2D_Base[k, 0] = column[k];
-            Commands.Run("call KXJ_SetParament fn_SetInitParament");
+            Client.Run("call Drag_City fn_ClickMainButton 4", "wait 1.5");
         }
 
         // J35: betting on a city battle: the attack button opens the bet window on the two states
@@ -408,14 +403,14 @@ namespace Game.Tests
         public void Betting_OpensTheBetWindowWithTheRoomLeft()
         {
             Login();
-            ShowCityBattle(4, 2, 50);
+            ShowCityBattles();
             int sent = GameServer.Received.Count;
             string row = Row(Bets, 0).transform.parent.name + "/" + Row(Bets, 0).name;
             Commands.Run("click " + Bets + "/" + row + "/" + Row(Bets, 0).transform.GetChild(5).name);
 
             Assert.True(Commands.Find(Bets + "/BetWindow").activeSelf);
             Assert.Contains("秦国", Commands.Show(Bets));
-            Assert.Contains("楚国", Commands.Show(Bets));
+            Assert.Contains("赵国", Commands.Show(Bets));
             Assert.Contains("Text_MaxNum: 150", Commands.Show(Bets));
             KXJ_SetParament bets = Commands.Find(Bets).GetComponent<KXJ_SetParament>();
             bets.slider.value = 37;
@@ -428,16 +423,18 @@ namespace Game.Tests
 
         // J35: the gain shown for today's bet: the bet plus 0.8 of it scaled by the losers over the
         // winners, only a fifth of it counting above five times the bet, and at most ten times.
+        // (the table's rows: today's wins 4, losses 2, bet 50; 1, 9, 10; 1, 100, 10)
         [Theory]
-        [InlineData(4, 2, 50, "70")]
-        [InlineData(1, 9, 10, "56")]
-        [InlineData(1, 100, 10, "100")]
-        public void Betting_GainIsCappedAtTenTimesTheBet(int win2, int los2, int bet, string gain)
+        [InlineData(0, "70")]
+        [InlineData(1, "56")]
+        [InlineData(2, "100")]
+        public void Betting_GainIsCappedAtTenTimesTheBet(int row, string gain)
         {
             Login();
-            ShowCityBattle(win2, los2, bet);
+            ShowCityBattles();
+            Client.Run("call KXJ_SetParament fn_GotoListPos " + row + " false");
 
-            Assert.Equal(gain, Row(Bets, 0).transform.GetChild(3).GetChild(5).GetComponent<Text>().text);
+            Assert.Equal(gain, Row(Bets, row).transform.GetChild(3).GetChild(5).GetComponent<Text>().text);
             Client.NoFaults(exceptions);
         }
     }

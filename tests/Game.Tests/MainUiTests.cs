@@ -14,11 +14,14 @@ namespace Game.Tests
     // back button, queued notices, help pages, choosing a country, the new-player guide, settings.
     public class MainUiTests
     {
-        // Logs in with the login script, its tutorial step replaced (100: the guide is done).
+        // Logs in with the login script, its tutorial step replaced (100: the guide is done; 0: a new
+        // player, whom the server also asks for a country).
         static void LoginAtGuideStep(int tutorialID)
         {
             string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KBEngine", "login.json"))
                 .Replace("\"tutorialID\": 100", "\"tutorialID\": " + tutorialID);
+            if (tutorialID == 0)
+                script = script.Replace("[\"onNoviceLevelsCompletely\"", "[\"onNeedChooseState\", [0, 5, 3, 3, 6, 7, 8]], [\"onNoviceLevelsCompletely\"");
             Scenes.Start();
             GameServer.LoginWith("tester", script);
             Engine.Run(1f);
@@ -179,17 +182,20 @@ namespace Game.Tests
             Assert.Same(GeneralResources.self.FlagSprites[4], UI_ShowMode.self.IF_PlayerInfo.transform.Find("Icon_Guo").GetComponent<Image>().sprite);
         }
 
-        // J04: a new player: step 0 asks for a country, the reply moves to step 1 whose hint
-        // points home from the main city and at the search inside home.
+        // J03/J04: a new player: step 0 asks for a country, the question's button opens the choice,
+        // the reply moves to step 1 whose hint points home from the main city and at the search.
         [Fact]
-        public void NewPlayerGuide_ChoosesACountry_ThenPointsHomeAndAtTheSearch()
+        public void NewPlayerGuide_AsksForACountry_ThenPointsHomeAndAtTheSearch()
         {
             LoginAtGuideStep(0);
-            GameServer.Request choose = GameServer.Received.Single(r => r.Method == "reqChooseState");
-            int state = (int)choose.Args[0];
-            Assert.InRange(state, 1, 7);
+            Assert.Empty(Client.Sent("reqChooseState"));
+            Assert.True(Active("Main Camera/TextFrame_Ask"));
+            Client.Run("click Main Camera/TextFrame_Ask/Button_Ask");
+            Assert.False(Active("Main Camera/TextFrame_Ask"));
+            Client.Run("call Z_SelectCountry Click_Enter");
+            Assert.True(Client.SentWith("reqChooseState", 3));
 
-            Client.Run("server call respChooseState [" + state + ", 0]");
+            Client.Run("server call respChooseState [3, 0]");
             Assert.True(Client.SentWith("reqSetTutorialID", 1));
             Assert.Contains("回到府邸", Commands.Show("Main Camera/TextFrame_Tips"));
             Assert.True(Active("Main Camera/GuideFrame"));

@@ -16,6 +16,9 @@ namespace CopyItem
 	public class Root_SetParament : MonoBehaviour
 	{
 		public GameObject Ref_ItemCell;
+		// A list of fixed rows holds them as a tab-separated table, one row a line; it fills
+		// Array2D_Base[field,row] when the list is built.
+		public TextAsset List_Base;
 		public string[,] Array2D_Base;
 		public List<Dictionary<string,int>> DictList=new List<Dictionary<string, int>>();
 
@@ -115,6 +118,10 @@ namespace CopyItem
 		public void fn_SetInitParament()
 		{
 			fn_InitScripts();
+			if(List_Base!=null)
+			{
+				Array2D_Base=fn_TextListLoad(List_Base.text.Trim().Split('\n'));
+			}
 			DictList=fn_Init_GetListData();
 			if(DictList==null)
 			{
@@ -343,6 +350,24 @@ namespace CopyItem
 		public void fn_SetNum(Text NumText,int Num)
 		{
 			NumText.text=Num.ToString("000");
+		}
+
+		string[,] fn_TextListLoad(string[] Array_Base)
+		{
+			int LenghtOne=Array_Base[0].Split('\t').Length;
+			string[,] Array2D_Text=new string[LenghtOne,Array_Base.Length];
+			for(int i=0;i< Array_Base.Length;i++)
+			{
+				if(Array_Base[i].Length >1)
+				{
+					string[] tempArr=Array_Base[i].Split('\t');
+					for(int k=0;k<LenghtOne;k++)
+					{
+						Array2D_Text[k,i]=tempArr[k];
+					}
+				}
+			}
+			return Array2D_Text;
 		}
 
 		void fn_InitScripts()

@@ -642,7 +642,7 @@ namespace KBEngine
             // 100, DismissDayNum 3 and today 101 give 2.
             HEROS_INFO["recruitDate"] = recruitDate + DismissDayNum - LocalTime.GetDateNum();
             HEROS_INFO["recruitPriceType"] = recruitPriceType;
-            HEROS_INFO["recruitePrice"] = recruitePrice;
+            HEROS_INFO["recruitPrice"] = recruitePrice;
             List_Hero.Add(HEROS_INFO);
             // A value of -1 in HeroID_LastDate marks the hero as recruited rather than waiting.
             // respVisitHero checks this marker when a found hero is already known.

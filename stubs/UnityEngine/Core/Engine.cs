@@ -235,6 +235,7 @@ namespace UnityEngine
 			Camera.ResetState();
 			Random.ResetState();
 			Resources.ResetState();
+			Application.isQuitting = false;
 		}
 
 		/// <summary>The root objects of every loaded scene, then those kept by DontDestroyOnLoad.</summary>
@@ -483,7 +484,8 @@ namespace UnityEngine
 						if (Serialized(ft.GetGenericArguments()[0]) && f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(ft));
 						continue;
 					}
-					if (!IsEngineType(ft)) continue;
+					// a data table left unset stays null, as a missing asset reference does
+					if (!IsEngineType(ft) || ft == typeof(TextAsset)) continue;
 					object cur = f.GetValue(c);
 					if (cur != null) continue;
 					object made = Make(ft, c, f.Name);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Random, Screen, Application, RuntimePlatform, PlayerPrefs): a fixed 1920x1080 screen, prefs in memory.
+// Stand-in for the Unity engine (UnityEngine.Random, Screen, Application, RuntimePlatform, PlayerPrefs): a fixed 1920x1080 screen, prefs in memory, Quit only noted.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +56,11 @@ namespace UnityEngine
 		}
 
 		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
+
+		// the player closes; the start reads isQuitting (not Unity API) and stops
+		public static void Quit() { isQuitting = true; }
+
+		public static bool isQuitting { get; internal set; }
 
 		public static RuntimePlatform platform
 		{
