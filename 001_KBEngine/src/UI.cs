@@ -145,12 +145,14 @@ public class UI : MonoBehaviour
 
         isFirstLogin = true;
         isChangeDay_Login = fn_CheckChangeDay();
-        startRelogin = false;
-        isReloginSetting = false;
+        // A player still fighting reconnects into the battle: it waits for the server's battle
+        // info (respBattleInfo) and is restored from it instead of starting anew.
+        KBEngine.Avatar avatar = player();
+        startRelogin = avatar != null && fn_IsFighter(avatar);
+        isReloginSetting = startRelogin;
         isBeforeVS_Disconnected = false;
         isBattleStart = false;
 
-        KBEngine.Avatar avatar = player();
         if (avatar != null)
             avatar.fn_Init();
     }

@@ -153,7 +153,11 @@ public class World : MonoBehaviour
         fn_SetInitScene(ref me, ref opp);
         Debug.Log("战场读取完成:所有基础场景都已建立");
 
-        if (!isWatchMode)
+        if (!isWatchMode && UI.inst.isReloginSetting)
+        {//重连：按服务器的战斗信息恢复
+            yield return StartCoroutine(IE_ResetBattle());
+        }
+        else if (!isWatchMode)
         {//出阵者
             me.playerScript.fn_SetHeroInfoShow();
             opp.playerScript.fn_SetHeroInfoShow();

@@ -387,6 +387,44 @@ namespace Game.Tests
             Client.NoFaults(exceptions);
         }
 
+        // J34: the strategy page counts the strategies found from its first showing on.
+        [Fact]
+        public void Guide_TheStrategyPageCountsTheStrategiesFound()
+        {
+            Login();
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 8", "call ZJ_ShareScript fn_MoveZhuJian 3", "wait 1.5");
+            Assert.Contains("Text_Num: " + Localization.Get("IDS_BOOKTABLE_HaveIntroduce") + " 0/10", Commands.Show(Guide + "/ScroollArray[2]"));
+        }
+
+        // J26: the reward table opens from its button with the rank rewards of both modes.
+        [Fact]
+        public void Rankings_TheRewardTableListsTheRankRewards()
+        {
+            Login();
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "click " + Match + "/Button_AwardTable");
+            Assert.Contains("Text_Copper: 100", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_QunYing"));
+            Assert.Contains("Text_Rank: 1", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_DianFeng"));
+            Client.NoFaults(exceptions);
+        }
+
+        // J35: the encounter screen lists its own and enemy towns, the contend screen its court, each
+        // from its table, as the screen opens; the court's donation picker steps the amount.
+        [Fact]
+        public void Prototypes_ListTheirTablesAndStepTheDonation()
+        {
+            Login();
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 10", "wait 1.5");
+            Assert.Contains("临淄", Commands.Show("Main Camera/H_Encounter/List_EncSelf"));
+            Assert.Contains("邯郸", Commands.Show("Main Camera/H_Encounter/List_EncOpp"));
+            Client.Run("call UI_ShowMode fn_QuickEnterScene I_Contend", "wait 1.5");
+            Assert.Contains("Bob", Commands.Show("Main Camera/I_Contend/List_Court"));
+
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 0", "wait 1.5", "click " + Court + "/C3_ShanCai/Button_AddMoney");
+            Assert.Contains("Text_CurMoney: 200", Commands.Show(Court + "/C3_ShanCai"));
+            Assert.Contains("Text_MaxCount: 20", Commands.Show(Court + "/C3_ShanCai"));
+            Client.NoFaults(exceptions);
+        }
+
         const string Bets = "Main Camera/P_KeXiangJu/List_Bets";
 
         // the betting screen, opened from its city button: the list builds its rows from the city-battle

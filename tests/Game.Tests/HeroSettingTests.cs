@@ -113,6 +113,29 @@ namespace Game.Tests
             Assert.Empty(Sent("reqDismissHero"));
         }
 
+        // J05: a hero found at home and bought today for 100 gold is listed for dismissal by name; its
+        // row asks about dismissing it for that price.
+        [Fact]
+        public void J05_ADismissalRowAsksWithTheHerosNameAndPrice()
+        {
+            Scenes.Login("tester");
+            int exceptions = Debug.ExceptionCount;
+            Client.Run("call UI_ShowMode Click_SwitchUIScene 1", "wait 1", "call Finding Click_Finding 1", "wait 2", "call Finding Click_WaitingEnd", "wait 1",
+                "call Touch3DDoor Click_Button_KnockDoor", "wait 0.5");
+            Client.Run("server call respVisitHero [1, {\"HeroID\": 5, \"EquipID\": 0, \"SoldierID1\": -1, \"SoldierID2\": -1, \"SoldierID3\": -1, \"SoldierID4\": -1, \"SoldierID5\": -1, \"Stamina\": 60, \"HeroHp\": 1, \"Level\": 1, \"Exp\": 0, \"lastDate\": 0, \"recruitPriceType\": 1, \"recruitPrice\": 0, \"recruitDate\": 0, \"Abilities\": [], \"AbilityPoint\": 0}, 5, 0]", "wait 3");
+            Client.Run("call Finding Click_OpenHeroSetting", "wait 1", "server call respRecruitHero [5, 0, " + LocalTime.GetDateNum() + ", 1, 100]");
+
+            Client.Run("call DismissHero Click_OpenDismissListWindow");
+            string list = Commands.Show("Main Camera/B_HeroSetting/Dismiss/dis_SetPara/Child1");
+            Assert.Contains("晋文公", list);
+            Assert.DoesNotContain("IDS_", list);
+            Client.Run("click Main Camera/B_HeroSetting/Dismiss/dis_SetPara/Child1/Ref_ItemCell_0");
+            Assert.True(DismissHero.self.DismissAskWindow.activeSelf);
+            Assert.Contains("晋文公", DismissHero.self.Text_Content.text);
+            Assert.Equal("100金版。", DismissHero.self.Text_MoneyNum.text);
+            Assert.Equal(exceptions, Debug.ExceptionCount);
+        }
+
         // opens the soldier (true) or treasure (false) list under a hero's row, as its slot buttons do
         static void OpenExtend(int heroPos, bool soldiers)
         {
@@ -195,6 +218,15 @@ namespace Game.Tests
             Assert.Contains("玛瑙带钩", Commands.Show(PathOf(HeroConfig.self.CurRectItem.Find("Equip"))));
             Assert.Equal(2, UI.inst.player().fn_GetListInfo_Hero(2)["EquipID"]);
             Assert.Equal(exceptions, Debug.ExceptionCount);
+        }
+
+        // J07: right after login each treasure row offers its favourite button
+        [Fact]
+        public void J07_TreasureRowsShowTheFavouriteButtonAfterLogin()
+        {
+            OpenHeroScreen();
+            Client.Run("call HeroConfig fn_ClickCurrentLabel 3", "wait 0.5");
+            Assert.Contains("btn_Favorite", Commands.Show(PathOf(ListRow<Equip_SetParament>(HeroConfig.self.List_Equips_Main, 0))));
         }
 
         [Fact]

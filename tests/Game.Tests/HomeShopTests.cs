@@ -228,6 +228,20 @@ namespace Game.Tests
             Client.NoFaults(exceptions);
         }
 
+        // J13: the limit follows the gold held at each opening: 30 once, then 500 allows 100 again
+        [Fact]
+        public void GoldToCopper_TheLimitRisesWithTheGoldHeld()
+        {
+            LoginAtHome();
+            Client.Type("server set gold 30", "call UI_ShowMode Click_SwitchUIScene 2", "wait 1", "call TransCopper fn_OpenTransWindow", "call TransCopper Click_SendTranslateCopper");
+            Client.Type("server set gold 500", "call TransCopper fn_OpenTransWindow", "call TransCopper Click_AddMoney 1000");
+
+            Assert.Contains("Text_MaxNum: 100", Commands.Show(Shop + "/Panel_TransCopper"));
+            Client.Type("call TransCopper Click_SendTranslateCopper");
+            Assert.Equal(new object[] { 100 }, Client.Sent("reqExchangeCoin").Last().Args);
+            Client.NoFaults(exceptions);
+        }
+
         [Fact]
         public void UseItem_AsksAboutTheMainHeroAndSendsTheItem()
         {

@@ -56,6 +56,53 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
         }
 
+        // J01/J33: logging out from the settings and in again opens the main city, not the settings.
+        [Fact]
+        public void Logout_FromTheSettings_LoginAgainOpensTheMainCity()
+        {
+            Scenes.Login("tester");
+            Client.Run("call Drag_City fn_ClickMainButton 6", "call O_Setting Click_GoBackLogin", "wait 1");
+            Client.Run("server login tester", "wait 1");
+
+            Assert.True(Active("Main Camera/A_MainCity"));
+            Assert.False(Active("Main Camera/O_Setting"));
+        }
+
+        // J01/J33: the quit confirmation's confirm button tells the server and quits.
+        [Fact]
+        public void Quit_ConfirmTellsTheServerAndQuits()
+        {
+            Scenes.Login("tester");
+            Client.Run("call Drag_City fn_ClickMainButton 6", "call O_Setting Click_OpenGameExit", "click UI/Panel_GameExit/Button_Ok");
+
+            Assert.True(Client.SentWith("reqExitGame"));
+            Assert.True(Application.isQuitting);
+        }
+
+        // J01: started again while a ladder battle runs, the client loads the battle and shows the
+        // server's state of it (round 3, the heroes' HP) instead of starting a new one.
+        [Fact]
+        public void Relogin_IntoARunningBattle_ShowsTheServersBattle()
+        {
+            string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KBEngine", "login.json"))
+                .Replace("\"spaceType\": 0", "\"spaceType\": 1").Replace("\"inBattle\": 0", "\"inBattle\": 1");
+            Scenes.Start();
+            GameServer.LoginWith("tester", script);
+            Client.Run("wait 1", "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
+            Client.Run("server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server event addSpaceGeometryMapping [\"battle\"]", "wait 3");
+            string side = "{\"avatarID\": @, \"actionPoint\": 2, \"remainTime\": 20, \"heroInfo\": {\"heroID\": @, \"heroHp\": HP, \"heroPos\": 2, \"heroPower\": 0, \"heroForce\": 0, \"heroSkill\": {\"buffList\": [], \"idList\": []}},"
+                + " \"equipInfo\": {\"equipID\": 0, \"baozhuValue\": 0}, \"soldiersInfoList\": {\"values\": []}, \"barrackInfoList\": {\"values\": []}, \"enrageList\": [], \"teamsInfoList\": {\"values\": []}, \"reserveList\": []}";
+            Client.Run("server call respBattleInfo [{\"space\": {\"spaceType\": 1, \"roundNum\": 3, \"actionAvatarID\": 1, \"redRound\": 0, \"dec\": 10, \"mapID\": 1, \"musicID\": 1}, \"player1\": "
+                + side.Replace("@", "1").Replace("HP", "8") + ", \"player2\": " + side.Replace("@", "2").Replace("HP", "6") + "}, 1]", "wait 3");
+
+            Assert.Contains("Text_DecRound: 3", Commands.Show("MainManager"));
+            Assert.Contains("Text_HitPoint: 8", Commands.Show("Canvas/Player1_Parts"));
+            Assert.Contains("Text_HitPoint: 6", Commands.Show("Canvas/Player2_Parts"));
+            Assert.Empty(Client.Sent("reqBeReady"));
+        }
+
         // J01: the server kicks the client off because the account logged in elsewhere.
         [Fact]
         public void KickOff_EarlyLogIn_ShowsTheNotice()

@@ -87,6 +87,15 @@ namespace Game.Tests
             Client.NoFaults(exceptions);
         }
 
+        // J30: the teacher's side (hero 0, no skill of its own) is set up in full: nothing is caught.
+        [Fact]
+        public void Tutorial_TheTeachersSideLoadsWithoutAnError()
+        {
+            StartTutorialLevel(101);
+            Assert.Single(Client.Sent("reqBeReady"));
+            Client.NoFaults(exceptions, log.ToString());
+        }
+
         // How a tutorial level ends: a loss asks for the same level again, passing the last level or
         // the leave button leave the tutorial for the main UI.
         [Theory]

@@ -194,6 +194,23 @@ namespace Game.Tests
             Assert.False(Active(Friends + "/EnterPanel"));
         }
 
+        // J18: the refusal notice closes with its Close button, and a challenge that arrived while it
+        // was open shows then.
+        [Fact]
+        public void FreeChallenge_TheRefusalClosesAndShowsTheChallengeThatWaited()
+        {
+            LoginWithFriendBob();
+            OpenMenuOnFirstFriend();
+            Client.Run("call SmallMenu Click_ChallengeFriend", """server call respFreeChallenge [5, "20002:ulong", "Bob"]""");
+            Client.Run("""server call onReqFreeChallenge ["20003:ulong", "Cat"]""");
+            Assert.False(Active(Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok"));
+
+            Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Close");
+            Assert.True(Active(Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok"));
+            Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok");
+            Assert.True(Client.SentWith("reqReplyFreeChallenge", 20003UL, "Cat", 1));
+        }
+
         const string Details = """{"name": "NAME", "official": 1, "playerExp": 257, "state": 1, "herosNum": 3, "loginAccDateNum": 4, "illusoryFinishTimes": 5, "winCount": 6, "maxComboWin": 7, "ladderLevelMax": 8, "ladderSeniorTopThreeTimes": 9, "ladderSeniorChampionTimes": 10, "expeditionWinCount": 11, "id": "ID:ulong"}""";
 
         // J19: view one's own profile and rename: the new name shows on the card and the top bar.
@@ -218,6 +235,19 @@ namespace Game.Tests
             Client.Run("""server call respChangeName [0, "Hero"]""");
             Assert.Contains("Text_Name: Hero", Commands.Show("Main Camera/N_PlayerData"));
             Assert.Contains("Text_PlayerName: Hero", Commands.Show("Main Camera/IF_PlayerInfo"));
+        }
+
+        // J19: the card lists the achievements with their progress.
+        [Fact]
+        public void Profile_ListsTheAchievements()
+        {
+            Scenes.Login("tester");
+            Client.Run("call PlayerInfo Click_ViewSelfPlayerInfo");
+            Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
+
+            string card = Commands.Show("Main Camera/N_PlayerData");
+            Assert.Contains("初出茅庐", card);
+            Assert.Contains("12/100", card);
         }
 
         // J19: another player's profile, asked for from the small menu, offers no rename.
