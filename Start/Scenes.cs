@@ -136,6 +136,7 @@ public static class Scenes
         show.ZJ_Script.ScroollArray[2].gameObject.AddComponent<Book3_Base>();
         // the ability panel's three treasure-strength buttons, by level, and the dismissal window
         HeroAbility ability = show.Black_Ability.AddComponent<HeroAbility>();
+        show.Black_Ability.SetActive(false); // closed until a hero's abilities are opened; its buttons wake then
         for (int level = 1; level <= 3; level++)
             Child(ability.Panel_Equip.gameObject, "Ability" + level).AddComponent<Ability_Button>().AbilityID = level;
         Child(ability.Panel_SuperStamina.gameObject, "Ability").AddComponent<Ability_Button>().AbilityID = 19;

@@ -266,6 +266,19 @@ namespace Game.Tests
             Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
+        // J08: a tap on the learnable ability asks whether to learn it.
+        [Fact]
+        public void J08_TappingALearnableAbilityAsksToLearnIt()
+        {
+            OpenHeroScreen();
+            int exceptions = Debug.ExceptionCount;
+            Client.Run("server call onUpdateHeroInfo [{\"HeroID\": 2, \"EquipID\": 0, \"SoldierID1\": -1, \"SoldierID2\": -1, \"SoldierID3\": -1, \"SoldierID4\": -1, \"SoldierID5\": -1, \"Stamina\": 60, \"HeroHp\": 1, \"Level\": 2, \"Exp\": 0, \"lastDate\": -1, \"recruitPriceType\": 1, \"recruitPrice\": 0, \"recruitDate\": 0, \"Abilities\": [], \"AbilityPoint\": 3}]");
+            Client.Run("call HeroAbility fn_OpenAbilityPanel_byHero 2", "wait 0.5", "click Main Camera/Black_Ability/Panel_Equip/Ability1");
+
+            Assert.Contains(Localization.Get("IDS_ABILITY_FrameContend"), Commands.Show("Main Camera/Black_Ability/Black_AddAbility"));
+            Assert.Equal(exceptions, Debug.ExceptionCount);
+        }
+
         [Fact]
         public void J08_WashingAsksFirstThenSendsTheRequest()
         {
