@@ -47,6 +47,7 @@ public static class Scenes
         Persistent<LevelUpQuestTips>(world).Panel_PlayerExpUpdate.Find("Slider").GetComponent<Slider>().maxValue = 100; // as the exp bar
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
+        Child(ui.Panel_GameExit, "Button_Ok").AddComponent<Button>().onClick.AddListener(ui.Click_GameExit); // confirms quitting
         ui.Panel_GameExit.SetActive(false); // the quit confirmation opens only when asked for
         Holds<Button>(ui.Panel_GameExit.transform, "Button_Cancel").onClick.AddListener(() => ui.fn_GameExitShow(false));
         GameObject canvas = new GameObject("Canvas");
@@ -230,6 +231,30 @@ public static class Scenes
         MatchScript match = show.J_Match.GetComponent<MatchScript>();
         match.List_HY.Find("List_Scrooll").gameObject.AddComponent<MatchListMonth_SetParament>();
         match.List_DF.Find("List_Scrooll").gameObject.AddComponent<MatchListTop_SetParament>();
+        // the match screen's reward table (closed until its button opens it) with its two frames' row parents
+        AwardTable awardTable = Child(show.J_Match, "AwardTable").AddComponent<AwardTable>();
+        awardTable.Black_AwardTable.Find("Frame_QunYing/ParentQY");
+        awardTable.Black_AwardTable.Find("Frame_DianFeng/ParentDF");
+        awardTable.Black_AwardTable.gameObject.SetActive(false);
+        Child(show.J_Match, "Button_AwardTable").AddComponent<Button>().onClick.AddListener(awardTable.Click_OpenAwardTable);
+        // the city-battle bets' table
+        bets.List_Base = Resources.Load<TextAsset>("List_CityBattle");
+        // the court's donation picker: the amount and the count, each with its two step buttons
+        C3_ShanCai shanCai = Child(show.C_Court, "C3_ShanCai").AddComponent<C3_ShanCai>();
+        Child(shanCai.gameObject, "Button_AddMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(1));
+        Child(shanCai.gameObject, "Button_DecMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(-1));
+        Child(shanCai.gameObject, "Button_AddCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(10));
+        Child(shanCai.gameObject, "Button_DecCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(-10));
+        // the encounter screen's lists (own and enemy towns from their tables, the friends), the contend
+        // screen's court list and the achievements on the player's card, each scrolling its first child
+        System.Func<GameObject, string, GameObject> tableList = (screen, name) => { GameObject l = Child(screen, name); Child(l, "Content"); return l; };
+        tableList(show.H_Encounter, "List_EncSelf").AddComponent<EncSelf_SetParament>().List_Base = Resources.Load<TextAsset>("List_EncSelf");
+        tableList(show.H_Encounter, "List_EncOpp").AddComponent<EncOpp_SetParament>().List_Base = Resources.Load<TextAsset>("List_EncOpp");
+        tableList(show.H_Encounter, "List_EncFriends").AddComponent<EncFriends_SetParament>();
+        tableList(show.I_Contend, "List_Court").AddComponent<Court_SetParament>().List_Base = Resources.Load<TextAsset>("List_Court");
+        PlayerInfo card = show.N_PlayerData.GetComponent<PlayerInfo>();
+        card.CJScript = tableList(show.N_PlayerData, "List_CJ").AddComponent<CJ_SetParament>();
+        card.CJScript.List_Base = Resources.Load<TextAsset>("List_Achievement");
         Wire("MainUI");
         // each list's row template holds the parameters its rows carry: an item's ids, or a player's
         Row<Item_Parament, Charge_SetParament>();
@@ -488,6 +513,9 @@ public static class Scenes
         city.ArenaLock.AddComponent<Button>().onClick.AddListener(show.Click_NoAction);
         show.IF_HeroSetting.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(7));
         show.BT_Friend.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(9));
+        // the main city's encyclopedia and encounter buttons
+        Child(show.A_MainCity, "Button_Guide").AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(8));
+        Child(show.A_MainCity, "Button_Encounter").AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(10));
         Button_ExpandList expand = Child(show.A_MainCity, "Button_ExpandList").AddComponent<Button_ExpandList>();
         expand.SoundScript = sound;
         foreach (Transform t in new Transform[] { expand.ListFrame, expand.CourtButtons, expand.Shelter_Rect.transform })

@@ -145,12 +145,14 @@ public class UI : MonoBehaviour
 
         isFirstLogin = true;
         isChangeDay_Login = fn_CheckChangeDay();
-        startRelogin = false;
-        isReloginSetting = false;
+        // A player still fighting reconnects into the battle: it waits for the server's battle
+        // info (respBattleInfo) and is restored from it instead of starting anew.
+        KBEngine.Avatar avatar = player();
+        startRelogin = avatar != null && fn_IsFighter(avatar);
+        isReloginSetting = startRelogin;
         isBeforeVS_Disconnected = false;
         isBattleStart = false;
 
-        KBEngine.Avatar avatar = player();
         if (avatar != null)
             avatar.fn_Init();
     }
@@ -237,6 +239,9 @@ public class UI : MonoBehaviour
         if (SceneManager.GetSceneByName("MainUI").IsValid())
             SceneManager.UnloadSceneAsync("MainUI");
 
+        // the next login opens the main city, not the screen that was left
+        if (UI_Manager.self)
+            UI_Manager.self.CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         if (Panel_Title)
             Panel_Title.SetActive(true);
         if (TutorialLevel.self)
@@ -247,6 +252,17 @@ public class UI : MonoBehaviour
     {
         if (Panel_GameExit)
             Panel_GameExit.SetActive(isShow);
+    }
+
+    /// <summary>
+    /// The quit confirmation's confirm button: tells the server and closes the game.
+    /// </summary>
+    public void Click_GameExit()
+    {
+        KBEngine.Avatar avatar = player();
+        if (avatar != null)
+            avatar.reqExitGame();
+        Application.Quit();
     }
     #endregion
 

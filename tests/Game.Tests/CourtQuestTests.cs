@@ -21,7 +21,7 @@ namespace Game.Tests
         // frames by the court's buttons: LingShang (rewards), ZhengWu (quests) or Mail.
         static void OpenCourt(string frame)
         {
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 0", "wait 2", "click " + Court + "/Button_" + frame);
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[0]", "wait 2", "click " + Court + "/Button_" + frame);
         }
 
         // J21: the state salary shows in the court's reward frame; its row's button claims it, and the
@@ -211,7 +211,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             Client.Run("server call onLadderBattle [17, 50, 1200, 2400, 1, 5]");
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "wait 2"); // the main city's road sign
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Client.Run("server call respLadderWeekRankList [[{\"dbid\": \"5:ulong\", \"name\": \"Top\", \"state\": 1, \"point\": 900, \"status\": 0}]]");
             string week = Commands.Show(Match + "/List_DF");
             Assert.Contains("Top", week);
@@ -227,6 +227,10 @@ namespace Game.Tests
             Assert.Contains("X 50", Commands.Show("Canvas/AwardShow"));
             Client.Run("click Canvas/AwardShow/Black_MatchAward_Item/Frame/Button_Ok");
             Assert.DoesNotContain("X 50", Commands.Show("Canvas/AwardShow"));
+
+            Client.Run("click " + Match + "/Button_AwardTable"); // the rank rewards of both modes
+            Assert.Contains("Text_Copper: 100", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_QunYing"));
+            Assert.Contains("Text_Rank: 1", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_DianFeng"));
         }
 
         // J26: the hall of fame: last week's ranking and the month champions (with the day their season
@@ -331,13 +335,15 @@ namespace Game.Tests
         public void J34_Guide_ShowsHeroesAndTreasures_AnOwnedHeroOpensItsDetails()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 8", "wait 1.5"); // the main city's button
+            Client.Run("click Main Camera/A_MainCity/Button_Guide", "wait 1.5");
             string heroes = Commands.Show(Guide + "/ScroollArray[0]");
             Assert.Contains("Text_Name: " + Localization.Get("IDS_HEROTABLE_Name1"), heroes);
             Assert.Contains(" 3/70", heroes); // every hero a player can own, the last (70) too
 
             Client.Run("click " + Guide + "/LableArray[1]", "wait 1");
             Assert.Contains(Localization.Get("IDS_EQUIPTABLE_Name1"), Commands.Show(Guide + "/ScroollArray[1]"));
+            Client.Run("click " + Guide + "/LableArray[2]", "wait 1.5"); // the strategies found, from the first showing on
+            Assert.Contains("Text_Num: " + Localization.Get("IDS_BOOKTABLE_HaveIntroduce") + " 0/10", Commands.Show(Guide + "/ScroollArray[2]"));
             Client.Run("click " + Guide + "/LableArray[0]", "wait 1");
 
             Client.Run("click " + Guide + "/ScroollArray[0]/Content/Ref_ItemCell_1", "wait 0.5");
@@ -349,7 +355,7 @@ namespace Game.Tests
         public void J34_Guide_AHeroThePlayerLacksIsUnknown()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 8", "wait 1.5"); // the main city's button
+            Client.Run("click Main Camera/A_MainCity/Button_Guide", "wait 1.5");
             Client.Run("call Book1_Heros fn_GotoListPos 3 false"); // scrolled down to the fourth hero
             string unknown = Commands.Show(Guide + "/ScroollArray[0]/Content/Ref_ItemCell_0");
             Assert.Contains("Text_Num: 004", unknown);
@@ -359,16 +365,44 @@ namespace Game.Tests
             Assert.Contains("Text_Num: 070", Commands.Show(Guide + "/ScroollArray[0]"));
         }
 
-        // J35: the city-battle betting screen opens from its road sign and tells the server nothing.
+        // J35: the betting screen, opened from its road sign, lists the city battles of its table with
+        // the gain of today's bet (the bet plus 0.8 of it scaled by the losers over the winners, only a
+        // fifth counting above five times the bet, at most ten times); a row's attack button opens the
+        // bet window on the two states with the room left under the limit of 200; nothing is sent.
         [Fact]
-        public void J35_Betting_TheScreenOpensAndSendsNothing()
+        public void J35_Betting_ListsTheCityBattles_ABetButtonOpensTheWindowWithTheRoomLeft()
         {
             Scenes.Login("tester");
             int sent = GameServer.Received.Count;
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 4", "wait 2"); // the main city's road sign
-            Assert.Contains("List_Bets", Commands.Show("Main Camera/P_KeXiangJu"));
-            Assert.Equal("", Commands.Show("Main Camera/P_KeXiangJu/List_Bets/BetWindow"));
+            const string Bets = "Main Camera/P_KeXiangJu/List_Bets";
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[4]", "wait 2");
+            Assert.Contains("Child5: 70", Commands.Show(Bets + "/Content/Ref_ItemCell_0/Child3"));
+            Assert.Contains("Child5: 56", Commands.Show(Bets + "/Content/Ref_ItemCell_1/Child3"));
+            Client.Run("call KXJ_SetParament fn_GotoListPos 2 false"); // scrolled to the last
+            Assert.Contains("Child5: 100", Commands.Show(Bets + "/Content"));
+
+            Client.Run("call KXJ_SetParament fn_GotoListPos 0 false", "click " + Bets + "/Content/Ref_ItemCell_0/Child5");
+            string window = Commands.Show(Bets + "/BetWindow");
+            Assert.Contains("Text_Country1: 秦国", window);
+            Assert.Contains("Text_MaxNum: 150", window);
             Assert.Equal(sent, GameServer.Received.Count);
+        }
+
+        // J35: the encounter screen lists its own and enemy towns, the contend screen its court, each
+        // from its table, as the screen opens; the court's donation picker steps the amount.
+        [Fact]
+        public void J35_Prototypes_ListTheirTablesAndStepTheDonation()
+        {
+            Scenes.Login("tester");
+            Client.Run("click Main Camera/A_MainCity/Button_Encounter", "wait 1.5");
+            Assert.Contains("临淄", Commands.Show("Main Camera/H_Encounter/List_EncSelf"));
+            Assert.Contains("邯郸", Commands.Show("Main Camera/H_Encounter/List_EncOpp"));
+            Client.Run("call UI_ShowMode fn_QuickEnterScene I_Contend", "wait 1.5"); // no button of the city enters it
+            Assert.Contains("Bob", Commands.Show("Main Camera/I_Contend/List_Court"));
+
+            Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click Main Camera/A_MainCity/ButtonArray[0]", "wait 2", "click " + Court + "/C3_ShanCai/Button_AddMoney");
+            Assert.Contains("Text_CurMoney: 200", Commands.Show(Court + "/C3_ShanCai"));
+            Assert.Contains("Text_MaxCount: 20", Commands.Show(Court + "/C3_ShanCai"));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Game.Tests
         static void OpenHeroScreen()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 7", "wait 1.5");
+            Client.Run("click Main Camera/IF_HeroSetting", "wait 1.5");
         }
 
         // presses one object, holds it past the click time and lets go over another: a drag and drop
@@ -43,28 +43,35 @@ namespace Game.Tests
             Assert.Contains("Text_Name: 秦始皇", Commands.Show("Main Camera/K_HeroData"));
         }
 
-        // J05: the dismissal list opens from its button, with the no-one tip while no hero can go; the
-        // question names the hero and the refund, and its confirm asks the server, refused for the main
-        // hero. (The question is what a list row's Item_Parament.Click_OpenAskHeroDismiss opens.)
+        // J05: the dismissal list opens from its button, with the no-one tip while no hero can go; a
+        // hero found at home and bought today for 100 gold is listed by name; its row asks with the
+        // hero's name and price; the confirm asks the server, whose word removes the hero.
         [Fact]
-        public void J05_DismissalAsksFirst_TheMainHeroStays_TheServersWordRemovesTheHero()
+        public void J05_ADismissalRowAsksWithTheHerosNameAndPrice_TheServersWordRemovesTheHero()
         {
             OpenHeroScreen();
             Client.Run("click " + Screen + "/Dismiss/Button_OpenList");
             Assert.Contains("Text_NoBodyTips", Commands.Show(Screen + "/Dismiss/DismissList"));
 
-            Client.Run("call DismissHero fn_OpenDismissWindow 1", "click " + Screen + "/Dismiss/DismissAskWindow/Button_Ok");
-            Assert.Equal(0, Client.Count("reqDismissHero"));
-            Client.Run("call DismissHero fn_OpenDismissWindow 2");
-            string ask = Commands.Show(Screen + "/Dismiss/DismissAskWindow");
-            Assert.Contains("胡亥", ask);
-            Assert.Contains("%", ask);
-            Client.Run("click " + Screen + "/Dismiss/DismissAskWindow/Button_Ok");
-            Assert.True(Client.SentWith("reqDismissHero", 2));
-            Assert.Equal("", Commands.Show(Screen + "/Dismiss/DismissAskWindow"));
+            Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click Main Camera/A_MainCity/ButtonArray[1]", "wait 1.5");
+            Client.Run("click Main Camera/D_Home/Panel_FindHero/Button_Copper", "wait 2", "click Main Camera/D_Home/Plane_Finding/Img_Finding", "wait 1",
+                "click Main Camera/D_Home/Plane_Finding/DoorUIGroup/Button_Open", "wait 0.5");
+            Client.Run("""server call respVisitHero [1, {"HeroID": 5, "EquipID": 0, "SoldierID1": -1, "SoldierID2": -1, "SoldierID3": -1, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 1, "Exp": 0, "lastDate": 0, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [], "AbilityPoint": 0}, 5, 0]""", "wait 3");
+            Client.Run("click Main Camera/D_Home/Plane_Finding/LastButtons/Button_View", "wait 1.5",
+                "server call respRecruitHero [5, 0, " + LocalTime.GetDateNum() + ", 1, 100]");
 
-            Client.Run("server call respDismissHero [2, 0]");
-            Assert.DoesNotContain("胡亥", Commands.Show(Heroes));
+            Client.Run("click " + Screen + "/Dismiss/Button_OpenList");
+            string row = Screen + "/Dismiss/DismissList/dis_SetPara/Child1/Ref_ItemCell_0";
+            Assert.Contains("晋文公", Commands.Show(row));
+            Client.Run("click " + row);
+            string ask = Commands.Show(Screen + "/Dismiss/DismissAskWindow");
+            Assert.Contains("晋文公", ask);
+            Assert.Contains("100金版。", ask);
+            Client.Run("click " + Screen + "/Dismiss/DismissAskWindow/Button_Ok");
+            Assert.True(Client.SentWith("reqDismissHero", 5));
+
+            Client.Run("server call respDismissHero [5, 0]");
+            Assert.DoesNotContain("晋文公", Commands.Show(Heroes));
         }
 
         // J06: a hero row's slots open the soldier list; a type dragged onto a slot is asked for, and
@@ -113,16 +120,14 @@ namespace Game.Tests
             Assert.Equal("", Commands.Show(Screen + "/List_Extend"));
         }
 
-        // J07: on the treasure tab a treasure's star adds it to the favourites, and takes it out once it
-        // is one. (The server's update of the treasure first draws its star: at login the list is drawn
-        // before the favourite slots are known.)
+        // J07: on the treasure tab a treasure's star, shown from login on, adds it to the favourites,
+        // and takes it out once it is one.
         [Fact]
         public void J07_ATreasuresStarAddsItToTheFavouritesAndTakesItOut()
         {
             OpenHeroScreen();
             string star = Screen + "/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_1/btn_Favorite";
             Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
-            Client.Run("""server call onUpdateEquipInfo [{"equipID": 2, "canUse": "1:byte", "lastDate": -1, "useRec1": 0, "useRec2": 0, "useCurr": 0, "num": 1, "favorite": "0:byte"}]""");
             Client.Run("click " + star);
             Assert.True(Client.SentWith("reqAddEquipmentToFavorites", 2));
 
@@ -132,8 +137,9 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqRemoveEquipmentFromFavorites", 2));
         }
 
-        // J08: a hero row's ability marks open the hero's ability panel with its points; an ability the
-        // server grants lights up; washing asks first, then asks the server.
+        // J08: a hero row's ability marks open the hero's ability panel with its points; a tap on a
+        // learnable ability asks to learn it, and the confirm asks the server; the granted ability
+        // lights up; washing asks first, then asks the server.
         [Fact]
         public void J08_TheAbilityPanelOpensFromTheRow_AGrantedAbilityLights_WashingAsksFirst()
         {
@@ -145,6 +151,9 @@ namespace Game.Tests
             Assert.Contains("Text_Title: 医家能力", panel); // the title names the hero's type
             Assert.Contains("Text_AbilityPoint: 3", panel);
             Client.Run("click Main Camera/Black_Ability/Panel_Equip/Ability1");
+            Assert.Contains("确定学习能力", Commands.Show("Main Camera/Black_Ability/Black_AddAbility"));
+            Client.Run("click Main Camera/Black_Ability/Black_AddAbility/Frame/Bottom/Button_Ok");
+            Assert.True(Client.SentWith("reqActivateHeroAbility", 2, 1));
 
             Client.Run("server call respActivateHeroAbility [2, 1, 2, 0]");
             Assert.Contains("Text_AbilityPoint: 2", Commands.Show("Main Camera/Black_Ability"));

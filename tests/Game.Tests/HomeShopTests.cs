@@ -254,6 +254,17 @@ namespace Game.Tests
             Client.Run("click " + row + "/BuyButton_Both");
         }
 
+        // J13: the limit follows the gold held at each opening: 30 once, then 500 allows 100 again
+        [Fact]
+        public void GoldToCopper_TheLimitRisesWithTheGoldHeld()
+        {
+            Scenes.Login("tester");
+            Client.Run("server set gold 30");
+            OpenExchange();
+            Client.Run("click " + Exchange + "/Button_Send", "server set gold 500", "click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Assert.Contains("Text_MaxNum: 100", Commands.Show(Exchange));
+        }
+
         // J13: the window takes at most 100 gold, and never more than the player has
         [Theory]
         [InlineData(200, 100)]

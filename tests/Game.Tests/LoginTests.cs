@@ -61,6 +61,34 @@ namespace Game.Tests
             Client.Run("server login tester", "wait 1");
             Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo"));
             Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
+            Assert.True(Commands.Find("Main Camera/A_MainCity").activeInHierarchy); // not the settings left
+            Assert.False(Commands.Find("Main Camera/O_Setting").activeInHierarchy);
+
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Exit", "click UI/Panel_GameExit/Button_Ok");
+            Assert.Equal(1, Client.Count("reqExitGame"));
+            Assert.True(UnityEngine.Application.isQuitting);
+        }
+
+        // J01: started again while a ladder battle runs, the client loads the battle and shows the
+        // server's state of it (round 3, the heroes' HP) instead of starting a new one.
+        [Fact]
+        public void Relogin_IntoARunningBattle_ShowsTheServersBattle()
+        {
+            Scenes.Start();
+            GameServer.LoginWith("tester", Script("\"spaceType\": 0", "\"spaceType\": 1").Replace("\"inBattle\": 0", "\"inBattle\": 1"));
+            Client.Run("wait 1", "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
+            Client.Run("server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server event addSpaceGeometryMapping [\"battle\"]", "wait 3");
+            string side = "{\"avatarID\": @, \"actionPoint\": 2, \"remainTime\": 20, \"heroInfo\": {\"heroID\": @, \"heroHp\": HP, \"heroPos\": 2, \"heroPower\": 0, \"heroForce\": 0, \"heroSkill\": {\"buffList\": [], \"idList\": []}},"
+                + " \"equipInfo\": {\"equipID\": 0, \"baozhuValue\": 0}, \"soldiersInfoList\": {\"values\": []}, \"barrackInfoList\": {\"values\": []}, \"enrageList\": [], \"teamsInfoList\": {\"values\": []}, \"reserveList\": []}";
+            Client.Run("server call respBattleInfo [{\"space\": {\"spaceType\": 1, \"roundNum\": 3, \"actionAvatarID\": 1, \"redRound\": 0, \"dec\": 10, \"mapID\": 1, \"musicID\": 1}, \"player1\": "
+                + side.Replace("@", "1").Replace("HP", "8") + ", \"player2\": " + side.Replace("@", "2").Replace("HP", "6") + "}, 1]", "wait 3");
+
+            Assert.Contains("Text_DecRound: 3", Commands.Show("MainManager"));
+            Assert.Contains("Text_HitPoint: 8", Commands.Show("Canvas/Player1_Parts"));
+            Assert.Contains("Text_HitPoint: 6", Commands.Show("Canvas/Player2_Parts"));
+            Assert.Empty(Client.Sent("reqBeReady"));
         }
 
         // J33: the title's language choice ignores a language the table has no column for

@@ -107,14 +107,20 @@ namespace Game.Tests
             Assert.False(Shown("Main Camera/Panel_RandomMap"));
         }
 
-        // J03: the country panel preselects the lowest open salary; a state that pays nothing is
-        // closed; enter sends the choice and the panel closes on the reply. The guide's ask frame,
-        // whose button opens the panel, is shown by no code yet, so its handler is called.
+        // J03: a new player whom the server asks for a state is asked at the guide's first step, and
+        // nothing is chosen for him; the question's button opens the country panel, which preselects
+        // the lowest open salary; a state that pays nothing is closed; enter sends the choice and the
+        // panel closes on the reply.
         [Fact]
-        public void ChooseCountry_PreselectsTheLowestSalary_SendsTheChoice_ClosesOnReply()
+        public void ChooseCountry_TheGuideAsks_ThePanelPreselectsTheLowestSalary_SendsTheChoice()
         {
-            Scenes.Login("tester");
-            Client.Run("server call onNeedChooseState [[0, 5, 3, 3, 6, 7, 8]]", "call UI_ShowMode Click_AskSelectState");
+            Scenes.Start();
+            GameServer.LoginWith("tester", LoginTests.Script("\"tutorialID\": 100", "\"tutorialID\": 0")
+                .Replace(LoginTests.MainUiOpens, "[\"onNeedChooseState\", [0, 5, 3, 3, 6, 7, 8]], " + LoginTests.MainUiOpens));
+            Client.Run("wait 1");
+            Assert.Empty(Client.Sent("reqChooseState"));
+            Client.Run("click Main Camera/TextFrame_Ask/Button_OK");
+            Assert.False(Shown("Main Camera/TextFrame_Ask"));
             Assert.Contains("Text_Name: 燕国", Commands.Show(Countries));
 
             Client.Run("click " + Countries + "/SelectCountryParent/Country1");

@@ -20,7 +20,7 @@ namespace Game.Tests
         static void OpenFriends()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_SwitchUIScene 9", "wait 1.5");
+            Client.Run("click Main Camera/BT_Friend", "wait 1.5");
         }
 
         // as above, with Bob (20002) a friend the server confirmed
@@ -115,7 +115,7 @@ namespace Game.Tests
         public void J16_ARankingRowsMenuAddsThePlayer()
         {
             Scenes.Login("tester");
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "wait 2"); // the main city's road sign
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Client.Run("""server call respLadderWeekRankList [[{"dbid": "40005:ulong", "name": "Eve", "state": 2, "point": 120, "status": 1}, {"dbid": "40006:ulong", "name": "Fay", "state": 3, "point": 90, "status": 0}]]""");
             Client.Run("click Main Camera/J_Match/List_DF/List_Scrooll/Child1/Ref_ItemCell_1", "wait 0.5");
             Client.Run("click " + Menu + "Button_2");
@@ -183,6 +183,22 @@ namespace Game.Tests
             Assert.Equal("", Commands.Show(Friends + "/EnterPanel"));
         }
 
+        // J18: the refusal notice closes with its Close button, and a challenge that arrived while it
+        // was open shows then.
+        [Fact]
+        public void J18_FreeChallenge_TheRefusalClosesAndShowsTheChallengeThatWaited()
+        {
+            OpenFriendsWithBob();
+            MenuOnFirstFriend("Button_3");
+            Client.Run("""server call respFreeChallenge [5, "20002:ulong", "Bob"]""", """server call onReqFreeChallenge ["20003:ulong", "Cat"]""");
+            Assert.DoesNotContain("Button_Ok", Commands.Show(Friends + "/EnterPanel"));
+
+            Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Close");
+            Assert.Contains("Button_Ok", Commands.Show(Friends + "/EnterPanel"));
+            Client.Run("click " + Friends + "/EnterPanel/Frame/Bottom_Red/Button_Ok");
+            Assert.True(Client.SentWith("reqReplyFreeChallenge", 20003UL, "Cat", 1));
+        }
+
         const string Details = """{"name": "NAME", "official": 1, "playerExp": 257, "state": 1, "herosNum": 3, "loginAccDateNum": 4, "illusoryFinishTimes": 5, "winCount": 6, "maxComboWin": 7, "ladderLevelMax": 8, "ladderSeniorTopThreeTimes": 9, "ladderSeniorChampionTimes": 10, "expeditionWinCount": 11, "id": "ID:ulong"}""";
 
         // J19: one's own profile from the info bar, and a rename: the new name shows on the card and
@@ -198,6 +214,8 @@ namespace Game.Tests
             Assert.Contains("Text_DBID: ID:10001", card);
             Assert.Contains("Text_Value: 3", card);   // level from 257 exp
             Assert.Contains("Text_Cur: 57", card);
+            Assert.Contains("初出茅庐", card); // the achievements, from their table, with progress
+            Assert.Contains("12/100", card);
 
             Client.Run("click " + Profile + "/ModifButton");
             Client.Run("input " + Profile + "/Black_ModifName/Frame/Input_FindbyName/InputField Hero", "click " + Profile + "/Black_ModifName/Frame/Button_Ok");
@@ -246,7 +264,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             Client.Run("""server call onReqMailDict [{"mailId": "7:ulong", "mailTableId": "0:uint", "title": "Gift", "content": "For you", "send_Time": "1700000000:uint", "readTime": "0:uint", "received": "0:sbyte", "attachment": [{"attachmentType": "1:uint", "ID": "0:uint", "num": "30:uint", "extend": "0:uint"}]}]""");
-            Client.Run("call UI_ShowMode Click_QuickEnterScene 0", "wait 2"); // the main city's road sign
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[0]", "wait 2");
             Client.Run("click " + Court + "/Button_Mail");
             Assert.Contains("Text_Title: Gift", Commands.Show(FirstMail));
             Assert.Contains("Sprite_CornerIcon", Commands.Show(FirstMail));
