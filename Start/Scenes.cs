@@ -2,6 +2,7 @@
 // MainUI and BattleLand scenes (root objects named as the code finds them) and logs in through the
 // plugin stand-in. The tests build the client through the same methods.
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using KBEngine;
 using GameObject = UnityEngine.GameObject;
@@ -77,7 +78,7 @@ public static class Scenes
         cam.AddComponent<RandomMap>();
         show.SoundScript = sound;
         show.CityScript = show.A_MainCity.GetComponent<Drag_City>();
-        show.ZJ_Script = show.E_Guide.GetComponent<ZJ_ShareScript>();
+        show.ZJ_Script = show.E_Guide.AddComponent<ZJ_ShareScript>(); // (battle helper)
         // the gold-to-copper window (closed once the scene is wired, below)
         show.TransCopperScript = Child(show.G_Shop, "Panel_TransCopper").AddComponent<TransCopper>();
         show.RecordScript = Child(show.BT_BattleList, "List_Record").AddComponent<Record_SetParament>();
@@ -106,8 +107,8 @@ public static class Scenes
         show.TouchScript = show.SoldierHierarchy.GetComponent<UI_TouchSoldierAnim>();
 
         HeroConfig config = show.B_HeroSetting.AddComponent<HeroConfig>();
-        BuyRow(config.List_Soldiers_Main.GetComponent<Soldier_SetParament>());
-        BuyRow(config.List_Equips_Main.GetComponent<Equip_SetParament>());
+        BuyRow(config.List_Soldiers_Main.gameObject.AddComponent<Soldier_SetParament>()); // (battle helper)
+        BuyRow(config.List_Equips_Main.gameObject.AddComponent<Equip_SetParament>()); // (battle helper)
         // the hero list scrolls its first child; the row templates hold their row parameters and the
         // icons dragged between the lists and a hero's portrait, soldier slots and treasure
         config.Scrooll_Hero = (RectTransform)Child(config.List_Heros_Main.gameObject, "Scrooll_Parent").transform;
@@ -187,9 +188,104 @@ public static class Scenes
         Child(show.M_MapExpedition, "Roads").AddComponent<CreateRoad>().TownsParent = expedition.TownsParent;
         show.M_MapExpedition.AddComponent<MapZoom>().MapRect = expedition.TownsParent;
         expedition.Black_FightList.SetActive(false);
-        BuyRow(config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>());
-        BuyRow(config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>());
-        BuyRow(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>());
+        // a map icon is a button choosing its level, battle, box, inn, spring or mystery room (the
+        // icons are copies of it); it holds its number badge (child 0), its swords, shown on a battle,
+        // and the tutorial tip; a road knows whether it is open
+        RandomMap map = cam.GetComponent<RandomMap>();
+        Child(Child(map.IconRef.gameObject, "NumBottom"), "Text");
+        GameObject swords = Child(map.IconRef.gameObject, "Swords");
+        swords.AddComponent<SwordRot>();
+        swords.SetActive(false);
+        Child(map.IconRef.gameObject, "Icon_TutTips").SetActive(false);
+        map.IconRef.gameObject.AddComponent<Button>().onClick.AddListener(map.IconRef.gameObject.AddComponent<IconParam>().Click_IconType);
+        map.RoadRef.gameObject.AddComponent<RoadParam>();
+        // the map's frames start closed; their buttons: enter or skim a battle, scout, blow up, use an
+        // item, open a box, rest at the inn or the spring, take the award, enter a tutorial level, leave
+        foreach (RectTransform frame in new[] { map.Panel_Battle, map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery, map.Panel_ItemFrame, map.Panel_Frame_Award, map.Black_TutBattleFrame })
+            frame.gameObject.SetActive(false);
+        map.Black_EnterExitIllusory.SetActive(false);
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Attack"), () => map.Click_TestEntryBattle(false));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_AttackSkim"), () => map.Click_TestEntryBattle(true));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Search"), () => map.Click_UseItem((int)RandomMap.ItemType.侦察令));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Gunpowder"), () => map.Click_UseItem((int)RandomMap.ItemType.火药));
+        ClickCalls(map.Panel_Battle.Find("Frame/Button_Close"), () => map.Panel_Battle.gameObject.SetActive(false));
+        for (int i = 0; i < map.ItemIcons.Length; i++)
+        {
+            int item = i + 1;
+            ClickCalls(map.ItemIcons[i], () => map.Click_Items(item));
+        }
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseDrugs"), () => map.Click_UseItem((int)RandomMap.ItemType.灵药));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseBlood"), () => map.Click_UseItem((int)RandomMap.ItemType.鸡血));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_Close"), () => map.Panel_ItemFrame.gameObject.SetActive(false));
+        ClickCalls(map.Panel_Box.Find("Frame/Bottom/Button_Ok"), map.Click_reqIllusoryOpenBox);
+        ClickCalls(map.Panel_Inn.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseInn);
+        ClickCalls(map.Panel_HotSpring.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseHotSpring);
+        foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery, map.Panel_Frame_Tips })
+            ClickCalls(frame.Find("Frame/Bottom/Button_Close"), map.Click_CloseAllPanel);
+        ClickCalls(map.Panel_Frame_Award.Find("Frame/Button_Close"), map.Click_EndToGetAward);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Enter"), map.Click_Entry5TutBattle);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Close"), () => map.fn_OpenTutBattleFrame(false));
+        ClickCalls(map.BottomPanel.transform.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Ok"), map.Click_reqExitIllusory);
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Close"), () => map.Black_EnterExitIllusory.SetActive(false));
+        // the PVE panel: the tutorial map, the illusory hall, the expedition and the monster list's
+        // toggle; a monster row's texts by key and its gold unlock (its enter button is joined by the
+        // panel); the hall's entry frame starts closed, its buttons start or continue a run, refresh
+        // a done one or revive
+        UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Tut"), () => show.Click_SwitchUIScene(19));
+        ClickCalls(pve.ButtonRect_EntryIllusory, pve.Click_OpenIllusoryFrame);
+        ClickCalls(pve.Button_Expedition, pve.Click_SwitchExpeditionScene);
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Soldiers"), pve.Click_ExpendSoldiers);
+        foreach (string text in new[] { "Text", "TopMask/Text" })
+            pve.Ref_SoldierItem.Find(text).gameObject.AddComponent<LocalizationText>();
+        ClickCalls(pve.Ref_SoldierItem.Find("Slider/GoldButton"), pve.Click_GoldButton);
+        pve.Ref_SoldierItem.Find("EnterButton").gameObject.AddComponent<Button>();
+        pve.Button_Expedition.Find("Text_New").gameObject.AddComponent<LocalizationText>();
+        pve.ButtonRect_EntryIllusory.Find("Text_DayUpdate").gameObject.AddComponent<LocalizationText>();
+        pve.Black_EntryIllusory.SetActive(false);
+        Transform entry = pve.Black_EntryIllusory.transform.Find("Frame/Bottom");
+        ClickCalls(entry.Find("Button_Close"), () => pve.Black_EntryIllusory.SetActive(false));
+        ClickCalls(entry.Find("Button_New"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
+        ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
+        // the expedition map's frames start closed: the story (its skip button), the award choice (a
+        // toggle and label per award, child 0 none, and its confirm button), the state, the ability
+        // panel (a town's attack waits while it is open; its add buttons by ability id, the reset), the
+        // recovery, the last award and the ability tips
+        ClickCalls(expedition.Black_StoryBG.transform.Find("Frame/Button_Skip"), expedition.Click_SkipStory);
+        expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            int award = i;
+            Toggle toggle = Child(expedition.ItemGroup.gameObject, "Child" + i).AddComponent<Toggle>();
+            Child(toggle.gameObject, "Label").AddComponent<Text>();
+            toggle.onValueChanged.AddListener(on => expedition.Click_ShooseAwardItem(award));
+        }
+        ClickCalls(expedition.Black_ChooseAward.transform.Find("Button_Ok"), expedition.Click_reqChooseExpeditionAward);
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Bottom/Button_Attack"), expedition.Click_reqEnterExpeditionBattle);
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Button_Close"), () => expedition.Black_FightList.SetActive(false));
+        GameObject abilities = Child(show.M_MapExpedition, "Black_Ability");
+        expedition.AbilityBottom.SetParent(abilities.transform);
+        expedition.Frames2.SetParent(abilities.transform);
+        for (int i = 1; i <= 18; i++)
+        {
+            int id = i;
+            ClickCalls(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), () => expedition.Click_reqAddExpeditionAbility(id));
+        }
+        ClickCalls(expedition.AbilityBottom.Find("Button_Reset"), expedition.Click_reqResetExpeditionGrowPoint);
+        ClickCalls(abilities.transform.Find("Button_Close"), () => abilities.SetActive(false));
+        ClickCalls(show.M_MapExpedition.transform.Find("HpGroup/Button_Ability"), () => abilities.SetActive(true));
+        ClickCalls(expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok"), expedition.Click_UseRecovery);
+        ClickCalls(expedition.Black_ExpeditionAward.Find("Frame/Button_Close"), expedition.Click_DoneExpedition);
+        foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities })
+            frame.SetActive(false);
+        foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
+            frame.gameObject.SetActive(false);
+        BuyRow(config.List_Heros.Find("List_Waiting").gameObject.AddComponent<StayHero_SetParament>()); // (battle helper)
+        BuyRow(config.List_Soldiers.Find("List_Waiting").gameObject.AddComponent<StaySoldier_SetParament>()); // (battle helper)
+        BuyRow(config.List_Equips.Find("List_Waiting").gameObject.AddComponent<StayEquip_SetParament>()); // (battle helper)
         Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
         Child(canvas, "Panel_HeroPublish").AddComponent<heroPublish>();
         // the buy and use-item dialogs, closed until a buy button or an item opens them
@@ -207,12 +303,23 @@ public static class Scenes
         for (int i = 5; i < 7; i++)
             bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<Button>().onClick.AddListener(bets.Click_OpenBetWindow);
         // what a row's buy button buys (its Item_Parament.contentID): 1 a hero, 2 soldiers, 3 a treasure
-        shop.Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
+        shop.Ref_ItemCell.AddComponent<Item_Parament>().contentID = 3; // (battle helper)
         config.List_Soldiers_Main.GetComponent<Soldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
         config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 1;
-        config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
-        config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
+        config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 1; // (battle helper)
+        config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 2; // (battle helper)
+        config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 3; // (battle helper)
+        // (battle helper) the arena screen holds its ladder matching and its 1v1 list
+        show.J_Match.AddComponent<MatchOpponent>();
+        show.J_Match.AddComponent<OneVsOneMain>();
+        MatchScript match = show.J_Match.GetComponent<MatchScript>(); // its month and week ranking lists
+        Child(match.List_HY.gameObject, "List_Scrooll").AddComponent<MatchListMonth_SetParament>();
+        Child(match.List_DF.gameObject, "List_Scrooll").AddComponent<MatchListTop_SetParament>();
+        foreach (string text in new[] { "Img_Strength/Text_Str", "Text_DayStr" }) // the treasure row's two texts by key
+            config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform.Find(text).gameObject.AddComponent<LocalizationText>();
+        shop.Ref_ItemCell.transform.Find("Img_Strength/Text_Str").gameObject.AddComponent<LocalizationText>();
+        poetrys.Ref_ItemCell.AddComponent<Item_Parament>();
+        tabs.List_Charge.GetComponent<Charge_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>();
         Wire("MainUI");
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);
@@ -286,6 +393,12 @@ public static class Scenes
         return go;
     }
 
+    // A button of a scene object that calls that handler.
+    static void ClickCalls(Transform button, UnityEngine.Events.UnityAction handler)
+    {
+        button.gameObject.AddComponent<Button>().onClick.AddListener(handler);
+    }
+
     // An icon of a row template that is dragged or dropped on: a button with its drag and drop modes.
     static void DragIcon(Transform icon, Icon_Drag.DragMode drag, Icon_Drag.DropMode drop)
     {
@@ -345,6 +458,42 @@ public static class Scenes
         tutorial.Text_Result.transform.SetParent(tutorial.ResultFrame);
         foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button
             p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
+        // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
+        // each type of the soldier table (its place is its type), the flag, the hole, the two snares
+        // and the team link line
+        Transform prefabs = Child(manager, "Prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        main.BlockRef.SetParent(prefabs);
+        main.BlockRef.gameObject.AddComponent<BlockScript>();
+        System.Array.Resize(ref main.SoldiersLibrary, JSonLoader.self.HeroSoldierList.Count);
+        for (int i = 0; i < main.SoldiersLibrary.Length; i++)
+        {
+            main.SoldiersLibrary[i] = main.SoldiersLibrary[i] ?? Child(manager, "SoldiersLibrary[" + i + "]").transform;
+            SoldierScript soldier = Soldier(main.SoldiersLibrary[i], prefabs, (SoldierScript.SoldierType)i);
+            soldier.soldierClass = (SoldierScript.SoldierClass)int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSoldierList, i + 1, "class").ToString());
+        }
+        Soldier(main.Flag, prefabs, SoldierScript.SoldierType.FLAG);
+        main.Hole.SetParent(prefabs);
+        main.Hole.gameObject.AddComponent<FX_Hole>();
+        foreach (Transform snare in new[] { main.SnareYin, main.SnareYang })
+            snare.SetParent(prefabs);
+        main.SnareYin.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YIN;
+        main.SnareYang.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YANG;
+        GameObject link = Child(prefabs.gameObject, "LineRendererPF");
+        link.AddComponent<LineRenderScript>();
+        foreach (PlayerScript p in new[] { p1, p2 })
+        {
+            Object.Destroy(p.GroupLink.gameObject);
+            p.GroupLink = link.transform;
+        }
+        // the end panels' exit buttons leave the battle; the ladder panel's seven remarks start hidden
+        // (the panel shows the earned ones), its add-friend button asks for the opponent
+        BattleStatistics statistics = manager.GetComponent<BattleStatistics>();
+        foreach (Transform exit in new[] { statistics.StatPanel.parent, manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black, manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black })
+            exit.Find("ButtonExit").gameObject.AddComponent<Button>().onClick.AddListener(main.fn_ExitBattle);
+        for (int i = 0; i < 7; i++)
+            Child(statistics.StatPanel.Find("Remarks").gameObject, "Remark" + i).AddComponent<CanvasGroup>();
+        statistics.OppPanel.Find("Panel_OppPlayer/Button_Req").gameObject.AddComponent<Button>().onClick.AddListener(statistics.Click_ReqAddFriend);
         Wire("BattleLand");
         main.WinPlayer = null; // the server names the winner
         foreach (PlayerScript p in new[] { p1, p2 })
@@ -356,5 +505,36 @@ public static class Scenes
             while (p.transform.childCount > 0)
                 p.transform.GetChild(0).SetParent(parts);
         }
+        // the portrait's talk ring: four phrases and the surrender (5), the two applause buttons of a
+        // spectator and the leave button; the ring, the talk bubbles and the surrender window start closed
+        HeroTalk talk = p1.TalkScript;
+        for (int i = 0; i < talk.TalkArray.Length; i++)
+        {
+            int id = i + 1;
+            talk.TalkArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_SendTalk(id));
+        }
+        talk.GuZhang1.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(1));
+        talk.GuZhang2.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(2));
+        talk.TalkExit.gameObject.AddComponent<Button>().onClick.AddListener(talk.Click_LeaveNovice);
+        foreach (RectTransform closed in new[] { talk.GuZhang1, talk.GuZhang2, talk.TalkExit }.Concat(talk.TalkArray))
+            closed.gameObject.SetActive(false);
+        foreach (GameObject closed in new[] { talk.SurrenderWindow, talk.TalkFrameSelf, talk.TalkFrameOpp, talk.TalkThinkOpp })
+            closed.SetActive(false);
+        // a tap on a tutorial tip goes on to the next step
+        tutorial.TipFrame.gameObject.AddComponent<Button>().onClick.AddListener(tutorial.Click_NextTip);
+    }
+
+    // A soldier prefab of that type: its effects (child 0) and its model (child 1) with the animator
+    // and the weapon effects.
+    static SoldierScript Soldier(Transform prefab, Transform prefabs, SoldierScript.SoldierType type)
+    {
+        prefab.SetParent(prefabs);
+        Child(prefab.gameObject, "FX");
+        GameObject model = Child(prefab.gameObject, "SoldierRef");
+        model.AddComponent<Animator>();
+        model.AddComponent<WeaponFX>();
+        SoldierScript soldier = prefab.gameObject.AddComponent<SoldierScript>();
+        soldier.soldierType = type;
+        return soldier;
     }
 }

@@ -99,6 +99,9 @@ public class UI_Manager : MonoBehaviour
     IEnumerator IE_EnterUIScene()
     {
         yield return StartCoroutine(IE_FadeOut("BattleLand"));
+        // Under BattleLand's canvas the fade belongs to that scene; it comes back under this
+        // persistent object first, or the unload destroys it with the scene.
+        BlackFade.transform.SetParent(transform, false);
         SceneManager.UnloadSceneAsync("BattleLand");
         SceneManager.LoadScene("MainUI", LoadSceneMode.Additive);
         yield return StartCoroutine(IE_FadeIn());
