@@ -192,6 +192,8 @@ public static class Scenes
         // icons are copies of it); it holds its number badge (child 0), its swords, shown on a battle,
         // and the tutorial tip; a road knows whether it is open
         RandomMap map = cam.GetComponent<RandomMap>();
+        Object.Destroy(map.Panel_RandomMap.gameObject); // the map and the screen switcher name one map panel
+        map.Panel_RandomMap = (RectTransform)show.Panel_RandomMap.transform;
         Child(Child(map.IconRef.gameObject, "NumBottom"), "Text");
         GameObject swords = Child(map.IconRef.gameObject, "Swords");
         swords.AddComponent<SwordRot>();
@@ -225,7 +227,7 @@ public static class Scenes
         ClickCalls(map.Panel_Frame_Award.Find("Frame/Button_Close"), map.Click_EndToGetAward);
         ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Enter"), map.Click_Entry5TutBattle);
         ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Close"), () => map.fn_OpenTutBattleFrame(false));
-        ClickCalls(map.BottomPanel.transform.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
+        ClickCalls(map.Panel_RandomMap.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
         ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Ok"), map.Click_reqExitIllusory);
         ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Close"), () => map.Black_EnterExitIllusory.SetActive(false));
         // the PVE panel: the tutorial map, the illusory hall, the expedition and the monster list's
@@ -243,6 +245,8 @@ public static class Scenes
         pve.Ref_SoldierItem.Find("EnterButton").gameObject.AddComponent<Button>();
         pve.Button_Expedition.Find("Text_New").gameObject.AddComponent<LocalizationText>();
         pve.ButtonRect_EntryIllusory.Find("Text_DayUpdate").gameObject.AddComponent<LocalizationText>();
+        Object.Destroy(show.Black_EntryIllusory); // the panel and the screen switcher name one entry frame
+        show.Black_EntryIllusory = pve.Black_EntryIllusory;
         pve.Black_EntryIllusory.SetActive(false);
         Transform entry = pve.Black_EntryIllusory.transform.Find("Frame/Bottom");
         ClickCalls(entry.Find("Button_Close"), () => pve.Black_EntryIllusory.SetActive(false));
@@ -250,7 +254,7 @@ public static class Scenes
         ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
         ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
         ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
-        // the expedition map's frames start closed: the story (its skip button), the award choice (a
+        // the expedition and illusory maps open when entered; the expedition map's frames start closed: the story (its skip button), the award choice (a
         // toggle and label per award, child 0 none, and its confirm button), the state, the ability
         // panel (a town's attack waits while it is open; its add buttons by ability id, the reset), the
         // recovery, the last award and the ability tips
@@ -264,6 +268,7 @@ public static class Scenes
             toggle.onValueChanged.AddListener(on => expedition.Click_ShooseAwardItem(award));
         }
         ClickCalls(expedition.Black_ChooseAward.transform.Find("Button_Ok"), expedition.Click_reqChooseExpeditionAward);
+        expedition.Black_ChooseAward.transform.Find("Button_Ok").GetComponent<Button>().onClick.AddListener(() => expedition.Black_ChooseAward.SetActive(false));
         ClickCalls(expedition.Black_FightList.transform.Find("Frame/Bottom/Button_Attack"), expedition.Click_reqEnterExpeditionBattle);
         ClickCalls(expedition.Black_FightList.transform.Find("Frame/Button_Close"), () => expedition.Black_FightList.SetActive(false));
         GameObject abilities = Child(show.M_MapExpedition, "Black_Ability");
@@ -279,7 +284,7 @@ public static class Scenes
         ClickCalls(show.M_MapExpedition.transform.Find("HpGroup/Button_Ability"), () => abilities.SetActive(true));
         ClickCalls(expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok"), expedition.Click_UseRecovery);
         ClickCalls(expedition.Black_ExpeditionAward.Find("Frame/Button_Close"), expedition.Click_DoneExpedition);
-        foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities })
+        foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
             frame.SetActive(false);
         foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
             frame.gameObject.SetActive(false);
@@ -456,8 +461,11 @@ public static class Scenes
         tutorial.Text_Tip.transform.SetParent(tutorial.TipFrame);
         tutorial.Text_Talk.transform.SetParent(tutorial.TalkFrame);
         tutorial.Text_Result.transform.SetParent(tutorial.ResultFrame);
-        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button
+        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button; a hold on its portrait shows its info
+        {
             p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
+            p.Img_HeroPic.gameObject.AddComponent<ShowHeroInfo>().playerScript = p;
+        }
         // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
         // each type of the soldier table (its place is its type), the flag, the hole, the two snares
         // and the team link line
@@ -508,6 +516,9 @@ public static class Scenes
         // the portrait's talk ring: four phrases and the surrender (5), the two applause buttons of a
         // spectator and the leave button; the ring, the talk bubbles and the surrender window start closed
         HeroTalk talk = p1.TalkScript;
+        talk.gameObject.AddComponent<Image>(); // the portrait a tap opens the ring on
+        foreach (string text in new[] { "Surrender/Bottom/LabBottom/Text", "Surrender/Bottom/ContentBoard/Text_Content", "Surrender/Button_Ok/Text" })
+            talk.SurrenderWindow.transform.Find(text).gameObject.AddComponent<LocalizationText>();
         for (int i = 0; i < talk.TalkArray.Length; i++)
         {
             int id = i + 1;

@@ -97,13 +97,15 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		// hits the object under the pointer (Input.PointerOver) when its layer is in the mask
+		// hits the object under the pointer (Input.PointerOver) when its layer is in the mask; a UI
+		// element (a graphic or a control) has no collider, so it is never hit
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			GameObject go = Input.PointerOver;
 			if (go == null || !go.activeInHierarchy) return false;
 			if (((1 << (go.layer & 31)) & layerMask) == 0) return false;
+			if (go.Find(typeof(EventSystems.UIBehaviour)) != null) return false;
 			hitInfo.m_transform = go.transform;
 			return true;
 		}
