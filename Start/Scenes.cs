@@ -199,7 +199,10 @@ public static class Scenes
         swords.AddComponent<SwordRot>();
         swords.SetActive(false);
         Child(map.IconRef.gameObject, "Icon_TutTips").SetActive(false);
-        map.IconRef.gameObject.AddComponent<Button>().onClick.AddListener(map.IconRef.gameObject.AddComponent<IconParam>().Click_IconType);
+        IconParam icon = map.IconRef.gameObject.AddComponent<IconParam>();
+        map.IconRef.gameObject.AddComponent<Button>().onClick.AddListener(icon.Click_IconType);
+        Object.Destroy(icon.FeederrRect.gameObject); // a side chain is linked as the map is made
+        icon.FeederrRect = null;
         map.RoadRef.gameObject.AddComponent<RoadParam>();
         // the map's frames start closed; their buttons: enter or skim a battle, scout, blow up, use an
         // item, open a box, rest at the inn or the spring, take the award, enter a tutorial level, leave

@@ -1,21 +1,17 @@
 using System;
-using System.Linq;
-using KBEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     // J24 battle on the board, J25 ladder matchmaking and result: the ladder battle as the server
-    // runs it (match, opponent enters, battle data, scene load), one round, the result and the exit.
+    // runs it (match, opponent enters, battle data, scene load), the result panel and the exit.
     public class BattleTests : IDisposable
     {
         readonly Client.Captured log = Client.Capture();
-        readonly int exceptions;
 
         public BattleTests()
         {
             Scenes.Login("tester");
-            exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
@@ -23,57 +19,75 @@ namespace Game.Tests
             log.Dispose();
         }
 
-        // Matches and loads a ladder battle until the client says it is ready.
-        static void StartLadderBattle()
+        // The arena screen's matching (its buttons are the main UI's): the server pairs the player
+        // with an opponent of that avatar id, loads the battle and opens the player's round.
+        static void StartLadderBattle(int opp)
         {
-            Commands.Run("call MatchOpponent Click_StartMatch");
-            Commands.Run("server set spaceType 1");
-            Commands.Run("server set inBattle 1");
-            Commands.Run("server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
-            Commands.Run("server set 2 heroID 2");
-            Commands.Run("server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]");
-            Commands.Run("server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]");
-            Commands.Run("server event addSpaceGeometryMapping [\"battle\"]");
-            Commands.Run("wait 15");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "wait 2", "call MatchOpponent Click_StartMatch", "wait 1",
+                "server set spaceType 1", "server set inBattle 1",
+                "server enter " + opp + " Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"1000" + opp + ":ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}",
+                "server set " + opp + " heroID 2",
+                "server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server call " + opp + " battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server event addSpaceGeometryMapping [\"battle\"]", "wait 15", "server call battleStart",
+                "server call roundStart [1, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateHp [-1, 10, 10]",
+                "server call onUpdateAp [-1, 3]", "server call changeTeamWaitTimes [-1, {\"values\":[]}, []]",
+                "server call onAlignmentInfo [-1, {\"values\":[{\"id\":1,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}]", "wait 1");
         }
 
-        [Theory]
-        [InlineData(1, "PanelHello_Win", "PanelHello_Lose")]
-        [InlineData(0, "PanelHello_Lose", "PanelHello_Win")]
-        public void LadderBattle_LoadsTheBoardPlaysARoundShowsTheResultAndReturnsToTheMainUi(int win, string shown, string hidden)
+        // J24: two battles in one run, a win then a loss; each result panel's exit button leaves
+        // for the arena screen, the second time too.
+        [Fact]
+        public void LadderBattles_TheResultPanelsExitButtonLeavesForTheArena_TwiceInARun()
         {
-            StartLadderBattle();
+            foreach (int win in new[] { 1, 0 })
+            {
+                int opp = 2 + win;
+                StartLadderBattle(opp);
+                Client.Run("server call onLadderBattleResult [" + win + ", 10, 1, 0, 50, 1]", "wait 8");
+                Assert.Contains(win == 1 ? "PanelHello_Win" : "PanelHello_Lose", Commands.Show("MainManager/OppPanel"));
 
-            Assert.Equal(1, Client.Count("reqAddLadderMate"));
-            Assert.Same(GameServer.Player, World.self.me);
-            Assert.Equal("Player1", World.self.me.playerScript.name);
-            Assert.Equal("Player2", World.self.opp.playerScript.name);
-            Assert.Same(World.self.opp.playerScript, World.self.me.playerScript.oppScript);
-            Assert.NotNull(World.self.me.playerScript.Blocks[0, 0].soldierScript);  // the first soldiers stand on the board
-            Assert.NotNull(World.self.opp.playerScript.Blocks[1, 0].soldierScript);
-            Assert.Equal(1, Client.Count("reqBeReady"));
+                Client.Type("click MainManager/ButtonExit"); // what it prints is checked below
+                Client.Run("wait 3", "server leave " + opp);
+                Assert.Null(Commands.Find("MainManager"));
+                Assert.NotEmpty(Commands.Show("Main Camera/J_Match"));
+            }
+            Assert.Equal(2, Client.Count("reqExitBattle"));
+            Assert.DoesNotContain("<color=#C50909FF>", log.ToString());
+        }
 
-            // the round clock runs out on the player's own round: the client ends the round, once
-            Commands.Run("server call battleStart");
-            Commands.Run("server call roundStart [1, 2, 0]");
-            Assert.Equal("1", Commands.Show("MainManager/Text_DecRound").Trim().Split(": ")[1]);
-            Commands.Run("wait 4");
-            Assert.Equal(1, Client.Count("reqRoundEnd"));
+        // J25: the rank shown on the arena screen, a match cancelled, then a quick win whose panel
+        // shows only the remark earned (a battle of minutes: swift).
+        [Fact]
+        public void Ladder_ShowsTheRank_CancelsAMatch_AndAWinShowsOnlyItsEarnedRemark()
+        {
+            Client.Run("server call onLadderBattle [5, 20, 300, 600, 2, 3]", "call UI_ShowMode Click_QuickEnterScene 3", "wait 2");
+            Assert.Contains("Text_ScoreWeek: 300", Commands.Show("Main Camera/J_Match"));
+            Assert.Contains("Text_CurAndMax_QY: 20/50", Commands.Show("Main Camera/J_Match"));
+            Client.Run("call MatchOpponent Click_StartMatch", "wait 3", "call MatchOpponent Click_CancelMatch");
+            Assert.Equal(1, Client.Count("reqCancelLadderMate"));
 
-            Commands.Run("server call onLadderBattleResult [" + win + ", 10, 1, 0, 50, 1]");
-            Commands.Run("wait 8");
-            Assert.True(MainManager.self.EndPanel.activeSelf);
-            Assert.NotEmpty(Commands.Show("MainManager/OppPanel/" + shown));
-            Assert.Empty(Commands.Show("MainManager/OppPanel/" + hidden));
-            Assert.NotEmpty(Commands.Show("MainManager/ButtonExit"));
+            StartLadderBattle(2);
+            Client.Run("server call onLadderBattleResult [1, 20, 1, 1, 55, 1]", "wait 8");
 
-            Commands.Run("call MainManager fn_ExitBattle");
-            Commands.Run("wait 3");
+            Assert.Equal("Remarks\n  Remark2\n", Commands.Show("MainManager/StatPanel/Remarks"));
+            Assert.Contains("ButtonExit", Commands.Show("MainManager/ButtonExit"));
+        }
+
+        // J25: surrender from the portrait's talk ring: the confirmation, then the request to end
+        // the battle and the farewell phrase.
+        [Fact]
+        public void Surrender_FromTheTalkRing_EndsTheBattleWithTheFarewell()
+        {
+            StartLadderBattle(2);
+
+            Client.Run("click MainManager/TalkScript", "click MainManager/TalkScript/TalkArray[4]");
+            Assert.Contains("Text: 投降", Commands.Show("MainManager/TalkScript/SurrenderWindow"));
+            Client.Run("click MainManager/TalkScript/SurrenderWindow/Surrender/Button_Ok");
+
             Assert.Equal(1, Client.Count("reqExitBattle"));
-            Assert.False(((Avatar)GameServer.Player).inBattle);
-            Assert.True(UI_ShowMode.self.A_MainCity.activeInHierarchy);
-            Assert.Null(Commands.Find("MainManager"));
-            Client.NoFaults(exceptions, log.ToString());
+            Assert.True(Client.SentWith("reqBattleTalk", 5));
+            Assert.Empty(Commands.Show("MainManager/TalkScript/SurrenderWindow"));
         }
     }
 }

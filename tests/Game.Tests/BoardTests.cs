@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using KBEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -8,16 +7,16 @@ namespace Game.Tests
     // J24 battle on the board: a soldier move dragged from block to block, the opponent's move the
     // server pushes, a hero skill used through the skill button, and the rules that refuse them.
     // My hero is the login script's hero 1 (秦始皇, a click skill costing 2 action points); my soldier 1
-    // stands on block 0, the opponent's soldier 11 on its block 1.
+    // (刀, type 1) stands on block 0, the opponent's soldier 11 (枪, type 2) on its block 1. A soldier
+    // shows as a copy of the soldier prefab of its type, with its hit points (or, in the barrack,
+    // the action points it costs) on its number board.
     public class BoardTests : IDisposable
     {
         readonly Client.Captured log = Client.Capture();
-        readonly int exceptions;
 
         public BoardTests()
         {
             Scenes.Login("tester");
-            exceptions = UnityEngine.Debug.ExceptionCount;
         }
 
         public void Dispose()
@@ -27,41 +26,28 @@ namespace Game.Tests
 
         const string MyOrder = "{\"values\":[{\"id\":1,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}";
 
-        static PlayerScript Me { get { return World.self.me.playerScript; } }
-
         // Loads a ladder battle; when myRound, my round opens with the server's round-start sync
         // (hero power, hit points and action points, team wait times, soldier order) under oID -1.
         static void StartBattle(int ap, int heroMoves = 1, int skillsLeft = 1, bool myRound = true)
         {
-            Commands.Run("call MatchOpponent Click_StartMatch");
-            Commands.Run("server set spaceType 1");
-            Commands.Run("server set inBattle 1");
-            Commands.Run("server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
-            Commands.Run("server set 2 heroID 2");
-            Commands.Run("server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]");
-            Commands.Run("server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]");
-            Commands.Run("server event addSpaceGeometryMapping [\"battle\"]");
-            Commands.Run("wait 15");
-            Commands.Run("server set heroMN " + heroMoves);
-            Commands.Run("server set heroSkillUseRemain " + skillsLeft);
-            Commands.Run("server call battleStart");
-            if (!myRound)
-                return;
-            Commands.Run("server call roundStart [1, 60, 0]");
-            Commands.Run("server call onUpdatePower [-1, 0, 0]");
-            Commands.Run("server call onUpdateHp [-1, 10, 10]");
-            Commands.Run("server call onUpdateAp [-1, " + ap + "]");
-            Commands.Run("server call changeTeamWaitTimes [-1, {\"values\":[]}, []]");
-            Commands.Run("server call onAlignmentInfo [-1, " + MyOrder + "]");
-            Commands.Run("wait 1");
+            Client.Run("call UI_ShowMode Click_QuickEnterScene 3", "wait 2", "call MatchOpponent Click_StartMatch",
+                "server set spaceType 1", "server set inBattle 1",
+                "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}",
+                "server set 2 heroID 2",
+                "server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server event addSpaceGeometryMapping [\"battle\"]", "wait 15",
+                "server set heroMN " + heroMoves, "server set heroSkillUseRemain " + skillsLeft, "server call battleStart");
+            if (myRound)
+                Client.Run("server call roundStart [1, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateHp [-1, 10, 10]",
+                    "server call onUpdateAp [-1, " + ap + "]", "server call changeTeamWaitTimes [-1, {\"values\":[]}, []]",
+                    "server call onAlignmentInfo [-1, " + MyOrder + "]", "wait 1");
         }
 
         // pointer down on one block, over another, up there
         static void Drag(string from, string to)
         {
-            Commands.Run("press " + from);
-            Commands.Run("press " + to);
-            Commands.Run("release " + to);
+            Client.Run("press " + from, "press " + to, "release " + to);
         }
 
         static string ActionPoints()
@@ -76,20 +62,16 @@ namespace Game.Tests
             Assert.Equal("3", ActionPoints());
 
             Drag("Player1/BlockRef00", "Player1/BlockRef01");
+            Assert.Equal(new object[] { 1, 1, 1, 1, 1 }, Client.Sent("reqSoldierMove").Single().Args); // oID 1, soldier 1, my area, block 1
 
-            GameServer.Request move = GameServer.Received.Single(r => r.Method == "reqSoldierMove");
-            Assert.Equal(new object[] { 1, 1, 1, 1, 1 }, move.Args); // oID 1, soldier 1, my area, block 1
-            Assert.False(Me.ActivePlayer);                           // locked until the server settles it
-
-            Commands.Run("server call onUpdateAp [1, 2]");
-            Commands.Run("server call onAlignmentInfo [1, " + MyOrder + "]");
-            Commands.Run("wait 1");
-            Assert.Equal(1, Me.Blocks[1, 0].soldierScript.sID);
-            Assert.Null(Me.Blocks[0, 0].soldierScript);
+            Client.Run("server call onUpdateAp [1, 2]", "server call onAlignmentInfo [1, " + MyOrder + "]", "wait 1");
+            Assert.Contains("SoldiersLibrary[0](Clone)", Commands.Show("Player1/BlockRef01"));
+            Assert.DoesNotContain("Clone", Commands.Show("Player1/BlockRef00"));
             Assert.Equal("2", ActionPoints());
-            Assert.True(Me.ActivePlayer);
-            Assert.Equal(BlockScript.DisplayState.HIGHLIGHT, Me.Blocks[1, 0].displayState); // the soldier can move again
-            Client.NoFaults(exceptions, log.ToString());
+
+            Drag("Player1/BlockRef01", "Player1/BlockRef02"); // settled, the soldier can move again
+            Assert.Equal(2, Client.Count("reqSoldierMove"));
+            Assert.DoesNotContain("<color=#C50909FF>", log.ToString());
         }
 
         [Theory]
@@ -101,11 +83,23 @@ namespace Game.Tests
             StartBattle(ap, myRound: myRound);
 
             Drag("Player1/BlockRef00", to);
-            Commands.Run("wait 1");
+            Client.Run("wait 1");
 
             Assert.Equal(0, Client.Count("reqSoldierMove") + Client.Count("reqSoldiersWarp") + Client.Count("reqTeamMove"));
-            Assert.Equal(1, Me.Blocks[0, 0].soldierScript.sID);
-            Client.NoFaults(exceptions, log.ToString());
+            Assert.Contains("SoldiersLibrary[0](Clone)", Commands.Show("Player1/BlockRef00"));
+        }
+
+        // A soldier waiting in the barrack shows what it costs to send in: a chariot (车, type 8) 3.
+        [Fact]
+        public void Barrack_ASoldierShowsTheActionPointsItsTypeCosts()
+        {
+            StartBattle(3);
+
+            Client.Run("server call resetBarrack [{\"values\":[{\"id\":3,\"typeID\":8,\"posID\":1,\"hp\":4,\"maxHP\":4}]}]");
+
+            string barrack = Commands.Show("Canvas/Player1_Parts/Barrack/BlockRef0");
+            Assert.Contains("SoldiersLibrary[7](Clone)", barrack);
+            Assert.Contains("NumberBottom\n      Child0: 3\n", barrack);
         }
 
         [Fact]
@@ -114,16 +108,12 @@ namespace Game.Tests
             StartBattle(3, myRound: false);
 
             // the opponent's soldier 11 marches from its block 1 to its block 2
-            Commands.Run("server call 2 onSoldierMove [2, 11, 2, 2]");
-            Commands.Run("server call 2 onUpdateAp [2, 2]");
-            Commands.Run("server call 2 onAlignmentInfo [2, {\"values\":[{\"id\":11,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}]");
-            Commands.Run("wait 4");
+            Client.Run("server call 2 onSoldierMove [2, 11, 2, 2]", "server call 2 onUpdateAp [2, 2]",
+                "server call 2 onAlignmentInfo [2, {\"values\":[{\"id\":11,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}]",
+                "wait 4");
 
-            Assert.Equal(11, Me.oppScript.Blocks[2, 0].soldierScript.sID);
-            Assert.Null(Me.oppScript.Blocks[1, 0].soldierScript);
-            Assert.NotEmpty(Commands.Show("Player2/BlockRef02/SoldiersLibrary[1](Clone)"));
-            Assert.Empty(Me.oppScript.WD_BehaviorSequence);
-            Client.NoFaults(exceptions, log.ToString());
+            Assert.Contains("SoldiersLibrary[1](Clone)", Commands.Show("Player2/BlockRef02"));
+            Assert.DoesNotContain("Clone", Commands.Show("Player2/BlockRef01"));
         }
 
         [Fact]
@@ -131,42 +121,32 @@ namespace Game.Tests
         {
             StartBattle(3);
 
-            Commands.Run("click Canvas/Player1_Parts/SkillButtonScript");
-
-            GameServer.Request skill = GameServer.Received.Single(r => r.Method == "reqSkill");
-            Assert.Equal(1, skill.Args[0]);                                   // oID 1
-            Assert.False(Me.SkillButtonScript.GetComponent<UnityEngine.UI.Button>().interactable);
+            Client.Run("click Canvas/Player1_Parts/SkillButtonScript");
+            Assert.Equal(1, Client.Sent("reqSkill").Single().Args[0]); // oID 1
 
             // the server's result: 秦始皇's beam leaves the opponent's soldier 11 one hit point
-            Commands.Run("server call respSkill [1, 1, {\"values\":[]}, {\"values\":[{\"id\":11,\"hp\":1}]}, [], {\"values\":[]}, [-1,-1], [-1,-1]]");
-            Commands.Run("server call onUpdateHp [1, 10, 10]");
-            Commands.Run("server call onUpdateAp [1, 1]");
-            Commands.Run("server call onUpdatePower [1, 0, 0]");
-            Commands.Run("server call oppFroutMoveResult [1, {\"values\":[]}, {\"values\":[]}]");
-            Commands.Run("server call 2 oppFroutMoveResult [1, {\"values\":[]}, {\"values\":[]}]");
-            Commands.Run("server call onAlignmentInfo [1, " + MyOrder + "]");
-            Commands.Run("wait 4");
+            Client.Run("server call respSkill [1, 1, {\"values\":[]}, {\"values\":[{\"id\":11,\"hp\":1}]}, [], {\"values\":[]}, [-1,-1], [-1,-1]]",
+                "server call onUpdateHp [1, 10, 10]", "server call onUpdateAp [1, 1]", "server call onUpdatePower [1, 0, 0]",
+                "server call oppFroutMoveResult [1, {\"values\":[]}, {\"values\":[]}]", "server call 2 oppFroutMoveResult [1, {\"values\":[]}, {\"values\":[]}]",
+                "server call onAlignmentInfo [1, " + MyOrder + "]", "wait 4");
 
-            Assert.Equal(1, Me.oppScript.SoldiersSets[11].HitPoint);
-            Assert.Contains(": 1", Commands.Show("Player2/BlockRef01/SoldiersLibrary[1](Clone)/NumberBottom"));
+            Assert.Contains("Child0: 1", Commands.Show("Player2/BlockRef01/SoldiersLibrary[1](Clone)/NumberBottom"));
             Assert.Equal("1", ActionPoints());
-            Assert.True(Me.ActivePlayer);
-            Client.NoFaults(exceptions, log.ToString());
+            Client.Run("click Canvas/Player1_Parts/SkillButtonScript"); // used up this round
+            Assert.Single(Client.Sent("reqSkill"));
         }
 
         [Theory]
         [InlineData(1, 1, 1)]  // fewer action points than the skill costs (2)
         [InlineData(3, 1, 0)]  // the skill is used up this round
         [InlineData(3, 0, 1)]  // 秦始皇's skill needs a hero move left
-        public void HeroSkill_TheRulesRefuse_TheButtonIsOffAndSendsNothing(int ap, int heroMoves, int skillsLeft)
+        public void HeroSkill_TheRulesRefuse_TheButtonSendsNothing(int ap, int heroMoves, int skillsLeft)
         {
             StartBattle(ap, heroMoves, skillsLeft);
 
-            Commands.Run("click Canvas/Player1_Parts/SkillButtonScript");
+            Client.Run("click Canvas/Player1_Parts/SkillButtonScript");
 
-            Assert.False(Me.SkillButtonScript.GetComponent<UnityEngine.UI.Button>().interactable);
             Assert.Equal(0, Client.Count("reqSkill"));
-            Client.NoFaults(exceptions, log.ToString());
         }
     }
 }

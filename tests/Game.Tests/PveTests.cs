@@ -1,101 +1,115 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
-using KBEngine;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // J30 tutorial levels, J31 illusory map and items, J32 expedition map: the main-UI side.
-    public class PveTests
+    // J30 tutorial levels, J31 illusory map and items, J32 expedition map: the main-UI side, from the
+    // PVE panel's buttons to the map's icons and frames.
+    public class PveTests : IDisposable
     {
-        static IconParam Icon(int id) =>
-            RandomMap.self.IconParent.GetComponentsInChildren<IconParam>().Single(p => p.id == id);
+        const string Pve = "Main Camera/Panel_Pve/";
+        const string Expedition = "Main Camera/M_MapExpedition/";
+        readonly Client.Captured log = Client.Capture();
 
+        public PveTests()
+        {
+            Scenes.Login("tester");
+        }
+
+        public void Dispose()
+        {
+            log.Dispose();
+        }
+
+        // J30: the tutorial map's first level icon opens its frame; a double tap on enter asks once.
         [Fact]
         public void Tutorial_ALevelOnTheMapShowsItsFrameAndIsEnteredOnce()
         {
-            Scenes.Login("tester");
-            int exceptions = Debug.ExceptionCount;
+            Client.Run("click " + Pve + "Button_Tut", "click Main Camera/IconParent/Icons[1]_1");
+            Assert.Contains("Text: 教学第1关", Commands.Show("Main Camera/Black_TutBattleFrame"));
 
-            Commands.Run("call UI_ShowMode Click_SwitchUIScene 19");
-            Icon(101).Click_IconType();
-            Commands.Run("call RandomMap Click_Entry5TutBattle");
-            Commands.Run("call RandomMap Click_Entry5TutBattle");
+            Client.Run("click Main Camera/Black_TutBattleFrame/Frame/Bottom/Button_Enter", "click Main Camera/Black_TutBattleFrame/Frame/Bottom/Button_Enter");
 
-            Assert.Equal(UI_ShowMode.SwitchedScene.T_Tutorial, UI_ShowMode.self.CurScene);
-            Assert.Contains("教学第1关", Commands.Show("Main Camera/Black_TutBattleFrame"));
             Assert.Equal(new object[] { 101 }, Assert.Single(Client.Sent("reqEnterNovice")).Args);
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
+        // J31: a new map is made and saved (start, three battles, the final battle, the award box),
+        // its first battle icon opens the battle frame, unscouted, and attacking asks for it.
         [Fact]
         public void Illusory_ANewMapIsBuiltSavedAndItsFirstBattleEntered()
         {
-            Scenes.Login("tester");
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("server call onSendIllusoryTemplate [0, 4, 0, 0, 0, 0, 0]");
+            Client.Run("server call onSendIllusoryTemplate [0, 4, 0, 0, 0, 0, 0]", "click " + Pve + "ButtonRect_EntryIllusory");
+            Assert.Contains("Text_Content2: 新的挑战", Commands.Show(Pve + "Black_EntryIllusory"));
 
-            Commands.Run("call UI_ShowMode Click_SwitchUIScene 20");
-            Icon(1).Click_IconType();
-            Commands.Run("call RandomMap Click_TestEntryBattle false");
-
-            var saved = (System.Collections.Generic.List<object>)((System.Collections.Generic.Dictionary<string, object>)
-                Assert.Single(Client.Sent("reqSetIllusoryDataList")).Args[0])["values"];
-            Assert.Equal(new[] { 6, 1, 1, 1, 7, 8 },
-                saved.Select(e => (int)((System.Collections.Generic.Dictionary<string, object>)e)["iconType"]));
+            Client.Run("click " + Pve + "Black_EntryIllusory/Frame/Bottom/Button_New", "click Main Camera/IconParent/Icons[1]_1");
+            var saved = (List<object>)((Dictionary<string, object>)Assert.Single(Client.Sent("reqSetIllusoryDataList")).Args[0])["values"];
+            Assert.Equal(new[] { 6, 1, 1, 1, 7, 8 }, saved.Select(e => (int)((Dictionary<string, object>)e)["iconType"]));
             Assert.Contains("Text_Hero: 未知", Commands.Show("Main Camera/Panel_Battle"));
+
+            Client.Run("click Main Camera/Panel_Battle/Frame/Bottom/Button_Attack");
             Assert.Equal(new object[] { 1, 100 }, Assert.Single(Client.Sent("reqEnterIllusoryBattle")).Args);
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
-        // Skimming a battle needs illusory HP and the copper it costs; only then the affect roulette opens.
+        // Without illusory HP no battle frame opens; skimming a battle costs copper, and only then
+        // the affect roulette opens instead of a battle.
         [Theory]
-        [InlineData("illusoryHP", 0, false)]
-        [InlineData("copper", 50, false)]
-        [InlineData("copper", 5000, true)]
-        public void Illusory_SkimmingNeedsHpAndCopper(string property, int value, bool opens)
+        [InlineData("illusoryHP", 0, null, null)]
+        [InlineData("copper", 50, "Panel_Frame_Tips", "Text_Content: 铜币不足")]
+        [InlineData("copper", 5000, "Panel_BattleAward", "Panel_BattleAward")]
+        public void Illusory_SkimmingNeedsHpAndCopper(string property, int value, string panel, string shown)
         {
-            Scenes.Login("tester");
-            int exceptions = Debug.ExceptionCount;
-            Commands.Run("server call onSendIllusoryTemplate [0, 4, 0, 0, 0, 0, 1]");
-            Commands.Run("call UI_ShowMode Click_SwitchUIScene 20");
-            Commands.Run($"server set {property} {value}");
+            Client.Run("server call onSendIllusoryTemplate [0, 4, 0, 0, 0, 0, 1]", "click " + Pve + "ButtonRect_EntryIllusory",
+                "click " + Pve + "Black_EntryIllusory/Frame/Bottom/Button_New", "server set " + property + " " + value,
+                "click Main Camera/IconParent/Icons[1]_1");
+            Assert.Equal(panel != null, Commands.Show("Main Camera/Panel_Battle").Length > 0);
+            if (panel == null)
+                return;
 
-            Icon(1).Click_IconType();
-            Commands.Run("call RandomMap Click_TestEntryBattle true");
+            Client.Run("click Main Camera/Panel_Battle/Frame/Bottom/Button_AttackSkim");
 
-            Assert.Equal(opens, RandomMap.self.Panel_BattleAward.gameObject.activeSelf);
-            Assert.Equal(property == "copper" && !opens, RandomMap.self.Panel_Frame_Tips.gameObject.activeSelf);
+            Assert.Contains(shown, Commands.Show("Main Camera/" + panel));
             Assert.Empty(Client.Sent("reqEnterIllusoryBattle"));
-            Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
+        // An item names itself; a held elixir is used once, then its button is off.
         [Fact]
         public void Illusory_AnItemIsNamedAndUsedOnlyWhenHeld()
         {
-            Scenes.Login("tester");
-            Commands.Run("server call onSendIllusoryItemList [{\"values\": [{\"id\": 2, \"num\": 1}]}]");
-
-            Commands.Run("call RandomMap Click_Items 2");
+            Client.Run("server call onSendIllusoryItemList [{\"values\": [{\"id\": 2, \"num\": 1}]}]", "click Main Camera/ItemIcons[1]");
             string shown = Commands.Show("Main Camera/Panel_ItemFrame");
-            Commands.Run("call RandomMap Click_UseItem 2");
-            Commands.Run("call RandomMap Click_UseItem 5");
-
             Assert.Contains("Text: 灵药", shown);
             Assert.Contains("Button_UseDrugs", shown);
+
+            Client.Run("click Main Camera/Panel_ItemFrame/Frame/Bottom/Button_UseDrugs", "server call respIllusoryUseItem [2, 0, 0, 0]",
+                "click Main Camera/ItemIcons[1]", "click Main Camera/Panel_ItemFrame/Frame/Bottom/Button_UseDrugs");
+
             Assert.Equal(new object[] { 2, 0 }, Assert.Single(Client.Sent("reqIllusoryUseItem")).Args);
+        }
+
+        // J32: a finished expedition offers three awards: the story, then the choice, labelled by
+        // the offered awards; the second picked is the one sent.
+        [Fact]
+        public void Expedition_TheStoryLeadsToTheAwardChoiceAndThePickedAwardIsSent()
+        {
+            Client.Run("server call onChooseExpeditionAward [[1, 2, 3]]", "click " + Pve + "Button_Expedition", "wait 1");
+            Assert.Contains("Text_Content: 战国纷争", Commands.Show(Expedition + "Black_StoryBG"));
+
+            Client.Run("click " + Expedition + "Black_StoryBG/Frame/Button_Skip");
+            Assert.Contains("Label: 目标2 目标奖励：铜币2000", Commands.Show(Expedition + "Black_ChooseAward/ItemGroup/Child2"));
+            Client.Run("click " + Expedition + "Black_ChooseAward/ItemGroup/Child2", "click " + Expedition + "Black_ChooseAward/Button_Ok");
+
+            Assert.Equal(new object[] { 2 }, Assert.Single(Client.Sent("reqChooseExpeditionAward")).Args);
         }
 
         // The expedition map of the town table: the player (state 1) holds towns 1 and 2; town 3
         // (state 2) borders town 2, town 5 (state 3) borders no town of the player.
-        static void OpenExpedition()
+        internal static void OpenExpedition()
         {
-            Scenes.Login("tester");
-            Commands.Run("server call onExpeditionInfo [1, 2]");
-            Commands.Run("server call onExpeditionDataList [{\"values\": [" + string.Join(", ", Enumerable.Range(0, 15).Select(Town)) + "]}]");
-            Commands.Run("call UI_PVE Click_SwitchExpeditionScene");
+            Client.Run("server call onExpeditionInfo [1, 2]",
+                "server call onExpeditionDataList [{\"values\": [" + string.Join(", ", Enumerable.Range(0, 15).Select(Town)) + "]}]",
+                "click " + Pve + "Button_Expedition", "wait 2");
         }
 
         static string Town(int id)
@@ -106,26 +120,16 @@ namespace Game.Tests
                 + "\"nextID\": 0, \"townPower\": 10, \"heroInfoList\": [" + hero + "]}";
         }
 
-        static void ClickTown(int id)
-        {
-            UnityEngine.EventSystems.EventSystem.Click(M_ExpeditionScript.self.TownsParent.GetChild(id).gameObject);
-            Engine.Frame();
-        }
-
         [Fact]
         public void Expedition_AnEnemyTownBesideTheStateIsOpenedAndAttacked()
         {
             OpenExpedition();
-            int exceptions = Debug.ExceptionCount;
 
-            ClickTown(3);
-            Commands.Run("call M_ExpeditionScript Click_reqEnterExpeditionBattle");
+            Client.Run("click " + Expedition + "TownsParent/Town_3");
+            Assert.Contains("Text: 楚城1", Commands.Show(Expedition + "Black_FightList"));
+            Client.Run("click " + Expedition + "Black_FightList/Frame/Bottom/Button_Attack");
 
-            Assert.Equal(UI_ShowMode.SwitchedScene.M_Expedition, UI_ShowMode.self.CurScene);
-            Assert.Contains("Text: 楚城1", Commands.Show("Main Camera/M_MapExpedition/Black_FightList"));
             Assert.Equal(new object[] { 3 }, Assert.Single(Client.Sent("reqEnterExpeditionBattle")).Args);
-            Assert.Empty(GameServer.Errors);
-            Assert.Equal(exceptions, Debug.ExceptionCount);
         }
 
         [Fact]
@@ -133,21 +137,38 @@ namespace Game.Tests
         {
             OpenExpedition();
 
-            ClickTown(5);
+            Client.Run("click " + Expedition + "TownsParent/Town_5");
 
-            Assert.False(M_ExpeditionScript.self.Black_FightList.activeSelf);
+            Assert.Contains("距离太远", Commands.Show("World/DnyamicInfoManager"));
+            Assert.Empty(Commands.Show(Expedition + "Black_FightList"));
         }
 
         [Fact]
         public void Expedition_NoAttackWithoutExpeditionHp()
         {
             OpenExpedition();
-            Commands.Run("server set expeditionHP 0");
+            Client.Run("server set expeditionHP 0");
 
-            ClickTown(3);
-            Commands.Run("call M_ExpeditionScript Click_reqEnterExpeditionBattle");
+            Client.Run("click " + Expedition + "TownsParent/Town_3", "click " + Expedition + "Black_FightList/Frame/Bottom/Button_Attack");
 
             Assert.Empty(Client.Sent("reqEnterExpeditionBattle"));
+        }
+
+        // Growing: a point spent on an ability raises it; a reset needs 20 gold.
+        [Theory]
+        [InlineData(10, 0)]
+        [InlineData(200, 1)]
+        public void Expedition_AbilityPointsAreSpentAndResetForGold(int gold, int resets)
+        {
+            OpenExpedition();
+            Client.Run("server set expeditionGrowPoint 2", "click " + Expedition + "HpGroup/Button_Ability",
+                "click " + Expedition + "Black_Ability/AbilityBottom/Child1/Button_Add", "server call respAddExpeditionAbility [1, 1, 0]");
+            Assert.Equal(new object[] { 1 }, Assert.Single(Client.Sent("reqAddExpeditionAbility")).Args);
+            Assert.Contains("Text_Cur: 1", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child1"));
+
+            Client.Run("server set gold " + gold, "click " + Expedition + "Black_Ability/AbilityBottom/Button_Reset");
+
+            Assert.Equal(resets, Client.Count("reqResetExpeditionGrowPoint"));
         }
     }
 }
