@@ -317,13 +317,15 @@ public static class Scenes
         config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 1; // (battle helper)
         config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 2; // (battle helper)
         config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.AddComponent<Item_Parament>().contentID = 3; // (battle helper)
-        // (battle helper) the arena screen holds its ladder matching and its 1v1 list
+        // (battle helper) what the battle and map jobs pass through on the general screens: the arena
+        // screen's ladder matching, 1v1 list and ranking lists; the treasure, shop, poetry and top-up
+        // row templates' keyed texts and row parameters
         show.J_Match.AddComponent<MatchOpponent>();
         show.J_Match.AddComponent<OneVsOneMain>();
-        MatchScript match = show.J_Match.GetComponent<MatchScript>(); // its month and week ranking lists
+        MatchScript match = show.J_Match.GetComponent<MatchScript>();
         Child(match.List_HY.gameObject, "List_Scrooll").AddComponent<MatchListMonth_SetParament>();
         Child(match.List_DF.gameObject, "List_Scrooll").AddComponent<MatchListTop_SetParament>();
-        foreach (string text in new[] { "Img_Strength/Text_Str", "Text_DayStr" }) // the treasure row's two texts by key
+        foreach (string text in new[] { "Img_Strength/Text_Str", "Text_DayStr" })
             config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform.Find(text).gameObject.AddComponent<LocalizationText>();
         shop.Ref_ItemCell.transform.Find("Img_Strength/Text_Str").gameObject.AddComponent<LocalizationText>();
         poetrys.Ref_ItemCell.AddComponent<Item_Parament>();
