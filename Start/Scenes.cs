@@ -257,10 +257,10 @@ public static class Scenes
         ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
         ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
         ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
-        // the expedition and illusory maps open when entered; the expedition map's frames start closed: the story (its skip button), the award choice (a
-        // toggle and label per award, child 0 none, and its confirm button), the state, the ability
-        // panel (a town's attack waits while it is open; its add buttons by ability id, the reset), the
-        // recovery, the last award and the ability tips
+        // the expedition and illusory maps open when entered; the expedition map's frames start
+        // closed: the story (its skip button), the award choice (a toggle and label per award, child 0
+        // none, and its confirm button), the state, the ability panel (a town's attack waits while it
+        // is open; its add buttons by ability id, the reset), the recovery, the last award, the tips
         ClickCalls(expedition.Black_StoryBG.transform.Find("Frame/Button_Skip"), expedition.Click_SkipStory);
         expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
         for (int i = 0; i < 4; i++)
