@@ -2,6 +2,7 @@
 // MainUI and BattleLand scenes (root objects named as the code finds them) and logs in through the
 // plugin stand-in. The tests build the client through the same methods.
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using KBEngine;
 using GameObject = UnityEngine.GameObject;
@@ -208,6 +209,105 @@ public static class Scenes
         BuyRow(config.List_Heros.Find("List_Waiting").gameObject.AddComponent<StayHero_SetParament>(), 1);
         BuyRow(config.List_Soldiers.Find("List_Waiting").gameObject.AddComponent<StaySoldier_SetParament>(), 2);
         BuyRow(config.List_Equips.Find("List_Waiting").gameObject.AddComponent<StayEquip_SetParament>(), 3);
+        // a map icon is a button choosing its level, battle, box, inn, spring or mystery room (the
+        // icons are copies of it); it holds its number badge (child 0), its swords, shown on a battle,
+        // and the tutorial tip; a road knows whether it is open
+        RandomMap map = cam.GetComponent<RandomMap>();
+        Object.Destroy(map.Panel_RandomMap.gameObject); // the map and the screen switcher name one map panel
+        map.Panel_RandomMap = (RectTransform)show.Panel_RandomMap.transform;
+        Child(Child(map.IconRef.gameObject, "NumBottom"), "Text");
+        GameObject swords = Child(map.IconRef.gameObject, "Swords");
+        swords.AddComponent<SwordRot>();
+        swords.SetActive(false);
+        Child(map.IconRef.gameObject, "Icon_TutTips").SetActive(false);
+        IconParam icon = map.IconRef.gameObject.AddComponent<IconParam>();
+        map.IconRef.gameObject.AddComponent<Button>().onClick.AddListener(icon.Click_IconType);
+        Object.Destroy(icon.FeederrRect.gameObject); // a side chain is linked as the map is made
+        icon.FeederrRect = null;
+        map.RoadRef.gameObject.AddComponent<RoadParam>();
+        // the map's frames start closed; their buttons: enter or skim a battle, scout, blow up, use an
+        // item, open a box, rest at the inn or the spring, take the award, enter a tutorial level, leave
+        foreach (RectTransform frame in new[] { map.Panel_Battle, map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery, map.Panel_ItemFrame, map.Panel_Frame_Award, map.Black_TutBattleFrame })
+            frame.gameObject.SetActive(false);
+        map.Black_EnterExitIllusory.SetActive(false);
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Attack"), () => map.Click_TestEntryBattle(false));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_AttackSkim"), () => map.Click_TestEntryBattle(true));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Search"), () => map.Click_UseItem((int)RandomMap.ItemType.侦察令));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Gunpowder"), () => map.Click_UseItem((int)RandomMap.ItemType.火药));
+        ClickCalls(map.Panel_Battle.Find("Frame/Button_Close"), () => map.Panel_Battle.gameObject.SetActive(false));
+        for (int i = 0; i < map.ItemIcons.Length; i++)
+        {
+            int item = i + 1;
+            ClickCalls(map.ItemIcons[i], () => map.Click_Items(item));
+        }
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseDrugs"), () => map.Click_UseItem((int)RandomMap.ItemType.灵药));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseBlood"), () => map.Click_UseItem((int)RandomMap.ItemType.鸡血));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_Close"), () => map.Panel_ItemFrame.gameObject.SetActive(false));
+        ClickCalls(map.Panel_Box.Find("Frame/Bottom/Button_Ok"), map.Click_reqIllusoryOpenBox);
+        ClickCalls(map.Panel_Inn.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseInn);
+        ClickCalls(map.Panel_HotSpring.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseHotSpring);
+        foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery })
+            ClickCalls(frame.Find("Frame/Bottom/Button_Close"), map.Click_CloseAllPanel);
+        ClickCalls(map.Panel_Frame_Award.Find("Frame/Button_Close"), map.Click_EndToGetAward);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Enter"), map.Click_Entry5TutBattle);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Close"), () => map.fn_OpenTutBattleFrame(false));
+        ClickCalls(map.Panel_RandomMap.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Ok"), map.Click_reqExitIllusory);
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Close"), () => map.Black_EnterExitIllusory.SetActive(false));
+        // the PVE panel: the tutorial map, the illusory hall, the expedition and the monster list's
+        // toggle; a monster row's texts by key and its gold unlock (its enter button is joined by the
+        // panel); the hall's entry frame starts closed, its buttons start or continue a run, refresh
+        // a done one or revive
+        UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Tut"), () => show.Click_SwitchUIScene(19));
+        ClickCalls(pve.ButtonRect_EntryIllusory, pve.Click_OpenIllusoryFrame);
+        ClickCalls(pve.Button_Expedition, pve.Click_SwitchExpeditionScene);
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Soldiers"), pve.Click_ExpendSoldiers);
+        ClickCalls(pve.Ref_SoldierItem.Find("Slider/GoldButton"), pve.Click_GoldButton);
+        pve.Ref_SoldierItem.Find("EnterButton").gameObject.AddComponent<Button>();
+        Object.Destroy(show.Black_EntryIllusory); // the panel and the screen switcher name one entry frame
+        show.Black_EntryIllusory = pve.Black_EntryIllusory;
+        pve.Black_EntryIllusory.SetActive(false);
+        Transform entry = pve.Black_EntryIllusory.transform.Find("Frame/Bottom");
+        ClickCalls(entry.Find("Button_Close"), () => pve.Black_EntryIllusory.SetActive(false));
+        ClickCalls(entry.Find("Button_New"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
+        ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
+        // the expedition and illusory maps open when entered; the expedition map's frames start
+        // closed: the story (its skip button), the award choice (a toggle and label per award, child 0
+        // none, and its confirm button), the state, the ability panel (a town's attack waits while it
+        // is open; its add buttons by ability id, the reset), the recovery, the last award, the tips
+        ClickCalls(expedition.Black_StoryBG.transform.Find("Frame/Button_Skip"), expedition.Click_SkipStory);
+        expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            int award = i;
+            Toggle toggle = Child(expedition.ItemGroup.gameObject, "Child" + i).AddComponent<Toggle>();
+            Child(toggle.gameObject, "Label").AddComponent<Text>();
+            toggle.onValueChanged.AddListener(on => expedition.Click_ShooseAwardItem(award));
+        }
+        ClickCalls(expedition.Black_ChooseAward.transform.Find("Button_Ok"), expedition.Click_reqChooseExpeditionAward);
+        expedition.Black_ChooseAward.transform.Find("Button_Ok").GetComponent<Button>().onClick.AddListener(() => expedition.Black_ChooseAward.SetActive(false));
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Bottom/Button_Attack"), expedition.Click_reqEnterExpeditionBattle);
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Button_Close"), () => expedition.Black_FightList.SetActive(false));
+        GameObject abilities = Child(show.M_MapExpedition, "Black_Ability");
+        expedition.AbilityBottom.SetParent(abilities.transform);
+        expedition.Frames2.SetParent(abilities.transform);
+        for (int i = 1; i <= 18; i++)
+        {
+            int id = i;
+            ClickCalls(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), () => expedition.Click_reqAddExpeditionAbility(id));
+        }
+        ClickCalls(expedition.AbilityBottom.Find("Button_Reset"), expedition.Click_reqResetExpeditionGrowPoint);
+        ClickCalls(abilities.transform.Find("Button_Close"), () => abilities.SetActive(false));
+        ClickCalls(show.M_MapExpedition.transform.Find("HpGroup/Button_Ability"), () => abilities.SetActive(true));
+        ClickCalls(expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok"), expedition.Click_UseRecovery);
+        ClickCalls(expedition.Black_ExpeditionAward.Find("Frame/Button_Close"), expedition.Click_DoneExpedition);
+        foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
+            frame.SetActive(false);
+        foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
+            frame.gameObject.SetActive(false);
         Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
         Child(canvas, "Panel_HeroPublish").AddComponent<heroPublish>();
         // the buy and use-item dialogs, closed until a buy button or an item opens them
@@ -277,7 +377,6 @@ public static class Scenes
         Holds<LocalizationText>(shop.Ref_ItemCell.transform, "Img_Strength/Text_Str");
         Holds<LocalizationText>(match.Panel_AddScore.GetChild(0), "");
         Holds<LocalizationText>(show.K_HeroData.GetComponent<HeroInfo>().InfoGroup, "Text_PW_CD");
-        UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
         Holds<LocalizationText>(pve.Button_Expedition, "Text_New");
         Holds<LocalizationText>(pve.Ref_SoldierItem, "Text");
         Holds<LocalizationText>(pve.Ref_SoldierItem, "TopMask/Text");
@@ -459,8 +558,31 @@ public static class Scenes
         OneVsOneMain oneVsOne = show.J_Match.GetComponent<OneVsOneMain>();
         oneVsOne.Button_Create.transform.Find("Text_Num").GetComponent<Text>().text = "100";
         for (int i = 0; i < 4; i++)
-            Child(oneVsOne.Black_OpenCreate1V1.transform.Find("Frame/BottomFrame/Slogans").gameObject, "Slogan" + i).AddComponent<Toggle>().transform.Find("Label");
+        {
+            int slogan = i;
+            Toggle toggle = Child(oneVsOne.Black_OpenCreate1V1.transform.Find("Frame/BottomFrame/Slogans").gameObject, "Slogan" + i).AddComponent<Toggle>();
+            toggle.transform.Find("Label");
+            toggle.onValueChanged.AddListener(on => oneVsOne.Click_SelectSlogans(slogan));
+        }
         oneVsOne.Black_OpenCreate1V1.SetActive(false);
+        // the match screen's buttons: the ladder and 1v1 tabs, start and cancel a ladder match, the 1v1
+        // challenge's create, confirm and withdraw, the answers to a challenge, and the watch wait's cancel
+        MatchOpponent matching = show.J_Match.GetComponent<MatchOpponent>();
+        match.LabButton_QY.onClick.AddListener(() => match.Click_SwitchPanel(1));
+        match.LabButton_1V1.onClick.AddListener(() => match.Click_SwitchPanel(2));
+        Holds<Button>(match.StartButton.transform, "").onClick.AddListener(matching.Click_StartMatch);
+        Holds<Button>(matching.Black_MatchOpp.transform, "Button_Cancel").onClick.AddListener(matching.Click_CancelMatch);
+        Holds<Button>(oneVsOne.Lab_Clg.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(1));
+        Holds<Button>(oneVsOne.Lab_Rnk.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(2));
+        Holds<Button>(oneVsOne.Button_Create.transform, "").onClick.AddListener(oneVsOne.Click_CreateChallenge_Frame);
+        Holds<Button>(oneVsOne.Black_OpenCreate1V1.transform, "Frame/Button_Ok").onClick.AddListener(oneVsOne.Click_CreateChallenge);
+        Holds<Button>(oneVsOne.Black_OpenCreate1V1.transform, "Frame/Button_Close").onClick.AddListener(() => oneVsOne.Black_OpenCreate1V1.SetActive(false));
+        Holds<Button>(oneVsOne.Button_Cancel.transform, "").onClick.AddListener(oneVsOne.Click_RemovelChallenge);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Ok").onClick.AddListener(oneVsOne.Click_AcceptChallenge);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Not").onClick.AddListener(oneVsOne.Click_ReqNot);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Cancel").onClick.AddListener(oneVsOne.Click_ReqCancel);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Close").onClick.AddListener(oneVsOne.Click_OkAndClose);
+        Holds<Button>(show.Black_WaitWatch.transform, "Button_Cancel").onClick.AddListener(show.Click_CancelWatchBattle);
         GameObject clgRow = oneVsOne.ClgListPanel.transform.Find("List_Scrooll").gameObject.AddComponent<Challenge_SetParament>().Ref_ItemCell;
         clgRow.transform.Find("Image_Center/Button_Clg").gameObject.AddComponent<Button>().onClick.AddListener(clgRow.AddComponent<Button_ParaIDs>().Click_Req1V1Challenge);
         show.F_Friends.GetComponent<SendTalks_Friend>().BreakWindow.SetActive(false);
@@ -474,10 +596,11 @@ public static class Scenes
         awards.Black_MatchAward_Item.gameObject.SetActive(false);
         bets.BetWindow.SetActive(false);
         // every screen but the main city, and every popup and overlay, is closed at start; the shop
-        // and the poetry scroll stay open, as UI_ShowMode.Start finds their lists among active children
+        // and the poetry scroll stay open, as UI_ShowMode.Start finds their lists among active children;
+        // so does the PVE panel beside the main city, which the game only ever reopens
         foreach (GameObject screen in new[] { show.B_HeroSetting, show.C_Court, show.D_Home, show.F_Friends,
             show.H_Encounter, show.I_Contend, show.J_Match, show.K_HeroData, show.L_SoldierData, show.N_PlayerData,
-            show.Q_EquipData, show.P_KeXiangJu, show.M_Map, show.Panel_RandomMap, show.M_MapExpedition, show.Panel_Pve,
+            show.Q_EquipData, show.P_KeXiangJu, show.M_Map, show.Panel_RandomMap, show.M_MapExpedition,
             show.Black_EntryIllusory, show.Black_WaitWatch, show.Panel_GoBack_Tut, show.GuideFrame,
             show.TextFrame_Ask, show.TextFrame_AskOk, show.HandRect.gameObject, show.BT_GoBack, ability.Black_AddAbility,
             ability.Black_EnterResetAbility, show.J_Match.GetComponent<MatchOpponent>().Black_MatchOpp, match.Panel_AddScore.gameObject })
@@ -532,7 +655,6 @@ public static class Scenes
         stay.CurPanel = show.Panel_GoBack_Tut;
         stay.NewPanel = show.Panel_RandomMap;
         // the tips and help frames close with their button; closing a tip opens the next queued notice
-        RandomMap map = cam.GetComponent<RandomMap>();
         Button closeTips = Holds<Button>(map.Panel_Frame_Tips, "Frame/Button_Close");
         closeTips.onClick.AddListener(map.Click_CloseAllPanel);
         closeTips.onClick.AddListener(show.Click_NextTipsInfo);
@@ -696,6 +818,12 @@ public static class Scenes
         return go;
     }
 
+    // A button of a scene object that calls that handler.
+    static void ClickCalls(Transform button, UnityEngine.Events.UnityAction handler)
+    {
+        button.gameObject.AddComponent<Button>().onClick.AddListener(handler);
+    }
+
     // An icon of a row template that is dragged or dropped on: a button with its drag and drop modes.
     static void DragIcon(Transform icon, Icon_Drag.DragMode drag, Icon_Drag.DropMode drop)
     {
@@ -755,8 +883,47 @@ public static class Scenes
         tutorial.Text_Tip.transform.SetParent(tutorial.TipFrame);
         tutorial.Text_Talk.transform.SetParent(tutorial.TalkFrame);
         tutorial.Text_Result.transform.SetParent(tutorial.ResultFrame);
-        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button
+        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button; a hold on its portrait shows its info
+        {
             p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
+            p.Img_HeroPic.gameObject.AddComponent<ShowHeroInfo>().playerScript = p;
+        }
+        // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
+        // each type of the soldier table (its place is its type), the flag, the hole, the two snares
+        // and the team link line
+        Transform prefabs = Child(manager, "Prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        main.BlockRef.SetParent(prefabs);
+        main.BlockRef.gameObject.AddComponent<BlockScript>();
+        System.Array.Resize(ref main.SoldiersLibrary, JSonLoader.self.HeroSoldierList.Count);
+        for (int i = 0; i < main.SoldiersLibrary.Length; i++)
+        {
+            main.SoldiersLibrary[i] = main.SoldiersLibrary[i] ?? Child(manager, "SoldiersLibrary[" + i + "]").transform;
+            SoldierScript soldier = Soldier(main.SoldiersLibrary[i], prefabs, (SoldierScript.SoldierType)i);
+            soldier.soldierClass = (SoldierScript.SoldierClass)int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSoldierList, i + 1, "class").ToString());
+        }
+        Soldier(main.Flag, prefabs, SoldierScript.SoldierType.FLAG);
+        main.Hole.SetParent(prefabs);
+        main.Hole.gameObject.AddComponent<FX_Hole>();
+        foreach (Transform snare in new[] { main.SnareYin, main.SnareYang })
+            snare.SetParent(prefabs);
+        main.SnareYin.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YIN;
+        main.SnareYang.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YANG;
+        GameObject link = Child(prefabs.gameObject, "LineRendererPF");
+        link.AddComponent<LineRenderScript>();
+        foreach (PlayerScript p in new[] { p1, p2 })
+        {
+            Object.Destroy(p.GroupLink.gameObject);
+            p.GroupLink = link.transform;
+        }
+        // the end panels' exit buttons leave the battle; the ladder panel's seven remarks start hidden
+        // (the panel shows the earned ones), its add-friend button asks for the opponent
+        BattleStatistics statistics = manager.GetComponent<BattleStatistics>();
+        foreach (Transform exit in new[] { statistics.StatPanel.parent, manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black, manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black })
+            exit.Find("ButtonExit").gameObject.AddComponent<Button>().onClick.AddListener(main.fn_ExitBattle);
+        for (int i = 0; i < 7; i++)
+            Child(statistics.StatPanel.Find("Remarks").gameObject, "Remark" + i).AddComponent<CanvasGroup>();
+        statistics.OppPanel.Find("Panel_OppPlayer/Button_Req").gameObject.AddComponent<Button>().onClick.AddListener(statistics.Click_ReqAddFriend);
         Wire("BattleLand");
         main.WinPlayer = null; // the server names the winner
         foreach (PlayerScript p in new[] { p1, p2 })
@@ -768,5 +935,39 @@ public static class Scenes
             while (p.transform.childCount > 0)
                 p.transform.GetChild(0).SetParent(parts);
         }
+        // the portrait's talk ring: four phrases and the surrender (5), the two applause buttons of a
+        // spectator and the leave button; the ring, the talk bubbles and the surrender window start closed
+        HeroTalk talk = p1.TalkScript;
+        talk.gameObject.AddComponent<Image>(); // the portrait a tap opens the ring on
+        foreach (string text in new[] { "Surrender/Bottom/LabBottom/Text", "Surrender/Bottom/ContentBoard/Text_Content", "Surrender/Button_Ok/Text" })
+            talk.SurrenderWindow.transform.Find(text).gameObject.AddComponent<LocalizationText>();
+        for (int i = 0; i < talk.TalkArray.Length; i++)
+        {
+            int id = i + 1;
+            talk.TalkArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_SendTalk(id));
+        }
+        talk.GuZhang1.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(1));
+        talk.GuZhang2.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(2));
+        talk.TalkExit.gameObject.AddComponent<Button>().onClick.AddListener(talk.Click_LeaveNovice);
+        foreach (RectTransform closed in new[] { talk.GuZhang1, talk.GuZhang2, talk.TalkExit }.Concat(talk.TalkArray))
+            closed.gameObject.SetActive(false);
+        foreach (GameObject closed in new[] { talk.SurrenderWindow, talk.TalkFrameSelf, talk.TalkFrameOpp, talk.TalkThinkOpp })
+            closed.SetActive(false);
+        // a tap on a tutorial tip goes on to the next step
+        tutorial.TipFrame.gameObject.AddComponent<Button>().onClick.AddListener(tutorial.Click_NextTip);
+    }
+
+    // A soldier prefab of that type: its effects (child 0) and its model (child 1) with the animator
+    // and the weapon effects.
+    static SoldierScript Soldier(Transform prefab, Transform prefabs, SoldierScript.SoldierType type)
+    {
+        prefab.SetParent(prefabs);
+        Child(prefab.gameObject, "FX");
+        GameObject model = Child(prefab.gameObject, "SoldierRef");
+        model.AddComponent<Animator>();
+        model.AddComponent<WeaponFX>();
+        SoldierScript soldier = prefab.gameObject.AddComponent<SoldierScript>();
+        soldier.soldierType = type;
+        return soldier;
     }
 }
