@@ -111,7 +111,8 @@ namespace Game.Tests
         }
 
         // J28: challengers wait in turn; refusing one answers that challenger and shows the next;
-        // accepting leads to the battle, whose result panel's exit button returns to the arena.
+        // accepting leads to the battle, whose result panel's exit button returns to the arena,
+        // where the copper won shows.
         [Fact]
         public void IncomingChallenges_AreShownInTurn_TheAcceptedOneIsFoughtAndLeft()
         {
@@ -136,6 +137,8 @@ namespace Game.Tests
                 "click MainManager/ButtonExit", "wait 4");
             Assert.Equal(1, Client.Count("reqExitBattle"));
             Assert.Contains("Text_WinCount: 1", Commands.Show(Arena));
+            Client.Run("wait 0.5");
+            Assert.Contains("胜 +200 铜币奖励", Commands.Show(Arena + "/Panel_AddScore")); // the copper won shows
         }
 
         // One side of a running battle as respBattleInfo carries it: hero, soldiers on the board,

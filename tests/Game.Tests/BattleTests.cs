@@ -57,7 +57,8 @@ namespace Game.Tests
         }
 
         // J25: the rank shown on the arena screen, a match cancelled, then a quick win whose panel
-        // shows only the remark earned (a battle of minutes: swift).
+        // shows only the remark earned (a battle of minutes: swift); back on the arena screen the
+        // rank bar runs on to the new rank.
         [Fact]
         public void Ladder_ShowsTheRank_CancelsAMatch_AndAWinShowsOnlyItsEarnedRemark()
         {
@@ -68,10 +69,12 @@ namespace Game.Tests
             Assert.Equal(1, Client.Count("reqCancelLadderMate"));
 
             StartLadderBattle(2);
-            Client.Run("server call onLadderBattleResult [1, 20, 1, 1, 55, 1]", "wait 8");
+            Client.Run("server call onLadderBattle [6, 5, 330, 630, 3, 4]", "server call onLadderBattleResult [1, 20, 1, 1, 55, 1]", "wait 8");
 
             Assert.Equal("Remarks\n  Remark2\n", Commands.Show("MainManager/StatPanel/Remarks"));
-            Assert.Contains("ButtonExit", Commands.Show("MainManager/ButtonExit"));
+            Client.Type("click MainManager/ButtonExit");
+            Client.Run("wait 3", "server leave 2", "wait 10");
+            Assert.Contains("Text_CurAndMax_QY: 5/60", Commands.Show("Main Camera/J_Match")); // the rank bar ran on to rank 6
         }
 
         // J25: surrender from the portrait's talk ring: the confirmation, then the request to end
