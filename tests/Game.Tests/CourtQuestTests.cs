@@ -157,7 +157,7 @@ namespace Game.Tests
             Client.Run("server call onUpdateQuestInfo [[{\"questID\": 4, \"questSchedule\": 1}]]");
             Client.Run("server call respGetQuestAwards [4, 3, 1, 0]");
 
-            Assert.Contains(UI_ShowMode.self.fn_GetPoetryTypeKeyName(3, 1), Commands.Show(Poetry));
+            Assert.Contains("墨家诗词·上", Commands.Show(Poetry));
         }
 
         // J23: combining five upper poems into one middle poem: the row's button opens the frame,
@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.Equal("", Commands.Show(Poetry + "/Frame_PoetryCombine"));
 
             Client.Run("server call onPoetryRemove [1, 1, 10]", "server call respPoetryCombine [1, 2, 2, 0]");
-            Assert.Contains(UI_ShowMode.self.fn_GetPoetryTypeKeyName(1, 2), Commands.Show(Poetry + "/List_Poetrys"));
+            Assert.Contains("兵家诗词·中", Commands.Show(Poetry + "/List_Poetrys"));
         }
 
         // J23: a poem's row says which hero type's poem it is.
