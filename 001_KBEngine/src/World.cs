@@ -91,7 +91,7 @@ public class World : MonoBehaviour
             }
             else if (spaceType == 5)
             {//虚拟BOSS
-                if (!UI.inst.isReloginSetting)
+                if (!UI.inst.isReloginSetting || !avatar.isLoadedBattle)
                     StartCoroutine(IE_LoadBattle_Boss());
                 else
                     StartCoroutine(IE_ResetBattle());
@@ -298,7 +298,7 @@ public class World : MonoBehaviour
         }
         else
         {
-            fn_ReloginStart();
+            StartCoroutine(IE_ResetBattle()); // 按服务器的战斗信息恢复
         }
 
 
