@@ -2,6 +2,7 @@
 // MainUI and BattleLand scenes (root objects named as the code finds them) and logs in through the
 // plugin stand-in. The tests build the client through the same methods.
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using KBEngine;
 using GameObject = UnityEngine.GameObject;
@@ -44,14 +45,24 @@ public static class Scenes
         Persistent<TutorialLevel>(world);
         Persistent<UI_Manager>(world).CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         Persistent<DnyamicInfoManager>(world);
-        Persistent<LevelUpQuestTips>(world);
+        Persistent<LevelUpQuestTips>(world).Panel_PlayerExpUpdate.Find("Slider").GetComponent<Slider>().maxValue = 100; // as the exp bar
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
         Child(ui.Panel_GameExit, "Button_Ok").AddComponent<Button>().onClick.AddListener(ui.Click_GameExit); // confirms quitting
         ui.Panel_GameExit.SetActive(false); // the quit confirmation opens only when asked for
+        Holds<Button>(ui.Panel_GameExit.transform, "Button_Cancel").onClick.AddListener(() => ui.fn_GameExitShow(false));
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasScaler>();
-        canvas.AddComponent<LanguageChoice>();
+        LanguageChoice language = canvas.AddComponent<LanguageChoice>();
+        // the title's widgets: a language button for each language the code knows; the credits
+        // button holds the credits scroller, and the credits panel beside it opens on a click
+        foreach (string name in new[] { "cn", "en" })
+            Child(ui.Panel_Title, "Button_Language_" + name).AddComponent<Button>().onClick.AddListener(() => language.Click_SwitchLanguages(name));
+        ScrollStaff staff = Child(ui.Panel_Title, "Button_Staff").AddComponent<ScrollStaff>();
+        staff.gameObject.AddComponent<Button>().onClick.AddListener(staff.Click_OpenStaff);
+        staff.Panel_Staff.SetParent(ui.Panel_Title.transform);
+        Holds<Button>(staff.Panel_Staff, "Button_Close").onClick.AddListener(staff.Click_CloseStaff);
+        staff.Panel_Staff.gameObject.SetActive(false);
     }
 
     static T Persistent<T>(GameObject world) where T : Component
@@ -66,7 +77,13 @@ public static class Scenes
     static void BuildMainUI()
     {
         GameObject resources = new GameObject("UIManager");
-        resources.AddComponent<GeneralResources>();
+        GeneralResources general = resources.AddComponent<GeneralResources>();
+        // the soldier preview's prefabs, one a soldier type, in the order of the type ids
+        for (int i = 0; i < general.SoldierPrefabs.Length; i++)
+        {
+            general.SoldierPrefabs[i] = Resources.Load<Transform>("SoldierPrefab" + i);
+            general.SoldierPrefabs[i].gameObject.AddComponent<SoldierScript>().soldierType = (SoldierScript.SoldierType)i;
+        }
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<CanvasScaler>();
 
@@ -77,8 +94,8 @@ public static class Scenes
         UI_ShowMode show = cam.AddComponent<UI_ShowMode>();
         cam.AddComponent<RandomMap>();
         show.SoundScript = sound;
-        show.CityScript = show.A_MainCity.GetComponent<Drag_City>();
-        show.ZJ_Script = show.E_Guide.GetComponent<ZJ_ShareScript>();
+        show.CityScript = show.A_MainCity.AddComponent<Drag_City>();
+        show.ZJ_Script = show.E_Guide.AddComponent<ZJ_ShareScript>();
         // the gold-to-copper window (closed once the scene is wired, below)
         show.TransCopperScript = Child(show.G_Shop, "Panel_TransCopper").AddComponent<TransCopper>();
         show.RecordScript = Child(show.BT_BattleList, "List_Record").AddComponent<Record_SetParament>();
@@ -93,7 +110,7 @@ public static class Scenes
         recordTabs.List_Scrooll_Champion.gameObject.AddComponent<ChampionList_SetParament>();
         Eq_SetParament shop = Child(show.G_Shop, "List_Shop").AddComponent<Eq_SetParament>();
         Child(shop.Ref_ItemCell, "Text_Name"); // a shop row's first child names its treasure
-        BuyRow(shop);
+        BuyRow(shop, 3);
         // the shop's two tabs: the treasure list above and the top-up list
         G_MainShop tabs = show.G_Shop.AddComponent<G_MainShop>();
         Object.DestroyImmediate(tabs.List_Shop.gameObject);
@@ -104,11 +121,11 @@ public static class Scenes
         Poetrys_SetParament poetrys = show.Panel_PoetrysScroll.GetComponentInChildren<Poetrys_SetParament>();
         poetrys.poetryCombineScritp = Child(show.Panel_PoetrysScroll, "Frame_PoetryCombine").AddComponent<PoetryCombine>();
         poetrys.poetryTransScript = Child(show.Panel_PoetrysScroll, "Frame_PoetryTrans").AddComponent<PoetryTrans>();
-        show.TouchScript = show.SoldierHierarchy.GetComponent<UI_TouchSoldierAnim>();
+        show.TouchScript = show.SoldierHierarchy.AddComponent<UI_TouchSoldierAnim>();
 
         HeroConfig config = show.B_HeroSetting.AddComponent<HeroConfig>();
-        BuyRow(config.List_Soldiers_Main.GetComponent<Soldier_SetParament>());
-        BuyRow(config.List_Equips_Main.GetComponent<Equip_SetParament>());
+        BuyRow(config.List_Soldiers_Main.gameObject.AddComponent<Soldier_SetParament>(), 2);
+        BuyRow(config.List_Equips_Main.gameObject.AddComponent<Equip_SetParament>(), 3);
         // the hero list scrolls its first child; the row templates hold their row parameters and the
         // icons dragged between the lists and a hero's portrait, soldier slots and treasure
         config.Scrooll_Hero = (RectTransform)Child(config.List_Heros_Main.gameObject, "Scrooll_Parent").transform;
@@ -122,10 +139,8 @@ public static class Scenes
             DragIcon(heroRow.Find("Soldiers_Bottom").GetChild(i), Icon_Drag.DragMode.DRAG_SOLDIERREMOVE, Icon_Drag.DropMode.DROP_SOLDIER);
         DragIcon(heroRow.Find("Equip/Equip_Icon"), Icon_Drag.DragMode.DRAG_EQUIPREMOVE, Icon_Drag.DropMode.DROP_EQUIP);
         Transform soldierRow = config.List_Soldiers_Main.GetComponent<Soldier_SetParament>().Ref_ItemCell.transform;
-        soldierRow.gameObject.AddComponent<Item_Parament>();
         DragIcon(soldierRow.Find("Sprite_Icon"), Icon_Drag.DragMode.DRAG_SOLDIER, Icon_Drag.DropMode.NONE);
         Transform equipRow = config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform;
-        equipRow.gameObject.AddComponent<Item_Parament>();
         DragIcon(equipRow.Find("Equip/Sprite_Icon"), Icon_Drag.DragMode.DRAG_EQUIP, Icon_Drag.DropMode.NONE);
         config.transform.Find("PickIcon").gameObject.SetActive(false); // the dragged icon shows only while dragging
         // the encyclopedia's pages (heroes, treasures, strategies), each scrolling its first child
@@ -136,7 +151,7 @@ public static class Scenes
         show.ZJ_Script.ScroollArray[2].gameObject.AddComponent<Book3_Base>();
         // the ability panel's three treasure-strength buttons, by level, and the dismissal window
         HeroAbility ability = show.Black_Ability.AddComponent<HeroAbility>();
-        show.Black_Ability.SetActive(false); // closed until a hero's abilities are opened; its buttons wake then
+        show.Black_Ability.SetActive(false); // closed before its buttons come, as the scene holds it
         for (int level = 1; level <= 3; level++)
             Child(ability.Panel_Equip.gameObject, "Ability" + level).AddComponent<Ability_Button>().AbilityID = level;
         Child(ability.Panel_SuperStamina.gameObject, "Ability").AddComponent<Ability_Button>().AbilityID = 19;
@@ -160,6 +175,8 @@ public static class Scenes
         Child(zhengWu.List_ZhengWu.gameObject, "List_Quests").AddComponent<ZhengWu2_SetParament>();
         Child(courtFrames.Find("Frame_Mail").gameObject, "List_Mail").AddComponent<Mail_SetParament>();
         show.J_Match.AddComponent<MatchScript>();
+        show.J_Match.AddComponent<MatchOpponent>();
+        show.J_Match.AddComponent<OneVsOneMain>();
         show.F_Friends.AddComponent<ChallengeFriend>();
         show.F_Friends.AddComponent<SendTalks_Friend>();
         // a friend row is a button (a click selects it and opens the small menu on it); the small
@@ -189,9 +206,108 @@ public static class Scenes
         Child(show.M_MapExpedition, "Roads").AddComponent<CreateRoad>().TownsParent = expedition.TownsParent;
         show.M_MapExpedition.AddComponent<MapZoom>().MapRect = expedition.TownsParent;
         expedition.Black_FightList.SetActive(false);
-        BuyRow(config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>());
-        BuyRow(config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>());
-        BuyRow(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>());
+        BuyRow(config.List_Heros.Find("List_Waiting").gameObject.AddComponent<StayHero_SetParament>(), 1);
+        BuyRow(config.List_Soldiers.Find("List_Waiting").gameObject.AddComponent<StaySoldier_SetParament>(), 2);
+        BuyRow(config.List_Equips.Find("List_Waiting").gameObject.AddComponent<StayEquip_SetParament>(), 3);
+        // a map icon is a button choosing its level, battle, box, inn, spring or mystery room (the
+        // icons are copies of it); it holds its number badge (child 0), its swords, shown on a battle,
+        // and the tutorial tip; a road knows whether it is open
+        RandomMap map = cam.GetComponent<RandomMap>();
+        Object.Destroy(map.Panel_RandomMap.gameObject); // the map and the screen switcher name one map panel
+        map.Panel_RandomMap = (RectTransform)show.Panel_RandomMap.transform;
+        Child(Child(map.IconRef.gameObject, "NumBottom"), "Text");
+        GameObject swords = Child(map.IconRef.gameObject, "Swords");
+        swords.AddComponent<SwordRot>();
+        swords.SetActive(false);
+        Child(map.IconRef.gameObject, "Icon_TutTips").SetActive(false);
+        IconParam icon = map.IconRef.gameObject.AddComponent<IconParam>();
+        map.IconRef.gameObject.AddComponent<Button>().onClick.AddListener(icon.Click_IconType);
+        Object.Destroy(icon.FeederrRect.gameObject); // a side chain is linked as the map is made
+        icon.FeederrRect = null;
+        map.RoadRef.gameObject.AddComponent<RoadParam>();
+        // the map's frames start closed; their buttons: enter or skim a battle, scout, blow up, use an
+        // item, open a box, rest at the inn or the spring, take the award, enter a tutorial level, leave
+        foreach (RectTransform frame in new[] { map.Panel_Battle, map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery, map.Panel_ItemFrame, map.Panel_Frame_Award, map.Black_TutBattleFrame })
+            frame.gameObject.SetActive(false);
+        map.Black_EnterExitIllusory.SetActive(false);
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Attack"), () => map.Click_TestEntryBattle(false));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_AttackSkim"), () => map.Click_TestEntryBattle(true));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Search"), () => map.Click_UseItem((int)RandomMap.ItemType.侦察令));
+        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Gunpowder"), () => map.Click_UseItem((int)RandomMap.ItemType.火药));
+        ClickCalls(map.Panel_Battle.Find("Frame/Button_Close"), () => map.Panel_Battle.gameObject.SetActive(false));
+        for (int i = 0; i < map.ItemIcons.Length; i++)
+        {
+            int item = i + 1;
+            ClickCalls(map.ItemIcons[i], () => map.Click_Items(item));
+        }
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseDrugs"), () => map.Click_UseItem((int)RandomMap.ItemType.灵药));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseBlood"), () => map.Click_UseItem((int)RandomMap.ItemType.鸡血));
+        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_Close"), () => map.Panel_ItemFrame.gameObject.SetActive(false));
+        ClickCalls(map.Panel_Box.Find("Frame/Bottom/Button_Ok"), map.Click_reqIllusoryOpenBox);
+        ClickCalls(map.Panel_Inn.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseInn);
+        ClickCalls(map.Panel_HotSpring.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseHotSpring);
+        foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery })
+            ClickCalls(frame.Find("Frame/Bottom/Button_Close"), map.Click_CloseAllPanel);
+        ClickCalls(map.Panel_Frame_Award.Find("Frame/Button_Close"), map.Click_EndToGetAward);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Enter"), map.Click_Entry5TutBattle);
+        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Close"), () => map.fn_OpenTutBattleFrame(false));
+        ClickCalls(map.Panel_RandomMap.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Ok"), map.Click_reqExitIllusory);
+        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Close"), () => map.Black_EnterExitIllusory.SetActive(false));
+        // the PVE panel: the tutorial map, the illusory hall, the expedition and the monster list's
+        // toggle; a monster row's texts by key and its gold unlock (its enter button is joined by the
+        // panel); the hall's entry frame starts closed, its buttons start or continue a run, refresh
+        // a done one or revive
+        UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Tut"), () => show.Click_SwitchUIScene(19));
+        ClickCalls(pve.ButtonRect_EntryIllusory, pve.Click_OpenIllusoryFrame);
+        ClickCalls(pve.Button_Expedition, pve.Click_SwitchExpeditionScene);
+        ClickCalls(show.Panel_Pve.transform.Find("Button_Soldiers"), pve.Click_ExpendSoldiers);
+        ClickCalls(pve.Ref_SoldierItem.Find("Slider/GoldButton"), pve.Click_GoldButton);
+        pve.Ref_SoldierItem.Find("EnterButton").gameObject.AddComponent<Button>();
+        Object.Destroy(show.Black_EntryIllusory); // the panel and the screen switcher name one entry frame
+        show.Black_EntryIllusory = pve.Black_EntryIllusory;
+        pve.Black_EntryIllusory.SetActive(false);
+        Transform entry = pve.Black_EntryIllusory.transform.Find("Frame/Bottom");
+        ClickCalls(entry.Find("Button_Close"), () => pve.Black_EntryIllusory.SetActive(false));
+        ClickCalls(entry.Find("Button_New"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
+        ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
+        ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
+        // the expedition and illusory maps open when entered; the expedition map's frames start
+        // closed: the story (its skip button), the award choice (a toggle and label per award, child 0
+        // none, and its confirm button), the state, the ability panel (a town's attack waits while it
+        // is open; its add buttons by ability id, the reset), the recovery, the last award, the tips
+        ClickCalls(expedition.Black_StoryBG.transform.Find("Frame/Button_Skip"), expedition.Click_SkipStory);
+        expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            int award = i;
+            Toggle toggle = Child(expedition.ItemGroup.gameObject, "Child" + i).AddComponent<Toggle>();
+            Child(toggle.gameObject, "Label").AddComponent<Text>();
+            toggle.onValueChanged.AddListener(on => expedition.Click_ShooseAwardItem(award));
+        }
+        ClickCalls(expedition.Black_ChooseAward.transform.Find("Button_Ok"), expedition.Click_reqChooseExpeditionAward);
+        expedition.Black_ChooseAward.transform.Find("Button_Ok").GetComponent<Button>().onClick.AddListener(() => expedition.Black_ChooseAward.SetActive(false));
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Bottom/Button_Attack"), expedition.Click_reqEnterExpeditionBattle);
+        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Button_Close"), () => expedition.Black_FightList.SetActive(false));
+        GameObject abilities = Child(show.M_MapExpedition, "Black_Ability");
+        expedition.AbilityBottom.SetParent(abilities.transform);
+        expedition.Frames2.SetParent(abilities.transform);
+        for (int i = 1; i <= 18; i++)
+        {
+            int id = i;
+            ClickCalls(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), () => expedition.Click_reqAddExpeditionAbility(id));
+        }
+        ClickCalls(expedition.AbilityBottom.Find("Button_Reset"), expedition.Click_reqResetExpeditionGrowPoint);
+        ClickCalls(abilities.transform.Find("Button_Close"), () => abilities.SetActive(false));
+        ClickCalls(show.M_MapExpedition.transform.Find("HpGroup/Button_Ability"), () => abilities.SetActive(true));
+        ClickCalls(expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok"), expedition.Click_UseRecovery);
+        ClickCalls(expedition.Black_ExpeditionAward.Find("Frame/Button_Close"), expedition.Click_DoneExpedition);
+        foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
+            frame.SetActive(false);
+        foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
+            frame.gameObject.SetActive(false);
         Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
         Child(canvas, "Panel_HeroPublish").AddComponent<heroPublish>();
         // the buy and use-item dialogs, closed until a buy button or an item opens them
@@ -207,31 +323,22 @@ public static class Scenes
         Child(betList, "Content");
         KXJ_SetParament bets = betList.AddComponent<KXJ_SetParament>();
         for (int i = 5; i < 7; i++)
+        {
             bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<Button>().onClick.AddListener(bets.Click_OpenBetWindow);
-        // what a row's buy button buys (its Item_Parament.contentID): 1 a hero, 2 soldiers, 3 a treasure
-        shop.Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        config.List_Soldiers_Main.GetComponent<Soldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
-        config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        config.List_Heros.Find("List_Waiting").GetComponent<StayHero_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 1;
-        config.List_Soldiers.Find("List_Waiting").GetComponent<StaySoldier_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 2;
-        config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.GetComponent<Item_Parament>().contentID = 3;
-        // the guide's country question opens when a new player must choose a state; its button opens the choice
-        show.TextFrame_Ask.SetActive(false);
-        Child(show.TextFrame_Ask, "Button_Ask").AddComponent<Button>().onClick.AddListener(show.Click_AskSelectState);
-        // a dismissal row is a button that asks about dismissing its hero
-        dismiss.dis_SetPara = Child(dismiss.gameObject, "dis_SetPara").AddComponent<Dismiss_SetParament>();
-        GameObject dismissRow = dismiss.dis_SetPara.Ref_ItemCell;
-        dismissRow.AddComponent<Button>().onClick.AddListener(dismissRow.AddComponent<Item_Parament>().Click_OpenAskHeroDismiss);
+            bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<P_ButtonIndex>();
+        }
+        // the ranking lists of the ladder screen scroll their first child
+        MatchScript match = show.J_Match.GetComponent<MatchScript>();
+        match.List_HY.Find("List_Scrooll").gameObject.AddComponent<MatchListMonth_SetParament>();
+        match.List_DF.Find("List_Scrooll").gameObject.AddComponent<MatchListTop_SetParament>();
         // the match screen's reward table (closed until its button opens it) with its two frames' row parents
         AwardTable awardTable = Child(show.J_Match, "AwardTable").AddComponent<AwardTable>();
         awardTable.Black_AwardTable.Find("Frame_QunYing/ParentQY");
         awardTable.Black_AwardTable.Find("Frame_DianFeng/ParentDF");
         awardTable.Black_AwardTable.gameObject.SetActive(false);
         Child(show.J_Match, "Button_AwardTable").AddComponent<Button>().onClick.AddListener(awardTable.Click_OpenAwardTable);
-        // the city-battle bets' table; a row's bet buttons tell which row and side they bet on
+        // the city-battle bets' table
         bets.List_Base = Resources.Load<TextAsset>("List_CityBattle");
-        for (int i = 5; i < 7; i++)
-            bets.Ref_ItemCell.transform.GetChild(i).gameObject.AddComponent<P_ButtonIndex>();
         // the court's donation picker: the amount and the count, each with its two step buttons
         C3_ShanCai shanCai = Child(show.C_Court, "C3_ShanCai").AddComponent<C3_ShanCai>();
         Child(shanCai.gameObject, "Button_AddMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(1));
@@ -249,6 +356,192 @@ public static class Scenes
         card.CJScript = tableList(show.N_PlayerData, "List_CJ").AddComponent<CJ_SetParament>();
         card.CJScript.List_Base = Resources.Load<TextAsset>("List_Achievement");
         Wire("MainUI");
+        // each list's row template holds the parameters its rows carry: an item's ids, or a player's
+        Row<Item_Parament, Charge_SetParament>();
+        Row<Item_Parament, Poetrys_SetParament>();
+        Row<Item_Parament, ZhengWu1_SetParament>();
+        Row<Item_Parament, ZhengWu2_SetParament>();
+        Row<Item_Parament, Mail_SetParament>();
+        Row<Item_Parament, Dismiss_SetParament>();
+        Row<Button_ParaIDs, LastWeekList_SetParament>();
+        Row<Button_ParaIDs, ChampionList_SetParament>();
+        Row<Button_ParaIDs, MatchListMonth_SetParament>();
+        Row<Button_ParaIDs, MatchListTop_SetParament>();
+        Row<Button_ParaIDs, Record_SetParament>();
+        Row<Button_ParaIDs, AddFriends_SetParament>();
+        // the texts of a row or panel that show a localized key hold its LocalizationText
+        Transform equipRowTemplate = config.List_Equips_Main.GetComponent<Equip_SetParament>().Ref_ItemCell.transform;
+        Holds<LocalizationText>(equipRowTemplate, "Img_Strength/Text_Str");
+        Holds<LocalizationText>(equipRowTemplate, "Text_DayStr");
+        Holds<LocalizationText>(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.transform, "Text_DayStr");
+        Holds<LocalizationText>(shop.Ref_ItemCell.transform, "Img_Strength/Text_Str");
+        Holds<LocalizationText>(match.Panel_AddScore.GetChild(0), "");
+        Holds<LocalizationText>(show.K_HeroData.GetComponent<HeroInfo>().InfoGroup, "Text_PW_CD");
+        Holds<LocalizationText>(pve.Button_Expedition, "Text_New");
+        Holds<LocalizationText>(pve.Ref_SoldierItem, "Text");
+        Holds<LocalizationText>(pve.Ref_SoldierItem, "TopMask/Text");
+        Holds<LocalizationText>(pve.ButtonRect_EntryIllusory, "Text_DayUpdate");
+        // the translate frame's rows (the nine other poetry types) and the publish panel's hero
+        PoetryTrans trans = poetrys.poetryTransScript;
+        for (int i = 0; i < 10; i++)
+            Holds<Item_Parament>(trans.TransItem_Scroll.GetChild(i), "");
+        Transform publishHeroes = canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.Find("Frame/BottomFrame");
+        for (int i = 1; i <= 2; i++)
+        {
+            Holds<Item_Parament>(publishHeroes, "Sprite_BG" + i);
+            Holds<BuyButton_OpenWin>(publishHeroes, "Sprite_BG" + i + "/BuyButton");
+        }
+        Holds<Button_ParaIDs>(show.F_Friends.GetComponentInChildren<Friends_SetParament>().Ref_ItemCell.transform, "F_Friend");
+        // The hero screen: each tab's main list sits in the tab's list, where HeroConfig puts it back
+        // after the extension, which is closed with its close tabs until a row opens it
+        config.List_Heros_Main.SetParent(config.List_Heros, false);
+        config.List_Soldiers_Main.SetParent(config.List_Soldiers, false);
+        config.List_Equips_Main.SetParent(config.List_Equips, false);
+        config.List_Extend.gameObject.SetActive(false);
+        config.Label_Soldiers_Close.gameObject.SetActive(false);
+        config.Label_Equips_Close.gameObject.SetActive(false);
+        config.TouchObstacle.gameObject.SetActive(false);
+        // its buttons: the tabs and the extension's close tabs; on a hero row the icon
+        // opens its info, the ability marks its ability panel, the soldier slots and the treasure the
+        // lists beside it; a soldier row's icon opens its info; a treasure row's star adds it to the
+        // favourites
+        Holds<Button>(config.Label_Heros, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(1));
+        Holds<Button>(config.Label_Soldiers, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(2));
+        Holds<Button>(config.Label_Equips, "").onClick.AddListener(() => config.fn_ClickCurrentLabel(3));
+        Holds<Button>(config.Label_Soldiers_Close, "").onClick.AddListener(config.IE_fn_CloseExtend);
+        Holds<Button>(config.Label_Equips_Close, "").onClick.AddListener(config.IE_fn_CloseExtend);
+        Item_Parament heroItem = heroRow.GetComponent<Item_Parament>();
+        heroRow.Find("Sprite_BG/Sprite_Icon").GetComponent<Button>().onClick.AddListener(heroItem.Click_OpenHeroInfo);
+        Holds<Button>(heroRow, "Abilitys").onClick.AddListener(heroItem.Click_OpenHeroAbility);
+        heroRow.Find("Soldiers_Bottom").GetComponent<Button>().onClick.AddListener(() => config.Click_OpenExtend(true));
+        heroRow.Find("Equip/Equip_Icon").GetComponent<Button>().onClick.AddListener(() => config.Click_OpenExtend(false));
+        soldierRow.Find("Sprite_Icon").GetComponent<Button>().onClick.AddListener(soldierRow.GetComponent<Item_Parament>().Click_OpenSoldierInfo);
+        Holds<Button>(equipRow, "btn_Favorite").onClick.AddListener(equipRow.GetComponent<Item_Parament>().Click_AddFavoriteEquip);
+        // dismissal: a button opens the list, a row asks, the question's confirm dismisses and closes
+        Holds<Button>(Child(dismiss.gameObject, "Button_OpenList").transform, "").onClick.AddListener(dismiss.Click_OpenDismissListWindow);
+        Holds<Button>(Child(dismiss.DismissList, "Button_Close").transform, "").onClick.AddListener(() => dismiss.DismissList.SetActive(false));
+        Transform dismissRow = dismiss.dis_SetPara.Ref_ItemCell.transform;
+        Holds<Button>(dismissRow, "").onClick.AddListener(dismissRow.GetComponent<Item_Parament>().Click_OpenAskHeroDismiss);
+        Button dismissOk = Holds<Button>(Child(dismiss.DismissAskWindow, "Button_Ok").transform, "");
+        dismissOk.onClick.AddListener(dismiss.Click_DismissHero);
+        dismissOk.onClick.AddListener(() => dismiss.DismissAskWindow.SetActive(false));
+        Holds<Button>(Child(dismiss.DismissAskWindow, "Button_Cancel").transform, "").onClick.AddListener(() => dismiss.DismissAskWindow.SetActive(false));
+        // the ability panel: its close and wash buttons, and the confirm and cancel of its two questions
+        Holds<Button>(Child(ability.gameObject, "Button_Close").transform, "").onClick.AddListener(ability.Click_CloseAbilityPanel);
+        Holds<Button>(Child(ability.gameObject, "Button_Reset").transform, "").onClick.AddListener(ability.Click_OpenResetAbility);
+        Holds<Button>(ability.Black_AddAbility.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(ability.Click_EnterAddAbility);
+        Holds<Button>(ability.Black_AddAbility.transform, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => ability.Black_AddAbility.SetActive(false));
+        Holds<Button>(ability.Black_EnterResetAbility.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(ability.Click_EnterResetAbility);
+        Holds<Button>(ability.Black_EnterResetAbility.transform, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => ability.Black_EnterResetAbility.SetActive(false));
+        // Friends: the add-by-name and add-by-number buttons beside their boxes, the chat's send
+        // button, a request row's accept and refuse, the unfriend question's confirm and cancel
+        SendTalks_Friend friends = show.F_Friends.GetComponent<SendTalks_Friend>();
+        Holds<Button>(Child(show.F_Friends, "Button_AddByName").transform, "").onClick.AddListener(friends.click_reqAddFriend_byName);
+        Holds<Button>(Child(show.F_Friends, "Button_AddByDBID").transform, "").onClick.AddListener(friends.click_reqAddFriend_byID);
+        friends.sendButton.onClick.AddListener(friends.click_SendSelfTalk);
+        Button_ParaIDs request = friends.AddFriendList_Script.Ref_ItemCell.GetComponent<Button_ParaIDs>();
+        Holds<Button>(Child(request.gameObject, "Button_Yes").transform, "").onClick.AddListener(() => request.click_replyAddFriend_Yes(1));
+        Holds<Button>(Child(request.gameObject, "Button_No").transform, "").onClick.AddListener(() => request.click_replyAddFriend_Yes(0));
+        friends.BreakTip.transform.SetParent(friends.BreakWindow.transform); // the question sits in its window
+        Button breakOk = Holds<Button>(Child(friends.BreakWindow, "Button_Ok").transform, "");
+        breakOk.onClick.AddListener(menu.Click_BreakFriend);
+        breakOk.onClick.AddListener(() => friends.BreakWindow.SetActive(false));
+        Holds<Button>(Child(friends.BreakWindow, "Button_Cancel").transform, "").onClick.AddListener(() => friends.BreakWindow.SetActive(false));
+        // the small menu's buttons, at the places its modes show (SmallMenu.fn_SetMenuMode): 0 the
+        // player's profile, 2 add as friend, 5 watch the battle (modes 1 and 7), and 1 chat, 3
+        // challenge, 8 unfriend. Mode 5 is the one that shows a friend's buttons (modes 0 and 4 show
+        // only 0 and 2, as mode 1 for a stranger), so a friend row opens it; a ranking row, with the
+        // player's battle state, opens mode 7; a hall-of-fame row mode 1.
+        menu.ButtonArray[0].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_ViewPlayerInfo);
+        menu.ButtonArray[1].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_OpenFriendTalk);
+        menu.ButtonArray[2].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_reqAddFriend_byID);
+        menu.ButtonArray[3].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_ChallengeFriend);
+        menu.ButtonArray[5].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_reqBattleWatch);
+        menu.ButtonArray[8].gameObject.AddComponent<Button>().onClick.AddListener(menu.Click_OpenBreakWindow);
+        friends.FriendList_Script.Ref_ItemCell.transform.Find("F_Friend").GetComponent<Button>().onClick.AddListener(() => menu.Click_OpenMenu(5));
+        foreach (CopyItem.Root_SetParament ranking in new CopyItem.Root_SetParament[] { match.List_DF.GetComponentInChildren<MatchListTop_SetParament>(),
+            match.List_HY.GetComponentInChildren<MatchListMonth_SetParament>() })
+            Holds<Button>(ranking.Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(7));
+        Holds<Button>(recordTabs.List_Scrooll_LastWeek.GetComponent<LastWeekList_SetParament>().Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(1));
+        Holds<Button>(recordTabs.List_Scrooll_Champion.GetComponent<ChampionList_SetParament>().Ref_ItemCell.transform, "").onClick.AddListener(() => menu.Click_OpenMenu(1));
+        // the profile: the player's own card from the info bar, the rename button and the rename
+        // panel's confirm and close
+        PlayerInfo profile = show.N_PlayerData.GetComponent<PlayerInfo>();
+        // (the blank boxes made for the rename and chat fields go: each field names its panel's box, below)
+        Object.Destroy(profile.inputField_Rename.gameObject);
+        Object.Destroy(friends.InputText.gameObject);
+        Holds<Button>(show.IF_PlayerInfo.transform, "").onClick.AddListener(profile.Click_ViewSelfPlayerInfo);
+        Holds<Button>(profile.ModifButton.transform, "").onClick.AddListener(profile.Click_OpenModifNamePanel);
+        Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Ok").transform, "").onClick.AddListener(profile.Click_ModifName);
+        Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Close").transform, "").onClick.AddListener(() => profile.Black_ModifName.SetActive(false));
+        // the court: its three frame buttons and the frames' close; a reward row's and a quest row's
+        // claim button; a mail row's open button; the mail popup's claim, delete and close
+        C_CourtMain court = show.C_Court.GetComponent<C_CourtMain>();
+        Holds<Button>(Child(show.C_Court, "Button_LingShang").transform, "").onClick.AddListener(() => court.Click_OpenFrame(1));
+        Holds<Button>(Child(show.C_Court, "Button_ZhengWu").transform, "").onClick.AddListener(() => court.Click_OpenFrame(2));
+        Holds<Button>(Child(show.C_Court, "Button_Mail").transform, "").onClick.AddListener(() => court.Click_OpenFrame(3));
+        Holds<Button>(Child(courtFrames.gameObject, "Button_Close").transform, "").onClick.AddListener(court.fn_CloseFrame);
+        Holds<Button>(Child(zhengWu.gameObject, "Label_Quests").transform, "").onClick.AddListener(() => zhengWu.Click_Label(0));
+        Transform rewardRow = courtFrames.GetComponentInChildren<ZhengWu1_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(rewardRow.gameObject, "Button_LingQu").transform, "").onClick.AddListener(rewardRow.GetComponent<Item_Parament>().Click_LingShang);
+        Transform questRow = courtFrames.GetComponentInChildren<ZhengWu2_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(questRow.gameObject, "Button_LingQu").transform, "").onClick.AddListener(questRow.GetComponent<Item_Parament>().Click_QuestAward);
+        Transform mailRow = courtFrames.GetComponentInChildren<Mail_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(Child(mailRow.gameObject, "Button_OpenMail").transform, "").onClick.AddListener(mailRow.GetComponent<Item_Parament>().Click_OpenMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Receive").onClick.AddListener(court.Click_ReceiveMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Delete").onClick.AddListener(court.Click_DeleteOpendMail);
+        Holds<Button>(court.Black_MailAward, "Frame/Button_Close").onClick.AddListener(() => court.Black_MailAward.gameObject.SetActive(false));
+        // the main quest line on the canvas: its label opens and shuts, the talk leads to the quest's
+        // card, which a tap closes; the ladder award frames close on their buttons
+        MainQuest mainQuest = Child(canvas, "MainQuest").AddComponent<MainQuest>();
+        mainQuest.Black_MainQuest.gameObject.SetActive(false);
+        mainQuest.Black_MiYue.gameObject.SetActive(false);
+        Holds<Button>(mainQuest.Rect_Lab, "").onClick.AddListener(mainQuest.Click_OnOffLab);
+        Button talkDone = Holds<Button>(mainQuest.Black_MiYue, "");
+        talkDone.onClick.AddListener(() => mainQuest.Black_MiYue.gameObject.SetActive(false));
+        talkDone.onClick.AddListener(mainQuest.Click_ShowMainQuest);
+        Holds<Button>(mainQuest.Black_MainQuest, "").onClick.AddListener(() => mainQuest.Black_MainQuest.gameObject.SetActive(false));
+        Holds<Button>(awards.Black_MatchAward_Copper, "Frame/Button_Ok").onClick.AddListener(awards.Click_CloseAndCheckNextAward);
+        Holds<Button>(awards.Black_MatchAward_Item, "Frame/Button_Ok").onClick.AddListener(awards.Click_CloseAndCheckNextAward);
+        // poetry: a row's combine and translate buttons; each frame's amount slider, steps, confirm and
+        // close; the translate frame's list of target types
+        Transform poetryRow = poetrys.Ref_ItemCell.transform;
+        Holds<Button>(Child(poetryRow.gameObject, "ButtonCombine").transform, "").onClick.AddListener(poetryRow.GetComponent<Item_Parament>().Click_OpenPoetryCombineFrame);
+        Holds<Button>(Child(poetryRow.gameObject, "ButtonTrans").transform, "").onClick.AddListener(poetryRow.GetComponent<Item_Parament>().Click_OpenPoetryTransFrame);
+        PoetryCombine combine = poetrys.poetryCombineScritp;
+        combine.slider.onValueChanged.AddListener(v => combine.Drag_Slider());
+        Holds<Button>(Child(combine.gameObject, "Button_Add").transform, "").onClick.AddListener(() => combine.Click_AddMoney(1));
+        Holds<Button>(Child(combine.gameObject, "Button_Sub").transform, "").onClick.AddListener(() => combine.Click_AddMoney(-1));
+        Holds<Button>(Child(combine.gameObject, "Button_Ok").transform, "").onClick.AddListener(combine.Click_SendOK);
+        Holds<Button>(Child(combine.gameObject, "Button_Close").transform, "").onClick.AddListener(() => combine.gameObject.SetActive(false));
+        trans.slider.onValueChanged.AddListener(v => trans.Drag_Slider());
+        Holds<Button>(Child(trans.gameObject, "Button_Add").transform, "").onClick.AddListener(() => trans.Click_AddMoney(1));
+        Holds<Button>(Child(trans.gameObject, "Button_Sub").transform, "").onClick.AddListener(() => trans.Click_AddMoney(-1));
+        Holds<Button>(Child(trans.gameObject, "Button_DownList").transform, "").onClick.AddListener(trans.Click_OpenDownList);
+        Holds<Button>(Child(trans.gameObject, "Button_Ok").transform, "").onClick.AddListener(trans.Click_SendOK);
+        Holds<Button>(Child(trans.gameObject, "Button_Close").transform, "").onClick.AddListener(() => trans.gameObject.SetActive(false));
+        for (int i = 1; i < 10; i++)
+            Holds<Button>(trans.TransItem_Scroll.GetChild(i), "").onClick.AddListener(trans.TransItem_Scroll.GetChild(i).GetComponent<Item_Parament>().Click_SelectPoetryItem);
+        // the ladder screen's ranking tabs and five-win box; the 1v1 screen's ranking list
+        Holds<Button>(match.Lab_DF.transform, "").onClick.AddListener(() => match.Click_SwitchList(1));
+        Holds<Button>(match.Lab_HY.transform, "").onClick.AddListener(() => match.Click_SwitchList(2));
+        Holds<Button>(match.Parent_5WinBox, "5WinAwardBox/Button_5WinAwardBox").onClick.AddListener(match.Click_reqLadderStarRewards);
+        show.J_Match.GetComponent<OneVsOneMain>().RankListPanel.transform.Find("List_Scrooll").gameObject.AddComponent<ChallengeRank_SetParament>();
+        // the record panel's tabs and the encyclopedia's
+        Holds<Button>(recordTabs.Label_Record, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(1));
+        Holds<Button>(recordTabs.Label_LastWeek, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(2));
+        Holds<Button>(recordTabs.Label_Champion, "").onClick.AddListener(() => recordTabs.fn_ClickCurrentLabel(3));
+        for (int i = 0; i < 3; i++)
+        {
+            int page = i + 1;
+            Holds<Button>(show.ZJ_Script.LableArray[i], "").onClick.AddListener(() => show.ZJ_Script.fn_MoveZhuJian(page));
+        }
+        // the betting window holds its texts, arrow and amount slider, with the amount's steps
+        foreach (Component part in new Component[] { bets.Text_Country1, bets.Text_Country2, bets.Text_BetMoney, bets.Text_MaxNum, bets.GreenArrow, bets.slider, bets.InputText })
+            part.transform.SetParent(bets.BetWindow.transform);
+        bets.slider.onValueChanged.AddListener(v => bets.Drag_Slider());
+        Holds<Button>(Child(bets.BetWindow, "Button_Add").transform, "").onClick.AddListener(() => bets.Click_AddMoney(1));
+        Holds<Button>(Child(bets.BetWindow, "Button_Sub").transform, "").onClick.AddListener(() => bets.Click_AddMoney(-1));
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);
         // the settings, the country choice and the tips and help frames open only when asked for
@@ -265,8 +558,31 @@ public static class Scenes
         OneVsOneMain oneVsOne = show.J_Match.GetComponent<OneVsOneMain>();
         oneVsOne.Button_Create.transform.Find("Text_Num").GetComponent<Text>().text = "100";
         for (int i = 0; i < 4; i++)
-            Child(oneVsOne.Black_OpenCreate1V1.transform.Find("Frame/BottomFrame/Slogans").gameObject, "Slogan" + i).AddComponent<Toggle>().transform.Find("Label");
+        {
+            int slogan = i;
+            Toggle toggle = Child(oneVsOne.Black_OpenCreate1V1.transform.Find("Frame/BottomFrame/Slogans").gameObject, "Slogan" + i).AddComponent<Toggle>();
+            toggle.transform.Find("Label");
+            toggle.onValueChanged.AddListener(on => oneVsOne.Click_SelectSlogans(slogan));
+        }
         oneVsOne.Black_OpenCreate1V1.SetActive(false);
+        // the match screen's buttons: the ladder and 1v1 tabs, start and cancel a ladder match, the 1v1
+        // challenge's create, confirm and withdraw, the answers to a challenge, and the watch wait's cancel
+        MatchOpponent matching = show.J_Match.GetComponent<MatchOpponent>();
+        match.LabButton_QY.onClick.AddListener(() => match.Click_SwitchPanel(1));
+        match.LabButton_1V1.onClick.AddListener(() => match.Click_SwitchPanel(2));
+        Holds<Button>(match.StartButton.transform, "").onClick.AddListener(matching.Click_StartMatch);
+        Holds<Button>(matching.Black_MatchOpp.transform, "Button_Cancel").onClick.AddListener(matching.Click_CancelMatch);
+        Holds<Button>(oneVsOne.Lab_Clg.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(1));
+        Holds<Button>(oneVsOne.Lab_Rnk.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(2));
+        Holds<Button>(oneVsOne.Button_Create.transform, "").onClick.AddListener(oneVsOne.Click_CreateChallenge_Frame);
+        Holds<Button>(oneVsOne.Black_OpenCreate1V1.transform, "Frame/Button_Ok").onClick.AddListener(oneVsOne.Click_CreateChallenge);
+        Holds<Button>(oneVsOne.Black_OpenCreate1V1.transform, "Frame/Button_Close").onClick.AddListener(() => oneVsOne.Black_OpenCreate1V1.SetActive(false));
+        Holds<Button>(oneVsOne.Button_Cancel.transform, "").onClick.AddListener(oneVsOne.Click_RemovelChallenge);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Ok").onClick.AddListener(oneVsOne.Click_AcceptChallenge);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Not").onClick.AddListener(oneVsOne.Click_ReqNot);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Cancel").onClick.AddListener(oneVsOne.Click_ReqCancel);
+        Holds<Button>(oneVsOne.EnterPanel, "Frame/Bottom_Red/Button_Close").onClick.AddListener(oneVsOne.Click_OkAndClose);
+        Holds<Button>(show.Black_WaitWatch.transform, "Button_Cancel").onClick.AddListener(show.Click_CancelWatchBattle);
         GameObject clgRow = oneVsOne.ClgListPanel.transform.Find("List_Scrooll").gameObject.AddComponent<Challenge_SetParament>().Ref_ItemCell;
         clgRow.transform.Find("Image_Center/Button_Clg").gameObject.AddComponent<Button>().onClick.AddListener(clgRow.AddComponent<Button_ParaIDs>().Click_Req1V1Challenge);
         show.F_Friends.GetComponent<SendTalks_Friend>().BreakWindow.SetActive(false);
@@ -279,6 +595,175 @@ public static class Scenes
         awards.Black_MatchAward_Copper.gameObject.SetActive(false); // a ladder award opens when one arrives
         awards.Black_MatchAward_Item.gameObject.SetActive(false);
         bets.BetWindow.SetActive(false);
+        // every screen but the main city, and every popup and overlay, is closed at start; the shop
+        // and the poetry scroll stay open, as UI_ShowMode.Start finds their lists among active children;
+        // so does the PVE panel beside the main city, which the game only ever reopens
+        foreach (GameObject screen in new[] { show.B_HeroSetting, show.C_Court, show.D_Home, show.F_Friends,
+            show.H_Encounter, show.I_Contend, show.J_Match, show.K_HeroData, show.L_SoldierData, show.N_PlayerData,
+            show.Q_EquipData, show.P_KeXiangJu, show.M_Map, show.Panel_RandomMap, show.M_MapExpedition,
+            show.Black_EntryIllusory, show.Black_WaitWatch, show.Panel_GoBack_Tut, show.GuideFrame,
+            show.TextFrame_Ask, show.TextFrame_AskOk, show.HandRect.gameObject, show.BT_GoBack, ability.Black_AddAbility,
+            ability.Black_EnterResetAbility, show.J_Match.GetComponent<MatchOpponent>().Black_MatchOpp, match.Panel_AddScore.gameObject })
+            screen.SetActive(false);
+        show.UI_BlackFade.alpha = 0; // the fade is clear and closed until a switch fades
+        show.UI_BlackFade.gameObject.SetActive(false);
+        // the dismissal question's texts sit in its window, the no-one tip in the list
+        dismiss.Text_Content.transform.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Text_MoneyNum.transform.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Sprite_BG.SetParent(dismiss.DismissAskWindow.transform);
+        dismiss.Text_NoBodyTips.transform.SetParent(dismiss.DismissList.transform);
+        dismiss.dis_SetPara.transform.SetParent(dismiss.DismissList.transform);
+        // references the scene gives: the guide's buy frame is the buy dialog's panel; one box each for
+        // the rename and the friend chat
+        show.Frame_Buy = buy.Frame_Buy.parent.gameObject;
+        PlayerInfo info = show.N_PlayerData.GetComponent<PlayerInfo>();
+        info.inputField_Rename = info.Black_ModifName.transform.Find("Frame/Input_FindbyName/InputField").GetComponent<InputField>();
+        SendTalks_Friend talks = show.F_Friends.GetComponent<SendTalks_Friend>();
+        talks.InputText = talks.inputTalk;
+        System.Array.Resize(ref general.EquipIcon, 42); // a treasure icon for each row of the treasure table
+        // The main city: each road sign enters its scene (the last the settings), the bottom button
+        // shows or hides the signs, the back button goes back, the lock over the arena is not open
+        // yet; the side list slides in from the right, the message bar expands on a tap
+        Drag_City city = show.CityScript;
+        for (int i = 0; i < city.ButtonArray.Length; i++)
+        {
+            int sign = i;
+            city.ButtonArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => city.fn_ClickMainButton(sign));
+        }
+        Text signsText = show.BT_MainButtonShow.transform.Find("Text").GetComponent<Text>();
+        show.BT_MainButtonShow.AddComponent<Button>().onClick.AddListener(() => city.fn_ShowAllButtons(signsText));
+        show.BT_GoBack.AddComponent<Button>().onClick.AddListener(show.fn_GoBack_Tut);
+        city.ArenaLock.AddComponent<Button>().onClick.AddListener(show.Click_NoAction);
+        show.IF_HeroSetting.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(7));
+        show.BT_Friend.AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(9));
+        // the main city's encyclopedia and encounter buttons
+        Child(show.A_MainCity, "Button_Guide").AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(8));
+        Child(show.A_MainCity, "Button_Encounter").AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(10));
+        Button_ExpandList expand = Child(show.A_MainCity, "Button_ExpandList").AddComponent<Button_ExpandList>();
+        expand.SoundScript = sound;
+        foreach (Transform t in new Transform[] { expand.ListFrame, expand.CourtButtons, expand.Shelter_Rect.transform })
+            t.SetParent(show.A_MainCity.transform);
+        expand.ListFrame.anchoredPosition = new Vector2(720, 0);
+        expand.ListFrame.gameObject.SetActive(false);
+        expand.Shelter_Rect.SetActive(false);
+        Child(show.A_MainCity, "MessageBar").AddComponent<MessageBar>().AllMessage.SetActive(false);
+        // the tutorial's leave question: leave goes back, cancel returns to the tutorial map
+        Holds<Button>(show.Panel_GoBack_Tut.transform, "Button_OK").onClick.AddListener(show.fn_GoBack);
+        Button_GoBack stay = Holds<Button_GoBack>(show.Panel_GoBack_Tut.transform, "Button_Cancel");
+        Object.DestroyImmediate(stay.CurPanel);
+        Object.DestroyImmediate(stay.NewPanel);
+        stay.CurPanel = show.Panel_GoBack_Tut;
+        stay.NewPanel = show.Panel_RandomMap;
+        // the tips and help frames close with their button; closing a tip opens the next queued notice
+        Button closeTips = Holds<Button>(map.Panel_Frame_Tips, "Frame/Button_Close");
+        closeTips.onClick.AddListener(map.Click_CloseAllPanel);
+        closeTips.onClick.AddListener(show.Click_NextTipsInfo);
+        Holds<Button>(map.Panel_Frame_Help, "Frame/Button_Close").onClick.AddListener(map.Click_CloseAllPanel);
+        // each screen's help button opens its help page
+        MatchScript matchScreen = show.J_Match.GetComponent<MatchScript>();
+        Holds<Button>(show.D_Home.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Find);
+        Holds<Button>(show.J_Match.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Match);
+        Holds<Button>(matchScreen.Panel_1V1, "Button_Help").onClick.AddListener(show.Click_OpenHelp_1V1);
+        Holds<Button>(show.M_MapExpedition.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Expedition);
+        Holds<Button>(show.Panel_Pve.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PVE);
+        Holds<Button>(show.N_PlayerData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PlayerLevel);
+        Holds<Button>(show.K_HeroData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_LevelUp);
+        // the country choice: the ask frame's button opens it, a state's button picks it, enter sends it
+        Holds<Button>(show.TextFrame_Ask.transform, "Button_OK").onClick.AddListener(show.Click_AskSelectState);
+        Z_SelectCountry countries = show.Panel_SelectCountry.GetComponent<Z_SelectCountry>();
+        for (int state = 1; state <= 7; state++)
+        {
+            int picked = state;
+            GameObject flag = Child(countries.SelectCountryParent.gameObject, "Country" + state);
+            flag.AddComponent<Image>();
+            flag.AddComponent<Button>().onClick.AddListener(() => countries.Click_SelectCountry(picked));
+        }
+        countries.EnterButton.onClick.AddListener(countries.Click_Enter);
+        // home: a search by hero or treasure, copper or gold; a tap on the waiting picture skips the
+        // music; the search screen holds the door's and the box's groups (each picture with its open
+        // button) and the result's view and close buttons; the rest button, the music panel, the plaque
+        for (int mode = 1; mode <= 4; mode++)
+        {
+            int visit = mode;
+            RectTransform panel = mode <= 2 ? finding.Panel_FindHero : finding.Panel_FindEquip;
+            Holds<Button>(panel, mode % 2 == 1 ? "Button_Copper" : "Button_Gold").onClick.AddListener(() => finding.Click_Finding(visit));
+        }
+        finding.Toggle_Quickly.onValueChanged.AddListener(v => finding.Click_ToggleQuicklyFind());
+        foreach (Component part in new Component[] { finding.Frame_Finding.transform, finding.IconsShowBottom, finding.Text_MoreFind.transform,
+            finding.Img_Finding.transform, finding.DoorUIGroup.transform, finding.BoxUIGroup.transform, finding.LastButtons.transform,
+            finding.LastResult.transform, finding.Text_Title, finding.Text_MaxFindRange })
+            part.transform.SetParent(finding.Plane_Finding.transform);
+        finding.DoorScript.transform.SetParent(finding.DoorUIGroup.transform);
+        finding.BoxScript.transform.SetParent(finding.BoxUIGroup.transform);
+        finding.DoorHierarchy.SetActive(false); // the door and box show, and are filmed, only in a search
+        finding.BoxHierarchy.SetActive(false);
+        finding.RenderCamera.SetActive(false);
+        finding.Img_Finding.AddComponent<Button>().onClick.AddListener(finding.Click_WaitingEnd);
+        Holds<Button>(finding.DoorUIGroup.transform, "Button_Open").onClick.AddListener(finding.DoorScript.Click_Button_KnockDoor);
+        Holds<Button>(finding.BoxUIGroup.transform, "Button_Open").onClick.AddListener(finding.BoxScript.Click_Button_OpenBox);
+        Child(finding.LastButtons, "Button_View").AddComponent<Button>().onClick.AddListener(finding.Click_OpenHeroSetting);
+        Child(finding.LastButtons, "Button_Close").AddComponent<Button>().onClick.AddListener(finding.Click_Close);
+        Sleep rest = show.D_Home.GetComponent<Sleep>();
+        rest.Button_Sleep.onClick.AddListener(rest.Click_EnterSleep);
+        rest.BlackFade.gameObject.SetActive(false);
+        rest.Text_Sleep.SetActive(false);
+        rest.ADV.SetActive(false);
+        finding.Button_BGM.AddComponent<Button>().onClick.AddListener(finding.Click_OpenBGM);
+        Holds<Button>(finding.Panel_BGM.transform, "Button_Back").onClick.AddListener(finding.Click_Goback_BGMtoFind);
+        finding.Panel_Scroll.SetParent(finding.Panel_BGM.transform);
+        // the home's music rows, the fourth the home's own (the music the home opens with)
+        AudioClip[] tracks = { sound.BG_City, sound.BG_Court, sound.BG_Shop, sound.BG_Home, sound.BG_Arena, sound.BG_Map, sound.BG_Tut, sound.BG_Encounter };
+        for (int i = 0; i < tracks.Length; i++)
+        {
+            AudioClip track = tracks[i];
+            int row = i + 1;
+            Button play = Child(finding.Panel_Scroll.gameObject, "Row" + row).AddComponent<Button>();
+            play.onClick.AddListener(() => finding.Click_Play_BGM(track));
+            play.onClick.AddListener(() => finding.Click_SetCurPlayBGMColor(row));
+        }
+        finding.Panel_BGM.SetActive(false);
+        finding.inputField.onEndEdit.AddListener(v => finding.Click_InputPaiBian());
+        // the shop's two tabs, a top-up row's buy button, the buy dialog's copper, gold and cancel
+        // buttons and its poetry switch, the use-item dialog's buttons, a treasure row's use button
+        tabs.Label_Shop.gameObject.AddComponent<Button>().onClick.AddListener(() => tabs.fn_ClickCurrentLabel(1));
+        tabs.Label_Charge.gameObject.AddComponent<Button>().onClick.AddListener(() => tabs.fn_ClickCurrentLabel(2));
+        Transform chargeRow = tabs.List_Charge.GetComponent<Charge_SetParament>().Ref_ItemCell.transform;
+        Holds<Button>(chargeRow, "BuyButton").onClick.AddListener(chargeRow.GetComponent<Item_Parament>().Click_Charge);
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Copper").onClick.AddListener(() => buy.click_BuyOK(0));
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Gold").onClick.AddListener(() => buy.click_BuyOK(1));
+        Holds<Button>(buy.Frame_Buy, "Bottom_Red/Button_Cancel").onClick.AddListener(() => buy.Frame_Buy.parent.gameObject.SetActive(false));
+        buy.Toggle_UsePoetry.onValueChanged.AddListener(v => buy.Click_ToggleChange_UsePoetry());
+        Holds<Button>(buy.Frame_UseItem, "Frame/Bottom/Button_Use").onClick.AddListener(buy.Click_UseItem);
+        Holds<Button>(buy.Frame_UseItem, "Frame/Bottom/Button_Cancel").onClick.AddListener(() => buy.Frame_UseItem.gameObject.SetActive(false));
+        Holds<Button>(equipRow, "UseButton").onClick.AddListener(equipRow.GetComponent<Item_Parament>().Click_UseItem);
+        // the gold-to-copper window: the slider and the step buttons choose the gold, send exchanges it
+        TransCopper exchange = show.TransCopperScript;
+        exchange.slider.onValueChanged.AddListener(v => exchange.Drag_Slider());
+        foreach (int step in new[] { -10, -1, 1, 10 })
+            Child(exchange.gameObject, step < 0 ? "Button_Sub" + -step : "Button_Add" + step).AddComponent<Button>().onClick.AddListener(() => exchange.Click_AddMoney(step));
+        Child(exchange.gameObject, "Button_Send").AddComponent<Button>().onClick.AddListener(exchange.Click_SendTranslateCopper);
+        // the hero publish: its icon opens the panel, a hero's picture its info, the close button closes it
+        heroPublish publish = canvas.GetComponentInChildren<heroPublish>();
+        publish.HeroPublishIcon.AddComponent<Button>().onClick.AddListener(() => publish.fn_CheckHeroPublish(true));
+        for (int i = 1; i <= 2; i++)
+            Holds<Button>(publishHeroes, "Sprite_BG" + i).onClick.AddListener(publishHeroes.Find("Sprite_BG" + i).GetComponent<Item_Parament>().Click_OpenPublishHeroInfo);
+        Holds<Button>(publish.Panel_HeroPublish, "Frame/Button_Close").onClick.AddListener(() => publish.Panel_HeroPublish.gameObject.SetActive(false));
+        // the settings: the display toggles and the volume slider store the choice; the feedback box
+        // drops what outgrows it and the send button sends it; log out and quit
+        O_Setting setting = show.O_Setting.GetComponent<O_Setting>();
+        Transform group = show.O_Setting.transform.Find("Frame/Bottom/Group1");
+        group.Find("Toggle_ShowGrid").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Grid());
+        group.Find("Toggle_ShowOutline").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Outline());
+        group.Find("Toggle_ShowShadow").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_Shadow());
+        group.Find("Toggle_ShowView").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleChange_View());
+        group.Find("Toggle_Shake").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleUseAttackShake());
+        group.Find("Toggle_UseBlackFade").GetComponent<Toggle>().onValueChanged.AddListener(v => setting.Click_ToggleUseBlackFade());
+        group.Find("Slider_Volume/Slider").GetComponent<Slider>().onValueChanged.AddListener(v => setting.Drag_SliderVolume());
+        setting.InputField_Message.textComponent.rectTransform.sizeDelta = new Vector2(400, 120);
+        setting.InputField_Message.onValueChanged.AddListener(v => setting.Input_StringLimit(true));
+        Child(show.O_Setting, "Button_Send").AddComponent<Button>().onClick.AddListener(setting.Click_SendMessage);
+        Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Logout").onClick.AddListener(setting.Click_GoBackLogin);
+        Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Exit").onClick.AddListener(setting.Click_OpenGameExit);
     }
 
     // The references between the game's own components that a scene holds: each empty field of a
@@ -314,11 +799,29 @@ public static class Scenes
         return null;
     }
 
+    // The row template of the scene's list of type L holds a T.
+    static void Row<T, L>() where T : Component where L : CopyItem.Root_SetParament
+    {
+        ((L)Find("MainUI", typeof(L))).Ref_ItemCell.AddComponent<T>();
+    }
+
+    // The object at the path under a parent holds a T, as the scene or prefab has it.
+    static T Holds<T>(Transform parent, string path) where T : Component
+    {
+        return (path.Length == 0 ? parent : parent.Find(path)).gameObject.AddComponent<T>();
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform);
         return go;
+    }
+
+    // A button of a scene object that calls that handler.
+    static void ClickCalls(Transform button, UnityEngine.Events.UnityAction handler)
+    {
+        button.gameObject.AddComponent<Button>().onClick.AddListener(handler);
     }
 
     // An icon of a row template that is dragged or dropped on: a button with its drag and drop modes.
@@ -330,9 +833,11 @@ public static class Scenes
         d.dropMode = drop;
     }
 
-    // A row template holding a buy button, as the scene's row prefabs do: the rows are copies of it.
-    static void BuyRow(CopyItem.Root_SetParament list)
+    // A row template holding its row parameters and a buy button, as the scene's row prefabs do: the
+    // rows are copies of it. What the button buys (Item_Parament.contentID): 1 a hero, 2 soldiers, 3 a treasure.
+    static void BuyRow(CopyItem.Root_SetParament list, int contentID)
     {
+        list.Ref_ItemCell.AddComponent<Item_Parament>().contentID = contentID;
         Child(list.Ref_ItemCell, "BuyButton_Both").AddComponent<BuyButton_OpenWin>();
     }
 
@@ -378,8 +883,47 @@ public static class Scenes
         tutorial.Text_Tip.transform.SetParent(tutorial.TipFrame);
         tutorial.Text_Talk.transform.SetParent(tutorial.TalkFrame);
         tutorial.Text_Result.transform.SetParent(tutorial.ResultFrame);
-        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button
+        foreach (PlayerScript p in new[] { p1, p2 }) // each side has its own skill button; a hold on its portrait shows its info
+        {
             p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
+            p.Img_HeroPic.gameObject.AddComponent<ShowHeroInfo>().playerScript = p;
+        }
+        // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
+        // each type of the soldier table (its place is its type), the flag, the hole, the two snares
+        // and the team link line
+        Transform prefabs = Child(manager, "Prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        main.BlockRef.SetParent(prefabs);
+        main.BlockRef.gameObject.AddComponent<BlockScript>();
+        System.Array.Resize(ref main.SoldiersLibrary, JSonLoader.self.HeroSoldierList.Count);
+        for (int i = 0; i < main.SoldiersLibrary.Length; i++)
+        {
+            main.SoldiersLibrary[i] = main.SoldiersLibrary[i] ?? Child(manager, "SoldiersLibrary[" + i + "]").transform;
+            SoldierScript soldier = Soldier(main.SoldiersLibrary[i], prefabs, (SoldierScript.SoldierType)i);
+            soldier.soldierClass = (SoldierScript.SoldierClass)int.Parse(JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSoldierList, i + 1, "class").ToString());
+        }
+        Soldier(main.Flag, prefabs, SoldierScript.SoldierType.FLAG);
+        main.Hole.SetParent(prefabs);
+        main.Hole.gameObject.AddComponent<FX_Hole>();
+        foreach (Transform snare in new[] { main.SnareYin, main.SnareYang })
+            snare.SetParent(prefabs);
+        main.SnareYin.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YIN;
+        main.SnareYang.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YANG;
+        GameObject link = Child(prefabs.gameObject, "LineRendererPF");
+        link.AddComponent<LineRenderScript>();
+        foreach (PlayerScript p in new[] { p1, p2 })
+        {
+            Object.Destroy(p.GroupLink.gameObject);
+            p.GroupLink = link.transform;
+        }
+        // the end panels' exit buttons leave the battle; the ladder panel's seven remarks start hidden
+        // (the panel shows the earned ones), its add-friend button asks for the opponent
+        BattleStatistics statistics = manager.GetComponent<BattleStatistics>();
+        foreach (Transform exit in new[] { statistics.StatPanel.parent, manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black, manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black })
+            exit.Find("ButtonExit").gameObject.AddComponent<Button>().onClick.AddListener(main.fn_ExitBattle);
+        for (int i = 0; i < 7; i++)
+            Child(statistics.StatPanel.Find("Remarks").gameObject, "Remark" + i).AddComponent<CanvasGroup>();
+        statistics.OppPanel.Find("Panel_OppPlayer/Button_Req").gameObject.AddComponent<Button>().onClick.AddListener(statistics.Click_ReqAddFriend);
         Wire("BattleLand");
         main.WinPlayer = null; // the server names the winner
         foreach (PlayerScript p in new[] { p1, p2 })
@@ -391,5 +935,39 @@ public static class Scenes
             while (p.transform.childCount > 0)
                 p.transform.GetChild(0).SetParent(parts);
         }
+        // the portrait's talk ring: four phrases and the surrender (5), the two applause buttons of a
+        // spectator and the leave button; the ring, the talk bubbles and the surrender window start closed
+        HeroTalk talk = p1.TalkScript;
+        talk.gameObject.AddComponent<Image>(); // the portrait a tap opens the ring on
+        foreach (string text in new[] { "Surrender/Bottom/LabBottom/Text", "Surrender/Bottom/ContentBoard/Text_Content", "Surrender/Button_Ok/Text" })
+            talk.SurrenderWindow.transform.Find(text).gameObject.AddComponent<LocalizationText>();
+        for (int i = 0; i < talk.TalkArray.Length; i++)
+        {
+            int id = i + 1;
+            talk.TalkArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_SendTalk(id));
+        }
+        talk.GuZhang1.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(1));
+        talk.GuZhang2.gameObject.AddComponent<Button>().onClick.AddListener(() => talk.Click_Applaud(2));
+        talk.TalkExit.gameObject.AddComponent<Button>().onClick.AddListener(talk.Click_LeaveNovice);
+        foreach (RectTransform closed in new[] { talk.GuZhang1, talk.GuZhang2, talk.TalkExit }.Concat(talk.TalkArray))
+            closed.gameObject.SetActive(false);
+        foreach (GameObject closed in new[] { talk.SurrenderWindow, talk.TalkFrameSelf, talk.TalkFrameOpp, talk.TalkThinkOpp })
+            closed.SetActive(false);
+        // a tap on a tutorial tip goes on to the next step
+        tutorial.TipFrame.gameObject.AddComponent<Button>().onClick.AddListener(tutorial.Click_NextTip);
+    }
+
+    // A soldier prefab of that type: its effects (child 0) and its model (child 1) with the animator
+    // and the weapon effects.
+    static SoldierScript Soldier(Transform prefab, Transform prefabs, SoldierScript.SoldierType type)
+    {
+        prefab.SetParent(prefabs);
+        Child(prefab.gameObject, "FX");
+        GameObject model = Child(prefab.gameObject, "SoldierRef");
+        model.AddComponent<Animator>();
+        model.AddComponent<WeaponFX>();
+        SoldierScript soldier = prefab.gameObject.AddComponent<SoldierScript>();
+        soldier.soldierType = type;
+        return soldier;
     }
 }
