@@ -69,20 +69,23 @@ namespace Game.Tests
             Assert.True(UnityEngine.Application.isQuitting);
         }
 
-        // J01: started again while a ladder battle runs, the client loads the battle and shows the
-        // server's state of it (round 3, the heroes' HP) instead of starting a new one.
-        [Fact]
-        public void Relogin_IntoARunningBattle_ShowsTheServersBattle()
+        // J01: started again while a battle runs (a ladder battle, 1, or a boss battle, 5), the client
+        // loads the battle and shows the server's state of it (round 3, the heroes' HP) instead of
+        // starting a new one.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(5)]
+        public void Relogin_IntoARunningBattle_ShowsTheServersBattle(int spaceType)
         {
             Scenes.Start();
-            GameServer.LoginWith("tester", Script("\"spaceType\": 0", "\"spaceType\": 1").Replace("\"inBattle\": 0", "\"inBattle\": 1"));
-            Client.Run("wait 1", "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
+            GameServer.LoginWith("tester", Script("\"spaceType\": 0", "\"spaceType\": " + spaceType).Replace("\"inBattle\": 0", "\"inBattle\": 1"));
+            Client.Run("wait 1", "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":" + spaceType + ",\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}");
             Client.Run("server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
                 "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
                 "server event addSpaceGeometryMapping [\"battle\"]", "wait 3");
             string side = "{\"avatarID\": @, \"actionPoint\": 2, \"remainTime\": 20, \"heroInfo\": {\"heroID\": @, \"heroHp\": HP, \"heroPos\": 2, \"heroPower\": 0, \"heroForce\": 0, \"heroSkill\": {\"buffList\": [], \"idList\": []}},"
                 + " \"equipInfo\": {\"equipID\": 0, \"baozhuValue\": 0}, \"soldiersInfoList\": {\"values\": []}, \"barrackInfoList\": {\"values\": []}, \"enrageList\": [], \"teamsInfoList\": {\"values\": []}, \"reserveList\": []}";
-            Client.Run("server call respBattleInfo [{\"space\": {\"spaceType\": 1, \"roundNum\": 3, \"actionAvatarID\": 1, \"redRound\": 0, \"dec\": 10, \"mapID\": 1, \"musicID\": 1}, \"player1\": "
+            Client.Run("server call respBattleInfo [{\"space\": {\"spaceType\": " + spaceType + ", \"roundNum\": 3, \"actionAvatarID\": 1, \"redRound\": 0, \"dec\": 10, \"mapID\": 1, \"musicID\": 1}, \"player1\": "
                 + side.Replace("@", "1").Replace("HP", "8") + ", \"player2\": " + side.Replace("@", "2").Replace("HP", "6") + "}, 1]", "wait 3");
 
             Assert.Contains("Text_DecRound: 3", Commands.Show("MainManager"));
