@@ -63,6 +63,7 @@ namespace Game.Tests
             Client.Run("click " + Screen + "/Dismiss/Button_OpenList");
             string row = Screen + "/Dismiss/DismissList/dis_SetPara/Child1/Ref_ItemCell_0";
             Assert.Contains("晋文公", Commands.Show(row));
+            Assert.DoesNotContain("IDS_", Commands.Show(row)); // the name, not its key
             Client.Run("click " + row);
             string ask = Commands.Show(Screen + "/Dismiss/DismissAskWindow");
             Assert.Contains("晋文公", ask);

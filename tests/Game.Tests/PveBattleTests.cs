@@ -33,14 +33,15 @@ namespace Game.Tests
         static string Snapshot = "server call respBattleInfo [{\"space\": {\"spaceType\": 4, \"roundNum\": 1, \"actionAvatarID\": 1, \"redRound\": 0, \"dec\": 0, \"mapID\": 1, \"musicID\": 1}, "
             + "\"player1\": " + Side(1, 1) + ", \"player2\": " + Side(2, 70) + "}, 0]";
 
+        const string Teacher = "server enter 2 Avatar {\"name\":\"teacher\",\"nameB\":\"teacher\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":4,\"inBattle\":1,\"heroID\":70,\"equipID\":0,\"heroLevel\":1,\"heroMaxHp\":10}";
+
         // The tutorial map's level icon and its enter button; the server opens the tutorial space
         // (4): the teacher enters, the snapshot and the scene follow, the battle and my round start.
         static void StartTutorialLevel(string icon)
         {
             Client.Run("click " + Pve + "Button_Tut", "click Main Camera/IconParent/" + icon, "click Main Camera/Black_TutBattleFrame/Frame/Bottom/Button_Enter");
             Client.Run("server set spaceType 4", "server set inBattle 1",
-                "server enter 2 Avatar {\"name\":\"teacher\",\"nameB\":\"teacher\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":4,\"inBattle\":1,\"heroID\":70,\"equipID\":0,\"heroLevel\":1,\"heroMaxHp\":10}",
-                Snapshot, "server event addSpaceGeometryMapping [\"battle\"]", "wait 4");
+                Teacher, Snapshot, "server event addSpaceGeometryMapping [\"battle\"]", "wait 4");
             Client.Run("server call battleStart", "server call roundStart [1, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateHp [-1, 10, 10]",
                 "server call onUpdateAp [-1, 3]", "server call changeTeamWaitTimes [-1, {\"values\":[]}, []]",
                 "server call onAlignmentInfo [-1, {\"values\":[{\"id\":11,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}]", "wait 1");
@@ -70,6 +71,15 @@ namespace Game.Tests
             Client.Run("server call respEnterNovice [102, 2]", Snapshot, "wait 1");
             Assert.Contains("Text_Title: 教学第2关", Commands.Show("Canvas/TutorialBattle"));
             Assert.Equal(2, Client.Sent("reqBeReady").Length);
+        }
+
+        // J30: the teacher's side (hero 0, no skill of its own) loads in full: the load catches nothing.
+        [Fact]
+        public void Tutorial_TheTeachersSideLoadsWithoutAnError()
+        {
+            Client.Run("click " + Pve + "Button_Tut", "click Main Camera/IconParent/Icons[1]_1", "click Main Camera/Black_TutBattleFrame/Frame/Bottom/Button_Enter");
+            Client.Type("server set spaceType 4", "server set inBattle 1", Teacher, Snapshot, "server event addSpaceGeometryMapping [\"battle\"]", "wait 4");
+            Assert.DoesNotContain("<color=#C50909FF>", log.ToString());
         }
 
         // How a tutorial level ends: a loss asks for the same level again; passing the last level
