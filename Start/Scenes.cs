@@ -339,12 +339,14 @@ public static class Scenes
         Child(show.J_Match, "Button_AwardTable").AddComponent<Button>().onClick.AddListener(awardTable.Click_OpenAwardTable);
         // the city-battle bets' table
         bets.List_Base = Resources.Load<TextAsset>("List_CityBattle");
-        // the court's donation picker: the amount and the count, each with its two step buttons
+        // the court's donation picker: the amount and the count, each with its slider and two step buttons
         C3_ShanCai shanCai = Child(show.C_Court, "C3_ShanCai").AddComponent<C3_ShanCai>();
         Child(shanCai.gameObject, "Button_AddMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(1));
         Child(shanCai.gameObject, "Button_DecMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(-1));
         Child(shanCai.gameObject, "Button_AddCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(10));
         Child(shanCai.gameObject, "Button_DecCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(-10));
+        shanCai.Slider_Money.onValueChanged.AddListener(v => shanCai.Drag_Slider_Money());
+        shanCai.Slider_Count.onValueChanged.AddListener(v => shanCai.Drag_Slider_Count());
         // the encounter screen's lists (own and enemy towns from their tables, the friends), the contend
         // screen's court list and the achievements on the player's card, each scrolling its first child
         System.Func<GameObject, string, GameObject> tableList = (screen, name) => { GameObject l = Child(screen, name); Child(l, "Content"); return l; };

@@ -403,6 +403,8 @@ namespace Game.Tests
             Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click Main Camera/A_MainCity/ButtonArray[0]", "wait 2", "click " + Court + "/C3_ShanCai/Button_AddMoney");
             Assert.Contains("Text_CurMoney: 200", Commands.Show(Court + "/C3_ShanCai"));
             Assert.Contains("Text_MaxCount: 20", Commands.Show(Court + "/C3_ShanCai"));
+            Client.Run("input " + Court + "/C3_ShanCai/Slider_Money 1000");
+            Assert.Contains("Text_MaxCount: 100", Commands.Show(Court + "/C3_ShanCai"));
         }
     }
 }
