@@ -161,7 +161,8 @@ namespace Game.Tests
         }
 
         // J23: combining five upper poems into one middle poem: the row's button opens the frame,
-        // which offers as many as the poems allow; its confirm asks the server, whose changes show.
+        // which offers as many as the poems allow; its confirm asks the server, whose changes show,
+        // a removal that leaves some poems too.
         [Fact]
         public void J23_Poetry_CombinesPoems()
         {
@@ -180,6 +181,8 @@ namespace Game.Tests
 
             Client.Run("server call onPoetryRemove [1, 1, 10]", "server call respPoetryCombine [1, 2, 2, 0]");
             Assert.Contains("兵家诗词·中", Commands.Show(Poetry + "/List_Poetrys"));
+            Client.Run("server call onPoetryRemove [1, 2, 1]"); // a stack that stays shows its new count
+            Assert.Contains("Text_Num: 1", Commands.Show(Poetry + "/List_Poetrys/Child1/Ref_ItemCell_1"));
         }
 
         // J23: a poem's row says which hero type's poem it is.

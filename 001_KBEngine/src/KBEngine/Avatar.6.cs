@@ -896,6 +896,10 @@ namespace KBEngine
             Poetrys_SetParament.self.fn_CheckRemoveOneItem();
           }
         }
+        else if (Poetrys_SetParament.self)
+        {
+          Poetrys_SetParament.self.fn_RefurbishItems();
+        }
       }
     }
 
