@@ -573,7 +573,8 @@ public static class Scenes
         match.LabButton_QY.onClick.AddListener(() => match.Click_SwitchPanel(1));
         match.LabButton_1V1.onClick.AddListener(() => match.Click_SwitchPanel(2));
         Holds<Button>(match.StartButton.transform, "").onClick.AddListener(matching.Click_StartMatch);
-        Holds<Button>(matching.Black_MatchOpp.transform, "Button_Cancel").onClick.AddListener(matching.Click_CancelMatch);
+        matching.Btn_Cancel.transform.SetParent(matching.Black_MatchOpp.transform);
+        matching.Btn_Cancel.onClick.AddListener(matching.Click_CancelMatch);
         Holds<Button>(oneVsOne.Lab_Clg.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(1));
         Holds<Button>(oneVsOne.Lab_Rnk.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(2));
         Holds<Button>(oneVsOne.Button_Create.transform, "").onClick.AddListener(oneVsOne.Click_CreateChallenge_Frame);

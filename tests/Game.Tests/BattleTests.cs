@@ -65,7 +65,7 @@ namespace Game.Tests
             Client.Run("server call onLadderBattle [5, 20, 300, 600, 2, 3]", "click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Assert.Contains("Text_ScoreWeek: 300", Commands.Show("Main Camera/J_Match"));
             Assert.Contains("Text_CurAndMax_QY: 20/50", Commands.Show("Main Camera/J_Match"));
-            Client.Run("click Main Camera/J_Match/StartButton", "wait 3", "click Main Camera/J_Match/Black_MatchOpp/Button_Cancel");
+            Client.Run("click Main Camera/J_Match/StartButton", "wait 3", "click Main Camera/J_Match/Black_MatchOpp/Btn_Cancel");
             Assert.Equal(1, Client.Count("reqCancelLadderMate"));
 
             StartLadderBattle(2);
