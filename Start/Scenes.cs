@@ -230,55 +230,55 @@ public static class Scenes
         foreach (RectTransform frame in new[] { map.Panel_Battle, map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery, map.Panel_ItemFrame, map.Panel_Frame_Award, map.Black_TutBattleFrame })
             frame.gameObject.SetActive(false);
         map.Black_EnterExitIllusory.SetActive(false);
-        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Attack"), () => map.Click_TestEntryBattle(false));
-        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_AttackSkim"), () => map.Click_TestEntryBattle(true));
-        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Search"), () => map.Click_UseItem((int)RandomMap.ItemType.侦察令));
-        ClickCalls(map.Panel_Battle.Find("Frame/Bottom/Button_Gunpowder"), () => map.Click_UseItem((int)RandomMap.ItemType.火药));
-        ClickCalls(map.Panel_Battle.Find("Frame/Button_Close"), () => map.Panel_Battle.gameObject.SetActive(false));
+        Holds<Button>(map.Panel_Battle, "Frame/Bottom/Button_Attack").onClick.AddListener(() => map.Click_TestEntryBattle(false));
+        Holds<Button>(map.Panel_Battle, "Frame/Bottom/Button_AttackSkim").onClick.AddListener(() => map.Click_TestEntryBattle(true));
+        Holds<Button>(map.Panel_Battle, "Frame/Bottom/Button_Search").onClick.AddListener(() => map.Click_UseItem((int)RandomMap.ItemType.侦察令));
+        Holds<Button>(map.Panel_Battle, "Frame/Bottom/Button_Gunpowder").onClick.AddListener(() => map.Click_UseItem((int)RandomMap.ItemType.火药));
+        Holds<Button>(map.Panel_Battle, "Frame/Button_Close").onClick.AddListener(() => map.Panel_Battle.gameObject.SetActive(false));
         for (int i = 0; i < map.ItemIcons.Length; i++)
         {
             int item = i + 1;
-            ClickCalls(map.ItemIcons[i], () => map.Click_Items(item));
+            Holds<Button>(map.ItemIcons[i], "").onClick.AddListener(() => map.Click_Items(item));
         }
-        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseDrugs"), () => map.Click_UseItem((int)RandomMap.ItemType.灵药));
-        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_UseBlood"), () => map.Click_UseItem((int)RandomMap.ItemType.鸡血));
-        ClickCalls(map.Panel_ItemFrame.Find("Frame/Bottom/Button_Close"), () => map.Panel_ItemFrame.gameObject.SetActive(false));
-        ClickCalls(map.Panel_Box.Find("Frame/Bottom/Button_Ok"), map.Click_reqIllusoryOpenBox);
-        ClickCalls(map.Panel_Inn.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseInn);
-        ClickCalls(map.Panel_HotSpring.Find("Frame/Bottom/Button_Ok"), map.Click_reqUseHotSpring);
+        Holds<Button>(map.Panel_ItemFrame, "Frame/Bottom/Button_UseDrugs").onClick.AddListener(() => map.Click_UseItem((int)RandomMap.ItemType.灵药));
+        Holds<Button>(map.Panel_ItemFrame, "Frame/Bottom/Button_UseBlood").onClick.AddListener(() => map.Click_UseItem((int)RandomMap.ItemType.鸡血));
+        Holds<Button>(map.Panel_ItemFrame, "Frame/Bottom/Button_Close").onClick.AddListener(() => map.Panel_ItemFrame.gameObject.SetActive(false));
+        Holds<Button>(map.Panel_Box, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqIllusoryOpenBox);
+        Holds<Button>(map.Panel_Inn, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqUseInn);
+        Holds<Button>(map.Panel_HotSpring, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqUseHotSpring);
         foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery })
-            ClickCalls(frame.Find("Frame/Bottom/Button_Close"), map.Click_CloseAllPanel);
-        ClickCalls(map.Panel_Frame_Award.Find("Frame/Button_Close"), map.Click_EndToGetAward);
-        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Enter"), map.Click_Entry5TutBattle);
-        ClickCalls(map.Black_TutBattleFrame.Find("Frame/Bottom/Button_Close"), () => map.fn_OpenTutBattleFrame(false));
-        ClickCalls(map.Panel_RandomMap.Find("Button_Exit"), () => map.Black_EnterExitIllusory.SetActive(true));
-        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Ok"), map.Click_reqExitIllusory);
-        ClickCalls(map.Black_EnterExitIllusory.transform.Find("Frame/Bottom/Button_Close"), () => map.Black_EnterExitIllusory.SetActive(false));
+            Holds<Button>(frame, "Frame/Bottom/Button_Close").onClick.AddListener(map.Click_CloseAllPanel);
+        Holds<Button>(map.Panel_Frame_Award, "Frame/Button_Close").onClick.AddListener(map.Click_EndToGetAward);
+        Holds<Button>(map.Black_TutBattleFrame, "Frame/Bottom/Button_Enter").onClick.AddListener(map.Click_Entry5TutBattle);
+        Holds<Button>(map.Black_TutBattleFrame, "Frame/Bottom/Button_Close").onClick.AddListener(() => map.fn_OpenTutBattleFrame(false));
+        Holds<Button>(map.Panel_RandomMap, "Button_Exit").onClick.AddListener(() => map.Black_EnterExitIllusory.SetActive(true));
+        Holds<Button>(map.Black_EnterExitIllusory.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqExitIllusory);
+        Holds<Button>(map.Black_EnterExitIllusory.transform, "Frame/Bottom/Button_Close").onClick.AddListener(() => map.Black_EnterExitIllusory.SetActive(false));
         // the PVE panel: the tutorial map, the illusory hall, the expedition and the monster list's
         // toggle; a monster row's texts by key and its gold unlock (its enter button is joined by the
         // panel); the hall's entry frame starts closed, its buttons start or continue a run, refresh
         // a done one or revive
         UI_PVE pve = show.Panel_Pve.GetComponent<UI_PVE>();
-        ClickCalls(show.Panel_Pve.transform.Find("Button_Tut"), () => show.Click_SwitchUIScene(19));
-        ClickCalls(pve.ButtonRect_EntryIllusory, pve.Click_OpenIllusoryFrame);
-        ClickCalls(pve.Button_Expedition, pve.Click_SwitchExpeditionScene);
-        ClickCalls(show.Panel_Pve.transform.Find("Button_Soldiers"), pve.Click_ExpendSoldiers);
-        ClickCalls(pve.Ref_SoldierItem.Find("Slider/GoldButton"), pve.Click_GoldButton);
+        Holds<Button>(show.Panel_Pve.transform, "Button_Tut").onClick.AddListener(() => show.Click_SwitchUIScene(19));
+        Holds<Button>(pve.ButtonRect_EntryIllusory, "").onClick.AddListener(pve.Click_OpenIllusoryFrame);
+        Holds<Button>(pve.Button_Expedition, "").onClick.AddListener(pve.Click_SwitchExpeditionScene);
+        Holds<Button>(show.Panel_Pve.transform, "Button_Soldiers").onClick.AddListener(pve.Click_ExpendSoldiers);
+        Holds<Button>(pve.Ref_SoldierItem, "Slider/GoldButton").onClick.AddListener(pve.Click_GoldButton);
         pve.Ref_SoldierItem.Find("EnterButton").gameObject.AddComponent<Button>();
         Object.Destroy(show.Black_EntryIllusory); // the panel and the screen switcher name one entry frame
         show.Black_EntryIllusory = pve.Black_EntryIllusory;
         pve.Black_EntryIllusory.SetActive(false);
         Transform entry = pve.Black_EntryIllusory.transform.Find("Frame/Bottom");
-        ClickCalls(entry.Find("Button_Close"), () => pve.Black_EntryIllusory.SetActive(false));
-        ClickCalls(entry.Find("Button_New"), map.Click_CreateOrLoadMap);
-        ClickCalls(entry.Find("Button_Continue"), map.Click_CreateOrLoadMap);
-        ClickCalls(entry.Find("Button_Refresh"), map.Click_reqIllusoryRefresh);
-        ClickCalls(entry.Find("Button_Recovery"), map.Click_reqIllusoryRecovery);
+        Holds<Button>(entry, "Button_Close").onClick.AddListener(() => pve.Black_EntryIllusory.SetActive(false));
+        Holds<Button>(entry, "Button_New").onClick.AddListener(map.Click_CreateOrLoadMap);
+        Holds<Button>(entry, "Button_Continue").onClick.AddListener(map.Click_CreateOrLoadMap);
+        Holds<Button>(entry, "Button_Refresh").onClick.AddListener(map.Click_reqIllusoryRefresh);
+        Holds<Button>(entry, "Button_Recovery").onClick.AddListener(map.Click_reqIllusoryRecovery);
         // the expedition and illusory maps open when entered; the expedition map's frames start
         // closed: the story (its skip button), the award choice (a toggle and label per award, child 0
         // none, and its confirm button), the state, the ability panel (a town's attack waits while it
         // is open; its add buttons by ability id, the reset), the recovery, the last award, the tips
-        ClickCalls(expedition.Black_StoryBG.transform.Find("Frame/Button_Skip"), expedition.Click_SkipStory);
+        Holds<Button>(expedition.Black_StoryBG.transform, "Frame/Button_Skip").onClick.AddListener(expedition.Click_SkipStory);
         expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
         for (int i = 0; i < 4; i++)
         {
@@ -287,23 +287,23 @@ public static class Scenes
             Child(toggle.gameObject, "Label").AddComponent<Text>();
             toggle.onValueChanged.AddListener(on => expedition.Click_ShooseAwardItem(award));
         }
-        ClickCalls(expedition.Black_ChooseAward.transform.Find("Button_Ok"), expedition.Click_reqChooseExpeditionAward);
+        Holds<Button>(expedition.Black_ChooseAward.transform, "Button_Ok").onClick.AddListener(expedition.Click_reqChooseExpeditionAward);
         expedition.Black_ChooseAward.transform.Find("Button_Ok").GetComponent<Button>().onClick.AddListener(() => expedition.Black_ChooseAward.SetActive(false));
-        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Bottom/Button_Attack"), expedition.Click_reqEnterExpeditionBattle);
-        ClickCalls(expedition.Black_FightList.transform.Find("Frame/Button_Close"), () => expedition.Black_FightList.SetActive(false));
+        Holds<Button>(expedition.Black_FightList.transform, "Frame/Bottom/Button_Attack").onClick.AddListener(expedition.Click_reqEnterExpeditionBattle);
+        Holds<Button>(expedition.Black_FightList.transform, "Frame/Button_Close").onClick.AddListener(() => expedition.Black_FightList.SetActive(false));
         GameObject abilities = Child(show.M_MapExpedition, "Black_Ability");
         expedition.AbilityBottom.SetParent(abilities.transform);
         expedition.Frames2.SetParent(abilities.transform);
         for (int i = 1; i <= 18; i++)
         {
             int id = i;
-            ClickCalls(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), () => expedition.Click_reqAddExpeditionAbility(id));
+            Holds<Button>(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), "").onClick.AddListener(() => expedition.Click_reqAddExpeditionAbility(id));
         }
-        ClickCalls(expedition.AbilityBottom.Find("Button_Reset"), expedition.Click_reqResetExpeditionGrowPoint);
-        ClickCalls(abilities.transform.Find("Button_Close"), () => abilities.SetActive(false));
-        ClickCalls(show.M_MapExpedition.transform.Find("HpGroup/Button_Ability"), () => abilities.SetActive(true));
-        ClickCalls(expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok"), expedition.Click_UseRecovery);
-        ClickCalls(expedition.Black_ExpeditionAward.Find("Frame/Button_Close"), expedition.Click_DoneExpedition);
+        Holds<Button>(expedition.AbilityBottom, "Button_Reset").onClick.AddListener(expedition.Click_reqResetExpeditionGrowPoint);
+        Holds<Button>(abilities.transform, "Button_Close").onClick.AddListener(() => abilities.SetActive(false));
+        Holds<Button>(show.M_MapExpedition.transform, "HpGroup/Button_Ability").onClick.AddListener(() => abilities.SetActive(true));
+        Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(expedition.Click_UseRecovery);
+        Holds<Button>(expedition.Black_ExpeditionAward, "Frame/Button_Close").onClick.AddListener(expedition.Click_DoneExpedition);
         foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
             frame.SetActive(false);
         foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
@@ -819,12 +819,6 @@ public static class Scenes
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform);
         return go;
-    }
-
-    // A button of a scene object that calls that handler.
-    static void ClickCalls(Transform button, UnityEngine.Events.UnityAction handler)
-    {
-        button.gameObject.AddComponent<Button>().onClick.AddListener(handler);
     }
 
     // An icon of a row template that is dragged or dropped on: a button with its drag and drop modes.

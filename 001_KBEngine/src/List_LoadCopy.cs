@@ -49,7 +49,7 @@ public class List_LoadCopy:MonoBehaviour
 		fn_CopyItem(Scrooll_ItemParent,Ref_ItemCell);
 	}
 
-	string[,] fn_TextListLoad(string[] Array_Base)
+	internal static string[,] fn_TextListLoad(string[] Array_Base)
 	{
 		// Column count comes from the first line; later lines with fewer tab fields would throw
 		// here. Lines of length 0 or 1 are skipped and leave nulls.

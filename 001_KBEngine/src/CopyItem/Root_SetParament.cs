@@ -120,7 +120,7 @@ namespace CopyItem
 			fn_InitScripts();
 			if(List_Base!=null)
 			{
-				Array2D_Base=fn_TextListLoad(List_Base.text.Trim().Split('\n'));
+				Array2D_Base=List_LoadCopy.fn_TextListLoad(List_Base.text.Trim().Split('\n'));
 			}
 			DictList=fn_Init_GetListData();
 			if(DictList==null)
@@ -350,24 +350,6 @@ namespace CopyItem
 		public void fn_SetNum(Text NumText,int Num)
 		{
 			NumText.text=Num.ToString("000");
-		}
-
-		string[,] fn_TextListLoad(string[] Array_Base)
-		{
-			int LenghtOne=Array_Base[0].Split('\t').Length;
-			string[,] Array2D_Text=new string[LenghtOne,Array_Base.Length];
-			for(int i=0;i< Array_Base.Length;i++)
-			{
-				if(Array_Base[i].Length >1)
-				{
-					string[] tempArr=Array_Base[i].Split('\t');
-					for(int k=0;k<LenghtOne;k++)
-					{
-						Array2D_Text[k,i]=tempArr[k];
-					}
-				}
-			}
-			return Array2D_Text;
 		}
 
 		void fn_InitScripts()
