@@ -94,7 +94,7 @@ public class MatchOpponent : MonoBehaviour
 					// reply.
 					OppHeroId = 0;
 					Ar.reqAddLadderMate ();
-					StartCoroutine (IE_WaitMatch ());
+					StartCoroutine ("IE_WaitMatch");
 				} else {
 					DnyamicInfoManager.self.fn_AddShowDnyInfo (Localization.Get("IDS_DNYINFO_MustSetHero"), 3);
 				}
@@ -172,6 +172,7 @@ public class MatchOpponent : MonoBehaviour
             if (OppHeroId == 0 && Black_MatchOpp.activeSelf)
             {
                 UI.inst.player().reqCancelLadderMate();
+                StopCoroutine ("IE_WaitMatch");
                 fn_CloseMatchOpp();
             }
 		}

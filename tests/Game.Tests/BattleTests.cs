@@ -67,6 +67,11 @@ namespace Game.Tests
             Assert.Contains("Text_CurAndMax_QY: 20/50", Commands.Show("Main Camera/J_Match"));
             Client.Run("click Main Camera/J_Match/StartButton", "wait 3", "click Main Camera/J_Match/Black_MatchOpp/Btn_Cancel");
             Assert.Equal(1, Client.Count("reqCancelLadderMate"));
+            // the cancelled wait ended: a new match's cancel opens after 2 s again
+            Client.Run("click Main Camera/J_Match/StartButton", "wait 1.5");
+            Assert.False(Commands.Find("Main Camera/J_Match/Black_MatchOpp/Btn_Cancel").GetComponent<UnityEngine.UI.Button>().interactable);
+            Client.Run("wait 1", "click Main Camera/J_Match/Black_MatchOpp/Btn_Cancel");
+            Assert.Equal(2, Client.Count("reqCancelLadderMate"));
 
             StartLadderBattle(2);
             Client.Run("server call onLadderBattle [6, 5, 330, 630, 3, 4]", "server call onLadderBattleResult [1, 20, 1, 1, 55, 1]", "wait 8");

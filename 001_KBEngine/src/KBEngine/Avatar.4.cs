@@ -383,6 +383,7 @@ namespace KBEngine
                                 Book2_Equips.self.fn_RefurbishItems();
                             }
                         }
+                        OtherID_Count = ResID;
                         break;
                     case 2:
                         str = Localization.Get("IDS_INTERNAL_MasterBx");
