@@ -45,7 +45,10 @@ public static class Scenes
         Persistent<TutorialLevel>(world);
         Persistent<UI_Manager>(world).CurSceneMode = UI_ShowMode.SwitchedScene.A_MainCity;
         Persistent<DnyamicInfoManager>(world);
-        Persistent<LevelUpQuestTips>(world).Panel_PlayerExpUpdate.Find("Slider").GetComponent<Slider>().maxValue = 100; // as the exp bar
+        LevelUpQuestTips tips = Persistent<LevelUpQuestTips>(world);
+        tips.Panel_PlayerExpUpdate.Find("Slider").GetComponent<Slider>().maxValue = 100; // as the exp bar
+        foreach (RectTransform panel in new[] { tips.Panel_QuestUpdate, tips.Panel_LevelUp, tips.Panel_UnlockSoldierUpdate, tips.Panel_PlayerExpUpdate })
+            panel.gameObject.SetActive(false); // each opens while it plays
         new GameObject("NameListLoder").AddComponent<NameListLoder>();
         UI ui = new GameObject("UI").AddComponent<UI>();
         Child(ui.Panel_GameExit, "Button_Ok").AddComponent<Button>().onClick.AddListener(ui.Click_GameExit); // confirms quitting
@@ -96,6 +99,7 @@ public static class Scenes
         show.SoundScript = sound;
         show.CityScript = show.A_MainCity.AddComponent<Drag_City>();
         show.ZJ_Script = show.E_Guide.AddComponent<ZJ_ShareScript>();
+        show.IF_MoneyInfo.transform.SetParent(show.IF_Parent.transform); // the money bar sits in the info bar
         // the gold-to-copper window (closed once the scene is wired, below)
         show.TransCopperScript = Child(show.G_Shop, "Panel_TransCopper").AddComponent<TransCopper>();
         show.RecordScript = Child(show.BT_BattleList, "List_Record").AddComponent<Record_SetParament>();
@@ -276,8 +280,9 @@ public static class Scenes
         Holds<Button>(entry, "Button_Recovery").onClick.AddListener(map.Click_reqIllusoryRecovery);
         // the expedition and illusory maps open when entered; the expedition map's frames start
         // closed: the story (its skip button), the award choice (a toggle and label per award, child 0
-        // none, and its confirm button), the state, the ability panel (a town's attack waits while it
-        // is open; its add buttons by ability id, the reset), the recovery, the last award, the tips
+        // none, and its confirm button), the state (the flag opens it), the ability panel (a town's
+        // attack waits while it is open; its add buttons by ability id, the reset), the recovery, the
+        // last award, the tips
         Holds<Button>(expedition.Black_StoryBG.transform, "Frame/Button_Skip").onClick.AddListener(expedition.Click_SkipStory);
         expedition.ItemGroup.SetParent(expedition.Black_ChooseAward.transform);
         for (int i = 0; i < 4; i++)
@@ -302,13 +307,23 @@ public static class Scenes
         Holds<Button>(expedition.AbilityBottom, "Button_Reset").onClick.AddListener(expedition.Click_reqResetExpeditionGrowPoint);
         Holds<Button>(abilities.transform, "Button_Close").onClick.AddListener(() => abilities.SetActive(false));
         Holds<Button>(show.M_MapExpedition.transform, "HpGroup/Button_Ability").onClick.AddListener(() => abilities.SetActive(true));
+        Holds<Button>(show.M_MapExpedition.transform, "HpGroup/Flag_Country").onClick.AddListener(() => expedition.Black_StateShow.gameObject.SetActive(true));
+        Holds<Button>(expedition.Black_StateShow, "Button_Close").onClick.AddListener(() => expedition.Black_StateShow.gameObject.SetActive(false));
         Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(expedition.Click_UseRecovery);
         Holds<Button>(expedition.Black_ExpeditionAward, "Frame/Button_Close").onClick.AddListener(expedition.Click_DoneExpedition);
         foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
             frame.SetActive(false);
         foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
             frame.gameObject.SetActive(false);
-        Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
+        // the activity panel holds its dates and progress and closes on its button; the icon opens it
+        // again; both are closed until there is an activity
+        activityPublish activity = Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
+        foreach (Component part in new Component[] { activity.Slider_Schedule, activity.Text_Schedule, activity.Text_Time })
+            part.transform.SetParent(activity.Panel_Activity);
+        Holds<Button>(activity.Panel_Activity, "Button_Close").onClick.AddListener(() => activity.Panel_Activity.gameObject.SetActive(false));
+        activity.ActivityIcon.AddComponent<Button>().onClick.AddListener(() => activity.fn_OpenActivity(activity.CurJsonID));
+        activity.Panel_Activity.gameObject.SetActive(false);
+        activity.ActivityIcon.SetActive(false);
         Child(canvas, "Panel_HeroPublish").AddComponent<heroPublish>();
         // the buy and use-item dialogs, closed until a buy button or an item opens them
         BuyManager buy = Child(canvas, "BuyManager").AddComponent<BuyManager>();
@@ -331,18 +346,20 @@ public static class Scenes
         MatchScript match = show.J_Match.GetComponent<MatchScript>();
         match.List_HY.Find("List_Scrooll").gameObject.AddComponent<MatchListMonth_SetParament>();
         match.List_DF.Find("List_Scrooll").gameObject.AddComponent<MatchListTop_SetParament>();
-        // the match screen's reward table (closed until its button opens it) with its two frames' row parents
+        // the match screen's reward table (closed until its button opens it; its close button closes
+        // it) with its two frames' row parents
         AwardTable awardTable = Child(show.J_Match, "AwardTable").AddComponent<AwardTable>();
         awardTable.Black_AwardTable.Find("Frame_QunYing/ParentQY");
         awardTable.Black_AwardTable.Find("Frame_DianFeng/ParentDF");
         awardTable.Black_AwardTable.gameObject.SetActive(false);
+        Holds<Button>(awardTable.Black_AwardTable, "Button_Close").onClick.AddListener(() => awardTable.Black_AwardTable.gameObject.SetActive(false));
         Child(show.J_Match, "Button_AwardTable").AddComponent<Button>().onClick.AddListener(awardTable.Click_OpenAwardTable);
         // the city-battle bets' table
         bets.List_Base = Resources.Load<TextAsset>("List_CityBattle");
         // the court's donation picker: the amount and the count, each with its slider and two step buttons
         C3_ShanCai shanCai = Child(show.C_Court, "C3_ShanCai").AddComponent<C3_ShanCai>();
         Child(shanCai.gameObject, "Button_AddMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(1));
-        Child(shanCai.gameObject, "Button_DecMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(-1));
+        Child(shanCai.gameObject, "Button_DecMoney").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddMoney(-100));
         Child(shanCai.gameObject, "Button_AddCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(10));
         Child(shanCai.gameObject, "Button_DecCount").AddComponent<Button>().onClick.AddListener(() => shanCai.fn_AddCount(-10));
         shanCai.Slider_Money.onValueChanged.AddListener(v => shanCai.Drag_Slider_Money());
@@ -377,6 +394,7 @@ public static class Scenes
         Holds<LocalizationText>(equipRowTemplate, "Text_DayStr");
         Holds<LocalizationText>(config.List_Equips.Find("List_Waiting").GetComponent<StayEquip_SetParament>().Ref_ItemCell.transform, "Text_DayStr");
         Holds<LocalizationText>(shop.Ref_ItemCell.transform, "Img_Strength/Text_Str");
+        Holds<LocalizationText>(shop.Ref_ItemCell.transform, "Text_DayStr");
         Holds<LocalizationText>(match.Panel_AddScore.GetChild(0), "");
         Holds<LocalizationText>(show.K_HeroData.GetComponent<HeroInfo>().InfoGroup, "Text_PW_CD");
         Holds<LocalizationText>(pve.Button_Expedition, "Text_New");
@@ -419,6 +437,9 @@ public static class Scenes
         heroRow.Find("Equip/Equip_Icon").GetComponent<Button>().onClick.AddListener(() => config.Click_OpenExtend(false));
         soldierRow.Find("Sprite_Icon").GetComponent<Button>().onClick.AddListener(soldierRow.GetComponent<Item_Parament>().Click_OpenSoldierInfo);
         Holds<Button>(equipRow, "btn_Favorite").onClick.AddListener(equipRow.GetComponent<Item_Parament>().Click_AddFavoriteEquip);
+        // the favourites bar: a slot for each favourite of the highest player level (30)
+        for (int i = 0; i < 30; i++)
+            Child(config.List_Equips.Find("SplitLine/Favorites").gameObject, "Slot" + i).AddComponent<Image>();
         // dismissal: a button opens the list, a row asks, the question's confirm dismisses and closes
         Holds<Button>(Child(dismiss.gameObject, "Button_OpenList").transform, "").onClick.AddListener(dismiss.Click_OpenDismissListWindow);
         Holds<Button>(Child(dismiss.DismissList, "Button_Close").transform, "").onClick.AddListener(() => dismiss.DismissList.SetActive(false));
@@ -538,12 +559,14 @@ public static class Scenes
             int page = i + 1;
             Holds<Button>(show.ZJ_Script.LableArray[i], "").onClick.AddListener(() => show.ZJ_Script.fn_MoveZhuJian(page));
         }
-        // the betting window holds its texts, arrow and amount slider, with the amount's steps
+        // the betting window holds its texts, arrow and amount slider, with the amount's steps of 10
+        // and its close button
         foreach (Component part in new Component[] { bets.Text_Country1, bets.Text_Country2, bets.Text_BetMoney, bets.Text_MaxNum, bets.GreenArrow, bets.slider, bets.InputText })
             part.transform.SetParent(bets.BetWindow.transform);
         bets.slider.onValueChanged.AddListener(v => bets.Drag_Slider());
         Holds<Button>(Child(bets.BetWindow, "Button_Add").transform, "").onClick.AddListener(() => bets.Click_AddMoney(1));
-        Holds<Button>(Child(bets.BetWindow, "Button_Sub").transform, "").onClick.AddListener(() => bets.Click_AddMoney(-1));
+        Holds<Button>(Child(bets.BetWindow, "Button_Sub").transform, "").onClick.AddListener(() => bets.Click_AddMoney(-10));
+        Holds<Button>(Child(bets.BetWindow, "Button_Close").transform, "").onClick.AddListener(() => bets.BetWindow.SetActive(false));
         show.TransCopperScript.gameObject.SetActive(false);
         canvas.GetComponentInChildren<heroPublish>().Panel_HeroPublish.gameObject.SetActive(false);
         // the settings, the country choice and the tips and help frames open only when asked for
@@ -567,6 +590,14 @@ public static class Scenes
             toggle.onValueChanged.AddListener(on => oneVsOne.Click_SelectSlogans(slogan));
         }
         oneVsOne.Black_OpenCreate1V1.SetActive(false);
+        // each tab's parts sit in its panel: the ladder's score, rank, rewards and lists, the 1v1's own
+        foreach (Component part in new Component[] { match.Parent_CopperAward, match.Parent_5WinBox, match.WeekIconsParent, match.MonthIconsParent,
+            match.Text_ScoreWeek, match.Text_ScoreMoon, match.Text_WorldRank_Week, match.Text_WorldRank_Moon, match.Text_ComboWin,
+            match.Text_ComboWinMax, match.Rank5Icon_Group, match.Slider_LevelScore, match.Text_CurAndMax_QY, match.Lab_HY, match.Lab_DF, match.List_HY, match.List_DF })
+            part.transform.SetParent(match.Panel_QY);
+        foreach (Component part in new Component[] { oneVsOne.Main1V1Panel, oneVsOne.ClgListPanel.transform, oneVsOne.RankListPanel.transform,
+            oneVsOne.Lab_Clg, oneVsOne.Lab_Rnk, oneVsOne.Button_Create.transform, oneVsOne.Button_Cancel.transform })
+            part.transform.SetParent(match.Panel_1V1);
         // the match screen's buttons: the ladder and 1v1 tabs, start and cancel a ladder match, the 1v1
         // challenge's create, confirm and withdraw, the answers to a challenge, and the watch wait's cancel
         MatchOpponent matching = show.J_Match.GetComponent<MatchOpponent>();
@@ -592,6 +623,7 @@ public static class Scenes
         show.N_PlayerData.GetComponent<PlayerInfo>().Black_ModifName.SetActive(false);
         show.N_PlayerData.transform.Find("Bottom/Slider_Exp").GetComponent<Slider>().maxValue = 100;
         show.C_Court.GetComponent<C_CourtMain>().Black_MailAward.gameObject.SetActive(false);
+        courtFrames.gameObject.SetActive(false); // the court's frames open on its buttons
         show.E_Guide.SetActive(false); // the encyclopedia and the poetry frames open only when asked for
         poetrys.poetryCombineScritp.gameObject.SetActive(false);
         poetrys.poetryTransScript.gameObject.SetActive(false);
@@ -665,7 +697,7 @@ public static class Scenes
         // each screen's help button opens its help page
         MatchScript matchScreen = show.J_Match.GetComponent<MatchScript>();
         Holds<Button>(show.D_Home.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Find);
-        Holds<Button>(show.J_Match.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Match);
+        Holds<Button>(matchScreen.Panel_QY, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Match);
         Holds<Button>(matchScreen.Panel_1V1, "Button_Help").onClick.AddListener(show.Click_OpenHelp_1V1);
         Holds<Button>(show.M_MapExpedition.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Expedition);
         Holds<Button>(show.Panel_Pve.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PVE);
@@ -913,9 +945,11 @@ public static class Scenes
             Object.Destroy(p.GroupLink.gameObject);
             p.GroupLink = link.transform;
         }
-        // the end panels' exit buttons leave the battle; the ladder panel's seven remarks start hidden
-        // (the panel shows the earned ones), its add-friend button asks for the opponent
+        // the end panels' exit buttons leave the battle; the ladder panel holds its parts, its seven
+        // remarks start hidden (the panel shows the earned ones), its add-friend button asks for the opponent
         BattleStatistics statistics = manager.GetComponent<BattleStatistics>();
+        foreach (RectTransform part in new[] { statistics.TopPanel, statistics.OppPanel, statistics.StatPanel })
+            part.SetParent(main.EndPanel.transform);
         foreach (Transform exit in new[] { statistics.StatPanel.parent, manager.GetComponent<IllusoryBattle>().GameEndIllusory_Black, manager.GetComponent<ExpeditionBattle>().GameEndIllusory_Black })
             exit.Find("ButtonExit").gameObject.AddComponent<Button>().onClick.AddListener(main.fn_ExitBattle);
         for (int i = 0; i < 7; i++)

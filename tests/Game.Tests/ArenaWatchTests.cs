@@ -8,7 +8,7 @@ namespace Game.Tests
     public class ArenaWatchTests : IDisposable
     {
         const string Arena = "Main Camera/J_Match";
-        const string Rows = Arena + "/ClgListPanel/List_Scrooll/Child1/Ref_ItemCell_";
+        const string Rows = Arena + "/Panel_1V1/ClgListPanel/List_Scrooll/Child1/Ref_ItemCell_";
         const string Frame = Arena + "/EnterPanel/Frame";
 
         readonly Client.Captured log = Client.Capture();
@@ -43,7 +43,8 @@ namespace Game.Tests
         }
 
         // J28: the list shows each open challenge with its jackpot and entry cost; challenging one
-        // asks the server and waits for the defender, whose refusal is shown.
+        // asks the server and waits for the defender, whose refusal is shown. Each tab shows only its
+        // own parts.
         [Fact]
         public void Arena_ListsChallenges_ChallengingOneWaitsAndShowsTheRefusal()
         {
@@ -63,6 +64,9 @@ namespace Game.Tests
 
             Client.Run("server call respChallenge [5, \"20002:ulong\", \"Bob\"]");
             Assert.Contains("对方拒绝了挑战", Commands.Show(Frame));
+            Assert.DoesNotContain("List_DF", Commands.Show(Arena));
+            Client.Run("click " + Arena + "/LabButton_QY");
+            Assert.DoesNotContain("ClgListPanel", Commands.Show(Arena));
         }
 
         // J28 stake: a challenge can be created only with at least the entry cost in copper; the
@@ -73,7 +77,7 @@ namespace Game.Tests
         public void CreateChallenge_NeedsTheEntryCostInCopper(int copper, bool created)
         {
             OpenArena();
-            Client.Run("server set copper " + copper, "click " + Arena + "/Button_Create");
+            Client.Run("server set copper " + copper, "click " + Arena + "/Panel_1V1/Button_Create");
 
             Assert.Equal(created, Commands.Show(Arena + "/Black_OpenCreate1V1").Length > 0);
             if (created)
@@ -100,14 +104,14 @@ namespace Game.Tests
             Client.Run("server set challengeOnlineAccTime " + online, "server set challengeFightCount " + fights);
             OpenArena(Challenge(10001, "tester", 1));
 
-            Assert.Empty(Commands.Show(Arena + "/Button_Create"));
-            Assert.Equal("Text_Num: " + fee, Commands.Show(Arena + "/Button_Cancel/Text_Num").Trim());
+            Assert.Empty(Commands.Show(Arena + "/Panel_1V1/Button_Create"));
+            Assert.Equal("Text_Num: " + fee, Commands.Show(Arena + "/Panel_1V1/Button_Cancel/Text_Num").Trim());
 
-            Client.Run("click " + Arena + "/Button_Cancel");
+            Client.Run("click " + Arena + "/Panel_1V1/Button_Cancel");
             Assert.True(Client.SentWith("reqRemoveChallenge"));
             Client.Run("server call respRemoveChallenge [0]");
-            Assert.NotEmpty(Commands.Show(Arena + "/Button_Create"));
-            Assert.Empty(Commands.Show(Arena + "/Button_Cancel"));
+            Assert.NotEmpty(Commands.Show(Arena + "/Panel_1V1/Button_Create"));
+            Assert.Empty(Commands.Show(Arena + "/Panel_1V1/Button_Cancel"));
         }
 
         // J28: challengers wait in turn; refusing one answers that challenger and shows the next;
@@ -134,7 +138,7 @@ namespace Game.Tests
                 "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
                 "server event addSpaceGeometryMapping [\"battle\"]", "wait 15", "server call battleStart",
                 "server set challengeWinCount 1", "server call onChallengeBattleResult [1, 10, 1, 1, 200]", "wait 8",
-                "click MainManager/ButtonExit", "wait 4");
+                "click MainManager/EndPanel/ButtonExit", "wait 4");
             Assert.Equal(1, Client.Count("reqExitBattle"));
             Assert.Contains("Text_WinCount: 1", Commands.Show(Arena));
             Client.Run("wait 0.5");
@@ -185,7 +189,7 @@ namespace Game.Tests
             Assert.Equal(new object[] { 3 }, Assert.Single(Client.Sent("reqApplaudForPlayer")).Args);
             Assert.Contains("请稍候", Commands.Show("World/DnyamicInfoManager"));
 
-            Client.Run("server call 3 onBattleLose [1]", "wait 8", "click MainManager/ButtonExit", "wait 6");
+            Client.Run("server call 3 onBattleLose [1]", "wait 8", "click MainManager/EndPanel/ButtonExit", "wait 6");
             Assert.Equal(1, Client.Count("reqExitBattle"));
             Assert.NotEmpty(Commands.Show(Arena));
         }

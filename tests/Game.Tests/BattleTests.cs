@@ -44,10 +44,11 @@ namespace Game.Tests
             {
                 int opp = 2 + win;
                 StartLadderBattle(opp);
+                Assert.DoesNotContain("ButtonExit", Commands.Show("MainManager")); // the result panel and its exit wait for the end
                 Client.Run("server call onLadderBattleResult [" + win + ", 10, 1, 0, 50, 1]", "wait 8");
-                Assert.Contains(win == 1 ? "PanelHello_Win" : "PanelHello_Lose", Commands.Show("MainManager/OppPanel"));
+                Assert.Contains(win == 1 ? "PanelHello_Win" : "PanelHello_Lose", Commands.Show("MainManager/EndPanel/OppPanel"));
 
-                Client.Type("click MainManager/ButtonExit"); // what it prints is checked below
+                Client.Type("click MainManager/EndPanel/ButtonExit"); // what it prints is checked below
                 Client.Run("wait 3", "server leave " + opp);
                 Assert.Null(Commands.Find("MainManager"));
                 Assert.NotEmpty(Commands.Show("Main Camera/J_Match"));
@@ -71,8 +72,8 @@ namespace Game.Tests
             StartLadderBattle(2);
             Client.Run("server call onLadderBattle [6, 5, 330, 630, 3, 4]", "server call onLadderBattleResult [1, 20, 1, 1, 55, 1]", "wait 8");
 
-            Assert.Equal("Remarks\n  Remark2\n", Commands.Show("MainManager/StatPanel/Remarks"));
-            Client.Type("click MainManager/ButtonExit");
+            Assert.Equal("Remarks\n  Remark2\n", Commands.Show("MainManager/EndPanel/StatPanel/Remarks"));
+            Client.Type("click MainManager/EndPanel/ButtonExit");
             Client.Run("wait 3", "server leave 2", "wait 10");
             Assert.Contains("Text_CurAndMax_QY: 5/60", Commands.Show("Main Camera/J_Match")); // the rank bar ran on to rank 6
         }

@@ -208,7 +208,8 @@ namespace Game.Tests
         }
 
         // J26: the week ranking shows what the server sends; the month tab asks for the month list; the
-        // full five-win box asks for its reward, which shows in the award frame until it is closed.
+        // full five-win box asks for its reward, which shows in the award frame until it is closed; the
+        // reward table opens and closes on its buttons.
         [Fact]
         public void J26_Rankings_ShowTheListsAndTheStarReward()
         {
@@ -216,15 +217,15 @@ namespace Game.Tests
             Client.Run("server call onLadderBattle [17, 50, 1200, 2400, 1, 5]");
             Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Client.Run("server call respLadderWeekRankList [[{\"dbid\": \"5:ulong\", \"name\": \"Top\", \"state\": 1, \"point\": 900, \"status\": 0}]]");
-            string week = Commands.Show(Match + "/List_DF");
+            string week = Commands.Show(Match + "/Panel_QY/List_DF");
             Assert.Contains("Top", week);
             Assert.Contains("900", week);
 
-            Client.Run("click " + Match + "/Lab_HY");
+            Client.Run("click " + Match + "/Panel_QY/Lab_HY");
             Assert.Equal(1, Client.Count("reqLadderMonthRankList"));
-            Assert.Equal("", Commands.Show(Match + "/List_DF"));
+            Assert.Equal("", Commands.Show(Match + "/Panel_QY/List_DF"));
 
-            Client.Run("click " + Match + "/Parent_5WinBox/5WinAwardBox/Button_5WinAwardBox");
+            Client.Run("click " + Match + "/Panel_QY/Parent_5WinBox/5WinAwardBox/Button_5WinAwardBox");
             Assert.Equal(1, Client.Count("reqLadderStarRewards"));
             Client.Run("server call respLadderStarRewards [1, 0, 0, 50]");
             Assert.Contains("X 50", Commands.Show("Canvas/AwardShow"));
@@ -234,6 +235,8 @@ namespace Game.Tests
             Client.Run("click " + Match + "/Button_AwardTable"); // the rank rewards of both modes
             Assert.Contains("Text_Copper: 100", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_QunYing"));
             Assert.Contains("Text_Rank: 1", Commands.Show(Match + "/AwardTable/Black_AwardTable/Frame_DianFeng"));
+            Client.Run("click " + Match + "/AwardTable/Black_AwardTable/Button_Close");
+            Assert.Empty(Commands.Show(Match + "/AwardTable/Black_AwardTable"));
         }
 
         // J26: the hall of fame: last week's ranking and the month champions (with the day their season
@@ -268,8 +271,8 @@ namespace Game.Tests
             Scenes.Login("tester");
             Client.Run("server call respLadderRankPos [" + week + ", " + month + "]");
 
-            Assert.Equal("Text_WorldRank_Week: " + weekShown + "\n", Commands.Show(Match + "/Text_WorldRank_Week").TrimStart());
-            Assert.Equal("Text_WorldRank_Moon: " + monthShown + "\n", Commands.Show(Match + "/Text_WorldRank_Moon").TrimStart());
+            Assert.Equal("Text_WorldRank_Week: " + weekShown + "\n", Commands.Show(Match + "/Panel_QY/Text_WorldRank_Week").TrimStart());
+            Assert.Equal("Text_WorldRank_Moon: " + monthShown + "\n", Commands.Show(Match + "/Panel_QY/Text_WorldRank_Moon").TrimStart());
         }
 
         static string Record(string name, long secondsAgo, int win)
@@ -388,6 +391,8 @@ namespace Game.Tests
             string window = Commands.Show(Bets + "/BetWindow");
             Assert.Contains("Text_Country1: 秦国", window);
             Assert.Contains("Text_MaxNum: 150", window);
+            Client.Run("click " + Bets + "/BetWindow/Button_Sub"); // steps of 10
+            Assert.Contains("InputText: 140", Commands.Show(Bets + "/BetWindow"));
             Assert.Equal(sent, GameServer.Received.Count);
         }
 
@@ -408,6 +413,8 @@ namespace Game.Tests
             Assert.Contains("Text_MaxCount: 20", Commands.Show(Court + "/C3_ShanCai"));
             Client.Run("input " + Court + "/C3_ShanCai/Slider_Money 1000");
             Assert.Contains("Text_MaxCount: 100", Commands.Show(Court + "/C3_ShanCai"));
+            Client.Run("click " + Court + "/C3_ShanCai/Button_DecMoney");
+            Assert.Contains("Text_CurMoney: 900", Commands.Show(Court + "/C3_ShanCai"));
         }
     }
 }

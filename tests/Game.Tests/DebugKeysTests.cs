@@ -32,7 +32,7 @@ namespace Game.Tests
 
             Assert.Single(Client.Sent("reqDebugRefreshQuest"));
             Assert.Contains("500", Commands.Show("Main Camera/CopyParent"));
-            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo/I_Bottom_Copper"));
+            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo/I_Bottom_Copper"));
             Assert.Contains("ListFrame", Commands.Show("Main Camera/A_MainCity"));
         }
     }

@@ -122,13 +122,16 @@ namespace Game.Tests
         }
 
         // J07: on the treasure tab a treasure's star, shown from login on, adds it to the favourites,
-        // and takes it out once it is one.
+        // and takes it out once it is one; the favourites bar has the 11 slots of level 1.
         [Fact]
         public void J07_ATreasuresStarAddsItToTheFavouritesAndTakesItOut()
         {
             OpenHeroScreen();
             string star = Screen + "/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_1/btn_Favorite";
             Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
+            string favourites = Commands.Show(Screen + "/List_Equips/SplitLine/Favorites");
+            Assert.Contains("Slot10", favourites);
+            Assert.DoesNotContain("Slot11", favourites);
             Client.Run("click " + star);
             Assert.True(Client.SentWith("reqAddEquipmentToFavorites", 2));
 

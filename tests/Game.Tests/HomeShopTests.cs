@@ -151,22 +151,25 @@ namespace Game.Tests
             Assert.Contains("inputField: 张 府", Commands.Show(Home));
         }
 
-        // J11: a treasure's buy button asks with both prices; the copper button buys it
-        [Fact]
-        public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency()
+        // J11: a treasure's buy button asks with both prices; the copper button buys it. A book's row
+        // (bought a few times a day) shows its own price and buys the book.
+        [Theory]
+        [InlineData(2, 0, "血石带钩", "1200", "30", 3)]
+        [InlineData(31, 1, "能力之书", "200", "5", 33)]
+        public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency(int scroll, int cell, string name, string copper, string gold, int item)
         {
             Scenes.Login("tester");
-            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 2 false");
-            string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
-            Assert.Contains("Text_Name: 血石带钩", Commands.Show(row));
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos " + scroll + " false");
+            string row = Shop + "/List_Shop/Child1/Ref_ItemCell_" + cell;
+            Assert.Contains("Text_Name: " + name, Commands.Show(row));
 
             Client.Run("click " + row + "/BuyButton_Both");
             string dialog = Commands.Show(Dialog);
-            Assert.Contains("确定购买宝物 血石带钩 吗？", dialog);
-            Assert.Contains("Text_Num: 1200", dialog);
-            Assert.Contains("Text_Num: 30", dialog);
+            Assert.Contains("确定购买宝物 " + name + " 吗？", dialog);
+            Assert.Contains("Text_Num: " + copper, dialog);
+            Assert.Contains("Text_Num: " + gold, dialog);
             Client.Run("click " + Dialog + "/Bottom_Red/Button_Copper");
-            Assert.True(Client.SentWith("reqRecruitEquip", 3, 0));
+            Assert.True(Client.SentWith("reqRecruitEquip", item, 0));
             Assert.False(Shown(Dialog));
         }
 
@@ -223,7 +226,7 @@ namespace Game.Tests
                 Assert.Contains("充值 2", printed.ToString());
             }
             Assert.Equal(sent, GameServer.Received.Count);
-            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
             Client.Run("click " + Shop + "/Label_Shop");
             Assert.True(Shown(Shop + "/List_Shop"));
         }

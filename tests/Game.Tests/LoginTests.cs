@@ -42,8 +42,8 @@ namespace Game.Tests
             Client.Run("server login tester", "wait 1");
             Assert.Equal("UI\n", Commands.Show("UI"));
             Assert.Contains("Text_PlayerName: tester", Commands.Show("Main Camera/IF_PlayerInfo"));
-            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo"));
-            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
+            Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
             Client.Run("server set playerExp 240", "wait 3");
             Assert.Contains("Text_LV: 3", Commands.Show("Main Camera/IF_PlayerInfo"));
 
@@ -59,7 +59,7 @@ namespace Game.Tests
 
             GameServer.Received.Clear();
             Client.Run("server login tester", "wait 1");
-            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_MoneyInfo"));
+            Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
             Assert.True(Client.SentWith("reqLadderLastWeekRankList"));
             Assert.True(Commands.Find("Main Camera/A_MainCity").activeInHierarchy); // not the settings left
             Assert.False(Commands.Find("Main Camera/O_Setting").activeInHierarchy);

@@ -117,7 +117,7 @@ namespace Game.Tests
             Scenes.Login("tester");
             Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Client.Run("""server call respLadderWeekRankList [[{"dbid": "40005:ulong", "name": "Eve", "state": 2, "point": 120, "status": 1}, {"dbid": "40006:ulong", "name": "Fay", "state": 3, "point": 90, "status": 0}]]""");
-            Client.Run("click Main Camera/J_Match/List_DF/List_Scrooll/Child1/Ref_ItemCell_1", "wait 0.5");
+            Client.Run("click Main Camera/J_Match/Panel_QY/List_DF/List_Scrooll/Child1/Ref_ItemCell_1", "wait 0.5");
             Client.Run("click " + Menu + "Button_2");
             Assert.True(Client.SentWith("reqAddFriend", 40006UL, ""));
         }
