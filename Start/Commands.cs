@@ -38,7 +38,7 @@ public static class Commands
                     Engine.Frame();
                     break;
                 case "click":
-                    GameObject tapped = Need(rest);
+                    GameObject tapped = Shown(rest);
                     EventSystem.Press(tapped);
                     Engine.Frame(); // a tap lasts a frame
                     EventSystem.Release(tapped);
@@ -49,11 +49,15 @@ public static class Commands
                     Engine.Frame();
                     break;
                 case "press":
-                    EventSystem.Press(Need(rest));
+                    EventSystem.Press(Shown(rest));
                     Engine.Frame();
                     break;
                 case "release":
-                    EventSystem.Release(Need(rest));
+                    EventSystem.Release(Shown(rest));
+                    Engine.Frame();
+                    break;
+                case "scroll":
+                    Scroll(rest);
                     Engine.Frame();
                     break;
                 case "key":
@@ -116,8 +120,34 @@ public static class Commands
         return go;
     }
 
+    // An object the pointer can reach: there and shown.
+    static GameObject Shown(string path)
+    {
+        GameObject go = Need(path);
+        if (!go.activeInHierarchy)
+            throw new ArgumentException("not shown: " + path);
+        return go;
+    }
+
+    // scroll <path> <pixels>: the user drags the list at the path by that much; positive moves down the list.
+    static void Scroll(string rest)
+    {
+        int cut = rest.LastIndexOf(' ');
+        float pixels;
+        if (cut < 0 || !float.TryParse(rest.Substring(cut + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out pixels))
+            throw new ArgumentException("usage: scroll <path> <pixels>");
+        string path = rest.Substring(0, cut);
+        ScrollRect list = Own<ScrollRect>(Shown(path));
+        if (list == null)
+            throw new ArgumentException(path + ": no ScrollRect");
+        PointerEventData drag = new PointerEventData(EventSystem.current);
+        drag.delta = new Vector2(0, pixels);
+        list.OnDrag(drag);
+    }
+
     // input <path> <value>: the user enters the value into the control at the path: text (spaces kept)
-    // into an InputField, which then ends its edit; a number into a Slider; on/off into a Toggle.
+    // into an InputField, which then ends its edit; a number into a Slider; on/off into a Toggle. With
+    // no value the user empties the control: "".
     static void Enter(string rest)
     {
         GameObject go = null;
@@ -126,6 +156,11 @@ public static class Commands
         {
             go = Find(rest.Substring(0, cut));
             value = rest.Substring(cut + 1);
+        }
+        if (go == null)
+        {
+            go = Find(rest);
+            value = "";
         }
         if (go == null)
             throw new ArgumentException("usage: input <path> <value>");

@@ -767,6 +767,19 @@ public static class Scenes
         Child(show.O_Setting, "Button_Send").AddComponent<Button>().onClick.AddListener(setting.Click_SendMessage);
         Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Logout").onClick.AddListener(setting.Click_GoBackLogin);
         Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Exit").onClick.AddListener(setting.Click_OpenGameExit);
+        // each list's view is as tall as in the scene (the shop's keeps its default for now: at any
+        // taller height the exchange row shows beside the book rows, which can't be filled yet); its
+        // ScrollRect drags the list's content (the first child beside the row template), and the list
+        // follows the content's moves
+        foreach (CopyItem.Root_SetParament list in SceneManager.GetSceneByName("MainUI").GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<CopyItem.Root_SetParament>(true)))
+        {
+            if (list != shop)
+                list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 800);
+            Transform first = list.transform.GetChild(0);
+            ScrollRect scroll = list.GetComponent<ScrollRect>();
+            scroll.content = (RectTransform)(first == list.Ref_ItemCell.transform ? list.transform.GetChild(1) : first);
+            scroll.onValueChanged.AddListener(v => list.fn_ScroollPos());
+        }
     }
 
     // The references between the game's own components that a scene holds: each empty field of a

@@ -19,11 +19,11 @@ namespace Game.Tests
             log.Dispose();
         }
 
-        // The arena screen's matching (its buttons are the main UI's): the server pairs the player
-        // with an opponent of that avatar id, loads the battle and opens the player's round.
+        // From the arena screen, its matching (its buttons are the main UI's): the server pairs the
+        // player with an opponent of that avatar id, loads the battle and opens the player's round.
         static void StartLadderBattle(int opp)
         {
-            Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2", "click Main Camera/J_Match/StartButton", "wait 1",
+            Client.Run("click Main Camera/J_Match/StartButton", "wait 1",
                 "server set spaceType 1", "server set inBattle 1",
                 "server enter " + opp + " Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"1000" + opp + ":ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}",
                 "server set " + opp + " heroID 2",
@@ -40,6 +40,7 @@ namespace Game.Tests
         [Fact]
         public void LadderBattles_TheResultPanelsExitButtonLeavesForTheArena_TwiceInARun()
         {
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             foreach (int win in new[] { 1, 0 })
             {
                 int opp = 2 + win;
@@ -82,6 +83,7 @@ namespace Game.Tests
         [Fact]
         public void Surrender_FromTheTalkRing_EndsTheBattleWithTheFarewell()
         {
+            Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             StartLadderBattle(2);
 
             Client.Run("click MainManager/TalkScript", "click MainManager/TalkScript/TalkArray[4]");

@@ -313,7 +313,7 @@ namespace Game.Tests
             ReopenRecords();
 
             Assert.Contains("Text_Name: Rival31", Commands.Show(Records + "/Child1/Ref_ItemCell_0"));
-            Client.Run("call Record_SetParament fn_GotoListPos 29 false"); // scrolled to the end
+            Client.Run("scroll " + Records + " 3000"); // dragged to the end
             Assert.Contains("Text_Name: Rival2", Commands.Show(Records + "/Child1"));
             Assert.DoesNotContain("Text_Name: Rival1\n", Commands.Show(Records + "/Child1"));
         }
@@ -359,12 +359,11 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             Client.Run("click Main Camera/A_MainCity/Button_Guide", "wait 1.5");
-            Client.Run("call Book1_Heros fn_GotoListPos 3 false"); // scrolled down to the fourth hero
-            string unknown = Commands.Show(Guide + "/ScroollArray[0]/Content/Ref_ItemCell_0");
+            string unknown = Commands.Show(Guide + "/ScroollArray[0]/Content/Ref_ItemCell_3"); // the fourth hero
             Assert.Contains("Text_Num: 004", unknown);
             Assert.Contains("Text_Title: " + Localization.Get("IDS_BOOKTABLE_Unknown"), unknown);
             Assert.DoesNotContain("Text_Introduce", unknown);
-            Client.Run("call Book1_Heros fn_GotoListPos 69 false");
+            Client.Run("scroll " + Guide + "/ScroollArray[0] 6900");
             Assert.Contains("Text_Num: 070", Commands.Show(Guide + "/ScroollArray[0]"));
         }
 
@@ -381,10 +380,9 @@ namespace Game.Tests
             Client.Run("click Main Camera/A_MainCity/ButtonArray[4]", "wait 2");
             Assert.Contains("Child5: 70", Commands.Show(Bets + "/Content/Ref_ItemCell_0/Child3"));
             Assert.Contains("Child5: 56", Commands.Show(Bets + "/Content/Ref_ItemCell_1/Child3"));
-            Client.Run("call KXJ_SetParament fn_GotoListPos 2 false"); // scrolled to the last
-            Assert.Contains("Child5: 100", Commands.Show(Bets + "/Content"));
+            Assert.Contains("Child5: 100", Commands.Show(Bets + "/Content/Ref_ItemCell_2/Child3"));
 
-            Client.Run("call KXJ_SetParament fn_GotoListPos 0 false", "click " + Bets + "/Content/Ref_ItemCell_0/Child5");
+            Client.Run("click " + Bets + "/Content/Ref_ItemCell_0/Child5");
             string window = Commands.Show(Bets + "/BetWindow");
             Assert.Contains("Text_Country1: 秦国", window);
             Assert.Contains("Text_MaxNum: 150", window);

@@ -54,11 +54,12 @@ namespace Game.Tests
             Assert.Contains("Text_NoBodyTips", Commands.Show(Screen + "/Dismiss/DismissList"));
 
             Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click Main Camera/A_MainCity/ButtonArray[1]", "wait 1.5");
-            Client.Run("click Main Camera/D_Home/Panel_FindHero/Button_Copper", "wait 2", "click Main Camera/D_Home/Plane_Finding/Img_Finding", "wait 1",
+            Client.Run("click Main Camera/D_Home/Panel_FindHero/Button_Copper", "wait 3",
                 "click Main Camera/D_Home/Plane_Finding/DoorUIGroup/Button_Open", "wait 0.5");
             Client.Run("""server call respVisitHero [1, {"HeroID": 5, "EquipID": 0, "SoldierID1": -1, "SoldierID2": -1, "SoldierID3": -1, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 1, "Exp": 0, "lastDate": 0, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [], "AbilityPoint": 0}, 5, 0]""", "wait 3");
             Client.Run("click Main Camera/D_Home/Plane_Finding/LastButtons/Button_View", "wait 1.5",
                 "server call respRecruitHero [5, 0, " + LocalTime.GetDateNum() + ", 1, 100]");
+            Assert.Contains("晋文公", Commands.Show(Heroes));
 
             Client.Run("click " + Screen + "/Dismiss/Button_OpenList");
             string row = Screen + "/Dismiss/DismissList/dis_SetPara/Child1/Ref_ItemCell_0";
@@ -129,7 +130,8 @@ namespace Game.Tests
             OpenHeroScreen();
             string star = Screen + "/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_1/btn_Favorite";
             Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
-            Client.Run("click " + star);
+            Client.Run("click " + star, "click " + star); // the second tap comes before the answer
+            Assert.Equal(1, Client.Count("reqAddEquipmentToFavorites"));
             Assert.True(Client.SentWith("reqAddEquipmentToFavorites", 2));
 
             Client.Run("server call respAddEquipmentToFavorites [2, 0]");

@@ -37,10 +37,10 @@ namespace Game.Tests
         }
 
         // starts a search with that button of the home (Panel_FindHero or Panel_FindEquip, copper
-        // or gold) and taps the waiting picture to skip its music
+        // or gold) and waits out the waiting picture
         static void StartSearch(string button)
         {
-            Client.Run("click " + Home + "/" + button, "wait 2", "click " + Search + "/Img_Finding", "wait 1");
+            Client.Run("click " + Home + "/" + button, "wait 3");
         }
 
         // J09: the door opens on the third knock and asks for a hero; the find shows, and its view
@@ -147,7 +147,7 @@ namespace Game.Tests
             Assert.Contains("inputField: 牌匾", Commands.Show(Home));
             Client.Run("input " + Home + "/inputField 张 府", "click Main Camera/BT_GoBack", "wait 1.5");
             Client.Run("click " + Sign + "[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Logout", "wait 1", "server login tester", "wait 1");
-            Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click " + Sign + "[1]", "wait 1.5");
+            Client.Run("click " + Sign + "[1]", "wait 1.5");
             Assert.Contains("inputField: 张 府", Commands.Show(Home));
         }
 
@@ -156,7 +156,7 @@ namespace Game.Tests
         public void Shop_BuyingATreasureAsksWithBothPricesAndSendsTheChosenCurrency()
         {
             Scenes.Login("tester");
-            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 2 false");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "scroll " + Shop + "/List_Shop 200");
             string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 血石带钩", Commands.Show(row));
 
@@ -177,7 +177,7 @@ namespace Game.Tests
         public void Shop_WithoutEnoughMoneyOrCancelledNothingIsBought(string money, int balance, string button, string tip)
         {
             Scenes.Login("tester");
-            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 2 false");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "scroll " + Shop + "/List_Shop 200");
             Client.Run("click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both", "server set " + money + " " + balance);
             Client.Run("click " + Dialog + "/Bottom_Red/" + button, "wait 0.3");
             Assert.Empty(Client.Sent("reqRecruitEquip"));
@@ -248,21 +248,27 @@ namespace Game.Tests
         // the shop's exchange row, scrolled to, and its buy button
         static void OpenExchange()
         {
-            Client.Run("click " + Sign + "[2]", "wait 1.5", "call Eq_SetParament fn_GotoListPos 34 false");
+            Client.Run("click " + Sign + "[2]", "wait 1.5", "scroll " + Shop + "/List_Shop 3400");
             string row = Shop + "/List_Shop/Child1/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 兑换铜币", Commands.Show(row));
             Client.Run("click " + row + "/BuyButton_Both");
         }
 
-        // J13: the limit follows the gold held at each opening: 30 once, then 500 allows 100 again
+        // J13: the limit follows the gold held at each opening: 30 once, then 500 allows 100 again;
+        // with no gold the window offers 0 and sends nothing
         [Fact]
         public void GoldToCopper_TheLimitRisesWithTheGoldHeld()
         {
             Scenes.Login("tester");
             Client.Run("server set gold 30");
             OpenExchange();
-            Client.Run("click " + Exchange + "/Button_Send", "server set gold 500", "click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            string reopen = "click " + Shop + "/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both";
+            Client.Run("click " + Exchange + "/Button_Send", "server set gold 500", reopen);
             Assert.Contains("Text_MaxNum: 100", Commands.Show(Exchange));
+            Client.Run("click " + Exchange + "/Button_Send", "server set gold 0", reopen);
+            Assert.Contains("InputText: 0", Commands.Show(Exchange));
+            Client.Run("click " + Exchange + "/Button_Send");
+            Assert.Equal(2, Client.Count("reqExchangeCoin"));
         }
 
         // J13: the window takes at most 100 gold, and never more than the player has

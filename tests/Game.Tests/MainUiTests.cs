@@ -137,7 +137,8 @@ namespace Game.Tests
         }
 
         // J04: the guide's hint points home, then at the search; at the buying step at the shop,
-        // then at a treasure's buy button, and with the buy dialog open at its confirm button.
+        // then at a treasure's buy button (a drag doesn't move the shop during the guide; the player
+        // here lacks the second treasure), and with the buy dialog open at its confirm button.
         [Fact]
         public void NewPlayerGuide_PointsAtEachStepsButton()
         {
@@ -146,15 +147,17 @@ namespace Game.Tests
             Client.Run("click " + Sign + "[1]", "wait 1.5");
             Assert.Contains("寻访主将", Commands.Show("Main Camera/TextFrame_Tips"));
 
-            LoginTests.LoginWith("\"tutorialID\": 100", "\"tutorialID\": 8");
+            Scenes.Start();
+            GameServer.LoginWith("tester", LoginTests.Script("\"tutorialID\": 100", "\"tutorialID\": 8").Replace("\"equipID\": 2, \"canUse\"", "\"equipID\": 20, \"canUse\""));
+            Client.Run("wait 1");
             Assert.Contains("点击商店", Commands.Show("Main Camera/TextFrame_Tips"));
             Client.Run("click " + Sign + "[2]", "wait 1.5");
             Assert.Contains("购买宝物", Commands.Show("Main Camera/TextFrame_Tips"));
-            Client.Run("call Eq_SetParament fn_GotoListPos 2 false", "click Main Camera/G_Shop/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Client.Run("scroll Main Camera/G_Shop/List_Shop 200", "click Main Camera/G_Shop/List_Shop/Child1/Ref_ItemCell_1/BuyButton_Both");
             Assert.False(Shown("Main Camera/TextFrame_Tips"));
             Assert.True(Shown("Main Camera/GuideFrame"));
             Client.Run("click Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Copper");
-            Assert.True(Client.SentWith("reqRecruitEquip", 3, 0));
+            Assert.True(Client.SentWith("reqRecruitEquip", 2, 0));
         }
 
         // J33: the last road sign opens the settings; feedback typed in the box is sent with its

@@ -18,12 +18,12 @@ namespace Game.Tests
             return (int)((DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds / 86400);
         }
 
-        // logs out from the settings and in again with that script; back from wherever it resumes
+        // logs out from the settings and in again with that script, then opens the settings again
         static void LogInAgain(string script)
         {
             Client.Run("click " + Setting + "/Frame/Bottom/Button_Logout", "wait 1");
             GameServer.LoginWith("tester", script);
-            Client.Run("wait 1", "click Main Camera/BT_GoBack", "wait 1.5", "click " + Sign + "[6]");
+            Client.Run("wait 1", "click " + Sign + "[6]");
         }
 
         // the day's feedback count starts again only at the first login of a new day
@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.Contains("Text_NumShow: 0/20", Commands.Show(Setting));
         }
 
-        // a scrolled list shows the entries of its place in the same rows
+        // a list dragged down and back shows the entries of its place (row 31: 人参) in the same rows
         [Fact]
         public void List_ScrollingShowsTheEntriesOfThePlaceInTheSameRows()
         {
@@ -48,10 +48,10 @@ namespace Game.Tests
             Client.Run("click " + Sign + "[2]", "wait 1.5");
             string list = "Main Camera/G_Shop/List_Shop/Child1";
             int rows = Commands.Find(list).transform.childCount;
-            foreach (var place in new[] { Tuple.Create(2, "血石带钩"), Tuple.Create(6, "赤炎玉珩"), Tuple.Create(0, "琥珀带钩") })
+            foreach (var drag in new[] { Tuple.Create(200, "血石带钩"), Tuple.Create(400, "赤炎玉珩"), Tuple.Create(2400, "人参"), Tuple.Create(-3000, "琥珀带钩") })
             {
-                Client.Run("call Eq_SetParament fn_GotoListPos " + place.Item1 + " false");
-                Assert.Contains("Text_Name: " + place.Item2, Commands.Show(list));
+                Client.Run("scroll Main Camera/G_Shop/List_Shop " + drag.Item1);
+                Assert.Contains("Text_Name: " + drag.Item2, Commands.Show(list));
                 Assert.Equal(rows, Commands.Find(list).transform.childCount);
             }
         }
@@ -76,7 +76,6 @@ namespace Game.Tests
 
             Client.Run("server call onUpdateHeroInfo [" + Hero(4, -1) + "]", "server call onUpdateHeroInfo [" + Hero(5, -1) + "]");
             Assert.Contains("Text_Name: 齐桓公", Commands.Show(list));
-            Client.Run("call Hero_SetParament fn_GotoListPos 1 false");
             Assert.Contains("Text_Name: 晋文公", Commands.Show(list));
             Client.Run("server call respDismissHero [5, 0]");
             Assert.DoesNotContain("Text_Name: 晋文公", Commands.Show(list));
@@ -93,7 +92,7 @@ namespace Game.Tests
         {
             int stamp = daysLeft > 0 || daysLeft < -1 ? Today() + daysLeft : daysLeft;
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onHeroInfoList\", {\"values\": [" + Hero(5, stamp) + "]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "call Hero_SetParament fn_GotoListPos 2 false");
+            Client.Run("click Main Camera/IF_HeroSetting", "wait 1");
             Assert.Equal(inService, Commands.Show(Config + "/List_Heros/List_Heros_Main").Contains("晋文公"));
             string waiting = Commands.Show(Config + "/List_Heros/List_Waiting");
             Assert.Equal(waitingDays != null, waiting.Contains("晋文公"));
@@ -113,7 +112,7 @@ namespace Game.Tests
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onEquipInfoList\", {\"values\": [{\"equipID\": " + id + ", \"canUse\": \"" + canUse
                 + ":byte\", \"lastDate\": " + (Today() + 2) + ", \"useRec1\": 0, \"useRec2\": 0, \"useCurr\": 0, \"num\": " + num + ", \"favorite\": \""
                 + favorite + "\"}]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Equips", "wait 1", "call Equip_SetParament fn_GotoListPos 1 false");
+            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Equips", "wait 1");
             string name = id == 7 ? "赤炎玉珩" : "赤玉指环";
             Assert.Equal(held, Commands.Show(Config + "/List_Equips/List_Equips_Main").Contains(name));
             Assert.Equal(!held, Commands.Show(Config + "/List_Equips/List_Waiting").Contains(name));
@@ -128,7 +127,7 @@ namespace Game.Tests
         {
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onBarrackInfoList\", {\"values\": [{\"typeID\": 9, \"canUse\": \"" + canUse
                 + ":byte\", \"lastDate\": -1}]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Soldiers", "wait 1", "call Soldier_SetParament fn_GotoListPos 2 false");
+            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Soldiers", "wait 1");
             Assert.Equal(usable, Commands.Show(Config + "/List_Soldiers/List_Soldiers_Main").Contains("马兵"));
             Assert.Equal(!usable, Commands.Show(Config + "/List_Soldiers/List_Waiting").Contains("马兵"));
         }

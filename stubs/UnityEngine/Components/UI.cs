@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.UI widgets and their UIBehaviour base). Values are
-// stored and read back; nothing is laid out or drawn. Button and Toggle react to a pointer click
-// the way Unity's do.
+// stored and read back; nothing is laid out or drawn. Button and Toggle react to a pointer click,
+// ScrollRect to a drag, the way Unity's do.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -264,10 +264,7 @@ namespace UnityEngine.UI
 
         float ClampValue(float v)
         {
-            // Unity allows minValue above maxValue; the range is then reversed.
-            float lo = System.Math.Min(m_MinValue, m_MaxValue);
-            float hi = System.Math.Max(m_MinValue, m_MaxValue);
-            return Mathf.Clamp(v, lo, hi);
+            return Mathf.Clamp(v, m_MinValue, m_MaxValue);
         }
     }
 
@@ -330,7 +327,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    // The game's lists scroll vertically: a drag moves the content up or down, and the view is the
+    // ScrollRect's own rect.
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
         public enum MovementType
         {
@@ -339,8 +338,14 @@ namespace UnityEngine.UI
             Clamped = 2
         }
 
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
         MovementType m_MovementType = MovementType.Elastic;
         RectTransform m_Content;
+        ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        Vector2 m_PrevPosition;
 
         public MovementType movementType
         {
@@ -352,6 +357,40 @@ namespace UnityEngine.UI
         {
             get { return m_Content; }
             set { m_Content = value; }
+        }
+
+        public ScrollRectEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        // As Unity's: the content follows the pointer; Clamped and Elastic keep it within the view
+        // (where Elastic comes to rest once let go).
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActiveNow() || m_Content == null)
+                return;
+            float y = m_Content.anchoredPosition.y + eventData.delta.y;
+            if (m_MovementType != MovementType.Unrestricted)
+                y = Mathf.Clamp(y, 0, Mathf.Max(0, m_Content.sizeDelta.y - ViewHeight()));
+            m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, y);
+        }
+
+        // As Unity's: when the content moved since the last frame, onValueChanged gets the
+        // normalized position (1 at the top, 0 at the bottom).
+        void LateUpdate()
+        {
+            if (m_Content == null || m_Content.anchoredPosition == m_PrevPosition)
+                return;
+            m_PrevPosition = m_Content.anchoredPosition;
+            float range = m_Content.sizeDelta.y - ViewHeight();
+            m_OnValueChanged.Invoke(new Vector2(0, range > 0 ? 1 - m_PrevPosition.y / range : 0));
+        }
+
+        float ViewHeight()
+        {
+            return GetComponent<RectTransform>().sizeDelta.y;
         }
     }
 

@@ -98,7 +98,7 @@ namespace UnityEngine.EventSystems
 		/// <summary>Pointer over the object with the button down: selects it (when it is a Selectable) and calls OnPointerDown.</summary>
 		public static void Press(GameObject go)
 		{
-			if (!Alive(go)) return;
+			if (!Alive(go) || !Hit(go)) return;
 			EventSystem es = current;
 			Vector3 pos = go.transform.position;
 			Input.PointerOver = go;
@@ -124,6 +124,7 @@ namespace UnityEngine.EventSystems
 		public static void Release(GameObject go)
 		{
 			EventSystem es = current;
+			if (Alive(go) && !Hit(go)) go = null;
 			PointerEventData data = s_pressData ?? new PointerEventData(es);
 			GameObject pressed = s_pressed;
 			s_pressed = null;
@@ -140,6 +141,13 @@ namespace UnityEngine.EventSystems
 			GameObject click = Handler<IPointerClickHandler>(go);
 			if (click != null && (pressed == null || pressed == click || pressed == Handler<IPointerDownHandler>(go)))
 				foreach (IPointerClickHandler h in Handlers<IPointerClickHandler>(click)) Send(() => h.OnPointerClick(data));
+		}
+
+		// the pointer over the object hits it unless its own graphic takes no raycasts, as Unity's raycaster skips such a graphic
+		static bool Hit(GameObject go)
+		{
+			Graphic g = go.Find(typeof(Graphic)) as Graphic;
+			return g == null || g.raycastTarget;
 		}
 
 		static void Send(System.Action a)
