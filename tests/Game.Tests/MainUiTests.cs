@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.Contains("点击商店", Commands.Show("Main Camera/TextFrame_Tips"));
             Client.Run("click " + Sign + "[2]", "wait 1.5");
             Assert.Contains("购买宝物", Commands.Show("Main Camera/TextFrame_Tips"));
-            Client.Run("call Eq_SetParament fn_GotoListPos 2 false", "click Main Camera/G_Shop/List_Shop/Child1/Ref_ItemCell_0/BuyButton_Both");
+            Client.Run("click Main Camera/G_Shop/List_Shop/Child1/Ref_ItemCell_2/BuyButton_Both");
             Assert.False(Shown("Main Camera/TextFrame_Tips"));
             Assert.True(Shown("Main Camera/GuideFrame"));
             Client.Run("click Canvas/BuyManager/Panel_Buy/Frame_Buy/Bottom_Red/Button_Copper");
