@@ -344,7 +344,7 @@ namespace UnityEngine.UI
 
         MovementType m_MovementType = MovementType.Elastic;
         RectTransform m_Content;
-        ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        readonly ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 m_PrevPosition;
 
         public MovementType movementType
@@ -362,7 +362,6 @@ namespace UnityEngine.UI
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         // As Unity's: the content follows the pointer; Clamped and Elastic keep it within the view
