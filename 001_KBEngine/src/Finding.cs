@@ -598,7 +598,6 @@ public class Finding : MonoBehaviour {
 					// OtherID is 1-based here, so 1 maps to index 0 of the icon array.
 					Sprite ItemIcon = GeneralResources.self.EquipIcon[OtherID-1];			// 具体的物品ICON
 					yield return StartCoroutine(IE_ZoomFindedItem(ResultType,ItemIcon,playSpeed)) ;
-					yield break ;
 				}
 			}
 
@@ -611,7 +610,7 @@ public class Finding : MonoBehaviour {
 				Debug.Log("判断是否已有主将并显示诗集图标:"+hasHero.ToString());
 				PoetryIcon.SetActive(hasHero);
 			}
-			else if(hero_equip == 2 )		// 武器
+			else if(hero_equip == 2 && ResultType != 4 && ResultType != 5)		// 武器
 			{
 				fn_ShowViewButton(true);	//因为武器没有隐藏 所以按钮就不需要移动位置了 但是要显示按钮
 				this.curIsHasHeroEquip = UI.inst.player ().fn_GetEquipHaveState(OtherID);

@@ -1071,7 +1071,7 @@ public class RandomMap : MonoBehaviour
     public void fn_OpenBattleAffectFrame(bool open)
     {
         Avatar avatar = UI.inst.player();
-        Panel_BattleAward.gameObject.SetActive(true);
+        Panel_BattleAward.gameObject.SetActive(open);
         if (open && avatar.MapParamArray[0] == 0)
         {
             LevelAffect.self.fn_StartRun();

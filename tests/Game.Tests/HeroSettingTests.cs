@@ -106,6 +106,18 @@ namespace Game.Tests
             Assert.Contains("前移", Commands.Show(Notices));
         }
 
+        // J06: a class-3 type picked up beside an empty third slot shows the dragged icon and the lights.
+        [Fact]
+        public void J06_AClass3TypeIsPickedUpWhileTheThirdSlotIsEmpty()
+        {
+            OpenHeroScreen();
+            Client.Run("server call onUpdateBarrackInfo [{\"typeID\": 8, \"canUse\": \"1:byte\", \"lastDate\": -1}]",
+                "click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
+            Client.Run("press " + Extended + "List_Soldiers_Main/Child1/Ref_ItemCell_3/Sprite_Icon", "wait 0.5");
+            Assert.Contains("Slot_Light", Commands.Show(Screen + "/PickIcon"));
+            Assert.Contains("Slot_Light", Commands.Show(Lifted + "Soldiers_Bottom/Child3"));
+        }
+
         // J07: a hero row's treasure opens the treasure list; a treasure dragged onto it is asked for
         // and shows on the row once set; the extension closes on its tab.
         [Fact]

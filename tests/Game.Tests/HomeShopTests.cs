@@ -75,7 +75,8 @@ namespace Game.Tests
         }
 
         // J09: the box's open button asks for a treasure (here with gold), then each tap on the
-        // box, five times a search; the first finds a treasure owned (the server gives 400 copper back)
+        // box, five times a search; the first finds a treasure owned (the server gives 400 copper back),
+        // the second an item
         [Fact]
         public void HomeSearch_TheBoxOpensAtMostFiveTimesASearch()
         {
@@ -83,7 +84,7 @@ namespace Game.Tests
             StartSearch("Panel_FindEquip/Button_Gold");
             string open = "click " + Search + "/BoxUIGroup/Button_Open";
             string find = "server call respVisitEquip [1, {\"equipID\": 1, \"canUse\": \"1:byte\", \"lastDate\": -1, \"useRec1\": 0, \"useRec2\": 0, \"useCurr\": 0, \"num\": 1, \"favorite\": \"0:byte\"}, 400, 1]";
-            for (int i = 0; i < 5; i++, open = "click " + Search + "/BoxUIGroup/BoxScript", find = "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]")
+            for (int i = 0; i < 5; i++, open = "click " + Search + "/BoxUIGroup/BoxScript", find = i == 1 ? "server call respVisitEquip [4, {\"equipID\": 32}, 2, 2]" : "server call respVisitEquip [0, {\"equipID\": 0}, 0, 2]")
             {
                 Client.Run(open, "wait 0.5", find, "wait 3");
                 if (i == 0)

@@ -36,7 +36,8 @@ namespace Game.Tests
         }
 
         // J31: a new map is made and saved (start, three battles, the final battle, the award box),
-        // its first battle icon opens the battle frame, unscouted, and attacking asks for it.
+        // its first battle icon opens the battle frame, unscouted, and attacking asks for it; a refusal
+        // opens no affect roulette.
         [Fact]
         public void Illusory_ANewMapIsBuiltSavedAndItsFirstBattleEntered()
         {
@@ -50,6 +51,8 @@ namespace Game.Tests
 
             Client.Run("click Main Camera/Panel_Battle/Frame/Bottom/Button_Attack");
             Assert.Equal(new object[] { 1, 100 }, Assert.Single(Client.Sent("reqEnterIllusoryBattle")).Args);
+            Client.Run("server call respEnterIllusoryBattle [5]");
+            Assert.Empty(Commands.Show("Main Camera/Panel_BattleAward"));
         }
 
         // Without illusory HP no battle frame opens; skimming a battle costs copper, and only then

@@ -136,7 +136,7 @@ namespace KBEngine
         {
             Dictionary<string, int> HERO_INFO = fn_GetListInfo_Hero(HeroID);
             int TypeID = HERO_INFO["SoldierID" + 3];
-            if (TypeID == 0)
+            if (TypeID <= 0)
             {
                 return false;
             }
@@ -289,6 +289,10 @@ namespace KBEngine
                         string str2 = vInfo["introduce"].ToString();
                         str = Localization.Get("IDS_INTERNAL_FindedManual") + "\n" + Localization.Get(str2 );
                         fn_AddStrategy(OtherID);//添加策略
+                        if (Book3_Base.self)
+                        {
+                            Book3_Base.self.fn_RefurbishItems();
+                        }
 
                         Debug.Log("寻得主将策略：" + OtherID);
                         break;
@@ -398,6 +402,10 @@ namespace KBEngine
                         string str2 = vInfo["introduce"].ToString();
                         str = Localization.Get("IDS_INTERNAL_FindedManual") + "\n\n" + Localization.Get(str2);
                         fn_AddStrategy(OtherID_Count);//添加策略
+                        if (Book3_Base.self)
+                        {
+                            Book3_Base.self.fn_RefurbishItems();
+                        }
                         Debug.Log("寻得兵法策略 第" + OtherID_Count + "篇：" + str2);
                         break;
                     case 4:
