@@ -315,12 +315,13 @@ public static class Scenes
             frame.SetActive(false);
         foreach (RectTransform frame in new[] { expedition.Black_StateShow, expedition.Black_ExpeditionAward, expedition.Panel_AbilityTips })
             frame.gameObject.SetActive(false);
-        // the activity panel holds its dates and progress and closes on its button; the icon opens it
-        // again; both are closed until there is an activity
+        // the activity panel holds its dates and progress and closes on its button, which opens the next
+        // queued notice; the icon opens it again; both are closed until there is an activity
         activityPublish activity = Child(canvas, "Panel_Activity").AddComponent<activityPublish>();
         foreach (Component part in new Component[] { activity.Slider_Schedule, activity.Text_Schedule, activity.Text_Time })
             part.transform.SetParent(activity.Panel_Activity);
         Holds<Button>(activity.Panel_Activity, "Button_Close").onClick.AddListener(() => activity.Panel_Activity.gameObject.SetActive(false));
+        activity.Panel_Activity.Find("Button_Close").GetComponent<Button>().onClick.AddListener(show.Click_NextTipsInfo);
         activity.ActivityIcon.AddComponent<Button>().onClick.AddListener(() => activity.fn_OpenActivity(activity.CurJsonID));
         activity.Panel_Activity.gameObject.SetActive(false);
         activity.ActivityIcon.SetActive(false);
@@ -606,6 +607,10 @@ public static class Scenes
         Holds<Button>(match.StartButton.transform, "").onClick.AddListener(matching.Click_StartMatch);
         matching.Btn_Cancel.transform.SetParent(matching.Black_MatchOpp.transform);
         matching.Btn_Cancel.onClick.AddListener(matching.Click_CancelMatch);
+        // the rules frame opens on its button (and at a rule hour), closes on its own, and starts closed
+        match.ButtonRuler.AddComponent<Button>().onClick.AddListener(() => match.Black_Frame_Ruler.SetActive(true));
+        Child(match.Black_Frame_Ruler, "Button_Close").AddComponent<Button>().onClick.AddListener(() => match.Black_Frame_Ruler.SetActive(false));
+        match.Black_Frame_Ruler.SetActive(false);
         Holds<Button>(oneVsOne.Lab_Clg.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(1));
         Holds<Button>(oneVsOne.Lab_Rnk.transform, "").onClick.AddListener(() => oneVsOne.Click_SwitchList(2));
         Holds<Button>(oneVsOne.Button_Create.transform, "").onClick.AddListener(oneVsOne.Click_CreateChallenge_Frame);
@@ -676,6 +681,7 @@ public static class Scenes
         Child(show.A_MainCity, "Button_Encounter").AddComponent<Button>().onClick.AddListener(() => show.Click_SwitchUIScene(10));
         Button_ExpandList expand = Child(show.A_MainCity, "Button_ExpandList").AddComponent<Button_ExpandList>();
         expand.SoundScript = sound;
+        expand.ChallengeButton.gameObject.AddComponent<Button>().onClick.AddListener(() => show.fn_GoBack_PVE()); // back to the city with the PVE panel
         foreach (Transform t in new Transform[] { expand.ListFrame, expand.CourtButtons, expand.Shelter_Rect.transform })
             t.SetParent(show.A_MainCity.transform);
         expand.ListFrame.anchoredPosition = new Vector2(720, 0);
@@ -701,6 +707,7 @@ public static class Scenes
         Holds<Button>(matchScreen.Panel_1V1, "Button_Help").onClick.AddListener(show.Click_OpenHelp_1V1);
         Holds<Button>(show.M_MapExpedition.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_Expedition);
         Holds<Button>(show.Panel_Pve.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PVE);
+        Holds<Button>(show.Panel_Pve.transform, "Button_Soldiers/Button_Help").onClick.AddListener(show.Click_OpenHelp_UnlockSoldier);
         Holds<Button>(show.N_PlayerData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_PlayerLevel);
         Holds<Button>(show.K_HeroData.transform, "Button_Help").onClick.AddListener(show.Click_OpenHelp_LevelUp);
         // the country choice: the ask frame's button opens it, a state's button picks it, enter sends it
@@ -777,12 +784,14 @@ public static class Scenes
         foreach (int step in new[] { -10, -1, 1, 10 })
             Child(exchange.gameObject, step < 0 ? "Button_Sub" + -step : "Button_Add" + step).AddComponent<Button>().onClick.AddListener(() => exchange.Click_AddMoney(step));
         Child(exchange.gameObject, "Button_Send").AddComponent<Button>().onClick.AddListener(exchange.Click_SendTranslateCopper);
-        // the hero publish: its icon opens the panel, a hero's picture its info, the close button closes it
+        // the hero publish: its icon opens the panel, a hero's picture its info, the close button closes
+        // it and opens the next queued notice
         heroPublish publish = canvas.GetComponentInChildren<heroPublish>();
         publish.HeroPublishIcon.AddComponent<Button>().onClick.AddListener(() => publish.fn_CheckHeroPublish(true));
         for (int i = 1; i <= 2; i++)
             Holds<Button>(publishHeroes, "Sprite_BG" + i).onClick.AddListener(publishHeroes.Find("Sprite_BG" + i).GetComponent<Item_Parament>().Click_OpenPublishHeroInfo);
         Holds<Button>(publish.Panel_HeroPublish, "Frame/Button_Close").onClick.AddListener(() => publish.Panel_HeroPublish.gameObject.SetActive(false));
+        publish.Panel_HeroPublish.Find("Frame/Button_Close").GetComponent<Button>().onClick.AddListener(show.Click_NextTipsInfo);
         // the settings: the display toggles and the volume slider store the choice; the feedback box
         // drops what outgrows it and the send button sends it; log out and quit
         O_Setting setting = show.O_Setting.GetComponent<O_Setting>();

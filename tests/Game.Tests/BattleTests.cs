@@ -58,15 +58,18 @@ namespace Game.Tests
             Assert.DoesNotContain("<color=#C50909FF>", log.ToString());
         }
 
-        // J25: the rank shown on the arena screen, a match cancelled, then a quick win whose panel
-        // shows only the remark earned (a battle of minutes: swift); back on the arena screen the
-        // rank bar runs on to the new rank.
+        // J25: the rank shown on the arena screen, its rules frame closed until its button opens it,
+        // a match cancelled, then a quick win whose panel shows only the remark earned (a battle of
+        // minutes: swift); back on the arena screen the rank bar runs on to the new rank.
         [Fact]
         public void Ladder_ShowsTheRank_CancelsAMatch_AndAWinShowsOnlyItsEarnedRemark()
         {
             Client.Run("server call onLadderBattle [5, 20, 300, 600, 2, 3]", "click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             Assert.Contains("Text_ScoreWeek: 300", Commands.Show("Main Camera/J_Match"));
             Assert.Contains("Text_CurAndMax_QY: 20/50", Commands.Show("Main Camera/J_Match"));
+            Assert.Empty(Commands.Show("Main Camera/J_Match/Black_Frame_Ruler"));
+            Client.Run("click Main Camera/J_Match/ButtonRuler", "click Main Camera/J_Match/Black_Frame_Ruler/Button_Close");
+            Assert.Empty(Commands.Show("Main Camera/J_Match/Black_Frame_Ruler"));
             Client.Run("click Main Camera/J_Match/StartButton", "wait 3", "click Main Camera/J_Match/Black_MatchOpp/Btn_Cancel");
             Assert.Equal(1, Client.Count("reqCancelLadderMate"));
             // the cancelled wait ended: a new match's cancel opens after 2 s again

@@ -310,11 +310,12 @@ namespace Game.Tests
         }
 
         // J15: in the publish window the panel offers the hero for gold; its picture opens the
-        // hero's info, back reopens the panel; closed, the icon reopens it; buying sends the hero
+        // hero's info, back reopens the panel; closed, the icon reopens it; buying sends the hero.
+        // J22: the activity under way at login opens, queued after the panel, when the panel closes
         [Fact]
         public void HeroPublish_InThePublishWindowOffersTheHeroForGold()
         {
-            LoginTests.LoginWith("[\"onTimeInfo\", 1700000000, 8]", "[\"onTimeInfo\", 1592000000, 8]"); // 2020-06-12
+            LoginTests.LoginWith("[\"onUpdateActivityQuest\", []]", "[\"onTimeInfo\", 1592000000, 8], [\"onUpdateActivityQuest\", [{\"questID\": 1, \"questSchedule\": 1}]]"); // 2020-06-12
             string hero = Publish + "/Frame/BottomFrame/Sprite_BG1";
             Assert.Contains("Text_Name: 芈月", Commands.Show(hero));
             Assert.Contains("Text_Num: 140", Commands.Show(hero));
@@ -324,8 +325,10 @@ namespace Game.Tests
             Assert.Contains("芈月", Commands.Show("Main Camera/K_HeroData"));
             Client.Run("click Main Camera/BT_GoBack", "wait 0.5");
             Assert.True(Shown(Publish));
+            Assert.False(Shown("Canvas/Panel_Activity/Panel_Activity"));
             Client.Run("click " + Publish + "/Frame/Button_Close", "click Canvas/Panel_HeroPublish/HeroPublishIcon");
             Assert.True(Shown(Publish));
+            Assert.True(Shown("Canvas/Panel_Activity/Panel_Activity"));
 
             Client.Run("click " + hero + "/BuyButton", "click " + Dialog + "/Bottom_Red/Button_Gold");
             Assert.True(Client.SentWith("reqRecruitHero", 70, 2));

@@ -23,10 +23,13 @@ namespace Game.Tests
             log.Dispose();
         }
 
-        // J30: the tutorial map's first level icon opens its frame; a double tap on enter asks once.
+        // J30: back from the tutorial map, the city's challenge button brings the PVE panel back; the
+        // tutorial map's first level icon opens its frame; a double tap on enter asks once.
         [Fact]
         public void Tutorial_ALevelOnTheMapShowsItsFrameAndIsEnteredOnce()
         {
+            Client.Run("click " + Pve + "Button_Tut", "wait 1.5", "click Main Camera/BT_GoBack", "wait 1.5",
+                "click Main Camera/A_MainCity/Button_ExpandList/ChallengeButton", "wait 1.5");
             Client.Run("click " + Pve + "Button_Tut", "click Main Camera/IconParent/Icons[1]_1");
             Assert.Contains("Text: 教学第1关", Commands.Show("Main Camera/Black_TutBattleFrame"));
 
