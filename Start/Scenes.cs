@@ -81,9 +81,12 @@ public static class Scenes
     {
         GameObject resources = new GameObject("UIManager");
         GeneralResources general = resources.AddComponent<GeneralResources>();
-        // the soldier preview's prefabs, one a soldier type, in the order of the type ids
+        // the soldier icons and the preview's prefabs, one a soldier type of the soldier table, by type id
+        System.Array.Resize(ref general.SoldierIcon, JSonLoader.self.HeroSoldierList.Count);
+        System.Array.Resize(ref general.SoldierPrefabs, general.SoldierIcon.Length);
         for (int i = 0; i < general.SoldierPrefabs.Length; i++)
         {
+            general.SoldierIcon[i] = general.SoldierIcon[i] ?? Resources.Load<Sprite>("SoldierIcon" + i);
             general.SoldierPrefabs[i] = Resources.Load<Transform>("SoldierPrefab" + i);
             general.SoldierPrefabs[i].gameObject.AddComponent<SoldierScript>().soldierType = (SoldierScript.SoldierType)i;
         }
@@ -99,7 +102,8 @@ public static class Scenes
         show.SoundScript = sound;
         show.CityScript = show.A_MainCity.AddComponent<Drag_City>();
         show.ZJ_Script = show.E_Guide.AddComponent<ZJ_ShareScript>();
-        show.IF_MoneyInfo.transform.SetParent(show.IF_Parent.transform); // the money bar sits in the info bar
+        foreach (GameObject part in new[] { show.IF_HeroSetting, show.IF_PlayerInfo, show.IF_MoneyInfo, show.IF_CornerLeft, show.IF_UINameInfo, show.IF_CornerRight })
+            part.transform.SetParent(show.IF_Parent.transform); // the info bar holds its six parts
         // the gold-to-copper window (closed once the scene is wired, below)
         show.TransCopperScript = Child(show.G_Shop, "Panel_TransCopper").AddComponent<TransCopper>();
         show.RecordScript = Child(show.BT_BattleList, "List_Record").AddComponent<Record_SetParament>();
@@ -128,6 +132,9 @@ public static class Scenes
         show.TouchScript = show.SoldierHierarchy.AddComponent<UI_TouchSoldierAnim>();
 
         HeroConfig config = show.B_HeroSetting.AddComponent<HeroConfig>();
+        // the soldier and treasure lists scroll their first child, as the hero list below
+        config.Scrooll_Soldier = (RectTransform)Child(config.List_Soldiers_Main.gameObject, "Scrooll_Parent").transform;
+        config.Scrooll_Equip = (RectTransform)Child(config.List_Equips_Main.gameObject, "Scrooll_Parent").transform;
         BuyRow(config.List_Soldiers_Main.gameObject.AddComponent<Soldier_SetParament>(), 2);
         BuyRow(config.List_Equips_Main.gameObject.AddComponent<Equip_SetParament>(), 3);
         // the hero list scrolls its first child; the row templates hold their row parameters and the
@@ -375,6 +382,9 @@ public static class Scenes
         card.CJScript = tableList(show.N_PlayerData, "List_CJ").AddComponent<CJ_SetParament>();
         card.CJScript.List_Base = Resources.Load<TextAsset>("List_Achievement");
         Wire("MainUI");
+        // the hero's and the soldier's info each have a guide button, which opens the encyclopedia over the info
+        foreach (ClickScroollGuide guide in new[] { show.K_HeroData.GetComponent<HeroInfo>().GuideButton, show.L_SoldierData.GetComponent<SoldierInfo>().GuideButton })
+            guide.gameObject.AddComponent<Button>().onClick.AddListener(guide.Click_OnGuide);
         // each list's row template holds the parameters its rows carry: an item's ids, or a player's
         Row<Item_Parament, Charge_SetParament>();
         Row<Item_Parament, Poetrys_SetParament>();
@@ -813,7 +823,7 @@ public static class Scenes
 
     // The references between the game's own components that a scene holds: each empty field of a
     // component type of the game points at the scene's one component of that type, or at a new
-    // object named after the field holding one.
+    // object named after the field holding one (always so for the widgets a scene holds many of).
     static void Wire(string scene)
     {
         System.Collections.Generic.HashSet<Component> done = new System.Collections.Generic.HashSet<Component>();
@@ -830,7 +840,8 @@ public static class Scenes
                     foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                         if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
                             && f.FieldType.Assembly == typeof(World).Assembly && (Object)f.GetValue(c) == null)
-                            f.SetValue(c, Find(scene, f.FieldType) ?? Child(c.gameObject, f.Name).AddComponent(f.FieldType));
+                            f.SetValue(c, (f.FieldType == typeof(LocalizationText) || f.FieldType == typeof(ClickScroollGuide) ? null : Find(scene, f.FieldType))
+                                ?? Child(c.gameObject, f.Name).AddComponent(f.FieldType));
                 }
         }
     }

@@ -172,6 +172,7 @@ namespace Game.Tests
             string frame = Commands.Show(Poetry + "/Frame_PoetryCombine");
             Assert.Contains(": 12", frame);
             Assert.Contains("Text_MaxNum: 2", frame);
+            Assert.Contains("Text_Introduce: 合成诗词", frame);
 
             Client.Run("input " + Poetry + "/Frame_PoetryCombine/slider 5");
             Assert.Contains("InputText: 2", Commands.Show(Poetry + "/Frame_PoetryCombine"));

@@ -17,7 +17,7 @@ namespace Game.Tests
         static void OpenHeroScreen()
         {
             Scenes.Login("tester");
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1.5");
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1.5");
         }
 
         // presses one object, holds it past the click time and lets go over another: a drag and drop
@@ -41,6 +41,8 @@ namespace Game.Tests
 
             Client.Run("click " + Heroes + "Ref_ItemCell_0/Sprite_BG/Sprite_Icon", "wait 0.5");
             Assert.Contains("Text_Name: 秦始皇", Commands.Show("Main Camera/K_HeroData"));
+            Client.Run("click Main Camera/K_HeroData/GuideButton", "wait 0.5"); // the guide button opens the encyclopedia
+            Assert.Contains("已获得主将", Commands.Show("Main Camera/E_Guide"));
         }
 
         // J05: the dismissal list opens from its button, with the no-one tip while no hero can go; a
@@ -83,7 +85,7 @@ namespace Game.Tests
         {
             OpenHeroScreen();
             Client.Run("click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
-            string soldiers = Extended + "List_Soldiers_Main/Child1/";
+            string soldiers = Extended + "List_Soldiers_Main/Scrooll_Parent/";
             Drag(soldiers + "Ref_ItemCell_0/Sprite_Icon", Lifted + "Soldiers_Bottom/Child0");
             Assert.True(Client.SentWith("reqSetSoldier", 2, 1, 1));
             Client.Run("server call respSetSoldier [2, 1, 1]");
@@ -94,6 +96,8 @@ namespace Game.Tests
 
             Client.Run("click " + soldiers + "Ref_ItemCell_1/Sprite_Icon", "wait 0.5");
             Assert.Contains("Text_Class: 枪兵", Commands.Show("Main Camera/L_SoldierData"));
+            Client.Run("click Main Camera/L_SoldierData/GuideButton", "wait 0.5");
+            Assert.Contains("已获得主将", Commands.Show("Main Camera/E_Guide"));
         }
 
         // J06: a type the server moves to another slot of the open hero is told as moved forward.
@@ -113,7 +117,7 @@ namespace Game.Tests
         {
             OpenHeroScreen();
             Client.Run("click " + Heroes + "Ref_ItemCell_1/Equip/Equip_Icon", "wait 2");
-            Drag(Extended + "List_Equips_Main/Child1/Ref_ItemCell_1/Equip/Sprite_Icon", Lifted + "Equip/Equip_Icon");
+            Drag(Extended + "List_Equips_Main/Scrooll_Parent/Ref_ItemCell_1/Equip/Sprite_Icon", Lifted + "Equip/Equip_Icon");
             Assert.True(Client.SentWith("reqSetEquip", 2, 2));
 
             Client.Run("server call respSetEquip [2, 2]");
@@ -128,7 +132,7 @@ namespace Game.Tests
         public void J07_ATreasuresStarAddsItToTheFavouritesAndTakesItOut()
         {
             OpenHeroScreen();
-            string star = Screen + "/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_1/btn_Favorite";
+            string star = Screen + "/List_Equips/List_Equips_Main/Scrooll_Parent/Ref_ItemCell_1/btn_Favorite";
             Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
             string favourites = Commands.Show(Screen + "/List_Equips/SplitLine/Favorites");
             Assert.Contains("Slot10", favourites);

@@ -297,9 +297,9 @@ namespace Game.Tests
         public void UseItem_AsksAboutTheMainHeroAndSendsTheItem()
         {
             Scenes.Login("tester");
-            Client.Run("server call respRecruitEquip [32, -1, 3, 0]", "click Main Camera/IF_HeroSetting", "wait 1");
+            Client.Run("server call respRecruitEquip [32, -1, 3, 0]", "click Main Camera/IF_Parent/IF_HeroSetting", "wait 1");
             Client.Run("click Main Camera/B_HeroSetting/Label_Equips", "wait 1");
-            string row = "Main Camera/B_HeroSetting/List_Equips/List_Equips_Main/Child1/Ref_ItemCell_0";
+            string row = "Main Camera/B_HeroSetting/List_Equips/List_Equips_Main/Scrooll_Parent/Ref_ItemCell_0";
             Assert.Contains("Text_Name: 人参", Commands.Show(row));
 
             Client.Run("click " + row + "/UseButton");

@@ -41,11 +41,11 @@ namespace Game.Tests
 
             Client.Run("server login tester", "wait 1");
             Assert.Equal("UI\n", Commands.Show("UI"));
-            Assert.Contains("Text_PlayerName: tester", Commands.Show("Main Camera/IF_PlayerInfo"));
+            Assert.Contains("Text_PlayerName: tester", Commands.Show("Main Camera/IF_Parent/IF_PlayerInfo"));
             Assert.Contains("Child0: 5000", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
             Assert.Contains("Child0: 200", Commands.Show("Main Camera/IF_Parent/IF_MoneyInfo"));
             Client.Run("server set playerExp 240", "wait 3");
-            Assert.Contains("Text_LV: 3", Commands.Show("Main Camera/IF_PlayerInfo"));
+            Assert.Contains("Text_LV: 3", Commands.Show("Main Camera/IF_Parent/IF_PlayerInfo"));
 
             Client.Run("click Main Camera/A_MainCity/ButtonArray[6]", "click Main Camera/O_Setting/Frame/Bottom/Button_Exit");
             Assert.Contains("Panel_GameExit", Commands.Show("UI"));

@@ -69,7 +69,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             string list = Config + "/List_Heros/List_Heros_Main/Scrooll_Parent";
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1");
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1");
             Client.Run("server call respDismissHero [3, 0]", "server call respDismissHero [2, 0]");
             Assert.DoesNotContain("Text_Name: 胡亥", Commands.Show(list));
             Assert.Contains("Text_Name: 秦始皇", Commands.Show(list));
@@ -92,7 +92,7 @@ namespace Game.Tests
         {
             int stamp = daysLeft > 0 || daysLeft < -1 ? Today() + daysLeft : daysLeft;
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onHeroInfoList\", {\"values\": [" + Hero(5, stamp) + "]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1");
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1");
             Assert.Equal(inService, Commands.Show(Config + "/List_Heros/List_Heros_Main").Contains("晋文公"));
             string waiting = Commands.Show(Config + "/List_Heros/List_Waiting");
             Assert.Equal(waitingDays != null, waiting.Contains("晋文公"));
@@ -112,7 +112,7 @@ namespace Game.Tests
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onEquipInfoList\", {\"values\": [{\"equipID\": " + id + ", \"canUse\": \"" + canUse
                 + ":byte\", \"lastDate\": " + (Today() + 2) + ", \"useRec1\": 0, \"useRec2\": 0, \"useCurr\": 0, \"num\": " + num + ", \"favorite\": \""
                 + favorite + "\"}]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Equips", "wait 1");
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Equips", "wait 1");
             string name = id == 7 ? "赤炎玉珩" : "赤玉指环";
             Assert.Equal(held, Commands.Show(Config + "/List_Equips/List_Equips_Main").Contains(name));
             Assert.Equal(!held, Commands.Show(Config + "/List_Equips/List_Waiting").Contains(name));
@@ -127,7 +127,7 @@ namespace Game.Tests
         {
             LoginTests.LoginWith(LoginTests.MainUiOpens, "[\"onBarrackInfoList\", {\"values\": [{\"typeID\": 9, \"canUse\": \"" + canUse
                 + ":byte\", \"lastDate\": -1}]}], " + LoginTests.MainUiOpens);
-            Client.Run("click Main Camera/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Soldiers", "wait 1");
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1", "click " + Config + "/Label_Soldiers", "wait 1");
             Assert.Equal(usable, Commands.Show(Config + "/List_Soldiers/List_Soldiers_Main").Contains("马兵"));
             Assert.Equal(!usable, Commands.Show(Config + "/List_Soldiers/List_Waiting").Contains("马兵"));
         }

@@ -207,7 +207,7 @@ namespace Game.Tests
         public void J19_OwnProfileAndRename_TheNewNameShows()
         {
             Scenes.Login("tester");
-            Client.Run("click Main Camera/IF_PlayerInfo");
+            Client.Run("click Main Camera/IF_Parent/IF_PlayerInfo");
             Assert.True(Client.SentWith("reqPlayerDetailsInfo", 10001UL));
             Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
             string card = Commands.Show(Profile);
@@ -222,7 +222,7 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqChangeName", "Hero"));
             Client.Run("""server call respChangeName [0, "Hero"]""");
             Assert.Contains("Text_Name: Hero", Commands.Show(Profile));
-            Assert.Contains("Text_PlayerName: Hero", Commands.Show("Main Camera/IF_PlayerInfo"));
+            Assert.Contains("Text_PlayerName: Hero", Commands.Show("Main Camera/IF_Parent/IF_PlayerInfo"));
         }
 
         // J19: another player's profile, asked for from the small menu, offers no rename.
@@ -245,7 +245,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             string panel = Profile + "/Black_ModifName/Frame/";
-            Client.Run("click Main Camera/IF_PlayerInfo");
+            Client.Run("click Main Camera/IF_Parent/IF_PlayerInfo");
             Client.Run("server call respPlayerDetailsInfo [" + Details.Replace("NAME", "tester").Replace("ID", "10001") + "]");
             Client.Run("click " + Profile + "/ModifButton", "input " + panel + "Input_FindbyName/InputField tester", "click " + panel + "Button_Ok");
             Assert.Contains(Localization.Get("IDS_PLAYERINFO_SameName"), Commands.Show(Notices));
