@@ -117,7 +117,7 @@ namespace Game.Tests
             OpenHeroScreen();
             Client.Run("server call onUpdateBarrackInfo [{\"typeID\": 8, \"canUse\": \"1:byte\", \"lastDate\": -1}]",
                 "click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
-            Client.Run("press " + Extended + "List_Soldiers_Main/Child1/Ref_ItemCell_3/Sprite_Icon", "wait 0.5");
+            Client.Run("press " + Extended + "List_Soldiers_Main/Scrooll_Parent/Ref_ItemCell_3/Sprite_Icon", "wait 0.5");
             Assert.Contains("Slot_Light", Commands.Show(Screen + "/PickIcon"));
             Assert.Contains("Slot_Light", Commands.Show(Lifted + "Soldiers_Bottom/Child3"));
         }
