@@ -170,7 +170,7 @@ public static class Scenes
         finding.Text_Content.transform.SetParent(Child(finding.Plane_Finding, "ContentBottom").transform);
         finding.Text_Tale.transform.SetParent(Child(finding.Plane_Finding, "TaleBottom").transform);
         finding.Plane_Finding.SetActive(false); // the search screen opens on a search
-        show.D_Home.AddComponent<Sleep>();
+        cam.AddComponent<Sleep>().Button_Sleep.transform.SetParent(show.D_Home.transform); // the rest is awake from the load; its button sits in the home
         show.C_Court.AddComponent<C_CourtMain>();
         // the court's reward, quest and mail frames hold their lists
         Transform courtFrames = show.C_Court.GetComponent<C_CourtMain>().ZhengWu_Black;
@@ -201,7 +201,10 @@ public static class Scenes
         cam.GetComponent<RandomMap>().Icons[12] = Resources.Load<Sprite>("Icon_AwardBox");
         // the map's pop-up frames start closed
         cam.GetComponent<RandomMap>().Panel_BattleAward.gameObject.SetActive(false);
-        Child(cam, "LevelAffect").AddComponent<LevelAffect>(); // the battle-affect roulette
+        // the battle-affect roulette; its cancel stops it and closes the frame
+        LevelAffect affect = Child(cam, "LevelAffect").AddComponent<LevelAffect>();
+        affect.ButtonCancel.onClick.AddListener(affect.Click_CancelQian);
+        affect.ButtonCancel.onClick.AddListener(() => cam.GetComponent<RandomMap>().Panel_BattleAward.gameObject.SetActive(false));
         show.M_MapExpedition.AddComponent<M_ExpeditionScript>();
         // the expedition map: the centre and the 14 towns of the town table, and the roads between them
         M_ExpeditionScript expedition = show.M_MapExpedition.GetComponent<M_ExpeditionScript>();
@@ -252,6 +255,9 @@ public static class Scenes
         Holds<Button>(map.Panel_HotSpring, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqUseHotSpring);
         foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery })
             Holds<Button>(frame, "Frame/Bottom/Button_Close").onClick.AddListener(map.Click_CloseAllPanel);
+        Fan wheel = map.Panel_Mystery.gameObject.AddComponent<Fan>(); // the mystery room's wheel: spin, then stop
+        wheel.ButtonRun.onClick.AddListener(wheel.Click_StartRotate);
+        wheel.ButtonStop.onClick.AddListener(wheel.Click_StopRotate);
         Holds<Button>(map.Panel_Frame_Award, "Frame/Button_Close").onClick.AddListener(map.Click_EndToGetAward);
         Holds<Button>(map.Black_TutBattleFrame, "Frame/Bottom/Button_Enter").onClick.AddListener(map.Click_Entry5TutBattle);
         Holds<Button>(map.Black_TutBattleFrame, "Frame/Bottom/Button_Close").onClick.AddListener(() => map.fn_OpenTutBattleFrame(false));
@@ -303,13 +309,17 @@ public static class Scenes
         {
             int id = i;
             Holds<Button>(expedition.AbilityBottom.GetChild(i).Find("Button_Add"), "").onClick.AddListener(() => expedition.Click_reqAddExpeditionAbility(id));
+            Child(expedition.AbilityBottom.GetChild(i).gameObject, "Sprite_Icon").AddComponent<AbilityButton_EX>(); // held, it shows the row's tip
         }
+        expedition.AbilityBottom.Find("Image_Level/Slider_Exp").GetComponent<Slider>().maxValue = 100; // as the profile's exp bar
         Holds<Button>(expedition.AbilityBottom, "Button_Reset").onClick.AddListener(expedition.Click_reqResetExpeditionGrowPoint);
         Holds<Button>(abilities.transform, "Button_Close").onClick.AddListener(() => abilities.SetActive(false));
         Holds<Button>(show.M_MapExpedition.transform, "HpGroup/Button_Ability").onClick.AddListener(() => abilities.SetActive(true));
         Holds<Button>(show.M_MapExpedition.transform, "HpGroup/Flag_Country").onClick.AddListener(() => expedition.Black_StateShow.gameObject.SetActive(true));
         Holds<Button>(expedition.Black_StateShow, "Button_Close").onClick.AddListener(() => expedition.Black_StateShow.gameObject.SetActive(false));
+        expedition.Black_Recovery.transform.SetParent(show.Panel_Pve.transform); // the recovery opens from the PVE panel
         Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(expedition.Click_UseRecovery);
+        Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Close").onClick.AddListener(() => expedition.Black_Recovery.SetActive(false));
         Holds<Button>(expedition.Black_ExpeditionAward, "Frame/Button_Close").onClick.AddListener(expedition.Click_DoneExpedition);
         foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
             frame.SetActive(false);
@@ -738,7 +748,7 @@ public static class Scenes
         Holds<Button>(finding.BoxUIGroup.transform, "Button_Open").onClick.AddListener(finding.BoxScript.Click_Button_OpenBox);
         Child(finding.LastButtons, "Button_View").AddComponent<Button>().onClick.AddListener(finding.Click_OpenHeroSetting);
         Child(finding.LastButtons, "Button_Close").AddComponent<Button>().onClick.AddListener(finding.Click_Close);
-        Sleep rest = show.D_Home.GetComponent<Sleep>();
+        Sleep rest = cam.GetComponent<Sleep>();
         rest.Button_Sleep.onClick.AddListener(rest.Click_EnterSleep);
         rest.BlackFade.gameObject.SetActive(false);
         rest.Text_Sleep.SetActive(false);
@@ -926,6 +936,11 @@ public static class Scenes
         {
             p.SkillButtonScript = Child(p.gameObject, "SkillButtonScript").AddComponent<Button_Skill>();
             p.Img_HeroPic.gameObject.AddComponent<ShowHeroInfo>().playerScript = p;
+            // its call-for-help buttons (call, call to a column, cancel the column) and its reserve button
+            Holds<Button>(p.Button_CallForHel_Parent.transform, "Button_CallForHelp").onClick.AddListener(() => p.Click_CallForHelp());
+            Holds<Button>(p.Button_CallForHel_Parent.transform, "Button_CallForHelp_Pos").onClick.AddListener(p.Click_CallForHelpPos_On);
+            Holds<Button>(p.Button_CallForHel_Parent.transform, "Button_CallForHelp_Cancel").onClick.AddListener(p.Click_CallForHelpPos_Off);
+            p.Button_BarrackSpare.AddComponent<Button>().onClick.AddListener(p.Click_UseBarrackSpare);
         }
         // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
         // each type of the soldier table (its place is its type), the flag, the hole, the two snares

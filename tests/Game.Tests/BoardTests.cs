@@ -5,7 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // J24 battle on the board: a soldier move dragged from block to block, the opponent's move the
-    // server pushes, a hero skill used through the skill button, and the rules that refuse them.
+    // server pushes, a hero skill used through the skill button, the rules that refuse them, and the
+    // call for help and the reserve.
     // My hero is the login script's hero 1 (秦始皇, a click skill costing 2 action points); my soldier 1
     // (刀, type 1) stands on block 0, the opponent's soldier 11 (枪, type 2) on its block 1. A soldier
     // shows as a copy of the soldier prefab of its type, with its hit points (or, in the barrack,
@@ -26,9 +27,9 @@ namespace Game.Tests
 
         const string MyOrder = "{\"values\":[{\"id\":1,\"hp\":3,\"maxHP\":3}]}, {\"members\":[],\"waitingTimes\":[]}, {\"values\":[]}";
 
-        // Loads a ladder battle; when myRound, my round opens with the server's round-start sync
-        // (hero power, hit points and action points, team wait times, soldier order) under oID -1.
-        static void StartBattle(int ap, int heroMoves = 1, int skillsLeft = 1, bool myRound = true)
+        // Loads a ladder battle; when myRound, my round (of that number) opens with the server's
+        // round-start sync (hero power, hit points and action points, team wait times, soldier order) under oID -1.
+        static void StartBattle(int ap, int heroMoves = 1, int skillsLeft = 1, bool myRound = true, int round = 1)
         {
             Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2", "click Main Camera/J_Match/StartButton",
                 "server set spaceType 1", "server set inBattle 1",
@@ -39,7 +40,7 @@ namespace Game.Tests
                 "server event addSpaceGeometryMapping [\"battle\"]", "wait 15",
                 "server set heroMN " + heroMoves, "server set heroSkillUseRemain " + skillsLeft, "server call battleStart");
             if (myRound)
-                Client.Run("server call roundStart [1, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateHp [-1, 10, 10]",
+                Client.Run("server call roundStart [" + round + ", 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateHp [-1, 10, 10]",
                     "server call onUpdateAp [-1, " + ap + "]", "server call changeTeamWaitTimes [-1, {\"values\":[]}, []]",
                     "server call onAlignmentInfo [-1, " + MyOrder + "]", "wait 1");
         }
@@ -147,6 +148,30 @@ namespace Game.Tests
             Client.Run("click Canvas/Player1_Parts/SkillButtonScript");
 
             Assert.Equal(0, Client.Count("reqSkill"));
+        }
+
+        // A hero with the call for help (ability 10, type 4) and the reserve (7, type 3): from round 2
+        // its call button sends the call, and the helper the server sends stands on the board; once
+        // the barrack is emptied the reserve button shows and sends its request.
+        [Fact]
+        public void CallForHelpAndReserve_TheirButtonsSendTheRequests()
+        {
+            Client.Run("""server call onUpdateHeroInfo [{"HeroID": 1, "EquipID": 1, "SoldierID1": 1, "SoldierID2": 2, "SoldierID3": 3, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 1, "Exp": 0, "lastDate": -1, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [7, 10], "AbilityPoint": 0}]""",
+                "server set reserveSpareUsed 1", "server set reserveSpare 1");
+            StartBattle(3, round: 2);
+
+            Client.Run("click Canvas/Player1_Parts/Button_CallForHel_Parent/Button_CallForHelp",
+                """server call respCallForHelp [1, {"values":[{"id":4,"typeID":2,"posID":2,"hp":3,"maxHP":3}]}]""", "server call onUpdateHp [1, 10, 10]",
+                """server call onAlignmentInfo [1, {"values":[{"id":1,"hp":3,"maxHP":3},{"id":4,"hp":3,"maxHP":3}]}, {"members":[],"waitingTimes":[]}, {"values":[]}]""", "wait 3");
+            Assert.Equal(new object[] { 1, -1 }, Client.Sent("reqCallForHelp").Single().Args);
+            Assert.Contains("SoldiersLibrary[1](Clone)", Commands.Show("Player1/BlockRef02"));
+
+            Client.Run("""server call resetBarrack [{"values":[{"id":3,"typeID":1,"posID":1,"hp":3,"maxHP":3}]}]""");
+            Drag("Canvas/Player1_Parts/Barrack/BlockRef0", "Player1/BlockRef03");
+            Client.Run("server call onSoldierMove [2, 3, 1, 3]", "server call onUpdateAp [2, 2]",
+                """server call onAlignmentInfo [2, {"values":[{"id":3,"hp":3,"maxHP":3}]}, {"members":[],"waitingTimes":[]}, {"values":[]}]""", "wait 3",
+                "click Canvas/Player1_Parts/Button_BarrackSpare", "server call respUseBarrackSpare [0, 1]");
+            Assert.Single(Client.Sent("reqUseBarrackSpare"));
         }
     }
 }

@@ -88,6 +88,22 @@ namespace Game.Tests
             Assert.Equal(new object[] { 2, 0 }, Assert.Single(Client.Sent("reqIllusoryUseItem")).Args);
         }
 
+        // J31: a saved map (the start, a mystery room beside it, an inn, the award box) is continued;
+        // the mystery room's wheel, spun and stopped, asks to open the room; the inn counts its rests.
+        [Fact]
+        public void Illusory_TheMysteryWheelIsSpunAndStopped_TheInnCountsItsRests()
+        {
+            Client.Run("""server call onSendIllusoryDataList [0, {"values": [{"isFeeder": 0, "id": 0, "posX": 550, "posY": 330, "iconType": 6, "num": 0, "view": 0, "isOpen": 1}, """
+                + """{"isFeeder": 1, "id": 1, "posX": 340, "posY": 330, "iconType": 3, "num": 0, "view": 0, "isOpen": 0}, {"isFeeder": 0, "id": 2, "posX": 550, "posY": 530, "iconType": 5, "num": 0, "view": 0, "isOpen": 0}, """
+                + """{"isFeeder": 0, "id": 3, "posX": 550, "posY": 750, "iconType": 8, "num": 0, "view": 0, "isOpen": 0}]}]""", "click " + Pve + "ButtonRect_EntryIllusory",
+                "click " + Pve + "Black_EntryIllusory/Frame/Bottom/Button_Continue", "wait 1", "click Main Camera/IconParent/Icons[3]_0",
+                "click Main Camera/Panel_Mystery/ButtonRun", "wait 6", "click Main Camera/Panel_Mystery/ButtonStop", "wait 14");
+            Assert.Equal(1, Assert.Single(Client.Sent("reqIllusoryOpenMystery")).Args[0]); // the room's id
+
+            Client.Run("click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close", "click Main Camera/IconParent/Icons[5]_0", "wait 1");
+            Assert.Contains("Text_SleepNum: 3", Commands.Show("Main Camera/Panel_Inn"));
+        }
+
         // J32: a finished expedition offers three awards: the story, then the choice, labelled by
         // the offered awards; the second picked is the one sent.
         [Fact]
@@ -152,6 +168,14 @@ namespace Game.Tests
             Client.Run("click " + Expedition + "TownsParent/Town_3", "click " + Expedition + "Black_FightList/Frame/Bottom/Button_Attack");
 
             Assert.Empty(Client.Sent("reqEnterExpeditionBattle"));
+        }
+
+        // With no expedition HP left, the expedition button opens the recovery, whose OK asks for it.
+        [Fact]
+        public void Expedition_WithoutHpTheRecoveryIsAskedFor()
+        {
+            Client.Run("server set expeditionHP 0", "server call onExpeditionInfo [1, 2]", "click " + Pve + "Button_Expedition", "click " + Pve + "Black_Recovery/Frame/Bottom/Button_Ok");
+            Assert.Single(Client.Sent("reqExpeditionRecovery"));
         }
 
         // Growing: a point spent on an ability raises it; a reset needs 20 gold.
