@@ -213,8 +213,8 @@ public class LocalizationText : MonoBehaviour
 
     public void OnLocalize()
     {
-        // No key: the text set in the scene stays as it is.
-        if (string.IsNullOrEmpty(keyString))
+        // No key and no extra text: the text set in the scene stays as it is.
+        if (string.IsNullOrEmpty(keyString) && Array.TrueForAll(ExtTexts, string.IsNullOrEmpty))
             return;
 
         Text text = GetComponent<Text>();

@@ -170,8 +170,9 @@ namespace Game.Tests
             Drag("Canvas/Player1_Parts/Barrack/BlockRef0", "Player1/BlockRef03");
             Client.Run("server call onSoldierMove [2, 3, 1, 3]", "server call onUpdateAp [2, 2]",
                 """server call onAlignmentInfo [2, {"values":[{"id":3,"hp":3,"maxHP":3}]}, {"members":[],"waitingTimes":[]}, {"values":[]}]""", "wait 3",
-                "click Canvas/Player1_Parts/Button_BarrackSpare", "server call respUseBarrackSpare [0, 1]");
+                "click Canvas/Player1_Parts/Button_BarrackSpare", "server call respUseBarrackSpare [0, 1]", "wait 0.5");
             Assert.Single(Client.Sent("reqUseBarrackSpare"));
+            Assert.Contains("成功调用后备兵 1", Commands.Show(""));
         }
     }
 }

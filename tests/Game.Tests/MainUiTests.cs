@@ -32,6 +32,7 @@ namespace Game.Tests
             Assert.True(Shown("Main Camera/G_Shop"));
             Assert.False(Shown("Main Camera/A_MainCity"));
             Assert.True(Shown("Main Camera/BT_GoBack"));
+            Assert.Contains("商店", Commands.Show("Main Camera/IF_Parent/IF_UINameInfo"));
 
             Client.Run("click Main Camera/BT_GoBack", "wait 1.5");
             Assert.True(Shown("Main Camera/A_MainCity"));

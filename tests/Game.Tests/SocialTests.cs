@@ -110,6 +110,19 @@ namespace Game.Tests
             Assert.Contains("Text_FrientNum: 0/50", Commands.Show(Friends));
         }
 
+        // J16: removing the last of 12 friends while scrolled to the list's end brings the list back
+        // to its new end, so a drag up of two rows shows the second friend first.
+        [Fact]
+        public void J16_RemovingTheLastFriendAtTheListsEnd_TheListComesBackToItsNewEnd()
+        {
+            OpenFriends();
+            for (int i = 1; i <= 12; i++)
+                Client.Run($$"""server call respAddFriend ["{{60000 + i}}:ulong", "F{{i:00}}", 0]""");
+            Client.Run("scroll " + Friends + "/FriendList_Script 2000", """server call respRemoveFriend ["60012:ulong", 0]""",
+                "scroll " + Friends + "/FriendList_Script -200");
+            Assert.Matches("^[^:]*Text_Name: F02\n", Commands.Show(Friends + "/FriendList_Script/Child1"));
+        }
+
         // J16: a ladder ranking row opens the small menu on that player, whose add button asks for them.
         [Fact]
         public void J16_ARankingRowsMenuAddsThePlayer()

@@ -376,12 +376,13 @@ namespace UnityEngine.UI
             m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, y);
         }
 
-        // As Unity's: Clamped content the code set out of range comes back into it; when the
+        // As Unity's: content out of range (set by the code, or left past a shorter end) comes back
+        // into it unless the movement is Unrestricted; when the
         // content moved since the last frame, onValueChanged gets the normalized position (1 at
         // the top, 0 at the bottom).
         void LateUpdate()
         {
-            if (m_Content != null && m_MovementType == MovementType.Clamped)
+            if (m_Content != null && m_MovementType != MovementType.Unrestricted)
                 m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, Mathf.Clamp(m_Content.anchoredPosition.y, 0, Mathf.Max(0, m_Content.sizeDelta.y - ViewHeight())));
             if (m_Content == null || m_Content.anchoredPosition == m_PrevPosition)
                 return;
