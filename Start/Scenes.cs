@@ -132,6 +132,8 @@ public static class Scenes
         show.TouchScript = show.SoldierHierarchy.AddComponent<UI_TouchSoldierAnim>();
 
         HeroConfig config = show.B_HeroSetting.AddComponent<HeroConfig>();
+        config.List_Heros.sizeDelta = new Vector2(600, 600); // a tab's list and the extension's title, as the code's example
+        config.TopFrame_Expand.sizeDelta = new Vector2(600, 50);
         // the soldier and treasure lists scroll their first child, as the hero list below
         config.Scrooll_Soldier = (RectTransform)Child(config.List_Soldiers_Main.gameObject, "Scrooll_Parent").transform;
         config.Scrooll_Equip = (RectTransform)Child(config.List_Equips_Main.gameObject, "Scrooll_Parent").transform;
@@ -179,8 +181,11 @@ public static class Scenes
         finding.Plane_Finding.SetActive(false); // the search screen opens on a search
         cam.AddComponent<Sleep>().Button_Sleep.transform.SetParent(show.D_Home.transform); // the rest is awake from the load; its button sits in the home
         show.C_Court.AddComponent<C_CourtMain>();
-        // the court's reward, quest and mail frames hold their lists
+        // the court's reward, quest and mail frames hold their lists; they and the mail popup sit
+        // beside the screens, as the login's notices open them from the main city too
         Transform courtFrames = show.C_Court.GetComponent<C_CourtMain>().ZhengWu_Black;
+        courtFrames.SetParent(cam.transform);
+        show.C_Court.GetComponent<C_CourtMain>().Black_MailAward.SetParent(cam.transform);
         Child(courtFrames.Find("Frame_LingShang").gameObject, "List_LingShang").AddComponent<ZhengWu1_SetParament>();
         ZhengWu_Main zhengWu = courtFrames.Find("Frame_ZhengWu").gameObject.AddComponent<ZhengWu_Main>();
         Child(zhengWu.List_ZhengWu.gameObject, "List_Quests").AddComponent<ZhengWu2_SetParament>();
@@ -208,8 +213,11 @@ public static class Scenes
         cam.GetComponent<RandomMap>().Icons[12] = Resources.Load<Sprite>("Icon_AwardBox");
         // the map's pop-up frames start closed
         cam.GetComponent<RandomMap>().Panel_BattleAward.gameObject.SetActive(false);
-        // the battle-affect roulette; its cancel stops it and closes the frame
+        // the battle-affect roulette, its parts in the frame the skim opens; its cancel stops it and
+        // closes the frame
         LevelAffect affect = Child(cam, "LevelAffect").AddComponent<LevelAffect>();
+        foreach (Component part in new Component[] { affect.Button_Super, affect.ButtonQian, affect.ButtonCancel, affect.Slider_Power, affect.ChouQuText })
+            part.transform.SetParent(cam.GetComponent<RandomMap>().Panel_BattleAward);
         affect.ButtonCancel.onClick.AddListener(affect.Click_CancelQian);
         affect.ButtonCancel.onClick.AddListener(() => cam.GetComponent<RandomMap>().Panel_BattleAward.gameObject.SetActive(false));
         show.M_MapExpedition.AddComponent<M_ExpeditionScript>();
@@ -326,6 +334,7 @@ public static class Scenes
         Holds<Button>(expedition.Black_StateShow, "Button_Close").onClick.AddListener(() => expedition.Black_StateShow.gameObject.SetActive(false));
         expedition.Black_Recovery.transform.SetParent(show.Panel_Pve.transform); // the recovery opens from the PVE panel
         Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Ok").onClick.AddListener(expedition.Click_UseRecovery);
+        expedition.Black_Recovery.transform.Find("Frame/Bottom/Button_Ok").GetComponent<Button>().onClick.AddListener(() => expedition.Black_Recovery.SetActive(false));
         Holds<Button>(expedition.Black_Recovery.transform, "Frame/Bottom/Button_Close").onClick.AddListener(() => expedition.Black_Recovery.SetActive(false));
         Holds<Button>(expedition.Black_ExpeditionAward, "Frame/Button_Close").onClick.AddListener(expedition.Click_DoneExpedition);
         foreach (GameObject frame in new[] { expedition.Black_StoryBG, expedition.Black_ChooseAward, expedition.Black_Recovery, abilities, show.M_MapExpedition, show.Panel_RandomMap })
@@ -518,13 +527,17 @@ public static class Scenes
         Holds<Button>(profile.ModifButton.transform, "").onClick.AddListener(profile.Click_OpenModifNamePanel);
         Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Ok").transform, "").onClick.AddListener(profile.Click_ModifName);
         Holds<Button>(Child(profile.Black_ModifName.transform.Find("Frame").gameObject, "Button_Close").transform, "").onClick.AddListener(() => profile.Black_ModifName.SetActive(false));
-        // the court: its three frame buttons and the frames' close; a reward row's and a quest row's
+        // the court: its three frame buttons and the frames' close (which opens the next queued
+        // notice); its badge on the court's road sign; a reward row's and a quest row's
         // claim button; a mail row's open button; the mail popup's claim, delete and close
         C_CourtMain court = show.C_Court.GetComponent<C_CourtMain>();
+        court.Icon_CourtCorn.transform.SetParent(show.CityScript.ButtonArray[0]);
         Holds<Button>(Child(show.C_Court, "Button_LingShang").transform, "").onClick.AddListener(() => court.Click_OpenFrame(1));
         Holds<Button>(Child(show.C_Court, "Button_ZhengWu").transform, "").onClick.AddListener(() => court.Click_OpenFrame(2));
         Holds<Button>(Child(show.C_Court, "Button_Mail").transform, "").onClick.AddListener(() => court.Click_OpenFrame(3));
-        Holds<Button>(Child(courtFrames.gameObject, "Button_Close").transform, "").onClick.AddListener(court.fn_CloseFrame);
+        Button closeFrames = Holds<Button>(Child(courtFrames.gameObject, "Button_Close").transform, "");
+        closeFrames.onClick.AddListener(court.fn_CloseFrame);
+        closeFrames.onClick.AddListener(show.Click_NextTipsInfo);
         Holds<Button>(Child(zhengWu.gameObject, "Label_Quests").transform, "").onClick.AddListener(() => zhengWu.Click_Label(0));
         Transform rewardRow = courtFrames.GetComponentInChildren<ZhengWu1_SetParament>().Ref_ItemCell.transform;
         Holds<Button>(Child(rewardRow.gameObject, "Button_LingQu").transform, "").onClick.AddListener(rewardRow.GetComponent<Item_Parament>().Click_LingShang);
@@ -829,7 +842,10 @@ public static class Scenes
         Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Logout").onClick.AddListener(setting.Click_GoBackLogin);
         Holds<Button>(show.O_Setting.transform, "Frame/Bottom/Button_Exit").onClick.AddListener(setting.Click_OpenGameExit);
         // each list's view is as tall as in the scene; its ScrollRect drags the list's content (the
-        // first child beside the row template), and the list follows the content's moves
+        // first child beside the row template), and the list follows the content's moves; the row
+        // templates wait, closed, outside the screens, as prefabs do
+        Transform templates = new GameObject("Prefabs").transform;
+        templates.gameObject.SetActive(false);
         foreach (CopyItem.Root_SetParament list in SceneManager.GetSceneByName("MainUI").GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<CopyItem.Root_SetParament>(true)))
         {
             list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 800);
@@ -837,6 +853,7 @@ public static class Scenes
             ScrollRect scroll = list.GetComponent<ScrollRect>();
             scroll.content = (RectTransform)(first == list.Ref_ItemCell.transform ? list.transform.GetChild(1) : first);
             scroll.onValueChanged.AddListener(v => list.fn_ScroollPos());
+            list.Ref_ItemCell.transform.SetParent(templates);
         }
     }
 
@@ -961,6 +978,7 @@ public static class Scenes
             Holds<Button>(p.Button_CallForHel_Parent.transform, "Button_CallForHelp_Pos").onClick.AddListener(p.Click_CallForHelpPos_On);
             Holds<Button>(p.Button_CallForHel_Parent.transform, "Button_CallForHelp_Cancel").onClick.AddListener(p.Click_CallForHelpPos_Off);
             p.Button_BarrackSpare.AddComponent<Button>().onClick.AddListener(p.Click_UseBarrackSpare);
+            p.Button_CallForHel_Parent.SetActive(false); // the game shows its own side's row
         }
         // the prefabs the battle copies wait outside the scene, as assets do: the block, a soldier of
         // each type of the soldier table (its place is its type), the flag, the hole, the two snares

@@ -159,6 +159,7 @@ namespace Game.Tests
             Client.Run("""server call onUpdateHeroInfo [{"HeroID": 1, "EquipID": 1, "SoldierID1": 1, "SoldierID2": 2, "SoldierID3": 3, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 1, "Exp": 0, "lastDate": -1, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [7, 10], "AbilityPoint": 0}]""",
                 "server set reserveSpareUsed 1", "server set reserveSpare 1");
             StartBattle(3, round: 2);
+            Assert.False(Commands.Find("Canvas/Player2_Parts/Button_CallForHel_Parent").activeSelf); // the opponent's row stays hidden
 
             Client.Run("click Canvas/Player1_Parts/Button_CallForHel_Parent/Button_CallForHelp",
                 """server call respCallForHelp [1, {"values":[{"id":4,"typeID":2,"posID":2,"hp":3,"maxHP":3}]}]""", "server call onUpdateHp [1, 10, 10]",

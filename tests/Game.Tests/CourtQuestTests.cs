@@ -8,8 +8,9 @@ namespace Game.Tests
     public class CourtQuestTests
     {
         const string Court = "Main Camera/C_Court";
-        const string Salaries = Court + "/ZhengWu_Black/Frame_LingShang/List_LingShang";
-        const string Quests = Court + "/ZhengWu_Black/Frame_ZhengWu/List_ZhengWu/List_Quests";
+        const string CourtSign = "Main Camera/A_MainCity/ButtonArray[0]";
+        const string Salaries = "Main Camera/ZhengWu_Black/Frame_LingShang/List_LingShang";
+        const string Quests = "Main Camera/ZhengWu_Black/Frame_ZhengWu/List_ZhengWu/List_Quests";
         const string Poetry = "Main Camera/Panel_PoetrysScroll";
         const string Match = "Main Camera/J_Match";
         const string RecordPanel = "Main Camera/BT_BattleList";
@@ -31,6 +32,7 @@ namespace Game.Tests
         {
             Scenes.Login("tester");
             Client.Run("server set currSalary 300");
+            Assert.Contains("Icon_CourtCorn", Commands.Show(CourtSign)); // the badge on the city's court sign
             OpenCourt("LingShang");
             Assert.Contains("x300", Commands.Show(Salaries));
             Assert.Contains("Icon_ButCorn_LS", Commands.Show(Court));
@@ -41,6 +43,7 @@ namespace Game.Tests
 
             Assert.Null(Commands.Find(Salaries + "/Child1/Ref_ItemCell_0"));
             Assert.DoesNotContain("Icon_ButCorn_LS", Commands.Show(Court));
+            Assert.DoesNotContain("Icon_CourtCorn", Commands.Show(CourtSign));
             Assert.Contains("300", Commands.Show(Notices));
         }
 
@@ -71,7 +74,7 @@ namespace Game.Tests
             Client.Run("server call respGetMainQuestReward [\"4:uint\", 0]");
 
             Assert.Null(Commands.Find(Salaries + "/Child1/Ref_ItemCell_0"));
-            Assert.Equal("", Commands.Show(Court + "/ZhengWu_Black"));
+            Assert.Equal("", Commands.Show("Main Camera/ZhengWu_Black"));
             Assert.Contains("Text_Num: 4", Commands.Show(Poetry));
         }
 
@@ -147,6 +150,22 @@ namespace Game.Tests
             Client.Run("server call onUpdateActivityQuest [[{\"questID\": 1, \"questSchedule\": 1}]]");
 
             Assert.Equal(shown, Commands.Show("Canvas/Panel_Activity").Contains("Text_Schedule: 1/3"));
+        }
+
+        // J22: a new day's login with daily quests opens the quest frame over the main city; its close
+        // opens the activity queued behind it.
+        [Fact]
+        public void J22_Quests_ANewDaysDailyQuestsShowInTheCityThenTheActivity()
+        {
+            LoginTests.LoginWith("[\"onUpdateActivityQuest\", []]", "[\"onTimeInfo\", 1593000000, 8], " // 2020-06-24
+                + "[\"onUpdateQuestInfo\", [{\"questID\": 1, \"questSchedule\": 0}]], [\"onUpdateActivityQuest\", [{\"questID\": 1, \"questSchedule\": 1}]]");
+            UnityEngine.GameObject frames = Commands.Find("Main Camera/ZhengWu_Black/Frame_ZhengWu");
+            Assert.True(frames != null && frames.activeInHierarchy);
+            Assert.False(Commands.Find("Canvas/Panel_Activity/Panel_Activity").activeSelf);
+
+            Client.Run("click Main Camera/ZhengWu_Black/Button_Close");
+            Assert.Equal("", Commands.Show("Main Camera/ZhengWu_Black"));
+            Assert.Contains("Text_Schedule: 1/3", Commands.Show("Canvas/Panel_Activity"));
         }
 
         // J22: a quest award of poetry adds one poetry of the type the server chose.

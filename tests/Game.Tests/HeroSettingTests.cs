@@ -122,6 +122,18 @@ namespace Game.Tests
             Assert.Contains("Slot_Light", Commands.Show(Lifted + "Soldiers_Bottom/Child3"));
         }
 
+        // J06: the soldier list beside a hero holds the rows its height shows, and a drag moves them.
+        [Fact]
+        public void J06_TheExtensionsSoldierListScrolls()
+        {
+            OpenHeroScreen();
+            for (int type = 4; type <= 11; type++)
+                Client.Run("server call onUpdateBarrackInfo [{\"typeID\": " + type + ", \"canUse\": \"1:byte\", \"lastDate\": -1}]");
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
+            Client.Run("scroll " + Extended + "List_Soldiers_Main 300", "wait 0.3");
+            Assert.Matches("^[^:]*Text_Name: 剑兵\n", Commands.Show(Extended + "List_Soldiers_Main/Scrooll_Parent"));
+        }
+
         // J07: a hero row's treasure opens the treasure list; a treasure dragged onto it is asked for
         // and shows on the row once set; the extension closes on its tab.
         [Fact]

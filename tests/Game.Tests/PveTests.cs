@@ -63,7 +63,7 @@ namespace Game.Tests
         [Theory]
         [InlineData("illusoryHP", 0, null, null)]
         [InlineData("copper", 50, "Panel_Frame_Tips", "Text_Content: 铜币不足")]
-        [InlineData("copper", 5000, "Panel_BattleAward", "Panel_BattleAward")]
+        [InlineData("copper", 5000, "Panel_BattleAward", "ButtonQian")]
         public void Illusory_SkimmingNeedsHpAndCopper(string property, int value, string panel, string shown)
         {
             Client.Run("server call onSendIllusoryTemplate [0, 4, 0, 0, 0, 0, 1]", "click " + Pve + "ButtonRect_EntryIllusory",
@@ -182,6 +182,7 @@ namespace Game.Tests
         {
             Client.Run("server set expeditionHP 0", "server call onExpeditionInfo [1, 2]", "click " + Pve + "Button_Expedition", "click " + Pve + "Black_Recovery/Frame/Bottom/Button_Ok");
             Assert.Single(Client.Sent("reqExpeditionRecovery"));
+            Assert.Empty(Commands.Show(Pve + "Black_Recovery"));
         }
 
         // Growing: a point spent on an ability raises it; a reset needs 20 gold.

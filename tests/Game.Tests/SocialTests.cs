@@ -12,8 +12,8 @@ namespace Game.Tests
         const string Menu = "Canvas/SmallMenu/MenuRect/";
         const string Profile = "Main Camera/N_PlayerData";
         const string Court = "Main Camera/C_Court";
-        const string FirstMail = Court + "/ZhengWu_Black/Frame_Mail/List_Mail/Child1/Ref_ItemCell_0";
-        const string MailPopup = Court + "/Black_MailAward/Frame/";
+        const string FirstMail = "Main Camera/ZhengWu_Black/Frame_Mail/List_Mail/Child1/Ref_ItemCell_0";
+        const string MailPopup = "Main Camera/Black_MailAward/Frame/";
         const string Notices = "World/DnyamicInfoManager";
 
         // Logs in and opens the friends screen from the main city's friends button (the main city's).
@@ -107,6 +107,7 @@ namespace Game.Tests
 
             Client.Run("""server call respRemoveFriend ["20002:ulong", 0]""");
             Assert.Null(Commands.Find(FirstFriend));
+            Assert.DoesNotContain("F_Friend", Commands.Show(Friends + "/FriendList_Script")); // no row, the template neither
             Assert.Contains("Text_FrientNum: 0/50", Commands.Show(Friends));
         }
 
@@ -285,7 +286,7 @@ namespace Game.Tests
             Client.Run("click " + FirstMail + "/Button_OpenMail");
             Assert.True(Client.SentWith("reqOpenMail", 7UL));
             Client.Run("""server call onReqCheckMail ["7:ulong", 1]""");
-            string popup = Commands.Show(Court + "/Black_MailAward");
+            string popup = Commands.Show("Main Camera/Black_MailAward");
             Assert.Contains("Text_Content: For you", popup);
             Assert.Contains("Text_Name: " + Localization.Get("IDS_RESNAME_Gold") + " x30", popup);
 
