@@ -377,9 +377,8 @@ namespace UnityEngine.UI
         }
 
         // As Unity's: content out of range (set by the code, or left past a shorter end) comes back
-        // into it unless the movement is Unrestricted; when the
-        // content moved since the last frame, onValueChanged gets the normalized position (1 at
-        // the top, 0 at the bottom).
+        // into it unless the movement is Unrestricted; when the content moved since the last frame,
+        // onValueChanged gets the normalized position (1 at the top, 0 at the bottom).
         void LateUpdate()
         {
             if (m_Content != null && m_MovementType != MovementType.Unrestricted)
