@@ -162,11 +162,14 @@ public static class Scenes
         show.ZJ_Script.ScroollArray[0].gameObject.AddComponent<Book1_Heros>().Ref_ItemCell.AddComponent<ClickHeroIcon>().ZhuJianScript = show.ZJ_Script;
         show.ZJ_Script.ScroollArray[1].gameObject.AddComponent<Book2_Equips>();
         show.ZJ_Script.ScroollArray[2].gameObject.AddComponent<Book3_Base>();
-        // the ability panel's three treasure-strength buttons, by level, and the dismissal window
+        // the ability panel's three buttons by level on each panel of types 1-6 (the ability table's id
+        // 3 × (type − 1) + level), and the dismissal window
         HeroAbility ability = show.Black_Ability.AddComponent<HeroAbility>();
         show.Black_Ability.SetActive(false); // closed before its buttons come, as the scene holds it
-        for (int level = 1; level <= 3; level++)
-            Child(ability.Panel_Equip.gameObject, "Ability" + level).AddComponent<Ability_Button>().AbilityID = level;
+        RectTransform[] leveled = { ability.Panel_Equip, ability.Panel_Soldier, ability.Panel_BackSoldier, ability.Panel_CallHelp, ability.Panel_CallHelpPos, ability.Panel_MoraleAttack };
+        for (int type = 1; type <= leveled.Length; type++)
+            for (int level = 1; level <= 3; level++)
+                Child(leveled[type - 1].gameObject, "Ability" + level).AddComponent<Ability_Button>().AbilityID = 3 * (type - 1) + level;
         Child(ability.Panel_SuperStamina.gameObject, "Ability").AddComponent<Ability_Button>().AbilityID = 19;
         Child(ability.Panel_FarMove.gameObject, "Ability").AddComponent<Ability_Button>().AbilityID = 21;
         show.K_HeroData.AddComponent<HeroInfo>();
@@ -1033,6 +1036,7 @@ public static class Scenes
         // spectator and the leave button; the ring, the talk bubbles and the surrender window start closed
         HeroTalk talk = p1.TalkScript;
         talk.gameObject.AddComponent<Image>(); // the portrait a tap opens the ring on
+        talk.gameObject.AddComponent<Selectable>(); // a tap selects it, as the ring's buttons are, so the ring stays open
         foreach (string text in new[] { "Surrender/Bottom/LabBottom/Text", "Surrender/Bottom/ContentBoard/Text_Content", "Surrender/Button_Ok/Text" })
             talk.SurrenderWindow.transform.Find(text).gameObject.AddComponent<LocalizationText>();
         for (int i = 0; i < talk.TalkArray.Length; i++)
@@ -1062,6 +1066,7 @@ public static class Scenes
         model.AddComponent<WeaponFX>();
         SoldierScript soldier = prefab.gameObject.AddComponent<SoldierScript>();
         soldier.soldierType = type;
+        soldier.RunSpeed = 5; // a team attack's blocks a second; the prefab's own value isn't in the files
         return soldier;
     }
 }

@@ -185,7 +185,7 @@ namespace Game.Tests
             Assert.Contains("SoldiersLibrary[1](Clone)", Commands.Show("Player1/BlockRef00"));
             Assert.Contains("SoldiersLibrary[2](Clone)", Commands.Show("Player2/BlockRef00"));
 
-            Client.Run("click MainManager/TalkScript", "click MainManager/TalkScript/GuZhang2", "click MainManager/TalkScript/GuZhang1");
+            Client.Run("click MainManager/TalkScript", "wait 1", "click MainManager/TalkScript/GuZhang2", "click MainManager/TalkScript/GuZhang1");
             Assert.Equal(new object[] { 3 }, Assert.Single(Client.Sent("reqApplaudForPlayer")).Args);
             Assert.Contains("请稍候", Commands.Show("World/DnyamicInfoManager"));
 

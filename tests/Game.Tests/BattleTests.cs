@@ -87,15 +87,15 @@ namespace Game.Tests
             Assert.Contains("Text_CurAndMax_QY: 5/60", Commands.Show("Main Camera/J_Match")); // the rank bar ran on to rank 6
         }
 
-        // J25: surrender from the portrait's talk ring: the confirmation, then the request to end
-        // the battle and the farewell phrase.
+        // J25: surrender from the portrait's talk ring, tapped a second after it opens: the
+        // confirmation, then the request to end the battle and the farewell phrase.
         [Fact]
         public void Surrender_FromTheTalkRing_EndsTheBattleWithTheFarewell()
         {
             Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2");
             StartLadderBattle(2);
 
-            Client.Run("click MainManager/TalkScript", "click MainManager/TalkScript/TalkArray[4]");
+            Client.Run("click MainManager/TalkScript", "wait 1", "click MainManager/TalkScript/TalkArray[4]"); // the ring waits for a tap
             Assert.Contains("Text: 投降", Commands.Show("MainManager/TalkScript/SurrenderWindow"));
             Client.Run("click MainManager/TalkScript/SurrenderWindow/Surrender/Button_Ok");
 

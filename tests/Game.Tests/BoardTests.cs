@@ -5,8 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // J24 battle on the board: a soldier move dragged from block to block, the opponent's move the
-    // server pushes, a hero skill used through the skill button, the rules that refuse them, and the
-    // call for help and the reserve.
+    // server pushes, a hero skill used through the skill button, the rules that refuse them, the
+    // call for help and the reserve, and a team's attack up to the battle's result.
     // My hero is the login script's hero 1 (秦始皇, a click skill costing 2 action points); my soldier 1
     // (刀, type 1) stands on block 0, the opponent's soldier 11 (枪, type 2) on its block 1. A soldier
     // shows as a copy of the soldier prefab of its type, with its hit points (or, in the barrack,
@@ -29,14 +29,15 @@ namespace Game.Tests
 
         // Loads a ladder battle; when myRound, my round (of that number) opens with the server's
         // round-start sync (hero power, hit points and action points, team wait times, soldier order) under oID -1.
-        static void StartBattle(int ap, int heroMoves = 1, int skillsLeft = 1, bool myRound = true, int round = 1)
+        static void StartBattle(int ap, int heroMoves = 1, int skillsLeft = 1, bool myRound = true, int round = 1,
+            string mine = "{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}", string theirs = "{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}")
         {
             Client.Run("click Main Camera/A_MainCity/ButtonArray[3]", "wait 2", "click Main Camera/J_Match/StartButton",
                 "server set spaceType 1", "server set inBattle 1",
                 "server enter 2 Avatar {\"name\":\"opp\",\"nameB\":\"opp\",\"UID\":\"10002:ulong\",\"state\":2,\"spaceType\":1,\"inBattle\":1,\"heroID\":2,\"equipID\":2,\"heroLevel\":1,\"heroMaxHp\":10}",
                 "server set 2 heroID 2",
-                "server call battleDataInit [1, {\"values\":[{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
-                "server call 2 battleDataInit [0, {\"values\":[{\"id\":11,\"typeID\":2,\"posID\":1,\"hp\":3,\"maxHP\":3}]}, [1,2,3], 1, 1, 10]",
+                "server call battleDataInit [1, {\"values\":[" + mine + "]}, [1,2,3], 1, 1, 10]",
+                "server call 2 battleDataInit [0, {\"values\":[" + theirs + "]}, [1,2,3], 1, 1, 10]",
                 "server event addSpaceGeometryMapping [\"battle\"]", "wait 15",
                 "server set heroMN " + heroMoves, "server set heroSkillUseRemain " + skillsLeft, "server call battleStart");
             if (myRound)
@@ -174,6 +175,32 @@ namespace Game.Tests
                 "click Canvas/Player1_Parts/Button_BarrackSpare", "server call respUseBarrackSpare [0, 1]", "wait 0.5");
             Assert.Single(Client.Sent("reqUseBarrackSpare"));
             Assert.Contains("成功调用后备兵 1", Commands.Show(""));
+        }
+
+        // A team of three 刀 in a column (blocks 0, 6, 12), ready in round 2: a drag from it onto the
+        // opponent's block sends the attack, the team runs through the server's result and leaves the
+        // board, and the battle's result then shows with its exit.
+        [Fact]
+        public void TeamAttack_TheReadyTeamRunsItsAttack_ThenTheResultShowsAndItsExitLeaves()
+        {
+            const string Team = """{"values":[{"id":1,"hp":3,"maxHP":3},{"id":2,"hp":3,"maxHP":3},{"id":3,"hp":3,"maxHP":3}]}, {"members":[{"id":1,"teamID":1},{"id":2,"teamID":1},{"id":3,"teamID":1}],"waitingTimes":[{"teamID":1,"waitingTimes":0}]}, {"values":[]}""";
+            StartBattle(4, myRound: false, mine: """{"id":1,"typeID":1,"posID":0,"hp":3,"maxHP":3},{"id":2,"typeID":1,"posID":6,"hp":3,"maxHP":3},{"id":3,"typeID":1,"posID":12,"hp":3,"maxHP":3}""",
+                theirs: """{"id":51,"typeID":2,"posID":5,"hp":3,"maxHP":3},{"id":52,"typeID":2,"posID":11,"hp":3,"maxHP":3}""");
+            Client.Run("server call roundStart [2, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateAp [-1, 4]", "server call onUpdateHp [-1, 10, 10]",
+                """server call changeTeamWaitTimes [-1, {"values":[{"teamID":1,"waitingTimes":0}]}, []]""", "server call onAlignmentInfo [-1, " + Team + "]", "wait 2");
+            Drag("Player1/BlockRef00", "Player2/BlockRef05");
+            Assert.Equal(new object[] { 1, 0, 5 }, Client.Sent("reqStartAttack").Single().Args);
+
+            Client.Run("""server call onStartAttack [1, 1, 0, 5, {"values":[{"mySoldierID":1,"oppSoldierID":51,"myHpDec":1,"oppHpDec":3,"extend":0,"posY":1},{"mySoldierID":2,"oppSoldierID":52,"myHpDec":1,"oppHpDec":3,"extend":0,"posY":2},{"mySoldierID":3,"oppSoldierID":0,"myHpDec":3,"oppHpDec":2,"extend":0,"posY":7}]}]""",
+                "server call onUpdateHp [1, 10, 8]", "server call onUpdateAp [1, 4]", "server call onUpdatePower [1, 3, 0]", """server call 2 oppFroutMoveResult [1, {"values":[]}, {"values":[]}]""",
+                """server call oppFroutMoveResult [1, {"values":[]}, {"values":[]}]""",
+                """server call onAlignmentInfo [1, {"values":[]}, {"members":[],"waitingTimes":[]}, {"values":[]}]""", "wait 15");
+            Assert.DoesNotContain("(Clone)", Commands.Show("Player2/BlockRef05"));
+            Assert.DoesNotContain("(Clone)", Commands.Show("Player1/BlockRef00"));
+            Assert.Contains("Text_HitPoint: 8", Commands.Show("Canvas/Player2_Parts/Text_HitPoint"));
+
+            Client.Run("server call onLadderBattleResult [1, 10, 1, 0, 35, 1]", "wait 8", "click MainManager/EndPanel/ButtonExit");
+            Assert.Single(Client.Sent("reqExitBattle"));
         }
     }
 }

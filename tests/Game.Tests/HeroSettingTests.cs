@@ -199,5 +199,24 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqWashHeroAbilities", 2));
             Assert.Equal("", Commands.Show("Main Camera/Black_Ability/Black_EnterResetAbility"));
         }
+
+        // J08: the reserve (type 3) and the call for help (type 4) wait for the barrack's first level
+        // (ability 4), then each is learned through its own panel.
+        [Fact]
+        public void J08_TheReserveAndTheCallForHelpAreLearnedAfterTheBarrack()
+        {
+            OpenHeroScreen();
+            Client.Run("""server call onUpdateHeroInfo [{"HeroID": 2, "EquipID": 0, "SoldierID1": -1, "SoldierID2": -1, "SoldierID3": -1, "SoldierID4": -1, "SoldierID5": -1, "Stamina": 60, "HeroHp": 1, "Level": 2, "Exp": 0, "lastDate": -1, "recruitPriceType": 1, "recruitPrice": 0, "recruitDate": 0, "Abilities": [], "AbilityPoint": 3}]""");
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Abilitys", "wait 0.5", "click Main Camera/Black_Ability/Panel_BackSoldier/Ability1", "wait 0.3");
+            Assert.Contains("尚不能学习", Commands.Show(Notices));
+            int points = 3;
+            foreach ((string panel, int id) in new[] { ("Panel_Soldier", 4), ("Panel_BackSoldier", 7), ("Panel_CallHelp", 10) })
+            {
+                Client.Run("click Main Camera/Black_Ability/" + panel + "/Ability1", "click Main Camera/Black_Ability/Black_AddAbility/Frame/Bottom/Button_Ok");
+                Assert.True(Client.SentWith("reqActivateHeroAbility", 2, id));
+                Client.Run("server call respActivateHeroAbility [2, " + id + ", " + --points + ", 0]");
+            }
+            Assert.DoesNotContain("Image_Cost", Commands.Show("Main Camera/Black_Ability/Panel_CallHelp/Ability1"));
+        }
     }
 }

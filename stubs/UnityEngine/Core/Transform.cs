@@ -77,7 +77,8 @@ namespace UnityEngine
 			return t.m_gameObject.m_scene;
 		}
 
-		// a missing child is made blank, as if the scene held it
+		// a missing child is made blank, as if the scene held it; a copy made at run time ("(Clone)")
+		// is never scene content, so a missing one is null
 		public Transform Find(string n)
 		{
 			if (n == null) return null;
@@ -86,6 +87,7 @@ namespace UnityEngine
 			{
 				if (part.Length == 0) continue;
 				Transform next = t.FindExisting(part);
+				if (next == null && part.EndsWith("(Clone)")) return null;
 				if (next == null) next = t.MakeChild(part);
 				t = next;
 			}
