@@ -482,7 +482,10 @@ public class HeroConfig : MonoBehaviour
             if (SoldierOrEquip)
                 List_Soldiers_Main.GetComponent<Soldier_SetParament>().fn_ScroollPos();
             else
+            {
                 List_Equips_Main.GetComponent<Equip_SetParament>().fn_ScroollPos();
+                List_Equips_Main.GetComponent<Equip_SetParament>().fn_RefurbishItems();  // the rows in the extension's state
+            }
 
             //--- 設定背板 -------------------
             List_Extend.gameObject.SetActive(true);
@@ -843,6 +846,8 @@ public class HeroConfig : MonoBehaviour
 
         ExtendListIsOpen = false;
         isExtendOpening = false;
+        if (!SoldierOrEquip)
+            List_Equips_Main.GetComponent<Equip_SetParament>().fn_RefurbishItems();  // the rows in the tab's state again
     }
 
     /// <summary>

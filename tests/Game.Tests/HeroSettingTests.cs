@@ -122,25 +122,35 @@ namespace Game.Tests
             Assert.Contains("Slot_Light", Commands.Show(Lifted + "Soldiers_Bottom/Child3"));
         }
 
-        // J06: the soldier list beside a hero holds the rows its height shows, and a drag moves them.
+        // J06: the soldier list beside a hero holds the rows its height shows, and a drag moves them;
+        // types that arrive meanwhile show on the soldier tab, in the rows of its height, once the
+        // extension closes.
         [Fact]
-        public void J06_TheExtensionsSoldierListScrolls()
+        public void J06_TheExtensionsSoldierListScrolls_TheTabShowsTheNewTypesAfterIt()
         {
             OpenHeroScreen();
+            Client.Run("click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
             for (int type = 4; type <= 11; type++)
                 Client.Run("server call onUpdateBarrackInfo [{\"typeID\": " + type + ", \"canUse\": \"1:byte\", \"lastDate\": -1}]");
-            Client.Run("click " + Heroes + "Ref_ItemCell_1/Soldiers_Bottom", "wait 2");
             Client.Run("scroll " + Extended + "List_Soldiers_Main 300", "wait 0.3");
-            Assert.Matches("^[^:]*Text_Name: 剑兵\n", Commands.Show(Extended + "List_Soldiers_Main/Scrooll_Parent"));
+            Assert.Matches("^[^:]*Text_Name: 戟兵\n", Commands.Show(Extended + "List_Soldiers_Main/Scrooll_Parent"));
+
+            Client.Run("click " + Screen + "/Label_Soldiers_Close", "wait 2",
+                "click " + Screen + "/Label_Soldiers", "wait 0.5");
+            string tab = Commands.Show(Screen + "/List_Soldiers/List_Soldiers_Main/Scrooll_Parent");
+            foreach (string type in new[] { "剑兵", "马兵", "炮兵", "豹兵" }) // the tab's 800 show 9 rows
+                Assert.Contains("Text_Name: " + type, tab);
         }
 
         // J07: a hero row's treasure opens the treasure list; a treasure dragged onto it is asked for
-        // and shows on the row once set; the extension closes on its tab.
+        // and shows on the row once set; the extension, which shows no stars, closes on its tab, and
+        // the tab shows them again.
         [Fact]
         public void J07_ATreasureDraggedOntoAHeroIsEquipped()
         {
             OpenHeroScreen();
             Client.Run("click " + Heroes + "Ref_ItemCell_1/Equip/Equip_Icon", "wait 2");
+            Assert.DoesNotContain("btn_Favorite", Commands.Show(Extended + "List_Equips_Main/Scrooll_Parent")); // no stars beside a hero
             Drag(Extended + "List_Equips_Main/Scrooll_Parent/Ref_ItemCell_1/Equip/Sprite_Icon", Lifted + "Equip/Equip_Icon");
             Assert.True(Client.SentWith("reqSetEquip", 2, 2));
 
@@ -148,6 +158,8 @@ namespace Game.Tests
             Assert.Contains("Text_Name: 玛瑙带钩", Commands.Show(Lifted + "Equip"));
             Client.Run("click " + Screen + "/Label_Equips_Close", "wait 2");
             Assert.Equal("", Commands.Show(Screen + "/List_Extend"));
+            Client.Run("click " + Screen + "/Label_Equips", "wait 0.5");
+            Assert.Contains("btn_Favorite", Commands.Show(Screen + "/List_Equips/List_Equips_Main/Scrooll_Parent/Ref_ItemCell_0")); // 琥珀带钩's star is back
         }
 
         // J07: on the treasure tab a treasure's star, shown from login on, adds it to the favourites,

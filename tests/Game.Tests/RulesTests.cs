@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using KBEngine;
 using Xunit;
 
@@ -80,6 +81,24 @@ namespace Game.Tests
             Client.Run("server call respDismissHero [5, 0]");
             Assert.DoesNotContain("Text_Name: 晋文公", Commands.Show(list));
             Assert.Contains("Text_Name: 齐桓公", Commands.Show(list));
+        }
+
+        // rows are recycled while scrolling, so a row added later takes a name no row beside it has:
+        // 13 heroes scrolled to the end, five dismissed, one hired
+        [Fact]
+        public void List_ARowAddedAfterAScrollHasANameOfItsOwn()
+        {
+            Scenes.Login("tester");
+            string list = Config + "/List_Heros/List_Heros_Main";
+            Client.Run("click Main Camera/IF_Parent/IF_HeroSetting", "wait 1");
+            for (int id = 4; id <= 13; id++)
+                Client.Run("server call onUpdateHeroInfo [" + Hero(id, -1) + "]");
+            Client.Run("scroll " + list + " 3000", "wait 0.3");
+            for (int id = 13; id >= 9; id--)
+                Client.Run("server call respDismissHero [" + id + ", 0]");
+            Client.Run("server call onUpdateHeroInfo [" + Hero(20, -1) + "]");
+            string[] rows = Commands.Show(list + "/Scrooll_Parent").Split('\n').Where(l => l.StartsWith("  Ref_ItemCell_")).ToArray();
+            Assert.Equal(9, rows.Distinct().Count());
         }
 
         // a hero of the login list is in service (-1), waiting its last days, or gone

@@ -241,10 +241,10 @@ namespace CopyItem
 		public void fn_ScroollPos()
 		{
 			int ItemHigh=fn_GetItemHigh();
-			// A view that grew since the rows were made gets its missing rows first.
+			// A view that grew since the rows were made gets its missing rows first, every row placed and filled.
 			if(Scrooll_ItemParent.childCount<fn_GetCopyCount())
 			{
-				fn_AddItem();
+				fn_CopyItem();
 			}
 			int RowCount=Scrooll_ItemParent.childCount;
 			if(ItemHigh<=0 || RowCount==0)
@@ -428,7 +428,17 @@ namespace CopyItem
 			RectTransform CopyTemp=Instantiate(Ref_ItemCell).GetComponent<RectTransform>();
 			CopyTemp.SetParent(Scrooll_ItemParent);
 			CopyTemp.localScale=Vector3.one;
-			CopyTemp.name=Ref_ItemCell.name+"_"+i;
+			// Rows are recycled while scrolling, so the number is the entry's unless a row beside it has it.
+			int n=i;
+			for(int k=0;k<Scrooll_ItemParent.childCount;k++)
+			{
+				if(Scrooll_ItemParent.GetChild(k).name==Ref_ItemCell.name+"_"+n)
+				{
+					n++;
+					k=-1;
+				}
+			}
+			CopyTemp.name=Ref_ItemCell.name+"_"+n;
 			CopyTemp.gameObject.SetActive(true);
 			fn_SetItemPos(CopyTemp,i);
 			return CopyTemp;

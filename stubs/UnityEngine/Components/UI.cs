@@ -346,6 +346,8 @@ namespace UnityEngine.UI
         RectTransform m_Content;
         readonly ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 m_PrevPosition;
+        Vector2 m_PrevContentSize;
+        float m_PrevViewHeight;
 
         public MovementType movementType
         {
@@ -377,15 +379,18 @@ namespace UnityEngine.UI
         }
 
         // As Unity's: content out of range (set by the code, or left past a shorter end) comes back
-        // into it unless the movement is Unrestricted; when the content moved since the last frame,
-        // onValueChanged gets the normalized position (1 at the top, 0 at the bottom).
+        // into it unless the movement is Unrestricted; when the content moved or the view's or the
+        // content's size changed since the last frame, onValueChanged gets the normalized position
+        // (1 at the top, 0 at the bottom).
         void LateUpdate()
         {
             if (m_Content != null && m_MovementType != MovementType.Unrestricted)
                 m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, Mathf.Clamp(m_Content.anchoredPosition.y, 0, Mathf.Max(0, m_Content.sizeDelta.y - ViewHeight())));
-            if (m_Content == null || m_Content.anchoredPosition == m_PrevPosition)
+            if (m_Content == null || (m_Content.anchoredPosition == m_PrevPosition && m_Content.sizeDelta == m_PrevContentSize && ViewHeight() == m_PrevViewHeight))
                 return;
             m_PrevPosition = m_Content.anchoredPosition;
+            m_PrevContentSize = m_Content.sizeDelta;
+            m_PrevViewHeight = ViewHeight();
             float range = m_Content.sizeDelta.y - ViewHeight();
             m_OnValueChanged.Invoke(new Vector2(0, range > 0 ? 1 - m_PrevPosition.y / range : 0));
         }
