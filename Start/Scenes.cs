@@ -273,7 +273,11 @@ public static class Scenes
         Holds<Button>(map.Panel_HotSpring, "Frame/Bottom/Button_Ok").onClick.AddListener(map.Click_reqUseHotSpring);
         foreach (RectTransform frame in new[] { map.Panel_Box, map.Panel_Inn, map.Panel_HotSpring, map.Panel_Mystery })
             Holds<Button>(frame, "Frame/Bottom/Button_Close").onClick.AddListener(map.Click_CloseAllPanel);
-        Fan wheel = map.Panel_Mystery.gameObject.AddComponent<Fan>(); // the mystery room's wheel: spin, then stop
+        // the mystery room's wheel: spin, then stop; its component sits on its own object, as the
+        // roulette's does, so a closed room doesn't stop it mid-spin; its parts are in the room
+        Fan wheel = Child(cam, "Fan").AddComponent<Fan>();
+        foreach (Component part in new Component[] { wheel.TransFans, wheel.ButtonRun, wheel.ButtonStop })
+            part.transform.SetParent(map.Panel_Mystery);
         wheel.ButtonRun.onClick.AddListener(wheel.Click_StartRotate);
         wheel.ButtonStop.onClick.AddListener(wheel.Click_StopRotate);
         Holds<Button>(map.Panel_Frame_Award, "Frame/Button_Close").onClick.AddListener(map.Click_EndToGetAward);
@@ -696,6 +700,11 @@ public static class Scenes
         info.inputField_Rename = info.Black_ModifName.transform.Find("Frame/Input_FindbyName/InputField").GetComponent<InputField>();
         SendTalks_Friend talks = show.F_Friends.GetComponent<SendTalks_Friend>();
         talks.InputText = talks.inputTalk;
+        // the chat's lines scroll in a view of their own, as the lists do
+        GameObject talksView = Child(show.F_Friends, "TalksView");
+        talksView.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 600);
+        talks.TalksScrooll_Parent.SetParent(talksView.transform);
+        talksView.AddComponent<ScrollRect>().content = talks.TalksScrooll_Parent;
         System.Array.Resize(ref general.EquipIcon, 42); // a treasure icon for each row of the treasure table
         // The main city: each road sign enters its scene (the last the settings), the bottom button
         // shows or hides the signs, the back button goes back, the lock over the arena is not open
@@ -707,6 +716,7 @@ public static class Scenes
             city.ButtonArray[i].gameObject.AddComponent<Button>().onClick.AddListener(() => city.fn_ClickMainButton(sign));
         }
         Text signsText = show.BT_MainButtonShow.transform.Find("Text").GetComponent<Text>();
+        signsText.text = "隐藏路标"; // the signs start shown (Drag_City.Button_OnOff), as a tap's label then says
         show.BT_MainButtonShow.AddComponent<Button>().onClick.AddListener(() => city.fn_ShowAllButtons(signsText));
         show.BT_GoBack.AddComponent<Button>().onClick.AddListener(show.fn_GoBack_Tut);
         city.ArenaLock.AddComponent<Button>().onClick.AddListener(show.Click_NoAction);

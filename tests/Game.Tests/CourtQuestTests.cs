@@ -415,7 +415,8 @@ namespace Game.Tests
         }
 
         // J35: the encounter screen lists its own and enemy towns, the contend screen its court, each
-        // from its table, as the screen opens; the court's donation picker steps the amount.
+        // from its table and under its title, as the screen opens; the court's donation picker steps
+        // the amount.
         [Fact]
         public void J35_Prototypes_ListTheirTablesAndStepTheDonation()
         {
@@ -423,8 +424,10 @@ namespace Game.Tests
             Client.Run("click Main Camera/A_MainCity/Button_Encounter", "wait 1.5");
             Assert.Contains("临淄", Commands.Show("Main Camera/H_Encounter/List_EncSelf"));
             Assert.Contains("邯郸", Commands.Show("Main Camera/H_Encounter/List_EncOpp"));
+            Assert.Contains("遭遇", Commands.Show("Main Camera/IF_Parent/IF_UINameInfo"));
             Client.Run("call UI_ShowMode fn_QuickEnterScene I_Contend", "wait 1.5"); // no button of the city enters it
             Assert.Contains("Bob", Commands.Show("Main Camera/I_Contend/List_Court"));
+            Assert.Contains("争城", Commands.Show("Main Camera/IF_Parent/IF_UINameInfo"));
 
             Client.Run("click Main Camera/BT_GoBack", "wait 1.5", "click Main Camera/A_MainCity/ButtonArray[0]", "wait 2", "click " + Court + "/C3_ShanCai/Button_AddMoney");
             Assert.Contains("Text_CurMoney: 200", Commands.Show(Court + "/C3_ShanCai"));

@@ -20,12 +20,14 @@ namespace Game.Tests
             return go != null && go.activeInHierarchy;
         }
 
-        // J02: a road sign opens its screen behind the fade and back returns; the friends button
+        // J02: the signs' button offers to hide the shown signs; a road sign opens its screen behind
+        // the fade and back returns; the friends button
         // opens its overlay over the city without the info bar; the arena's lock is not open yet.
         [Fact]
         public void RoadSign_Back_FriendsOverlay_Lock()
         {
             Scenes.Login("tester");
+            Assert.Contains("Text: 隐藏路标", Commands.Show("Main Camera/BT_MainButtonShow")); // the signs are shown
             Client.Run("click " + Sign + "[2]");
             Assert.True(Shown("Main Camera/A_MainCity"));
             Client.Run("wait 1.5");

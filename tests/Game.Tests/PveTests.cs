@@ -95,7 +95,7 @@ namespace Game.Tests
         }
 
         // J31: a saved map (the start, a mystery room beside it, an inn, the award box) is continued;
-        // the mystery room's wheel, spun and stopped, asks to open the room; the inn counts its rests.
+        // the mystery room's wheel, spun, left and stopped, asks to open the room; the inn counts its rests.
         [Fact]
         public void Illusory_TheMysteryWheelIsSpunAndStopped_TheInnCountsItsRests()
         {
@@ -103,7 +103,8 @@ namespace Game.Tests
                 + """{"isFeeder": 1, "id": 1, "posX": 340, "posY": 330, "iconType": 3, "num": 0, "view": 0, "isOpen": 0}, {"isFeeder": 0, "id": 2, "posX": 550, "posY": 530, "iconType": 5, "num": 0, "view": 0, "isOpen": 0}, """
                 + """{"isFeeder": 0, "id": 3, "posX": 550, "posY": 750, "iconType": 8, "num": 0, "view": 0, "isOpen": 0}]}]""", "click " + Pve + "ButtonRect_EntryIllusory",
                 "click " + Pve + "Black_EntryIllusory/Frame/Bottom/Button_Continue", "wait 1", "click Main Camera/IconParent/Icons[3]_0",
-                "click Main Camera/Panel_Mystery/ButtonRun", "wait 6", "click Main Camera/Panel_Mystery/ButtonStop", "wait 14");
+                "click Main Camera/Panel_Mystery/ButtonRun", "wait 6", "click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close",
+                "click Main Camera/IconParent/Icons[3]_0", "click Main Camera/Panel_Mystery/ButtonStop", "wait 14"); // closed mid-spin, reopened
             Assert.Equal(1, Assert.Single(Client.Sent("reqIllusoryOpenMystery")).Args[0]); // the room's id
 
             Client.Run("click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close", "click Main Camera/IconParent/Icons[5]_0", "wait 1");
@@ -196,6 +197,7 @@ namespace Game.Tests
                 "click " + Expedition + "Black_Ability/AbilityBottom/Child1/Button_Add", "server call respAddExpeditionAbility [1, 1, 0]");
             Assert.Equal(new object[] { 1 }, Assert.Single(Client.Sent("reqAddExpeditionAbility")).Args);
             Assert.Contains("Text_Cur: 1", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child1"));
+            Assert.Contains("Text_Name: 生命强化", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child15")); // 15 raises the HP max
 
             Client.Run("server set gold " + gold, "click " + Expedition + "Black_Ability/AbilityBottom/Button_Reset");
 

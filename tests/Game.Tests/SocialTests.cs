@@ -136,7 +136,8 @@ namespace Game.Tests
             Assert.True(Client.SentWith("reqAddFriend", 40006UL, ""));
         }
 
-        // J17: chat from the menu: the history is asked for and shown in order, and a typed line is sent.
+        // J17: chat from the menu: the history is asked for and shown in order, a typed line is sent,
+        // and a long chat's older lines are dragged into sight.
         [Fact]
         public void J17_PrivateChat_ShowsTheHistoryAndSendsALine()
         {
@@ -147,12 +148,20 @@ namespace Game.Tests
 
             Client.Run("""server call respGetPrivateChat [{"values": [{"chatID": 2, "senderID": "10001:ulong", "reciverID": "20002:ulong", "senderName": "tester", "content": "hi Bob"}, {"chatID": 1, "senderID": "20002:ulong", "reciverID": "10001:ulong", "senderName": "Bob", "content": "hello"}]}]""");
             Client.Run("wait 0.2");
-            string talks = Commands.Show(Friends + "/TalksScrooll_Parent");
+            string talks = Commands.Show(Friends + "/TalksView/TalksScrooll_Parent");
             Assert.True(talks.IndexOf("hello") >= 0 && talks.IndexOf("hello") < talks.IndexOf("hi Bob"));
 
             Client.Run("input " + Friends + "/inputTalk see you", "click " + Friends + "/sendButton");
             Assert.True(Client.SentWith("sendPrivateChat", 20002UL, "see you"));
             Assert.DoesNotContain("see you", Commands.Show(Friends + "/inputTalk"));
+
+            // a chat longer than its view shows its newest line; a drag brings the older ones
+            string line = "{\"chatID\": 1, \"senderID\": \"20002:ulong\", \"reciverID\": \"10001:ulong\", \"senderName\": \"Bob\", \"content\": \"hello\"}";
+            Client.Run("server call respGetPrivateChat [{\"values\": [" + string.Join(", ", System.Linq.Enumerable.Repeat(line, 10)) + "]}]", "wait 1");
+            UnityEngine.RectTransform lines = (UnityEngine.RectTransform)Commands.Find(Friends + "/TalksView/TalksScrooll_Parent").transform;
+            Assert.True(lines.anchoredPosition.y > 0);
+            Client.Run("scroll " + Friends + "/TalksView -3000", "wait 0.2");
+            Assert.Equal(0, lines.anchoredPosition.y);
         }
 
         // J17: a line with a filtered word is masked in the box and not sent.
