@@ -104,10 +104,16 @@ public static class Commands
         return null;
     }
 
+    // A step "name#n" is the n-th child of that name (from 1), as a map's rooms share one name.
     static Transform Child(Transform parent, string name)
     {
+        int hash = name.LastIndexOf('#'), n;
+        if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n))
+            n = 1;
+        else
+            name = name.Substring(0, hash);
         foreach (Transform child in parent)
-            if (child.name == name)
+            if (child.name == name && --n == 0)
                 return child;
         return null;
     }

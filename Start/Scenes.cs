@@ -705,6 +705,8 @@ public static class Scenes
         talksView.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 600);
         talks.TalksScrooll_Parent.SetParent(talksView.transform);
         talksView.AddComponent<ScrollRect>().content = talks.TalksScrooll_Parent;
+        talks.Ref_TalkItem_me.gameObject.SetActive(false); // the bubble templates start closed, as the row templates do
+        talks.Ref_TalkItem_opp.gameObject.SetActive(false);
         System.Array.Resize(ref general.EquipIcon, 42); // a treasure icon for each row of the treasure table
         // The main city: each road sign enters its scene (the last the settings), the bottom button
         // shows or hides the signs, the back button goes back, the lock over the arena is not open
@@ -1015,7 +1017,12 @@ public static class Scenes
         main.SnareYin.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YIN;
         main.SnareYang.gameObject.AddComponent<FX_Snare>().snareType = FX_Snare.SnareType.YANG;
         GameObject link = Child(prefabs.gameObject, "LineRendererPF");
-        link.AddComponent<LineRenderScript>();
+        LineRenderScript linkScript = link.AddComponent<LineRenderScript>();
+        // the script's soldiers are set at run time: the prefab holds only its ready-time label
+        Object.DestroyImmediate(linkScript.firstSoldier.gameObject);
+        Object.DestroyImmediate(linkScript.lastSoldier.gameObject);
+        linkScript.firstSoldier = linkScript.lastSoldier = null;
+        Child(link, "Text_WT").AddComponent<TextMesh>();
         foreach (PlayerScript p in new[] { p1, p2 })
         {
             Object.Destroy(p.GroupLink.gameObject);

@@ -172,6 +172,7 @@ public class Equip_SetParament : Root_SetParament {
             UseButton.GetComponent<Image>().sprite = ResScript.BuyButtons[0];
         }
         else {
+            EquipIcon.GetComponent<Icon_Drag>().enabled = false;
             Img_Favorite.raycastTarget = true;
             Img_Favorite.gameObject.SetActive(useId_H && HeroConfig.self.FavoriteMax > 0 && StrengthNum < 7);
             Img_Favorite.sprite = ThisFavorite == 1 ? HeroConfig.self.IconFavorite : HeroConfig.self.IconFavoriteGray;

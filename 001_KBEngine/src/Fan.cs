@@ -72,6 +72,8 @@ public class Fan : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
 
         RandomMap.self.fn_reqIllusoryOpenMystery(fn_MappingSendID(rotatePosID));
+        // 设回，供下一个神秘房间转动
+        fn_Init();
     }
 
     public void Click_StartRotate()

@@ -46,17 +46,26 @@ public class SendTalks_Root : MonoBehaviour
 
 
 
+    /// <summary>
+    /// Lines waiting to be added, in the order they came.
+    /// </summary>
+    List<string[]> WaitTalks = new List<string[]>();
     public void Shell_CreateAllTalks(List<string[]> TalksArray)
     {
-        StartCoroutine(IE_AddAllTalks(TalksArray));
+        // One fill at a time: a running fill goes on with these lines after its own.
+        WaitTalks.AddRange(TalksArray);
+        StopCoroutine("IE_AddAllTalks");
+        StartCoroutine("IE_AddAllTalks");
     }
     /// <summary>
     /// Adds one bubble per frame, so a long history does not stall a single frame.
     /// </summary>
-    IEnumerator IE_AddAllTalks(List<string[]> TalksArray)
+    IEnumerator IE_AddAllTalks()
     {
-        foreach (string[] item in TalksArray)
+        while (WaitTalks.Count > 0)
         {
+            string[] item = WaitTalks[0];
+            WaitTalks.RemoveAt(0);
             fn_CheckRemoveFirstTalk();
             fn_NewTalkBar(item[0], item[1]);
             yield return null;
@@ -118,6 +127,8 @@ public class SendTalks_Root : MonoBehaviour
     }
     public void fn_ClearAllTalk()
     {
+        StopCoroutine("IE_AddAllTalks");
+        WaitTalks.Clear();
         CurRectHeight = 0;
         TalksScrooll_Parent.sizeDelta = new Vector2(TalksScrooll_Parent.sizeDelta.x, ParentHeight);
         TalksScrooll_Parent.anchoredPosition = new Vector2(TalksScrooll_Parent.anchoredPosition.x, 0);

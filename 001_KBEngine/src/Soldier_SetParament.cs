@@ -129,6 +129,8 @@ public class Soldier_SetParament : Root_SetParament
 		
 		// ItemID is set last so drag and click handlers read the type this row now shows.
 		CurItem.GetComponent<Item_Parament>().ItemID = type;
+		// A row is dragged to a hero only while the extension is open.
+		Sprite_Icon.GetComponent<Icon_Drag>().enabled = HeroConfig.self.ExtendListIsOpen;
 	}
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -35,6 +36,12 @@ namespace Game.Tests
                 + " \"challengerWinCount\": 0, \"challengerLoseCount\": 0}";
         }
 
+        // Open challenges of players named prefix01, prefix02, ... with numbers from first + 1.
+        static string Challenges(string prefix, ulong first, int count)
+        {
+            return string.Join(", ", Enumerable.Range(1, count).Select(i => Challenge(first + (ulong)i, prefix + i.ToString("00"), 1)));
+        }
+
         // Opens the arena on its 1v1 panel, with the server's challenge list.
         static void OpenArena(params string[] challenges)
         {
@@ -65,6 +72,17 @@ namespace Game.Tests
             Client.Run("server call respChallenge [5, \"20002:ulong\", \"Bob\"]");
             Assert.Contains("对方拒绝了挑战", Commands.Show(Frame));
             Assert.DoesNotContain("List_DF", Commands.Show(Arena));
+
+            // twelve challenges scrolled to their end, then nine: the rows show the nine, in order,
+            // and the last one challenges its own entry
+            const string List = Arena + "/Panel_1V1/ClgListPanel/List_Scrooll";
+            Client.Run("server call respOpenChallengeDataList [[" + Challenges("D", 30000, 12) + "]]", "scroll " + List + " 2000",
+                "server call respOpenChallengeDataList [[" + Challenges("E", 40000, 9) + "]]", "wait 0.2");
+            string rows = Commands.Show(List);
+            Assert.DoesNotContain("D12", rows);
+            Assert.True(rows.IndexOf("E01") < rows.IndexOf("E09"));
+            Client.Run("click " + List + "/Child1/Ref_ItemCell_2/Image_Center/Button_Clg");
+            Assert.True(Client.SentWith("reqChallenge", 40009UL, "E09"));
             Client.Run("click " + Arena + "/LabButton_QY");
             Assert.DoesNotContain("ClgListPanel", Commands.Show(Arena));
         }

@@ -188,6 +188,9 @@ namespace Game.Tests
                 theirs: """{"id":51,"typeID":2,"posID":5,"hp":3,"maxHP":3},{"id":52,"typeID":2,"posID":11,"hp":3,"maxHP":3}""");
             Client.Run("server call roundStart [2, 60, 0]", "server call onUpdatePower [-1, 0, 0]", "server call onUpdateAp [-1, 4]", "server call onUpdateHp [-1, 10, 10]",
                 """server call changeTeamWaitTimes [-1, {"values":[{"teamID":1,"waitingTimes":0}]}, []]""", "server call onAlignmentInfo [-1, " + Team + "]", "wait 2");
+            string counters = Commands.Show("Player1/BlockRef00");
+            Assert.Equal(3, counters.Split("Text_WT").Length - 1); // one ready counter a soldier
+            Assert.DoesNotContain("Soldier:", counters);
             Drag("Player1/BlockRef00", "Player2/BlockRef05");
             Assert.Equal(new object[] { 1, 0, 5 }, Client.Sent("reqStartAttack").Single().Args);
 

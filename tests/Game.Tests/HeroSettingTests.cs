@@ -140,6 +140,11 @@ namespace Game.Tests
             string tab = Commands.Show(Screen + "/List_Soldiers/List_Soldiers_Main/Scrooll_Parent");
             foreach (string type in new[] { "剑兵", "马兵", "炮兵", "豹兵" }) // the tab's 800 show 9 rows
                 Assert.Contains("Text_Name: " + type, tab);
+            string made = Screen + "/List_Soldiers/List_Soldiers_Main/Scrooll_Parent/Ref_ItemCell_10"; // 豹兵's row, made after the extension closed
+            Assert.Contains("豹兵", Commands.Show(made));
+            Client.Run("press " + made + "/Sprite_Icon", "wait 0.5");
+            Assert.Equal("", Commands.Show(Screen + "/PickIcon")); // nothing is dragged on the tab
+            Client.Run("release " + made + "/Sprite_Icon");
         }
 
         // J07: a hero row's treasure opens the treasure list; a treasure dragged onto it is asked for
@@ -181,6 +186,13 @@ namespace Game.Tests
             Client.Run("""server call onUpdateEquipInfo [{"equipID": 2, "canUse": "1:byte", "lastDate": -1, "useRec1": 0, "useRec2": 0, "useCurr": 0, "num": 1, "favorite": "1:byte"}]""");
             Client.Run("click " + star);
             Assert.True(Client.SentWith("reqRemoveEquipmentFromFavorites", 2));
+
+            // a treasure the server adds gets a row on the tab that isn't dragged
+            Client.Run("""server call onUpdateEquipInfo [{"equipID": 3, "canUse": "1:byte", "lastDate": -1, "useRec1": 0, "useRec2": 0, "useCurr": 0, "num": 1, "favorite": "0:byte"}]""");
+            string added = Screen + "/List_Equips/List_Equips_Main/Scrooll_Parent/Ref_ItemCell_2/Equip/Sprite_Icon";
+            Client.Run("press " + added, "wait 0.5");
+            Assert.Equal("", Commands.Show(Screen + "/PickIcon"));
+            Client.Run("release " + added);
         }
 
         // J08: a hero row's ability marks open the hero's ability panel with its points; a tap on a

@@ -100,12 +100,15 @@ namespace Game.Tests
         public void Illusory_TheMysteryWheelIsSpunAndStopped_TheInnCountsItsRests()
         {
             Client.Run("""server call onSendIllusoryDataList [0, {"values": [{"isFeeder": 0, "id": 0, "posX": 550, "posY": 330, "iconType": 6, "num": 0, "view": 0, "isOpen": 1}, """
-                + """{"isFeeder": 1, "id": 1, "posX": 340, "posY": 330, "iconType": 3, "num": 0, "view": 0, "isOpen": 0}, {"isFeeder": 0, "id": 2, "posX": 550, "posY": 530, "iconType": 5, "num": 0, "view": 0, "isOpen": 0}, """
+                + """{"isFeeder": 1, "id": 1, "posX": 340, "posY": 330, "iconType": 3, "num": 0, "view": 0, "isOpen": 0}, {"isFeeder": 1, "id": 4, "posX": 130, "posY": 330, "iconType": 3, "num": 0, "view": 0, "isOpen": 0}, {"isFeeder": 0, "id": 2, "posX": 550, "posY": 530, "iconType": 5, "num": 0, "view": 0, "isOpen": 0}, """
                 + """{"isFeeder": 0, "id": 3, "posX": 550, "posY": 750, "iconType": 8, "num": 0, "view": 0, "isOpen": 0}]}]""", "click " + Pve + "ButtonRect_EntryIllusory",
                 "click " + Pve + "Black_EntryIllusory/Frame/Bottom/Button_Continue", "wait 1", "click Main Camera/IconParent/Icons[3]_0",
                 "click Main Camera/Panel_Mystery/ButtonRun", "wait 6", "click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close",
                 "click Main Camera/IconParent/Icons[3]_0", "click Main Camera/Panel_Mystery/ButtonStop", "wait 14"); // closed mid-spin, reopened
             Assert.Equal(1, Assert.Single(Client.Sent("reqIllusoryOpenMystery")).Args[0]); // the room's id
+            Client.Run("click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close", "click Main Camera/IconParent/Icons[3]_0#2", // the second room
+                "click Main Camera/Panel_Mystery/ButtonRun", "wait 6", "click Main Camera/Panel_Mystery/ButtonStop", "wait 14");
+            Assert.Equal(4, Client.Sent("reqIllusoryOpenMystery").Last().Args[0]);
 
             Client.Run("click Main Camera/Panel_Mystery/Frame/Bottom/Button_Close", "click Main Camera/IconParent/Icons[5]_0", "wait 1");
             Assert.Contains("Text_SleepNum: 3", Commands.Show("Main Camera/Panel_Inn"));
@@ -198,6 +201,7 @@ namespace Game.Tests
             Assert.Equal(new object[] { 1 }, Assert.Single(Client.Sent("reqAddExpeditionAbility")).Args);
             Assert.Contains("Text_Cur: 1", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child1"));
             Assert.Contains("Text_Name: 生命强化", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child15")); // 15 raises the HP max
+            Assert.Contains("Text_Name: 农夫强化", Commands.Show(Expedition + "Black_Ability/AbilityBottom/Child13")); // 13 is soldier 13's
 
             Client.Run("server set gold " + gold, "click " + Expedition + "Black_Ability/AbilityBottom/Button_Reset");
 

@@ -157,11 +157,26 @@ namespace Game.Tests
 
             // a chat longer than its view shows its newest line; a drag brings the older ones
             string line = "{\"chatID\": 1, \"senderID\": \"20002:ulong\", \"reciverID\": \"10001:ulong\", \"senderName\": \"Bob\", \"content\": \"hello\"}";
-            Client.Run("server call respGetPrivateChat [{\"values\": [" + string.Join(", ", System.Linq.Enumerable.Repeat(line, 10)) + "]}]", "wait 1");
+            Client.Run("server call respGetPrivateChat [{\"values\": [" + string.Join(", ", System.Linq.Enumerable.Repeat(line, 25)) + "]}]", "wait 1");
             UnityEngine.RectTransform lines = (UnityEngine.RectTransform)Commands.Find(Friends + "/TalksView/TalksScrooll_Parent").transform;
             Assert.True(lines.anchoredPosition.y > 0);
             Client.Run("scroll " + Friends + "/TalksView -3000", "wait 0.2");
             Assert.Equal(0, lines.anchoredPosition.y);
+
+            // after Cat's chat, Bob's shows its stored lines again and the server's newer line, come
+            // meanwhile, last
+            Client.Run("""server call respAddFriend ["30003:ulong", "Cat", 0]""", "click " + Friends + "/FriendList_Script/Child1/Ref_ItemCell_1/F_Friend", "wait 0.5", "click " + Menu + "Button_1");
+            MenuOnFirstFriend("Button_1");
+            Client.Run("""server call respGetPrivateChat [{"values": [{"chatID": 3, "senderID": "20002:ulong", "reciverID": "10001:ulong", "senderName": "Bob", "content": "nine new"}]}]""", "wait 1");
+            talks = Commands.Show(Friends + "/TalksView/TalksScrooll_Parent");
+            Assert.True(talks.LastIndexOf("hello") < talks.IndexOf("nine new"));
+
+            // Cat's chat, opened while Bob's lines are still coming, shows none of them
+            string cat = "click " + Friends + "/FriendList_Script/Child1/Ref_ItemCell_1/F_Friend";
+            Client.Run(cat, "wait 0.5", "click " + Menu + "Button_1");
+            MenuOnFirstFriend("Button_1");
+            Client.Run(cat, "wait 0.3", "click " + Menu + "Button_1", "wait 1");
+            Assert.DoesNotContain("Text_Content", Commands.Show(Friends + "/TalksView/TalksScrooll_Parent"));
         }
 
         // J17: a line with a filtered word is masked in the box and not sent.

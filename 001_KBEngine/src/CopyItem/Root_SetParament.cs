@@ -212,17 +212,19 @@ namespace CopyItem
 			{
 				fn_RemoveItem(Scrooll_ItemParent.GetChild(Scrooll_ItemParent.childCount-1));
 			}
-			CurStartPos=Mathf.Min(CurStartPos,Mathf.Max(0,DictList.Count-Scrooll_ItemParent.childCount));
-			fn_ResetItemsPos();
 			fn_RefurbishItems();
 		}
 
 		/// <summary>
-		/// Fills every row again from its entry.
+		/// Fills every row again from its entry, after the content's size and the first shown entry
+		/// follow the entry count.
 		/// </summary>
 		public void fn_RefurbishItems()
 		{
 			fn_InitScripts();
+			fn_SetContentSize();
+			CurStartPos=Mathf.Min(CurStartPos,Mathf.Max(0,DictList.Count-Scrooll_ItemParent.childCount));
+			fn_ResetItemsPos();
 			for(int k=0;k<Scrooll_ItemParent.childCount;k++)
 			{
 				int i=CurStartPos+k;
@@ -263,7 +265,6 @@ namespace CopyItem
 			{
 				// A jump of a whole view or more: every row is placed and filled again.
 				CurStartPos=ChangePos;
-				fn_ResetItemsPos();
 				fn_RefurbishItems();
 			}
 			else if(ChangeCount>0)

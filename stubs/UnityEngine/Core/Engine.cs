@@ -327,8 +327,8 @@ namespace UnityEngine
 			if (!active && !mb.m_destroyed) mb.StopAllCoroutines();
 		}
 
-		// the active state of go's hierarchy may have changed: send the messages (placeholders too, on first activation of clones)
-		internal static void Activate(GameObject go, bool fill)
+		// the active state of go's hierarchy may have changed: send the messages (a clone holds what its original holds, as in Unity)
+		internal static void Activate(GameObject go)
 		{
 			var list = new List<GameObject>();
 			Gather(go.transform, list);
@@ -337,7 +337,6 @@ namespace UnityEngine
 				foreach (Component c in g.m_components.ToArray())
 				{
 					if (c.m_destroyed) continue;
-					if (fill) Placeholders.Fill(c);
 					MonoBehaviour mb = c as MonoBehaviour;
 					if (mb != null) Refresh(mb);
 				}

@@ -59,7 +59,7 @@ namespace UnityEngine
 			if (m_destroyed || m_activeSelf == value) return;
 			bool before = activeInHierarchy;
 			m_activeSelf = value;
-			if (before != activeInHierarchy) Engine.Activate(this, false);
+			if (before != activeInHierarchy) Engine.Activate(this);
 		}
 
 		public T GetComponent<T>()

@@ -141,7 +141,7 @@ namespace UnityEngine
 				t.position = position;
 				t.rotation = rotation;
 			}
-			Engine.Activate(clone, true);
+			Engine.Activate(clone);
 			if (srcComp != null) return (Object)map[srcComp];
 			return clone;
 		}

@@ -65,7 +65,7 @@ namespace UnityEngine
 				Vector3 ps = parent == null ? new Vector3(1f, 1f, 1f) : parent.LossyScale();
 				m_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
 			}
-			if (wasActive != m_gameObject.activeInHierarchy) Engine.Activate(m_gameObject, false);
+			if (wasActive != m_gameObject.activeInHierarchy) Engine.Activate(m_gameObject);
 		}
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
