@@ -77,8 +77,8 @@ public class A_XiangYan : Skill_Base
     }
     public override void SetParament_Server()
     {
-        // Only the first pick is sent; its soldier ID is what the server acts on.
-        Para1 = PickBlock1_Script.soldierScript.sID;
+        // Only the chosen pick is sent; its soldier ID is what the server acts on.
+        Para1 = PickBlock2_Script.soldierScript.sID;
     }
     public override IEnumerator fn_SkillOut(int oID, int skillID, List<object> soldiersList, List<object> hpList, List<object> idList, Dictionary<int, Dictionary<int, List<Dictionary<string, int>>>> FightList)
     {

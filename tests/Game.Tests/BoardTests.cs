@@ -118,6 +118,17 @@ namespace Game.Tests
             Assert.DoesNotContain("Clone", Commands.Show("Player2/BlockRef01"));
         }
 
+        // a skill dragged from one of my soldiers onto another is sent for the one it ends on
+        [Fact]
+        public void HeroSkill_DraggedOntoAnotherSoldier_IsSentForThatSoldier()
+        {
+            Client.Run("server set heroID 39");
+            StartBattle(3, mine: "{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}, {\"id\":2,\"typeID\":1,\"posID\":2,\"hp\":3,\"maxHP\":3}");
+            Client.Run("click Canvas/Player1_Parts/SkillButtonScript");
+            Drag("Player1/BlockRef00", "Player1/BlockRef02");
+            Assert.Equal(2, Client.Sent("reqSkill").Single().Args[1]);
+        }
+
         [Fact]
         public void HeroSkill_ClickedOnTheSkillButton_IsSentAndThePushedResultHitsTheOpponent()
         {
