@@ -140,7 +140,7 @@ public class B_SiMaCuo : Skill_Base
     public override void SetParament_Server()
     {
         //在本函数中，teamIndex就代表兵的Index
-        Para1 = PickBlock1_Script.soldierScript.Team_Index;
+        Para1 = PickBlock2_Script.soldierScript.Team_Index;
     }
 
     SoldierScript fn_CopySoldier(SoldierScript teamSoldier, SoldierScript singleSoldier, int sid)
