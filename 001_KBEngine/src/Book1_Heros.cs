@@ -101,6 +101,7 @@ public class Book1_Heros : CopyItem.Root_SetParament
     override public void fn_RefurbishShow()
     {
         KBEngine.Avatar AvatarScript = UI.inst.player();
+        if (AvatarScript == null) return;
         // The owned count is the length of the player's hero list. The total is the number of rows
         // built above.
         string Totle = " " + AvatarScript.List_Hero.Count + "/" + DictList.Count;
