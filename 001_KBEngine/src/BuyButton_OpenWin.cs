@@ -52,9 +52,8 @@ public class BuyButton_OpenWin : MonoBehaviour, IPointerDownHandler, IPointerUpH
         Img = base.GetComponent<Image>();
         Rect_TextNum = base.transform.Find("Text_Num").GetComponent<RectTransform>();
         Rect_IconMoney = base.transform.Find("Icon_Money").GetComponent<RectTransform>();
-        // Cover may be null, and Img2 is only set when it exists. COPPER, BOTH, GRAY and TRANSLATE
-        // still call Cover.SetActive unguarded, so only GOLD works on a button without a
-        // ButtonCover child.
+        // Cover may be null, and Img2 is only set when it exists. Every mode checks Cover before
+        // calling Cover.SetActive, so a button without a ButtonCover child works in any mode.
         Cover = fn_FindCover();
         if (Cover)
         {
@@ -93,7 +92,7 @@ public class BuyButton_OpenWin : MonoBehaviour, IPointerDownHandler, IPointerUpH
                 Img.sprite = Sprite_CopperBut;
                 Rect_TextNum.GetComponent<Text>().color = TextColor_Copper;
                 Rect_IconMoney.GetComponent<Image>().sprite = Sprite_Copper;
-                Cover.SetActive(false);
+                if (Cover) Cover.SetActive(false);
                 Rect_TextNum.GetComponent<Text>().text = MoneyNum.ToString();
                 break;
             case BuyButtonMode.GOLD:
@@ -112,21 +111,21 @@ public class BuyButton_OpenWin : MonoBehaviour, IPointerDownHandler, IPointerUpH
                 Rect_TextNum.GetComponent<Text>().color = TextColor_Gold;
                 Rect_IconMoney.GetComponent<Image>().sprite = Sprite_Gold;
                 // BOTH is the only mode that shows the cover, drawn over the gold-styled button.
-                Cover.SetActive(true);
+                if (Cover) Cover.SetActive(true);
                 Rect_TextNum.GetComponent<Text>().text = MoneyNum.ToString();
                 break;
             case BuyButtonMode.GRAY: //认可按钮灰色
                 Img.sprite = Sprite_GrayBut;
                 Rect_TextNum.GetComponent<Text>().color = TextColor_Gold;
                 Rect_IconMoney.GetComponent<Image>().sprite = Sprite_Gold;
-                Cover.SetActive(false);
+                if (Cover) Cover.SetActive(false);
                 Rect_TextNum.GetComponent<Text>().text = MoneyNum.ToString();
                 break;
             case BuyButtonMode.TRANSLATE:
                 Img.sprite = Sprite_GoldBut;
                 Rect_TextNum.GetComponent<Text>().color = TextColor_Gold;
                 Rect_IconMoney.GetComponent<Image>().sprite = Sprite_Gold;
-                Cover.SetActive(false);
+                if (Cover) Cover.SetActive(false);
                 // In TRANSLATE the price text is replaced by "...", but ButtonMoneyNum still keeps
                 // the number passed in.
                 Rect_TextNum.GetComponent<Text>().text = "...";
