@@ -43,7 +43,7 @@ public class C3_ShanCai : MonoBehaviour {
         Text_CurCount.text = CurCount.ToString();
         Slider_Count.minValue = MinCount;
         //最大值设置根据银两值来改变
-        Slider_Count.maxValue = MaxCount;
+        fn_SetMaxCount();
         Slider_Count.value = CurCount;
     }
 
