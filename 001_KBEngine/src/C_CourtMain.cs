@@ -151,10 +151,10 @@ public class C_CourtMain : MonoBehaviour {
         Text_Title.text = title;
         // Content is either plain text or "key#arg1#arg2" ("##" is accepted as a separator too);
         // the key is localized and xxx and yyy are replaced by the two args. With exactly one '#'
-        // the index 2 lookup goes out of range, so templated content needs both args.
+        // only xxx is replaced and yyy is left as it is.
         string[] contents = content.Replace("##", "#").Split('#');
 
-        Text_Content.text = contents.Length > 1 ? Localization.Get(contents[0]).Replace("xxx", contents[1]).Replace("yyy", contents[2]) : contents[0];
+        Text_Content.text = contents.Length > 1 ? Localization.Get(contents[0]).Replace("xxx", contents[1]).Replace("yyy", contents.Length > 2 ? contents[2] : "yyy") : contents[0];
 
         // Stretch the text rect to its preferred height so the scroll view can scroll long
         // content.

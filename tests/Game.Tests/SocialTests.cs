@@ -295,6 +295,17 @@ namespace Game.Tests
             Assert.Equal(0, Client.Count("reqChangeName"));
         }
 
+        // J20: a mail whose text is a key with one value opens with that value in place.
+        [Fact]
+        public void J20_AMailOfAKeyWithOneValueOpens()
+        {
+            Scenes.Login("tester");
+            Client.Run("""server call onReqMailDict [{"mailId": "8:ulong", "mailTableId": "0:uint", "title": "War", "content": "IDS_EXPEDITION_DestroyStateAward2#齐", "send_Time": "1700000000:uint", "readTime": "0:uint", "received": "0:sbyte", "attachment": []}]""",
+                "click Main Camera/A_MainCity/ButtonArray[0]", "wait 2", "click " + Court + "/Button_Mail", "click " + FirstMail + "/Button_OpenMail",
+                """server call onReqCheckMail ["8:ulong", 1]""");
+            Assert.Contains("Text_Content: 齐 被灭", Commands.Show("Main Camera/Black_MailAward"));
+        }
+
         // J20: a mail arrives; in the court's mail frame its row opens it, and the popup's buttons
         // claim the attachment and delete it.
         [Fact]
