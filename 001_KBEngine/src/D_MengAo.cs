@@ -44,10 +44,10 @@ public class D_MengAo : HeroClass.Skill_Base
 					}
 					else
 					{
-						for (int l = 0; l < this.LISTNUM_X; l++)
+						for (int l = 0; l < this.LISTNUM_Y; l++)
 						{
-							// Here l indexes the second grid axis while its bound is LISTNUM_X, so
-							// that axis is read with the width as its limit.
+							// Here l indexes the second grid axis with its bound LISTNUM_Y, so
+							// that axis is read with the height as its limit.
 							SoldierScript soldierScript3 = this.Blocks[j, l].soldierScript;
 							if (soldierScript3 && soldierScript3.Team_Index == teamIndex && this.playerScript.fn_TestLimitSoldierLV(soldierScript3) && soldierScript.skl_PowerUp_TestEnabel())
 							{
