@@ -61,8 +61,8 @@ public class D_MengJiangNv : HeroClass.Skill_Base
 
 	public override void SetParament_Server()
 	{
-		// Reads the first pick, while target checks and selection use the second pick.
-		this.Para1 = HeroClass.Skill_Base.PickBlock1_Script.soldierScript.Team_Index;
+		// Reads the second pick, as the target checks and selection do.
+		this.Para1 = HeroClass.Skill_Base.PickBlock2_Script.soldierScript.Team_Index;
 	}
 
 	public override IEnumerator fn_SkillOut(int oID, int skillID, List<object> soldiersList, List<object> hpList, List<object> idList, Dictionary<int, Dictionary<int, List<Dictionary<string, int>>>> FightList)
