@@ -62,9 +62,8 @@ public class E_GuanZhong : Skill_Base
 
     public override void SetParament_Server()
     {
-        // The target is read from the first pick while the checks above use the second, so both
-        // must point to the same block.
-        Para1 = PickBlock1_Script.soldierScript.sID;
+        // The target is read from the second pick, the same block the checks above validate.
+        Para1 = PickBlock2_Script.soldierScript.sID;
     }
     #endregion
 
