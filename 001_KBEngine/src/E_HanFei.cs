@@ -83,9 +83,8 @@ public class E_HanFei : Skill_Base
 
     public override void SetParament_Server()
     {
-        // Sends the first pick while the checks use the second, so both must point to the same
-        // block.
-        Para1 = PickBlock1_Script.soldierScript.sID;
+        // Sends the second pick, the same block the checks use.
+        Para1 = PickBlock2_Script.soldierScript.sID;
     }
     #endregion
 
