@@ -147,7 +147,7 @@ public class F_QinShiHuang : HeroClass.Skill_Base
     }
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (rectJG != null && Input.GetKeyDown(KeyCode.Space))
         {
             StartCoroutine(IE_JiGuang(true));
         }
