@@ -192,13 +192,14 @@ public class I_ZouYan : HeroClass.Skill_Base
                 FX_Snare script = LineBlock.GetChild(0).GetComponent<FX_Snare>();
                 if (script)
                 {
+                    if (!AllSnares.Contains(script.transform))
+                        AllSnares.Add(script.transform);
                     script.SetLifeNum(LiveNum, RoundNum);
                 }
                 else
                 {
-                    // Removes the prefab passed in, not the block's existing child, before
-                    // creating a new one.
-                    fn_RemoveSnare(Snare);
+                    // Removes the block's existing child before creating a new one.
+                    fn_RemoveSnare(LineBlock.GetChild(0));
                     Sub_CreateSnare(LineBlock, Snare, LiveNum, RoundNum);
                 }
             }
