@@ -179,9 +179,8 @@ public class JSonLoader : MonoBehaviour
     //增加开放的武将等级List
     private void fn_AddToHeroList()
     {
-        // Starts at key "1" and stops at Count - 1, so this relies on keys numbered from "1". The
-        // row with key equal to Count is never read.
-        for(int i = 1; i < HeroLevelList.Count; i++)
+        // Starts at key "1" and stops at Count, so this relies on keys numbered from "1" to Count.
+        for(int i = 1; i <= HeroLevelList.Count; i++)
         {
             JsonData jd = HeroLevelList[i.ToString()];
             int Lev = int.Parse(jd["Level"].ToString());
