@@ -486,7 +486,7 @@ namespace KBEngine
                 // fn_GetCorrectNow is used, not DateTime.Now, so the window check follows the
                 // corrected time rather than the raw device clock.
                 DateTime cur_dtime = UI.inst.fn_GetCorrectNow();
-                int[] cur_day_time = fn_Change2IntArray(cur_dtime.ToString("yyyy/MM/dd HH:mm:ss").Replace('/', ':').Split(' '));
+                int[] cur_day_time = fn_Change2IntArray(cur_dtime.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture).Replace('/', ':').Split(' '));
 
                 // 先将现在时间范围内的加入
                 for (int i = 0; i < activityQuestData.Count; i++)
