@@ -122,6 +122,18 @@ namespace Game.Tests
             Assert.Contains("Slot_Light", Commands.Show(Lifted + "Soldiers_Bottom/Child3"));
         }
 
+        // J06: a locked type the server opens for the day joins the soldier tab, and its next
+        // update lands on its row.
+        [Fact]
+        public void J06_ALockedTypeOpenedForTheDayJoinsTheSoldierTab()
+        {
+            OpenHeroScreen();
+            foreach (string state in new[] { "1:byte\", \"lastDate\": -1", "0:byte\", \"lastDate\": 0", "1:byte\", \"lastDate\": 1", "1:byte\", \"lastDate\": 1" })
+                Client.Run("server call onUpdateBarrackInfo [{\"typeID\": 9, \"canUse\": \"" + state + "}]");
+            Client.Run("click " + Screen + "/Label_Soldiers", "wait 0.5");
+            Assert.Contains("Text_Name: 马兵", Commands.Show(Screen + "/List_Soldiers/List_Soldiers_Main/Scrooll_Parent"));
+        }
+
         // J06: the soldier list beside a hero holds the rows its height shows, and a drag moves them;
         // types that arrive meanwhile show on the soldier tab, in the rows of its height, once the
         // extension closes.

@@ -552,7 +552,7 @@ namespace KBEngine
 				Debug.Log ("奖励主将  HeroID:" + HeroID + "  posID:" + ID);
 				if(ID > -1){
 					List_Hero_Still.RemoveAt (ID);
-					StayHero_SetParament.self.fn_CheckRemoveOneItem ();
+					if (StayHero_SetParament.self) StayHero_SetParament.self.fn_CheckRemoveOneItem ();
 				}
 				// This branch calls Add without checking List_Hero, so an update for a hero
 				// already in the active list would duplicate its row.
@@ -585,7 +585,7 @@ namespace KBEngine
 				if(SoldierID_CanUse [typeID] == 1){	//	之前在可用兵种记录中
 					if (canUse == 1) {		//	更新后依然在可用兵种中
 						List_Soldier [fn_GetListPosID_Soldier (typeID)] = row;	//	只需要更新兵种的信息
-						Soldier_SetParament.self.fn_UpdateItem (typeID);
+						if (Soldier_SetParament.self) Soldier_SetParament.self.fn_UpdateItem (typeID);
 					} else {						//	可用兵种 -》 锁定兵种得前提是canUse == 0
 						List_Soldier.RemoveAt(fn_GetListPosID_Soldier (typeID));
 						if (Soldier_SetParament.self) {
@@ -598,6 +598,14 @@ namespace KBEngine
 							fn_AddTips ("USESOLDIERS", typeID);
 							if (UI_ShowMode.self)UI_ShowMode.self.fn_WaitOpenTipsSequence (2);
 						}
+					}
+				} else if (canUse == 1) {	//	锁定兵种 -》 可用兵种
+					List_Soldier_Still.RemoveAt (fn_GetListPosID_SoldierStill (typeID));
+					if (StaySoldier_SetParament.self) StaySoldier_SetParament.self.fn_CheckRemoveOneItem ();
+					List_Soldier.Add (row);
+					if (Soldier_SetParament.self) {
+						Soldier_SetParament.self.fn_AddItem ();
+						Soldier_SetParament.self.fn_RefurbishItems ();
 					}
 				} else {	//	之前锁定兵种（lastDate == 0）
 					List_Soldier_Still [fn_GetListPosID_SoldierStill (typeID)] = row;
