@@ -54,7 +54,10 @@ namespace KBEngine
                             // next step of the enumerator throw, so the break below is what keeps
                             // this safe.
                             List_Equip_Still.Remove(info);
-                            StayEquip_SetParament.self.fn_CheckRemoveOneItem();
+                            if (StayEquip_SetParament.self)
+                            {
+                                StayEquip_SetParament.self.fn_CheckRemoveOneItem();
+                            }
 
                             // The same dictionary object moves from the still list into
                             // List_Equip, so the edits made through heroInfo above go with it. The
