@@ -645,12 +645,12 @@ namespace KBEngine
       string Title = "";
       if (SoldierR1 == 1)
       {
-        string name = fn_GetRulesText(21, SoldierR2);
+        soldierRulesName = fn_GetRulesText(21, SoldierR2);
         Title = fn_GetRulesText(21, SoldierR2, "Title");
       }
       else if (SoldierR1 == 2)
       {
-        string name = fn_GetRulesText(22, SoldierR2);
+        soldierRulesName = fn_GetRulesText(22, SoldierR2);
         Title = fn_GetRulesText(22, SoldierR2, "Title");
       }
       else if (SoldierR1 == 3)
@@ -666,6 +666,7 @@ namespace KBEngine
           var letterBRt = cnt > 1 ? "-" : "";
           letterName += letterBRt + Localization.Get(letterTemp);
         }
+        soldierRulesName = letterName;
       }
 
       string equipRules = fn_GetRulesText(3, EquipR1);
@@ -700,9 +701,8 @@ namespace KBEngine
         {
           MatchScript.self.AC_RulerSet += () =>
           {
-            // This passes the hero strings, not the soldier strings, and the Title from the
-            // soldier rule.
-            MatchScript.self.fn_SetSoldierRulerText(heroRules, heroRulesName, Title, ColorStart, ColorEnd);
+            // This passes the soldier strings and the Title from the soldier rule.
+            MatchScript.self.fn_SetSoldierRulerText(soldierRules, soldierRulesName, Title, ColorStart, ColorEnd);
           };
         }
 
