@@ -205,7 +205,7 @@ namespace KBEngine
                 // the units digit is the real extend. Example: 37 gives baozhuDec 3 and extend 7.
                 // One-digit values pass through with baozhuDec 0. Three or more digits, or
                 // negatives, are left as they are.
-                if (strExtend.Length == 2)
+                if (strExtend.Length == 2 && extend > 0)
                 {
                     extend = int.Parse(strExtend.Substring(1, 1));
                     baozhuDec = int.Parse(strExtend.Substring(0, 1));
