@@ -602,7 +602,7 @@ public static class Scenes
         }
         // the betting window holds its texts, arrow and amount slider, with the amount's steps of 10
         // and its close button
-        foreach (Component part in new Component[] { bets.Text_Country1, bets.Text_Country2, bets.Text_BetMoney, bets.Text_MaxNum, bets.GreenArrow, bets.slider, bets.InputText })
+        foreach (Component part in new Component[] { bets.Text_Country1, bets.Text_Country2, bets.Text_City, bets.Text_BetMoney, bets.Text_MaxNum, bets.GreenArrow, bets.slider, bets.InputText })
             part.transform.SetParent(bets.BetWindow.transform);
         bets.slider.onValueChanged.AddListener(v => bets.Drag_Slider());
         Holds<Button>(Child(bets.BetWindow, "Button_Add").transform, "").onClick.AddListener(() => bets.Click_AddMoney(1));

@@ -187,6 +187,7 @@ public class KXJ_SetParament : CopyItem.Root_SetParament
     //Win大的一方。Lost小的一方。胜者1的本金 CurBet
     int fn_CalculateGain(int Win, int Lost, int CurBet) {
 
+        if (Win <= 0) return (Lost > 0) ? CurBet * 10 : CurBet;
         int wins = (int)(((float)Lost / (float)Win) * CurBet * 0.8f + CurBet);
         int TopWins1 = CurBet * 5;//获胜
         if (wins > TopWins1) {
@@ -240,7 +241,7 @@ public class KXJ_SetParament : CopyItem.Root_SetParament
         Transform Frame_City = CurItem.GetChild(3);
         Text_Country1.text = CurItem.GetChild(1).GetChild(0).GetComponent<Text>().text + "国";
         Text_Country2.text = CurItem.GetChild(2).GetChild(0).GetComponent<Text>().text + "国";
-        Text_City = Frame_City.GetChild(0).GetComponent<Text>();
+        Text_City.text = Frame_City.GetChild(0).GetComponent<Text>().text;
 
         if (EvtSys.currentSelectedGameObject.GetComponent<P_ButtonIndex>().Att_Def) {
             Text_BetCountry = CurItem.GetChild(1).GetChild(0).GetComponent<Text>();

@@ -408,6 +408,7 @@ namespace Game.Tests
             Client.Run("click " + Bets + "/Content/Ref_ItemCell_0/Child5");
             string window = Commands.Show(Bets + "/BetWindow");
             Assert.Contains("Text_Country1: 秦国", window);
+            Assert.Contains("Text_City: 邯郸", window);
             Assert.Contains("Text_MaxNum: 150", window);
             Client.Run("click " + Bets + "/BetWindow/Button_Sub"); // steps of 10
             Assert.Contains("InputText: 140", Commands.Show(Bets + "/BetWindow"));
