@@ -71,7 +71,7 @@ public class List_LoadCopy:MonoBehaviour
 
 	void fn_CopyItem(RectTransform parent,GameObject RefItem)
 	{
-		for(int i=0;i<DictList.Count;i++)
+		for(int i=0;i<Mathf.Min(DictList.Count,CopyCount_ZhuJian);i++)
 		{
 			RectTransform CopyTemp=Instantiate(RefItem).GetComponent<RectTransform>();
             CopyTemp.SetParent(parent);
