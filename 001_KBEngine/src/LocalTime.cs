@@ -14,12 +14,12 @@ public class LocalTime : MonoBehaviour
 
 	public static uint GetSecondsNum()
 	{
-		return (uint)Mathf.Floor((float)LocalTime.GetLongTime()) / 60U;
+		return LocalTime.GetLongTime() / 60U;
 	}
 
 	public static uint GetHoursNum()
 	{
-		return (uint)Mathf.Floor((float)LocalTime.GetLongTime()) / 3600U;
+		return LocalTime.GetLongTime() / 3600U;
 	}
 
 	public static uint GetLongTime()
