@@ -274,8 +274,11 @@ public partial class PlayerScript : MonoBehaviour
 
                                             // Tracks the soldier with the longest move so the
                                             // coroutine knows whose move to wait for.
-                                            fn_GetLongestDistance(i, y, i, Tind, ref NearDelayDis, ref FarSoldier);
-                                            StartCoroutine(TargetSoldier.fn_MoveTo(slfBlocks[IDi]));
+                                            if (TargetSoldier)
+                                            {
+                                                fn_GetLongestDistance(i, y, i, Tind, ref NearDelayDis, ref FarSoldier);
+                                                StartCoroutine(TargetSoldier.fn_MoveTo(slfBlocks[IDi]));
+                                            }
                                         }
                                     }
                                     break;
