@@ -215,6 +215,7 @@ public partial class PlayerScript : MonoBehaviour {
 		if (!fn_isPlayer1 () && AIStatus2 > 0) {
 			while (AIStatus2 < oID) {
 				yield return null;
+				AIStatus2 = (int)AVATAR.getDefinedProperty ("AIStatus");
 			}
 			backOID = oID;
 			// Gives a pause of 0.50 to 1.00 s.
