@@ -66,8 +66,8 @@ public class PoetryCombine : MonoBehaviour
 
 		// With fewer fragments than one combine needs, the maximum is 0 while the minimum stays 1.
 		MaxNum = fn_GetMaxGlodLimit (classLv, poetryNum);
-		InputValue = MinNum;
-		slider.value = InputValue;
+		slider.value = Mathf.Min (MinNum, MaxNum);
+		InputValue = Mathf.Min (MinNum, MaxNum);
 		transform.gameObject.SetActive (true);
 	}
 	
