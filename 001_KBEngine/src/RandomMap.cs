@@ -451,7 +451,7 @@ public class RandomMap : MonoBehaviour
                 // Inns only appear after 30% of the main count is used up. For Battles 10 and
                 // MasterTatal 5 the bar is 5/10*100 - 30 = 20, so a roll of 20..99 (80%) places an
                 // inn.
-                if (mapData.Inn > 0 && MasterTatal < mapData.Battles * 0.7f &&
+                if (mapData.Inn > 0 && MasterTatal > 1 && MasterTatal < mapData.Battles * 0.7f &&
                     Random.Range(0, 100) >= ((MasterTatal + 0.0f) / mapData.Battles) * 100 - 30)
                 {
                     fn_SetIcon(newRect, IconParam.IconType.Inn);
@@ -747,9 +747,9 @@ public class RandomMap : MonoBehaviour
         {
             case 1: iconType = IconParam.IconType.Box; break;
             case 2: iconType = IconParam.IconType.Mystery; break;
-            // A hot spring is only taken when at most 2 side entries remain. Otherwise the pick is
-            // rolled again, so hot springs land near the end.
-            case 3: if (FeederData.Count > 2)
+            // A hot spring is only taken when at most 2 side entries remain or only hot springs are
+            // left. Otherwise the pick is rolled again, so hot springs land near the end.
+            case 3: if (FeederData.Count > 2 && FeederData.Exists(d => d[0] != 3))
                 {
                     fn_SetRandomFeeder(CurRect); return;
                 }
