@@ -128,18 +128,18 @@ public class Record_SetParament : Root_SetParament
 		Image Soldier2_Slot3 = Soldiers2.Find ("Soldier_Slot3").GetComponent<Image>();
 		Image Soldier2_Slot4 = Soldiers2.Find ("Soldier_Slot4").GetComponent<Image>();
 		Image Soldier2_Slot5 = Soldiers2.Find ("Soldier_Slot5").GetComponent<Image>();
-		// For the opponent a zero id leaves the slot's earlier sprite in place, so a reused row
-		// can keep an icon from a different battle.
+		// For the opponent a zero id shows the empty slot sprite, so a reused row does not keep
+		// an icon from a different battle.
 		if(BattleInfo.opSoldier1 > 0)
-		{			Soldier2_Slot1.sprite = ResScript.SoldierIcon [BattleInfo.opSoldier1 - 1]; }//玩家2 第1个士兵
+		{			Soldier2_Slot1.sprite = ResScript.SoldierIcon [BattleInfo.opSoldier1 - 1]; } else { Soldier2_Slot1.sprite = ResScript.Soldier_Slot; }//玩家2 第1个士兵
 		if(BattleInfo.opSoldier2 > 0)
-		{			Soldier2_Slot2.sprite = ResScript.SoldierIcon [BattleInfo.opSoldier2 - 1]; }//玩家2 第2个士兵
+		{			Soldier2_Slot2.sprite = ResScript.SoldierIcon [BattleInfo.opSoldier2 - 1]; } else { Soldier2_Slot2.sprite = ResScript.Soldier_Slot; }//玩家2 第2个士兵
 		if(BattleInfo.opSoldier3 > 0)
-		{			Soldier2_Slot3.sprite = BattleInfo.opSoldier3 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier3 - 1] : ResScript.Soldier_Slot; }//玩家2 第3个士兵
+		{			Soldier2_Slot3.sprite = BattleInfo.opSoldier3 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier3 - 1] : ResScript.Soldier_Slot; } else { Soldier2_Slot3.sprite = ResScript.Soldier_Slot; }//玩家2 第3个士兵
 		if(BattleInfo.opSoldier4 > 0)
-		{			Soldier2_Slot4.sprite = BattleInfo.opSoldier4 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier4 - 1] : ResScript.Soldier_Slot; }//玩家2 第4个士兵
+		{			Soldier2_Slot4.sprite = BattleInfo.opSoldier4 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier4 - 1] : ResScript.Soldier_Slot; } else { Soldier2_Slot4.sprite = ResScript.Soldier_Slot; }//玩家2 第4个士兵
 		if(BattleInfo.opSoldier5 > 0)
-		{			Soldier2_Slot5.sprite = BattleInfo.opSoldier5 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier5 - 1] : ResScript.Soldier_Slot; }//玩家2 第5个士兵
+		{			Soldier2_Slot5.sprite = BattleInfo.opSoldier5 > 0 ?  ResScript.SoldierIcon [BattleInfo.opSoldier5 - 1] : ResScript.Soldier_Slot; } else { Soldier2_Slot5.sprite = ResScript.Soldier_Slot; }//玩家2 第5个士兵
 
 		// Stores the id on the row so fn_UpdateItem can find it again later.
 		CurItem.GetComponent<Button_ParaIDs> ().ListID = ID;
