@@ -48,10 +48,13 @@ public class SendTalks_Friend : SendTalks_Root
 
         // A red dot appears on the friends button when there is an unread request or an unread
         // chat.
-        bool hasUnReadReqFriend = Self.fn_HasUnclear_ReqFriend();
-        fn_ShowReqCornIcon(hasUnReadReqFriend);
-        fn_ShowFrdBtnCornIcon(hasUnReadReqFriend || Self.fn_HasUnclear_FriendTalk());
-        fn_UpdateFriendNumShow();
+        if (Self != null)
+        {
+            bool hasUnReadReqFriend = Self.fn_HasUnclear_ReqFriend();
+            fn_ShowReqCornIcon(hasUnReadReqFriend);
+            fn_ShowFrdBtnCornIcon(hasUnReadReqFriend || Self.fn_HasUnclear_FriendTalk());
+            fn_UpdateFriendNumShow();
+        }
         OnLocalize();
     }
     public void fn_OpenBreakWindow(string pName)
