@@ -86,6 +86,7 @@ public class Sleep : MonoBehaviour
 			yield return new WaitForSeconds (0.2f);
 		}
 		Text_CountDown.text = GetSleepNum (fn_GetModTime ()).ToString ();
+		Button_Sleep.interactable = GetSleepNum (fn_GetModTime ()) > 0;
 		TimeBar.fillAmount = 0.888f;
 	}
 	public int GetSleepNum (float scd)
