@@ -250,7 +250,7 @@ public class SmallMenu : MonoBehaviour
         }
         else
         {
-			float SpaceDownLimitDis = ClickedPos.y - m_LimitRange.yMin; //下方空间有多大
+			float SpaceDownLimitDis = m_LimitRange.yMax - ClickedPos.y; //下方空间有多大
 			if(SpaceUPLimitDis > SpaceDownLimitDis)// 下方空间不够时重新计算上方摆放方式
             {
 				y+=m_LimitRange.yMin + MenuHigh;
