@@ -664,7 +664,7 @@ public class SoldierScript : MonoBehaviour {
                 if (soldierType == SoldierType.DAO || soldierType == SoldierType.LANG) {
                     Debug.Log("1 -->> :" + soldierType + "  oppSoldierID1:" + oppSoldierID1);
                     int selfX = playerScript.GetSoldierParentBlockX(this);
-                    if (((oppSoldierID1 != 0) && selfX != 5 - oppSoldier1.transform.parent.GetComponent<BlockScript>().Coord_X) ||
+                    if (((oppSoldierID1 != 0) && oppSoldier1 && selfX != 5 - oppSoldier1.transform.parent.GetComponent<BlockScript>().Coord_X) ||
                         ((oppSoldierID1 == 0) && JiSide_HeroFront && !OppPlayerScript.fn_isInHeroRange(5 - selfX))) {
                         if (oppSoldier1) {
                             Debug.Log("2 -->> selfX:" + selfX + "  oppX:" + (5 - oppSoldier1.transform.parent.GetComponent<BlockScript>().Coord_X));
@@ -708,7 +708,7 @@ public class SoldierScript : MonoBehaviour {
         if (oppDamage1 > 0) {
             if (oppSoldierID1 == 0) {
                 OppPlayerScript.fn_SoldierAttackHero(oppDamage1, JiSide_HeroFront);
-            } else {
+            } else if (oppSoldier1) {
                 Debug.Log("soldierType:" + soldierType + "  oppSoldier1" + oppSoldier1);
                 if (soldierType == SoldierType.JIAN && Jian_isInjured && fn_CheckInjuredType(oppSoldier1.soldierType)) {
                     damageText1 = " <color=#FF7332FF>" + Localization.Get("IDS_BATTLE_TextJian") + "</color>";
@@ -814,7 +814,7 @@ public class SoldierScript : MonoBehaviour {
             yield return new WaitForSeconds(playerScript.GetAttackDelay - HalfDelay);
 
             if (soldierType == SoldierType.DAO || soldierType == SoldierType.LANG) {
-                bool isRotate = (oppSoldierID1 != 0 && (transform.parent.GetComponent<BlockScript>().Coord_X != 5 - oppSoldier1.transform.parent.GetComponent<BlockScript>().Coord_X) ||
+                bool isRotate = (oppSoldierID1 != 0 && oppSoldier1 && (transform.parent.GetComponent<BlockScript>().Coord_X != 5 - oppSoldier1.transform.parent.GetComponent<BlockScript>().Coord_X) ||
                        (oppSoldierID1 == 0 && JiSide_HeroFront && !OppPlayerScript.fn_isInHeroRange(5 - transform.parent.GetComponent<BlockScript>().Coord_X)));			
 
                 if (isRotate) {
@@ -823,7 +823,7 @@ public class SoldierScript : MonoBehaviour {
             }
         }
 
-        if (oppSoldierID1 > 0) {
+        if (oppSoldierID1 > 0 && oppSoldier1) {
             oppSoldier1.fn_CheckDestroy(fn_CheckJuInBaoFront(oppSoldier1), PowerAddTo.Both);
         } else if (KillHero) {
             OppPlayerScript.fn_OnSlowTime(false);
