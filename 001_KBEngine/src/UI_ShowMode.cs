@@ -897,8 +897,8 @@ public class UI_ShowMode : MonoBehaviour
         // Each run pops one entry and removes it from the player's queue. The next one opens on
         // the next call, for example from Click_NextTipsInfo.
         KeyValuePair<string, object> nextKeyValuePair = localavatar.fn_GetNextTimeEndTips();
-        // Nothing is left to show, so isOpenTips stays true here.
-        if ((transform == null) || (nextKeyValuePair.Key == null)) { yield break; }
+        // Nothing is left to show, so isOpenTips is cleared here.
+        if ((transform == null) || (nextKeyValuePair.Key == null)) { isOpenTips = false; yield break; }
 
         string key = nextKeyValuePair.Key;
         List<int> TipsIndexList = (List<int>)nextKeyValuePair.Value;
