@@ -320,8 +320,9 @@ public class World : MonoBehaviour
         Debug.Log("IE_ResetBattle  me:" + me + "  opp:" + opp + "  DB:" + UI.inst.player().DB_BATTLE_INFOS.Count);
         // DB_BATTLE_INFOS must hold the server's battle snapshot before rebuilding; an empty list
         // means the data has not arrived yet.
-        while (me == null || UI.inst.playerB() == null || UI.inst.player().DB_BATTLE_INFOS.Count == 0)
+        while (UI.inst.playerA() == null || UI.inst.playerB() == null || UI.inst.player().DB_BATTLE_INFOS.Count == 0)
         { yield return null; }
+        me = UI.inst.playerA();
         opp = UI.inst.playerB();
 
 
