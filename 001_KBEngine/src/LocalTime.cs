@@ -9,7 +9,7 @@ public class LocalTime : MonoBehaviour
 
 	public static int GetDateNum()
 	{
-		return (int)Mathf.Floor((float)(LocalTime.GetLongTime() / 86400U));
+		return (int)(LocalTime.GetLongTime() / 86400U);
 	}
 
 	public static uint GetSecondsNum()
@@ -29,9 +29,8 @@ public class LocalTime : MonoBehaviour
 
 	public static DateTime NormalDT(DateTime DT)
 	{
-		string @string = DT.ToString("yyyy/MM/dd HH:mm:ss");
 		// The text round trip drops fractions of a second.
-		return Convert.ToDateTime(@string);
+		return Convert.ToDateTime(DT.ToString("yyyy/MM/dd HH:mm:ss"));
 	}
 
 	public static uint GetLongTime_org()
@@ -48,7 +47,7 @@ public class LocalTime : MonoBehaviour
 	{
 		// Both values are unsigned, so a reset timestamp earlier than now wraps to a large number
 		// instead of going negative.
-		LocalTime.LocalDiff = (uint)(object)UI.inst.player().getDefinedProperty("lastTakeResetTimestamp") - LocalTime.GetLongTime();
+		LocalTime.LocalDiff = (uint)UI.inst.player().getDefinedProperty("lastTakeResetTimestamp") - LocalTime.GetLongTime();
 	}
 
 	public static DateTime GetDateTime(int timeStamp)

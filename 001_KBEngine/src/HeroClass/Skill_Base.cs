@@ -116,7 +116,7 @@ namespace HeroClass
 			// (-1,-1).
 			if (this.fn_isPicking1High())
 			{
-				this.Pos1 = new Vector2((float)this.GetID(Skill_Base.PickBlock1_Script.Coord_X, Skill_Base.PickBlock1_Script.Coord_Y), (float)Skill_Base.PickBlock1_Script.AreaID);
+				this.Pos1 = new Vector2(this.GetID(Skill_Base.PickBlock1_Script.Coord_X, Skill_Base.PickBlock1_Script.Coord_Y), Skill_Base.PickBlock1_Script.AreaID);
 				return;
 			}
 			this.Pos1 = Vector2.one * -1f;
@@ -129,7 +129,7 @@ namespace HeroClass
 			// Unlike pick 1, pick 2 records any block, highlighted or not.
 			if (Skill_Base.PickBlock2_Script != null)
 			{
-				this.Pos2 = new Vector2((float)this.GetID(Skill_Base.PickBlock2_Script.Coord_X, Skill_Base.PickBlock2_Script.Coord_Y), (float)Skill_Base.PickBlock2_Script.AreaID);
+				this.Pos2 = new Vector2(this.GetID(Skill_Base.PickBlock2_Script.Coord_X, Skill_Base.PickBlock2_Script.Coord_Y), Skill_Base.PickBlock2_Script.AreaID);
 				return;
 			}
 			this.Pos2 = Vector2.one * -1f;

@@ -631,13 +631,11 @@ namespace KBEngine
       string heroRulesName = "";
       if (HeroR1 == 1 || HeroR1 == 2)
       {
-        string name = JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, HeroR2, "heroName").ToString();
-        heroRulesName = name;
+        heroRulesName = JSonLoader.self.GetTableInfo(JSonLoader.self.HeroSkillList, HeroR2, "heroName").ToString();
       }
       else if (HeroR1 == 3)
       {
-        string name = fn_GetRulesText(13, HeroR2);
-        heroRulesName = name;
+        heroRulesName = fn_GetRulesText(13, HeroR2);
       }
 
       string soldierRules = fn_GetRulesText(2, SoldierR1);
