@@ -297,8 +297,9 @@ public partial class PlayerScript : MonoBehaviour
 				skl_FrontHole = CurBattleHole.GetComponent<FX_Hole>();
 
 				if (CurBattleHole && skl_FrontHole && skl_FrontHole.SelfSkillScript.LifeRound > 0) {
-					// A hole this player owns, once initialised, marks its attack cells. Any other
-					// live hole marks its DefenseHole cell so the enemy can strike it.
+					// A hole this player owns marks its attack cells once it is no longer freshly
+					// placed (isInit). Any other live hole marks its DefenseHole cell so the enemy
+					// can strike it.
 					if (skl_FrontHole.GetSetSelfPlayer == this && !skl_FrontHole.isInit) {
 						for (int i = 0; i < skl_FrontHole.AttackHoles.Length; i++) {
 							if (skl_FrontHole.AttackHoles[i]) {
