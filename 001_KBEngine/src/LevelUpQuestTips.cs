@@ -219,7 +219,8 @@ public class LevelUpQuestTips : MonoBehaviour
         AudioSource.PlayClipAtPoint(Sound_Quest, Camera.main.transform.position, UI.inst.fn_GetGlobalVolume());
         yield return new WaitForSeconds(0.2f);
 
-        while (Slider1.value != NewValue)
+        // The slider stops at its maximum, so a value past it ends the fill there.
+        while (Slider1.value != Mathf.Min(NewValue, maxCount))
         {
             // Four times the quest rate: a full bar fills in about 0.25 s.
             Slider1.value = Mathf.MoveTowards(Slider1.value, NewValue, maxCount * Time.deltaTime * 4);

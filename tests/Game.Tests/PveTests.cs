@@ -114,6 +114,16 @@ namespace Game.Tests
             Assert.Contains("Text_SleepNum: 3", Commands.Show("Main Camera/Panel_Inn"));
         }
 
+        // J31: an unlock gain that passes the soldier's maximum fills the tip's bar to it, and the tip closes.
+        [Fact]
+        public void Illusory_AnUnlockGainPastTheMaximumEndsItsTip()
+        {
+            Client.Run("server call onSendIllusoryTemplate [1, 4, 0, 0, 0, 0, 0]", "server set illusoryUnlockValue 12", "wait 1.5");
+            Assert.Contains("Text_CurNum: 10", Commands.Show("World/LevelUpQuestTips/Panel_UnlockSoldierUpdate"));
+            Client.Run("wait 2");
+            Assert.Empty(Commands.Show("World/LevelUpQuestTips/Panel_UnlockSoldierUpdate"));
+        }
+
         // J32: a finished expedition offers three awards: the story, then the choice, labelled by
         // the offered awards; the second picked is the one sent.
         [Fact]
