@@ -256,7 +256,7 @@ public class heroPublish : MonoBehaviour
 	{
 		bool flag = true;
 		Debug.Log("Cur[0]:" + Cur[0] + "  A[0]:" + A[0] + "  B[0]:" + B[0] + "  Cur[1]:" + Cur[1] + "  A[1]:" + A[1] + "  B[1]:" + B[1]);
-		if (Cur[0] >= A[0] && Cur[0] < B[0])
+		if (Cur[0] >= A[0] && Cur[0] < B[0] && (Cur[0] > A[0] || Cur[1] >= A[1]))
 		{
 			Debug.Log(1);
 			flag = true;

@@ -337,6 +337,7 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(1591200000, true)]   // 2020-06-03, in the notice window
+        [InlineData(1590908400, false)]  // 2020-05-31 15:00 at the server, hours before the notice opens
         [InlineData(1700000000, false)]  // 2023, no window
         public void HeroPublish_OutsideThePublishWindowSellsNothing(int now, bool noticeShown)
         {
