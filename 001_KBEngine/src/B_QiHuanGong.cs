@@ -108,7 +108,7 @@ public class B_QiHuanGong : Skill_Base
                 {
                     // A soldier with zero or less hit points is removed without waiting for the
                     // end of the frame.
-                    Object.DestroyImmediate(soldier.gameObject);
+                    playerScript.DestroyRemoveSoldierSets(id);
                 }
             }
 
@@ -116,8 +116,9 @@ public class B_QiHuanGong : Skill_Base
         }
 
 
-        // The team ID in idList is looked up as a soldier ID for the shockwave effect.
-        SoldierScript go = playerScript.SoldiersSets[teamID];
+        // The team ID in idList is looked up as a soldier ID for the shockwave effect, and one
+        // removed above is skipped.
+        SoldierScript go = playerScript.SoldiersSets.ContainsKey(teamID) ? playerScript.SoldiersSets[teamID] : null;
         if (go) { StartCoroutine(go.IE_Shockwave(SoldierScript.ShockColor.Intensify)); }
 
         yield return StartCoroutine(playerScript.Wait_CheckNewTeamData(oID));

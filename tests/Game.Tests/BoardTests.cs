@@ -129,6 +129,21 @@ namespace Game.Tests
             Assert.Equal(2, Client.Sent("reqSkill").Single().Args[1]);
         }
 
+        // 齐桓公 (hero 4) dissolves a team: a member the server leaves with no hit points leaves the
+        // board and the soldier set, so a later move of it does nothing
+        [Fact]
+        public void HeroSkill_ASoldierTheDissolvedTeamLosesIsGone()
+        {
+            Client.Run("server set heroID 4");
+            StartBattle(3, mine: "{\"id\":1,\"typeID\":1,\"posID\":0,\"hp\":3,\"maxHP\":3}, {\"id\":2,\"typeID\":1,\"posID\":2,\"hp\":3,\"maxHP\":3}");
+            Client.Run("server call respSkill [1, 1, {\"values\":[]}, {\"values\":[{\"id\":2,\"hp\":0},{\"id\":1,\"hp\":3}]}, [1], {\"values\":[]}, [-1,-1], [-1,-1]]",
+                "server call onUpdateAp [1, 1]", "server call onAlignmentInfo [1, " + MyOrder + "]", "wait 4");
+            Assert.DoesNotContain("Clone", Commands.Show("Player1/BlockRef02"));
+
+            Client.Run("server call onSoldierMove [2, 2, 1, 3]", "wait 1");
+            Assert.DoesNotContain("Clone", Commands.Show("Player1/BlockRef03"));
+        }
+
         [Fact]
         public void HeroSkill_ClickedOnTheSkillButton_IsSentAndThePushedResultHitsTheOpponent()
         {
